@@ -1,0 +1,7 @@
+namespace Aura.CLI
+{
+  public interface IJsonService
+  {
+    T DeserializeObject<T>(string filepath);
+  }
+}

@@ -1,0 +1,18 @@
+using Cyrinia.Aura.Engine.PostProcessor.Blocks;
+using Cyrinia.Aura.Models.Entities;
+using Cyrinia.LayersStruct.PrintLayer;
+using Cyrinia.SettingsDB.Enums;
+using Cyrinia.SettingsDB.Models;
+using Cyrinia.SettingsDB.Settings.PrintSettings;
+
+namespace Cyrinia.SlicingEngine
+{
+    public class GenerationResult : IGenerationResult
+    {
+        public List<PPBlock> GeneratedBlocks { get; set; } = null!;
+        public List<PrintLayerMacro> PrintLayers { get; set; } = null!;
+        public Dictionary<EntityType, EntityPrintData> EntityPrintDatas { get; set; } = null!;
+        public SessionSet SessionSet { get; set; } = null!;
+        public List<SlotPrintData> SlotPrintDatas { get; set; } = null!;
+    }
+}

@@ -1,0 +1,15 @@
+namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland;
+
+public class CellularInfillDTO
+{
+    public IEnumerable<IEnumerable<SegmentDTO>> SegmentPolygons { get; }
+    public long AbsoluteZUM { get; }
+    public int LayerIndex { get; }
+
+    public CellularInfillDTO(IEnumerable<IEnumerable<SegmentDTO>> segmentPolygons, long absoluteZUM, int layerIndex)
+    {
+        SegmentPolygons = segmentPolygons;
+        AbsoluteZUM = absoluteZUM;
+        LayerIndex = layerIndex;
+    }
+}

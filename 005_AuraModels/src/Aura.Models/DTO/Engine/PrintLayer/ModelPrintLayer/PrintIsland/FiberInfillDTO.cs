@@ -1,0 +1,15 @@
+namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland;
+
+public class FiberInfillDTO
+{
+    public IEnumerable<PolygonFiberDTO> Polygons { get; }
+    public long AbsoluteZUM { get; }
+    public int LayerIndex { get; }
+
+    public FiberInfillDTO(IEnumerable<PolygonFiberDTO> polygons, long absoluteZUM, int layerIndex)
+    {
+        Polygons = polygons;
+        AbsoluteZUM = absoluteZUM;
+        LayerIndex = layerIndex;
+    }
+}

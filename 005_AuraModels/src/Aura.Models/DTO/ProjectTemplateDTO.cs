@@ -1,0 +1,6 @@
+namespace Cyrinia.Aura.Models.DTO;
+
+public record ProjectTemplateDTO(
+    List<Settings.SlotExtruderMaterialDTO> SlotExtruderMaterials,
+    Project.SettingsSetDTO SettingsSet
+);

@@ -1,0 +1,33 @@
+using System;
+using System.Text.Json.Serialization;
+
+namespace Cyrinia.Aura.Models.Entities.Project;
+
+public class ProjectMeta
+{
+    public Guid Id { get; set; }
+
+    public string Name { get; set; }
+
+    public string Thumbnail56 { get; set; }
+    public string Thumbnail80 { get; set; }
+    public string Thumbnail256 { get; set; }
+
+
+    [JsonConstructor]
+    public ProjectMeta(Guid id, string name, string thumbnail56, string thumbnail80, string thumbnail256, bool isBelmetoApproved)
+    {
+        Id = id;
+        Name = name;
+        Thumbnail56 = thumbnail56;
+        Thumbnail80 = thumbnail80;
+        Thumbnail256 = thumbnail256;
+        IsBelmetoApproved = isBelmetoApproved;
+    }
+
+    public ProjectMeta()
+    {
+    }
+
+    public bool IsBelmetoApproved { get; }
+}

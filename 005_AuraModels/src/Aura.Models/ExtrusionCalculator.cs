@@ -1,0 +1,30 @@
+namespace Cyrinia.Aura.Models;
+
+public static class ExtrusionCalculator
+{
+    public static int GetEWPlasticUM(double coeff, int nozzleDiameterUM)
+    {
+        return (int)(coeff * nozzleDiameterUM);
+    }
+
+    public static double GetExtrusionPlasticPerMMPlasticExtruder(int layerThicknessUM, int filamentDiameterUM, double extrusionMultiplier, int ewUM)
+    {
+        double cs = Math.PI * filamentDiameterUM * filamentDiameterUM / 4;
+        double extrusionRateMM3 = ewUM * layerThicknessUM * extrusionMultiplier;
+        return extrusionRateMM3 / cs;
+    }
+
+    public static double GetExtrusionPlasticPerMMCompositeExtruder(int layerThicknessUM, int fiberDiameterUM, int filamentDiameterUM, double extrusionMultiplier, int ewUM)
+    {
+        double cs = Math.PI * filamentDiameterUM * filamentDiameterUM / 4;
+        double cs2 = Math.PI * fiberDiameterUM * fiberDiameterUM / 4;
+        double extrusionRateMM3 = (layerThicknessUM * ewUM - cs2);
+        double res = extrusionRateMM3 / cs;
+        return extrusionMultiplier * res;
+    }
+
+    public static int GetEWUMFL(double coeffToNormal, int ewUM)
+    {
+        return (int) (coeffToNormal * ewUM);
+    }
+}

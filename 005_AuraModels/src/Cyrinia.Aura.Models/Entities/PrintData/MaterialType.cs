@@ -1,0 +1,8 @@
+namespace Cyrinia.Aura.Models.Entities.PrintData
+{
+    public enum MaterialType
+    {
+        PLASTIC,
+        FIBER
+    }
+}

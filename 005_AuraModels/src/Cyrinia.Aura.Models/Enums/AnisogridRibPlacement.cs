@@ -1,0 +1,8 @@
+namespace Cyrinia.Aura.Models.Enums
+{
+    public enum AnisogridRibPlacement
+    {
+        NEAR_APEX,
+        MIDDLE
+    }
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.Aura.Models.Enums
+{
+    public enum FeederType
+    {
+        PLASTIC,
+        FIBER
+    }
+}

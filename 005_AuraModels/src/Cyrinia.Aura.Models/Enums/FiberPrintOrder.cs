@@ -1,0 +1,9 @@
+namespace Cyrinia.Aura.Models.Enums
+{
+    public enum FiberPrintOrder
+    {
+        FiberFirst = 0,
+        FiberLast = 1,
+        FiberBeforeInset0 = 2,
+    }
+}

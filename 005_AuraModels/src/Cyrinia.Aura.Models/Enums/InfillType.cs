@@ -1,0 +1,21 @@
+namespace Cyrinia.Aura.Models.Enums
+{
+    public enum InfillType
+    {
+        LINE,
+        GRID,
+        TRIANGLES,
+        ZIGZAG,
+        CONCENTRIC,
+        HONEYCOMB,
+        TRIHEXAGON,
+        GYROID,
+        THREEDHONEYCOMB,
+        CUBIC,
+        CROSSHATCH,
+        HILBERTCURVE,
+        ARCHIMEDEANCHORDS,
+        OCTAGRAMSPIRAL,
+        CROSSZIGZAG
+    }
+}

@@ -1,0 +1,10 @@
+namespace Cyrinia.Aura.Models.Enums
+{
+    public enum PostprocessorType
+    {
+        MARLIN,
+        PROM,
+        NOVA,
+        SK3
+    }
+}

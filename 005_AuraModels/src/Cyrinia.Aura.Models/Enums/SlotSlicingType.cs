@@ -1,0 +1,8 @@
+namespace Cyrinia.Aura.Models.Enums
+{
+    public enum SlotSlicingType
+    {
+        PLASTIC,
+        COMPOSITE
+    }
+}

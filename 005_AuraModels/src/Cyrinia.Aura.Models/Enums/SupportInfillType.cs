@@ -1,0 +1,9 @@
+namespace Cyrinia.Aura.Models.Enums
+{
+    public enum SupportInfillType
+    {
+        GRID,
+        ZIGZAG,
+        TREE,
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace Cyrinia.Aura.Models.Entities;
+
+public record ExtruderPCreateData(Guid PrinterId)
+{
+}

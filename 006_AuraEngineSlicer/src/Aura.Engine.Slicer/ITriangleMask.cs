@@ -1,0 +1,10 @@
+using Cyrinia.SettingsDB.Settings;
+
+namespace Cyrinia.Slicer
+{
+    public interface ITriangleMask: ITriangleEntity
+    {
+        int Priority { get; set; }
+        MaskRule MaskRule { get; set; }
+    }
+}

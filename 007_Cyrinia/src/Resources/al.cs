@@ -1,0 +1,10 @@
+internal sealed class bc
+{
+	internal bb bad;
+
+	internal bb bae;
+
+	public bc()
+	{
+	}
+}

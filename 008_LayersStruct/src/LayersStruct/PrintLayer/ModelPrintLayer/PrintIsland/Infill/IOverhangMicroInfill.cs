@@ -1,0 +1,15 @@
+using Cyrinia.Aura.Engine.Util.GeometryBasics;
+using Cyrinia.SettingsDB.Settings.PrintSettings;
+using MSClipperLib;
+
+namespace Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
+public interface IOverhangMicroInfill : IGenerateBlocks
+{
+    List<List<Segment>> SegmentPolygons { get; }
+    List<List<List<IntPoint>>> AreaOccupied { get; }
+    ISEMPPPlastic SlotP { get; }
+    long AbsoluteZUM { get; }
+    int LayerIndex { get; }
+
+    IOverhangMicroInfill TakeOverhangMicroInfillByArea(List<List<IntPoint>> area);
+}

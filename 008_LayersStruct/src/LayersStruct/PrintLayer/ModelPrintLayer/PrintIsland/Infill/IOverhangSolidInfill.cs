@@ -1,0 +1,14 @@
+using Cyrinia.Aura.Engine.Util.GeometryBasics;
+using Cyrinia.SettingsDB.Settings.PrintSettings;
+using MSClipperLib;
+
+namespace Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
+public interface IOverhangSolidInfill : IGenerateBlocks
+{
+    List<List<Segment>> SegmentPolygons { get; }
+    ISEMPPPlastic SlotP { get; }
+    long AbsoluteZUM { get; }
+    int LayerIndex { get; }
+
+    IOverhangSolidInfill TakeOverhangSolidInfillByArea(List<List<IntPoint>> area);
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.SettingsDB.Enums;
+
+public enum FiberPrintOrder
+{    
+    FiberFirst,
+    FiberLast,
+    FiberBeforeInset0
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.SettingsDB.Enums;
+
+public enum InterfaceSupportInfillType
+{
+    ZIGZAG,
+    GRID,
+    LINE
+}

@@ -1,0 +1,7 @@
+namespace Cyrinia.SettingsDB.Enums;
+
+public enum KinematicsType
+{
+    CoreXY,
+    Cartesian
+}

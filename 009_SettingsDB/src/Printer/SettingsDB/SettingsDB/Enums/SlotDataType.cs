@@ -1,0 +1,7 @@
+namespace Cyrinia.SettingsDB.Enums;
+
+public enum SlotDataType
+{
+    PLASTIC,
+    COMPOSITE
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.SettingsDB.Enums;
+
+public enum SlotType
+{
+    Plastic,
+    Composite,
+    Any
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.SettingsDB.Enums;
+
+public enum SupportInfillType
+{
+    GRID,
+    ZIGZAG,
+    TREE
+}

@@ -1,0 +1,15 @@
+using Cyrinia.SettingsDB.Settings;
+
+namespace Cyrinia.SettingsDB.Helpers;
+
+public interface IExportImportHelper
+{
+    void Export<T>(IEnumerable<T> settings, string path) 
+        where T : class, IBaseSettings;
+    
+    IList<T> Import<T>(string path) 
+        where T : class, IBaseSettings;
+    
+    void Update<T>(string path, T obj) 
+        where T : class, IBaseSettings;
+}

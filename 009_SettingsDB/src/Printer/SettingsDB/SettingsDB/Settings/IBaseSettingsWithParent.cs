@@ -1,0 +1,6 @@
+namespace Cyrinia.SettingsDB.Settings;
+
+public interface IBaseSettingsWithParent : IBaseSettings
+{
+    Guid ParentGUID { get; set; }
+}

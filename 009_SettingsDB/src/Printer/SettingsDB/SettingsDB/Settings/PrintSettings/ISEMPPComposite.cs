@@ -1,0 +1,12 @@
+namespace Cyrinia.SettingsDB.Settings.PrintSettings;
+
+public interface ISEMPPComposite : ISEMPP
+{
+    ExtruderCSettings ExtruderC { get; }
+
+    CompositeSettings Composite { get; }
+    
+    int PlasticExtruderIndex { get; }
+    
+    int FiberExtruderIndex { get; }
+}

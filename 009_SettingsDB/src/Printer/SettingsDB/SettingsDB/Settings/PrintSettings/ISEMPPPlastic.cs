@@ -1,0 +1,10 @@
+namespace Cyrinia.SettingsDB.Settings.PrintSettings;
+
+public interface ISEMPPPlastic : ISEMPP
+{
+    ExtruderPSettings ExtruderP { get; }
+
+    PlasticSettings Plastic { get; }
+    
+    int ExtruderIndex { get; }
+}

@@ -1,0 +1,11 @@
+using System.Data;
+
+namespace Cyrinia.SettingsDB.DataBase
+{
+    public interface ISQLiteDataAdapterWrapper
+    {
+        void Fill(string connectionString, string query, DataTable dataTable);
+        void Update(DataTable dataTable);
+        void Dispose();
+    }
+}

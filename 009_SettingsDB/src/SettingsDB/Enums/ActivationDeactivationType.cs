@@ -1,0 +1,8 @@
+namespace Cyrinia.SettingsDB.Enums
+{
+    public enum ActivationDeactivationType
+    {
+        ACTIVATION,
+        DEACTIVATION
+    }
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.SettingsDB.Enums
+{
+    public enum CoordinateMode
+    {
+        ABSOLUTE,
+        RELATIVE
+    }
+}

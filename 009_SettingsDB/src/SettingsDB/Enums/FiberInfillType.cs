@@ -1,0 +1,11 @@
+namespace Cyrinia.SettingsDB.Enums
+{
+    public enum FiberInfillType
+    {
+        SOLID,
+        CELLULAR_RHOMBIC,
+        CELLULAR_ISOGRID,
+        CELLULAR_ANISOGRID,
+        CELLULAR_TETRAGRID
+    }
+}

@@ -1,0 +1,51 @@
+using MSClipperLib;
+using Aura.Engine.Util.GeometryBasics;
+using Cyrinia.SettingsDB.Enums;
+using Cyrinia.Aura.Engine.Util.GeometryBasics;
+using Cyrinia.LayersStruct;
+using Cyrinia.SettingsDB.Models;
+
+namespace Cyrinia.EntityFiller
+{
+    public class FiberInfillProducerCellularIsogrid : FiberInfillProducer
+    {
+        public FiberInfillProducerCellularIsogrid(SessionSet sessionSet, ILayerStructFactory factory, UtilHelpers helpers, long absoluteZUM, int layerIndex, FiberInfillType fiberType)
+            : base(sessionSet, factory, helpers, absoluteZUM, layerIndex, fiberType)
+        {
+
+        }
+
+        public override (List<PolygonFiber> extractedSegments, List<Segment> extractedPerimeters) GetInfills(List<List<List<IntPoint>>> area, SessionSet sessionSet, int macroLayerIndex)
+        {
+
+            if (area == null || !area.Any())
+            {
+                return (null, null);
+            }
+          
+            var SEW = sessionSet.Profile.InfillFCellularEWUM;
+
+
+            int extendIntoPerimeters = sessionSet.Profile.InfillFCellularExtendIntoPerimetersUM;
+
+            int CRUM = sessionSet.InfillFiberSlot.ExtruderC.CutDistanceUM + 5000;
+
+            var fillDensity = sessionSet.Profile.InfillFIsogridFillDensity;
+
+            var p = sessionSet.Profile.InfillPCellularEWUM;
+
+
+            if (fillDensity == 0)
+            {
+                return (null, null);
+            }
+
+            var fd = new InfillHelper.FiberInfillData(SEW, p/*EW стенок*/, sessionSet.Profile.InfillFSolidMinSegmentLengthUM, CRUM, extendIntoPerimeters);
+
+            var id = new InfillHelper.IsogridFiberInfillData(fd, fillDensity, sessionSet.Profile.InfillFIsogridFillAngle);
+
+            return _helpers.FiberInfillHelper.GetIsogridInfill(area, id);
+
+        }
+    }
+}

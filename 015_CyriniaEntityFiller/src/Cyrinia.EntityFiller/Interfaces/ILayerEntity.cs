@@ -1,0 +1,6 @@
+using Cyrinia.Slicer;
+namespace Cyrinia.EntityFiller;
+
+public interface ILayerEntity {
+  LayerEntity LayerEntity { get; }
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.EntityFiller;
+
+public enum SupportIslandType {
+  Thin,
+  Thick,
+  Interface,
+  FirstLayer
+}

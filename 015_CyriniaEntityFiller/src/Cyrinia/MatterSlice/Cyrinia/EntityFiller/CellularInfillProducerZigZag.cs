@@ -1,0 +1,26 @@
+using Cyrinia.Aura.Engine.Util.GeometryBasics;
+using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Cyrinia.EntityFiller
+{
+    [ExcludeFromCodeCoverage]
+    public class CellularInfillProducerZigZag : ICellularInfillProducer
+    {
+        private readonly InfillHelperPlastic helper;
+
+        public CellularInfillProducerZigZag(InfillHelperPlastic infillHelper) => this.helper = infillHelper;
+
+        public List<List<Segment>> GetInfills(
+            List<List<List<MSClipperLib.IntPoint>>> area,
+            int ewUM,
+            int infillPercent,
+            double startingAngle,
+            int extendIntoPerimeter,
+            int layerIndex,
+            double infillLayerHeight,
+            long absoluteZUM)
+            => this.helper.GetZigZagInfill(area, ewUM, infillPercent, startingAngle, extendIntoPerimeter, layerIndex, infillLayerHeight, absoluteZUM);
+    }
+}

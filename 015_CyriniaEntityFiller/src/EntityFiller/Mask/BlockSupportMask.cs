@@ -1,0 +1,12 @@
+using Cyrinia.SettingsDB.Models;
+using Cyrinia.Slicer;
+using MSClipperLib;
+
+namespace Cyrinia.EntityFiller.Mask;
+
+public class BlockSupportMask : BaseMask
+{
+    public BlockSupportMask(int priority, List<List<List<IntPoint>>> allArea, SessionSet sessionSet, LayerEntity layerEntity) : base(priority, allArea, sessionSet, layerEntity)
+    {
+    }
+}

@@ -1,0 +1,5 @@
+internal sealed class HuffmanTable
+{
+    internal HuffmanNode literalRoot;
+    internal HuffmanNode distanceRoot;
+}

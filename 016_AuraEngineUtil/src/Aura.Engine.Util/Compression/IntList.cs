@@ -1,0 +1,35 @@
+using System;
+
+internal class IntList
+{
+    private int[] items;
+    private int count;
+
+    public int Count
+    {
+        get
+        {
+            return count;
+        }
+    }
+
+    public int this[int index]
+    {
+        get
+        {
+            return items[index];
+        }
+    }
+
+    public IntList()
+    {
+        items = new int[16];
+    }
+
+    public int[] ToArray()
+    {
+        int[] result = new int[count];
+        Array.Copy(items, 0, result, 0, count);
+        return result;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Cyrinia.Aura.Engine.Util.GeometryBasics;
+
+[Flags]
+public enum Directions
+{
+    None = 0,
+    OX = 1,
+    OY = 2,
+    OZ = 4,
+}

@@ -1,0 +1,8 @@
+namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
+{
+    public enum StartFlag
+    {
+        START,
+        END
+    }
+}

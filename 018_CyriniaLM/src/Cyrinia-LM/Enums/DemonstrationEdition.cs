@@ -1,0 +1,9 @@
+namespace Cyrinia.LM.Enums
+{
+    public enum DemonstrationEdition
+    {
+        NEAT,
+        EXT,
+        OPEN,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Cyrinia.LM.Enums
+{
+    public enum LicenseActivationResult
+    {
+        OK,
+        LICENSE_EXPIRED,
+        LICENSE_SUSPENDED,
+        FAIL,
+        TRIAL_EXPIRED,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Cyrinia.LM.Enums
+{
+    public enum LicenseStatus
+    {
+        NONE,
+        ACTIVATED,
+        EXPIRED,
+        SUSPENDED,
+        TRIAL,
+        TRIAL_EXPIRED,
+    }
+}

@@ -1,0 +1,8 @@
+internal sealed class HuffmanCodes
+{
+    public HuffmanCodes()
+    {
+    }
+    internal HuffmanNode LiteralRoot;
+    internal HuffmanNode DistanceRoot;
+}
