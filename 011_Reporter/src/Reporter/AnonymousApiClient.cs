@@ -8,7 +8,6 @@ using System;
 using ZendeskApi.Client;
 using ZendeskApi.Client.Models;
 using System.Net.Http.Json;
-using ZendeskApi.Client.Internal;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Reporter.AnonymousApi;
@@ -93,7 +92,8 @@ public class AnonymousApiClient : IZendeskApiClient
 
     public HttpClient CreateClient(string resource = null)
     {
-        const string uri = "https://belmetohelp.zendesk.com";
+        // the setting AURA_REPORT_SERVER points the reports at another Zendesk server (a local one in tests)
+        string uri = Environment.GetEnvironmentVariable("AURA_REPORT_SERVER") ?? "https://belmetohelp.zendesk.com";
         return CreateClientImpl(uri, resource);
     }
 

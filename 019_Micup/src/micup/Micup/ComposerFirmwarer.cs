@@ -180,7 +180,7 @@ namespace Tools
 
                     Answer = WaitForResponse(serial, 20, Commands[FirmWareCommands.DISPLAY_FIRMWARE_UPDATE_STARTED].Item2);
 
-                    if (Answer.Item2 || !Answer.Item1.Equals("ready for"))
+                    if (Answer.Item2)
                     {
                         for (int retry = 0; retry < 4; retry++)
                         {
@@ -190,12 +190,12 @@ namespace Tools
 
                             Answer = WaitForResponse(serial, 10, Commands[FirmWareCommands.DISPLAY_FIRMWARE_UPDATE_STARTED].Item2);
 
-                            if (!Answer.Item2 && Answer.Item1.Equals("ready for"))
+                            if (!Answer.Item2)
                                 break;
                         }
 
                         // если дисплей так и не ответил готовностью
-                        if (Answer.Item2 || !Answer.Item1.Equals("ready for"))
+                        if (Answer.Item2)
                             return (FirmwarerCode.DISPLAY_NOT_READY, "");
                     }
 
@@ -210,7 +210,7 @@ namespace Tools
                         {
                             serial.Write(bytearray, 0, PacketSize);    // записываем порцию байт на дисплей
                             Answer = WaitForResponse(serial, 10, Commands[FirmWareCommands.DISPLAY_FIRMWARING].Item2);
-                            if (Answer.Item2 || !Answer.Item1.Equals("ready for"))            // если произошла ошибка или не дождались ответа
+                            if (Answer.Item2)            // если произошла ошибка или не дождались ответа
                                 return (FirmwarerCode.DISPLAY_FIRMWARING_ERROR, "");      // уходим
                             BytesWriting = 0;   // обнуляем счётчик записанных байт
                         }
@@ -224,7 +224,7 @@ namespace Tools
                         serial.Write(bytearray, 0, BytesWriting);
                         Answer = WaitForResponse(serial, 10, Commands[FirmWareCommands.DISPLAY_FIRMWARING].Item2);
 
-                        if (Answer.Item2 || !Answer.Item1.Equals("ready for"))            // если произошла ошибка или не дождались ответа
+                        if (Answer.Item2)            // если произошла ошибка или не дождались ответа
                             return (FirmwarerCode.DISPLAY_FIRMWARING_ERROR, "");      // уходим
                     }
 

@@ -1,0 +1,59 @@
+using Cyrinia.LM;
+using Cyrinia.LM.Enums;
+using Xunit;
+
+namespace Aura.Tests;
+
+// J7: the licence manager over the licence server stand-in, which refuses everything.
+public class LicenseTests
+{
+    [Fact]
+    public void NewManagerWithoutLicenceIsNeatWithoutPremium()
+    {
+        var manager = new LicenseManager();
+
+        Assert.Equal(LicenseStatus.NONE, manager.LicenseStatus);
+        Assert.Equal(Edition.NEAT, manager.Edition);
+        Assert.Equal(Edition.NEAT, manager.GetCurrentMaxEdition());
+        Assert.Equal(EditionPackage.NEAT, manager.EditionPackage);
+        Assert.Equal(EditionFlag.NONE, manager.EditionFlag);
+        Assert.False(manager.HasPremium);
+        Assert.False(manager.LicenseError.Flag);
+        Assert.Equal("NEAT", manager.EditionToString());
+        Assert.False(manager.TrySetTrial());
+    }
+
+    [Fact]
+    public void EveryActivationAndDeactivationIsRefused()
+    {
+        var manager = new LicenseManager();
+        string request = Path.GetTempFileName();
+
+        Assert.Equal(LicenseActivationResult.FAIL, manager.ActivateTrial());
+        Assert.Equal(LicenseActivationResult.FAIL, manager.ActivateOnline("AAAA-BBBB-CCCC"));
+        Assert.Equal(LicenseActivationResult.FAIL, manager.ActivateOffline("AAAA-BBBB-CCCC", request));
+        Assert.Equal(LicenseActivationResult.FAIL, manager.DeactivateOnline());
+        Assert.Equal(LicenseActivationResult.FAIL, manager.SaveOfflineDeactivationRequest(request));
+
+        Assert.Equal(Edition.NEAT, manager.Edition);
+        Assert.False(manager.HasPremium);
+    }
+
+    [Fact]
+    public void DemonstrationEditionSetsTheEditionAndTellsListeners()
+    {
+        var manager = new LicenseManager();
+        int changes = 0;
+        manager.LicenseChanged += (_, _) => changes++;
+
+        manager.SetDemonstrationEdition(DemonstrationEdition.EXT);
+
+        Assert.Equal(Edition.NEAT | Edition.EXT, manager.Edition);
+        Assert.Equal(Edition.EXT, manager.GetCurrentMaxEdition());
+        Assert.Equal("NEAT | EXT", manager.EditionPackageToString());
+        Assert.Equal(1, changes);
+
+        manager.SetDemonstrationEdition(DemonstrationEdition.EXT);
+        Assert.Equal(1, changes);
+    }
+}
