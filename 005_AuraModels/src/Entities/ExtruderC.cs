@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using Cyrinia.Aura.Models.Api.Code;
 using Cyrinia.Aura.Models.Limits;
 using System.Text.Json.Serialization;
 

@@ -1,7 +1,6 @@
 namespace Cyrinia.Aura.Models.DTO;
 
 using System;
-using Spatial.Entities.PrismDecomposer;
 using Enums;
 
 public class LicenseInfo {
@@ -12,6 +11,6 @@ public class LicenseInfo {
     public LicenseInfo() {
         Edition = Edition.OPEN;
         HasPremium = true;
-        Version = nameof(ConvexCrossetOptimizer);
+        Version = "ConvexCrossetOptimizer";
     }
 }

@@ -1,7 +1,5 @@
-using Cyrinia.Aura.Models.Common;
 using Cyrinia.Aura.Models.Enums;
 using Cyrinia.Aura.Models.Limits;
-using Cyrinia.Aura.Models.ValueTypes.Pseudo;
 using System;
 using System.Collections.Generic;
 

@@ -9,5 +9,7 @@ namespace Cyrinia.Aura.Models.Enums
         NEAT = 1,
         EXT = 2,
         OPEN = 4,
+        Original = NONE,
+        Develop = OPEN,
     }
 }

@@ -3,6 +3,7 @@ namespace Cyrinia.Aura.Models.Enums
     public enum InfillType
     {
         LINE,
+        Lines = LINE,
         GRID,
         TRIANGLES,
         ZIGZAG,

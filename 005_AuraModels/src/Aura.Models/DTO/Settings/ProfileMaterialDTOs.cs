@@ -1,4 +1,3 @@
-using Aura.Util.Extensions;
 
 namespace Cyrinia.Aura.Models.DTO.Settings;
 

@@ -48,26 +48,26 @@ namespace Cyrinia.Aura.Models.Entities.Total
             IEnumerable<ExtruderP> extruderPs,
             IEnumerable<ExtruderC> extruderCs)
         {
-            SlotExtruderMaterial sem0 = TrySingle(sems, s => s.Id == settingsSet.Slot0PlasticSEMId);
-            Slot slot0 = TrySingle(slots, s => s.Id == settingsSet.Slot0Id);
-            SlotExtruderMaterial sem1 = TrySingle(sems, s => s.Id == settingsSet.Slot1PlasticSEMId);
-            Slot slot1 = TrySingle(slots, s => s.Id == settingsSet.Slot1Id);
-            SlotExtruderMaterial sem2 = TrySingle(sems, s => s.Id == settingsSet.Slot2PlasticSEMId);
-            Slot slot2 = TrySingle(slots, s => s.Id == settingsSet.Slot2Id);
-            SlotExtruderMaterial sem3 = TrySingle(sems, s => s.Id == settingsSet.Slot3PlasticSEMId);
-            Slot slot3 = TrySingle(slots, s => s.Id == settingsSet.Slot3Id);
-            SlotExtruderMaterial sem4 = TrySingle(sems, s => s.Id == settingsSet.Slot4PlasticSEMId);
-            Slot slot4 = TrySingle(slots, s => s.Id == settingsSet.Slot4Id);
-            SlotExtruderMaterial sem5 = TrySingle(sems, s => s.Id == settingsSet.Slot5PlasticSEMId);
-            Slot slot5 = TrySingle(slots, s => s.Id == settingsSet.Slot5Id);
-            SlotExtruderMaterial sem6 = TrySingle(sems, s => s.Id == settingsSet.Slot6PlasticSEMId);
-            Slot slot6 = TrySingle(slots, s => s.Id == settingsSet.Slot6Id);
-            SlotExtruderMaterial sem7 = TrySingle(sems, s => s.Id == settingsSet.Slot7PlasticSEMId);
-            Slot slot7 = TrySingle(slots, s => s.Id == settingsSet.Slot7Id);
-            SlotExtruderMaterial compositeSemW = TrySingle(sems, s => s.Id == settingsSet.Slot5CompositeSEMId);
-            Slot? slotW = compositeSemW is not null ? TrySingle(slots, s => s.Id == settingsSet.Slot5Id) : null;
-            SlotExtruderMaterial compositeSemP = TrySingle(sems, s => s.Id == settingsSet.Slot6CompositeSEMId);
-            Slot? slotP = compositeSemW is not null ? TrySingle(slots, s => s.Id == settingsSet.Slot6Id) : null;
+            SlotExtruderMaterial sem0 = TrySingle(sems, s => s.Id == settingsSet.Inset0SemId);
+            Slot slot0 = TrySingle(slots, s => s.Id == sem0.SlotId);
+            SlotExtruderMaterial sem1 = TrySingle(sems, s => s.Id == settingsSet.InsetXpSemId);
+            Slot slot1 = TrySingle(slots, s => s.Id == sem1.SlotId);
+            SlotExtruderMaterial sem2 = TrySingle(sems, s => s.Id == settingsSet.InfillPSemId);
+            Slot slot2 = TrySingle(slots, s => s.Id == sem2.SlotId);
+            SlotExtruderMaterial sem3 = TrySingle(sems, s => s.Id == settingsSet.InfillPCellularSemId);
+            Slot slot3 = TrySingle(slots, s => s.Id == sem3.SlotId);
+            SlotExtruderMaterial sem4 = TrySingle(sems, s => s.Id == settingsSet.SupportSemId);
+            Slot slot4 = TrySingle(slots, s => s.Id == sem4.SlotId);
+            SlotExtruderMaterial sem5 = TrySingle(sems, s => s.Id == settingsSet.SupportInterfaceSemId);
+            Slot slot5 = TrySingle(slots, s => s.Id == sem5.SlotId);
+            SlotExtruderMaterial sem6 = TrySingle(sems, s => s.Id == settingsSet.BrimSemId);
+            Slot slot6 = TrySingle(slots, s => s.Id == sem6.SlotId);
+            SlotExtruderMaterial sem7 = TrySingle(sems, s => s.Id == settingsSet.SkirtSemId);
+            Slot slot7 = TrySingle(slots, s => s.Id == sem7.SlotId);
+            SlotExtruderMaterial compositeSemW = TrySingle(sems, s => s.Id == settingsSet.InsetXfSemId);
+            Slot? slotW = compositeSemW is not null ? TrySingle(slots, s => s.Id == compositeSemW.SlotId) : null;
+            SlotExtruderMaterial compositeSemP = TrySingle(sems, s => s.Id == settingsSet.InfillFSemId);
+            Slot? slotP = compositeSemW is not null ? TrySingle(slots, s => s.Id == compositeSemP.SlotId) : null;
             SEMPlasticTotal
                 plasticSEM0 = new SEMPlasticTotal(
                     slot0,

@@ -1,7 +1,5 @@
 using Cyrinia.Aura.Models.DTO.Settings;
-using Cyrinia.Aura.Models.Entities.Interfaces;
 using Cyrinia.Aura.Models.Enums;
-using Cyrinia.Aura.Models.Entities.Settings;
 
 namespace Cyrinia.Aura.Models.Entities.Total
 {

@@ -1,6 +1,4 @@
 using Cyrinia.Aura.Models.DTO.Settings;
-using Cyrinia.Aura.Models.Entities.Interfaces;
-using Cyrinia.Aura.Models.Entities.Settings;
 using Cyrinia.Aura.Models.Enums;
 
 namespace Cyrinia.Aura.Models.Entities.Total

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection.PortableExecutable;
 using Cyrinia.Aura.Models.DTO.Settings;
-using Cyrinia.Aura.Models.Entities.Interfaces;
 using Cyrinia.Aura.Models.Entities.PrintData;
 using Cyrinia.Aura.Models.Entities.Project;
-using Cyrinia.Aura.Models.Entities.Settings;
 using Cyrinia.Aura.Models.Enums;
 
 namespace Cyrinia.Aura.Models.Entities.Total

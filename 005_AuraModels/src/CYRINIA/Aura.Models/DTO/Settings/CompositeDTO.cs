@@ -1,5 +1,3 @@
-using Aura.Util.DTO;
-using Aura.Util.Helpers;
 using Cyrinia.Aura.Models.Enums;
 using System;
 using System.ComponentModel.DataAnnotations;
@@ -7,8 +5,6 @@ using System.Text.Json.Serialization;
 using Newtonsoft.Json;
 using Cyrinia.Aura.Models.Limits;
 using Cyrinia.Aura.Models.DTO.Project;
-using Cyrinia.Aura.Models.CPrint.CFill;
-using Cyrinia.Aura.Models.DTO.Company;
 using Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland;
 using Cyrinia.Aura.Models.Entities.Total;
 using Cyrinia.Aura.Models.DTO.Settings;
@@ -224,7 +220,7 @@ public record CompositeDTO(
     [JsonPropertyName("po")]
     public double? ExtrusionMultiplierPOver { get; init; } = ExtrusionMultiplierPOver;
     /// <summary>Температура печати пластика основы, °C.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.TemperaturePrintMax))]
+    [PrinterParameterRange("TemperaturePrintMax")]
     [JsonProperty("t")]
     [JsonPropertyName("t")]
     public int TemperaturePrint { get; init; } = TemperaturePrint;
@@ -243,7 +239,7 @@ public record CompositeDTO(
     /// <summary>Целевая температура нагрева, °C.</summary>
     /// 
     /// Является целевой также до выполнения команд начала печати.
-    [PrinterParameterRange(nameof(PrinterDTO.TemperaturePreheatMax))]
+    [PrinterParameterRange("TemperaturePreheatMax")]
     [JsonProperty("th")]
     [JsonPropertyName("th")]
     public int TemperaturePreheat { get; init; } = TemperaturePreheat;
@@ -252,7 +248,7 @@ public record CompositeDTO(
     [JsonPropertyName("tho")]
     public int? TemperaturePreheatOver { get; init; } = TemperaturePreheatOver;
     /// <summary>Температура печати бази, °C.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.TemperatureBedMax))]
+    [PrinterParameterRange("TemperatureBedMax")]
     [JsonProperty("tb")]
     [JsonPropertyName("tb")]
     public int BedTemperature { get; init; } = BedTemperature;
@@ -261,7 +257,7 @@ public record CompositeDTO(
     [JsonPropertyName("tbo")]
     public int? BedTemperatureOver { get; init; } = BedTemperatureOver;
     /// <summary>Температура печати камеры, °C.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.TemperatureChamberMax))]
+    [PrinterParameterRange("TemperatureChamberMax")]
     [JsonProperty("tc")]
     [JsonPropertyName("tc")]
     public int ChamberTemperature { get; init; } = ChamberTemperature;
@@ -270,7 +266,7 @@ public record CompositeDTO(
     [JsonPropertyName("tco")]
     public int? ChamberTemperatureOver { get; init; } = ChamberTemperatureOver;
     /// <summary>Выдержка при достижении температуры печати пластика основы, с.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.TemperatureWaitMax))]
+    [PrinterParameterRange("TemperatureWaitMax")]
     [JsonProperty("tw")]
     [JsonPropertyName("tw")]
     public int TemperatureWait { get; init; } = TemperatureWait;
@@ -288,7 +284,7 @@ public record CompositeDTO(
     [JsonPropertyName("flho")]
     public double? FirstLayersHeightOver { get; init; } = FirstLayersHeightOver;
     /// <summary>Температура печати пластика основы на первых слоях, °C.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.TemperaturePrintMax))]
+    [PrinterParameterRange("TemperaturePrintMax")]
     [JsonProperty("tfl")]
     [JsonPropertyName("tfl")]
     public int TemperatureOnFLs { get; init; } = TemperatureOnFLs;
@@ -297,7 +293,7 @@ public record CompositeDTO(
     [JsonPropertyName("tflo")]
     public int? TemperatureOnFLsOver { get; init; } = TemperatureOnFLsOver;
     /// <summary>Температура печати базы на первых слоёв, °C.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.TemperatureBedMax))]
+    [PrinterParameterRange("TemperatureBedMax")]
     [JsonProperty("tbfl")]
     [JsonPropertyName("tbfl")]
     public int BedTemperatureOnFLs { get; init; } = BedTemperatureOnFLs;
@@ -316,7 +312,7 @@ public record CompositeDTO(
     /// <summary>Обороты регулярного вентилятора, %.</summary>
     /// 
     /// Выбор активного управления настройках печатного стола.
-    [PrinterParameterRange(nameof(PrinterDTO.FanSpeedRegularMax))]
+    [PrinterParameterRange("FanSpeedRegularMax")]
     [JsonProperty("rfs")]
     [JsonPropertyName("rfs")]
     public int RegularFanSpeed { get; init; } = RegularFanSpeed;
@@ -338,7 +334,7 @@ public record CompositeDTO(
     /// <summary>Обороты вентилятора при высоте слоя печати меньше <see cref="FirstLayersFanHeight">FirstLayersFanHeight</see>, %.</summary>
     /// 
     /// Вентиляция на первых слоях не является полезной.
-    [PrinterParameterRange(nameof(PrinterDTO.FanSpeedRegularMax))]
+    [PrinterParameterRange("FanSpeedRegularMax")]
     [JsonProperty("flfs")]
     [JsonPropertyName("flfs")]
     public int FirstLayersFanSpeed { get; init; } = FirstLayersFanSpeed;
@@ -347,7 +343,7 @@ public record CompositeDTO(
     [JsonPropertyName("flfso")]
     public int? FirstLayersFanSpeedOver { get; init; } = FirstLayersFanSpeedOver;
     /// <summary>Длина обратного выдавливания при вынужденной перемотке, мм</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.RetractionLengthMax))]
+    [PrinterParameterRange("RetractionLengthMax")]
     [JsonProperty("rlot")]
     [JsonPropertyName("rlot")]
     public double RetractionLengthOnTravel { get; init; } = RetractionLengthOnTravel;
@@ -356,7 +352,7 @@ public record CompositeDTO(
     [JsonPropertyName("rlotd")]
     public double? RetractionLengthOnTravelOver { get; init; } = RetractionLengthOnTravelOver;
     /// <summary>Длина обратного выдавливания при вынужденной замене нити, мм</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.RetractionLengthMax))]
+    [PrinterParameterRange("RetractionLengthMax")]
     [JsonProperty("rltc")]
     [JsonPropertyName("rltc")]
     public double RetractionLengthOnToolChange { get; init; } = RetractionLengthOnToolChange;
@@ -365,7 +361,7 @@ public record CompositeDTO(
     [JsonPropertyName("rltcd")]
     public double? RetractionLengthOnToolChangeOver { get; init; } = RetractionLengthOnToolChangeOver;
     /// <summary>Скорость движения пластика в зоне основы, мм/с.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.ExtrusionSpeedMax))]
+    [PrinterParameterRange("ExtrusionSpeedMax")]
     [JsonProperty("esp")]
     [JsonPropertyName("esp")]
     public int ExtrusionSpeedP { get; init; } = ExtrusionSpeedP;
@@ -376,7 +372,7 @@ public record CompositeDTO(
     /// <summary>Длина дозагрузки в зону основы, мм.</summary>
     /// 
     /// Если > 0, то захват происходит не только в зоне основы, но и в переходной зоне.
-    [PrinterParameterRange(nameof(PrinterDTO.ExtraLengthMax))]
+    [PrinterParameterRange("ExtraLengthMax")]
     [JsonProperty("elp")]
     [JsonPropertyName("elp")]
     public double ExtraLengthP { get; init; } = ExtraLengthP;
@@ -385,7 +381,7 @@ public record CompositeDTO(
     [JsonPropertyName("elpo")]
     public double? ExtraLengthPOver { get; init; } = ExtraLengthPOver;
     /// <summary>Длина дозагрузки в зону основы при замене нити, мм.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.ExtraLengthMax))]
+    [PrinterParameterRange("ExtraLengthMax")]
     [JsonProperty("elptc")]
     [JsonPropertyName("elptc")]
     public double ExtraLengthPOnToolChange { get; init; } = ExtraLengthPOnToolChange;
@@ -394,7 +390,7 @@ public record CompositeDTO(
     [JsonPropertyName("elptco")]
     public double? ExtraLengthPOnToolChangeOver { get; init; } = ExtraLengthPOnToolChangeOver;
     /// <summary>Скорость движения пластика при обратном выдавливании и дозагрузке, мм/с.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.RetractionSpeedMax))]
+    [PrinterParameterRange("RetractionSpeedMax")]
     [JsonProperty("rs")]
     [JsonPropertyName("rs")]
     public int RetractionSpeed { get; init; } = RetractionSpeed;
@@ -403,7 +399,7 @@ public record CompositeDTO(
     [JsonPropertyName("rso")]
     public int? RetractionSpeedOver { get; init; } = RetractionSpeedOver;
     /// <summary>Скорость движения пластика в зоне доплавления, мм/с.</summary>
-    [PrinterParameterRange(nameof(PrinterDTO.ExtrusionSpeedMax))]
+    [PrinterParameterRange("ExtrusionSpeedMax")]
     [JsonProperty("esf")]
     [JsonPropertyName("esf")]
     public int ExtrusionSpeedF { get; init; } = ExtrusionSpeedF;

@@ -1,5 +1,4 @@
 using Cyrinia.Aura.Models.DTO.Settings;
-using Cyrinia.Aura.Models.Entities.Project.PrinterDefenition;
 using Cyrinia.Aura.Models.Enums;
 using Cyrinia.Aura.Models.Limits;
 using System;

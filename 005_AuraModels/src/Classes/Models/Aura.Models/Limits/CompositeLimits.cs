@@ -1,6 +1,5 @@
 using System;
 using Cyrinia.Aura.Models.Enums;
-using Cyrinia.Aura.Models.Settings;
 
 namespace Cyrinia.Aura.Models.Limits
 {

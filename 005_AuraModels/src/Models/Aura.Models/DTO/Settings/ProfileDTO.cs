@@ -1,5 +1,4 @@
 using System.Numerics;
-using Aura.Util.Extensions;
 using Cyrinia.Aura.Models.Enums;
 using Newtonsoft.Json;
 

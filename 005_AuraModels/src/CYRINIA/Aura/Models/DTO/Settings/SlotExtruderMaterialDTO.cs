@@ -1,6 +1,5 @@
 using System;
 using System.Text.Json;
-using Cyrinia.Aura.Utils;
 using Cyrinia.Aura.Models.Entities.Total;
 
 namespace Cyrinia.Aura.Models.DTO.Settings

@@ -1,0 +1,7 @@
+namespace Cyrinia.Aura.Models.Compilator;
+
+public static class ModelCompiler
+{
+    /// <summary>Последняя версия модели настроек (версия базы настроек Aura).</summary>
+    public const int Version = 14;
+}
