@@ -45,14 +45,26 @@ namespace MSClipperLib
 
             var z = new ZMap();
             var c = new C2.ClipperOffset(MiterLimit, ArcTolerance);
-            foreach (var (path, join, end) in paths)
+            // all paths with the same join and end type are offset together, as one set, so that
+            // holes (the other orientation) move against their outer polygons as in Clipper 6
+            foreach (var group in paths.GroupBy(p => (p.join, p.end)))
             {
-                z.Add(path, end == EndType.etClosedPolygon || end == EndType.etClosedLine);
-                c.AddPath(ZMap.ToPath64(path), ToJoinType(join), ToEndType(end));
+                var group64 = new C2.Paths64();
+                foreach (var (path, _, end) in group)
+                {
+                    z.Add(path, end == EndType.etClosedPolygon || end == EndType.etClosedLine);
+                    group64.Add(ZMap.ToPath64(path));
+                }
+
+                c.AddPaths(group64, ToJoinType(group.Key.join), ToEndType(group.Key.end));
             }
 
             var result = new C2.Paths64();
             c.Execute(delta, result);
+
+            // as in Clipper 6, the solution is the union of what the offset gives: outer polygons
+            // come out counter-clockwise and holes clockwise, whatever the input's orientation
+            result = C2.Clipper.Union(result, C2.FillRule.NonZero);
             solution.AddRange(z.ToIntPoints(result, false));
         }
 

@@ -39,13 +39,13 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             return result;
         }
             
-        public static List<List<IntPoint>> CleanPolygons(List<List<IntPoint>> polygons, int distanceUM = CLEAR_DISTANCE, bool doNotDeleteSmalls = false, int thresholdPerimeter = 8000,int thresholdArea = 150000) {
+        public static List<List<IntPoint>> CleanPolygons(this List<List<IntPoint>> polygons, int distanceUM = CLEAR_DISTANCE, bool doNotDeleteSmalls = false, int thresholdPerimeter = 8000,int thresholdArea = 150000) {
             if (distanceUM == 0) return polygons;
             return polygons.Select(x => CleanPolygon(x, distanceUM, doNotDeleteSmalls,thresholdPerimeter,thresholdArea))
                 .Where(x1 => x1.TrueAny())
                 .ToList();
         }
-        public static List<List<List<IntPoint>>> CleanPolygons(List<List<List<IntPoint>>> islands, int distanceUM = CLEAR_DISTANCE, bool doNotDeleteSmalls = false, int thresholdPerimeter = 8000,int thresholdArea = 150000) {
+        public static List<List<List<IntPoint>>> CleanPolygons(this List<List<List<IntPoint>>> islands, int distanceUM = CLEAR_DISTANCE, bool doNotDeleteSmalls = false, int thresholdPerimeter = 8000,int thresholdArea = 150000) {
             if (distanceUM == 0) return islands;
             List<List<List<IntPoint>>> resultIslands = new List<List<List<IntPoint>>>();
             for (int i = islands.Count - 1; i >= 0; i--) {

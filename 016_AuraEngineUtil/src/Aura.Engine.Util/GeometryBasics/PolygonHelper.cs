@@ -1,4 +1,3 @@
-using BaseDataExtractor.Collections;
 using MSClipperLib;
 using System;
 using System.Collections.Generic;
@@ -20,8 +19,8 @@ public static partial class PolygonHelper
             return (null, null);
         }
 
-        var outersPolygons = outers?.Select(s => s.PointsFromSegments()).ToList() ?? new List<List<IntPoint>>();
-        var innersPolygons = inners?.Select(s => s.PointsFromSegments()).ToList() ?? new List<List<IntPoint>>();
+        var outersPolygons = outers?.Select(s => s.SegmentsToPoints()).ToList() ?? new List<List<IntPoint>>();
+        var innersPolygons = inners?.Select(s => s.SegmentsToPoints()).ToList() ?? new List<List<IntPoint>>();
 
         var polygons = new List<List<IntPoint>>();
         if (outersPolygons.TrueAny())
@@ -46,7 +45,7 @@ public static partial class PolygonHelper
 
             inner = Offset(Offset(inner, maxProximityDistance / 2), 15);
 
-            var shrinkedDifference = Difference(island, inner, 10, cleanPolygon: true);
+            var shrinkedDifference = Difference(island, inner, 10);
 
             var polylines = new List<PolylineWithWidth>();
 
@@ -60,7 +59,7 @@ public static partial class PolygonHelper
 
             if (polylines.Count > 0)
             {
-                var thicknessPolylines = polylines.Select(s => s.ToSegments()).ToList();
+                var thicknessPolylines = polylines.Select(s => s.GetSegmentPolygon()).ToList();
                 polygonsWithOutError.AddRange(shrinkedDifference);
                 polylinesWithThickness.AddRange(thicknessPolylines);
             }
@@ -92,7 +91,7 @@ public static partial class PolygonHelper
 
     private static List<List<List<IntPoint>>> CollectContainedPolygons(List<List<List<IntPoint>>> polygons, List<List<Segment>> polylines)
     {
-        var polylinesPoints = polylines.Select(p => p.PointsFromSegments()).ToList();
+        var polylinesPoints = polylines.Select(p => p.SegmentsToPoints()).ToList();
 
         var remainingPolygons = Clone(polygons);
 

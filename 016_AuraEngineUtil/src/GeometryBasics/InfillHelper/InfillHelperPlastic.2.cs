@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib.Outputs;
 using Cyrinia.Aura.Engine.Util.TreeBuilder;
 using MSClipperLib;
+using static Cyrinia.EntityFiller.SupportHelper;
 
 // ReSharper disable InconsistentNaming
 
@@ -175,7 +176,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 ConnectorPaths hilbert_values = HilbertValuesFor(ewum, infillPercent);
                 (List<List<IntPoint>> contours, List<List<IntPoint>> holes) = GeometryUtils.SeparateContoursAndHoles(areaOutlines);
                 double o = layerIndex % 3 * Math.PI / 3d;
-                double h = angle + o;
+                double h = angle * Math.PI / 180d + o;
                 foreach (List<IntPoint> contour in contours)
                 {
                     var edge = new EdgeScope { Edge = contour };

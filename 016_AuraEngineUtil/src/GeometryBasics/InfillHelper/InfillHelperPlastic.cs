@@ -1,4 +1,5 @@
 using MSClipperLib;
+using static Cyrinia.EntityFiller.SupportHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

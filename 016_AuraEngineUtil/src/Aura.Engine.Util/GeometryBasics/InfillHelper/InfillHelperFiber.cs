@@ -2,8 +2,6 @@ using MSClipperLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cyrinia.Aura.Engine.Printer;
-using Cyrinia.Aura.Engine.TreeBuilder;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 
 namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
@@ -1032,7 +1030,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 var thisWas = new List<Combination> { major };
                 foreach (var minor in combinations)
                 {
-                    if (!major.Equals(minor) && thisWas.Count(x => x == minor) == 0)
+                    if (!major.Equals(minor) && thisWas.Count(x => x.HasIntersect(minor)) == 0)
                     {
                         thisWas.Add(minor);
                     }

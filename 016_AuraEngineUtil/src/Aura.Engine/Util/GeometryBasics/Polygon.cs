@@ -12,7 +12,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (subject == null || !subject.Any())
                 return new List<List<List<IntPoint>>>();
             if (!subject.Any() || (clip == null || (!((IEnumerable<List<List<IntPoint>>>)clip).Any())))
-                return alwaysCloneSubject ? subject.Clone<List<List<List<IntPoint>>>>() : subject;
+                return alwaysCloneSubject ? subject.Clone() : subject;
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject.MakeAHugeMess<List<IntPoint>>();
             List<List<IntPoint>> clip1 = clip.MakeAHugeMess<List<IntPoint>>();
@@ -30,7 +30,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (!subject.Any() || (clip == null || (!((IEnumerable<List<List<IntPoint>>>)clip).Any())))
                 return new List<List<List<IntPoint>>>()
         {
-          alwaysCloneSubject?subject.Clone<List<List<IntPoint>>>():subject
+          alwaysCloneSubject?subject.Clone():subject
         };
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject;
@@ -49,7 +49,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (!subject.Any() || (clip == null || (!((IEnumerable<List<List<IntPoint>>>)clip).Any())))
                 return new List<List<List<IntPoint>>>()
         {
-          alwaysCloneSubject?subject.Clone<List<List<IntPoint>>>():subject
+          alwaysCloneSubject?subject.Clone():subject
         };
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject;
@@ -76,7 +76,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
         {
           new List<List<IntPoint>>()
           {
-            alwaysCloneSubject?subject.Clone<List<IntPoint>>():subject
+            alwaysCloneSubject?subject.Clone():subject
           }
         };
             List<List<IntPoint>> polyTree = new List<List<IntPoint>>();
@@ -95,7 +95,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (!subject.Any() || clip == null || !clip.Any())
                 return new List<List<List<IntPoint>>>()
         {
-          alwaysCloneSubject?subject.Clone<List<List<IntPoint>>>():subject
+          alwaysCloneSubject?subject.Clone():subject
         };
             List<List<IntPoint>> polyTree = new List<List<IntPoint>>();
             Clipper clipper = new Clipper(0);
@@ -111,7 +111,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (subject == null || !subject.Any())
                 return new List<List<List<IntPoint>>>();
             if (!subject.Any() || clip == null || !clip.Any())
-                return alwaysCloneSubject?subject.Clone<List<List<List<IntPoint>>>>():subject;
+                return alwaysCloneSubject?subject.Clone():subject;
 
             var polyTree = new List<List<IntPoint>>();
 
@@ -134,7 +134,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (subject == null || !subject.Any())
                 return new List<List<List<IntPoint>>>();
             if (!subject.Any() || (clip == null || (!clip.Any())))
-                return alwaysCloneSubject?subject.Clone<List<List<List<IntPoint>>>>():subject;
+                return alwaysCloneSubject?subject.Clone():subject;
             List<List<IntPoint>> polyTree = new List<List<IntPoint>>();
             Clipper clipper = new Clipper(0);
             clipper.AddPaths(((IEnumerable<List<List<IntPoint>>>)subject).MakeAHugeMess<List<IntPoint>>(), PolyType.ptSubject, true);
@@ -172,14 +172,14 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                     {
                         new List<List<IntPoint>>()
                         {
-                            alwaysClonePolys ? other.Clone<List<IntPoint>>() : other
+                            alwaysClonePolys ? other.Clone() : other
                         }
                     };
             }
             if (other == null || !other.Any<IntPoint>())
             {
                 if (one != null && one.Any<List<List<IntPoint>>>())
-                    return new List<List<List<IntPoint>>>((IEnumerable<List<List<IntPoint>>>)(alwaysClonePolys ? one.Clone<List<List<List<IntPoint>>>>() : one));
+                    return new List<List<List<IntPoint>>>((IEnumerable<List<List<IntPoint>>>)(alwaysClonePolys ? one.Clone() : one));
             }
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> polyTreeOne = one.MakeAHugeMess<List<IntPoint>>();

@@ -15,7 +15,7 @@ public static partial class PolygonHelper
 {
     public static (List<List<Segment>>, List<List<List<IntPoint>>>) FindThinLines(this List<List<Segment>> islandArea, long maxProximityDistance, long minProximityDistance, long tryingEWUM)
     {
-        return FindThinLines(islandArea.Select(x => x.MakeIntPoints()).ToList(), maxProximityDistance, minProximityDistance, tryingEWUM);
+        return FindThinLines(islandArea.Select(x => x.SegmentsToPoints()).ToList(), maxProximityDistance, minProximityDistance, tryingEWUM);
     }
 
     /// <summary>
@@ -41,7 +41,7 @@ public static partial class PolygonHelper
             potentialGapFillings.AddRange(BuildPolylines(item, maxProximityDistance, minProximityDistance, tryingEWUM));
         }
 
-        List<List<Segment>> GapSegment = potentialGapFillings.Select(x => x.GetSegment()).ToList();
+        List<List<Segment>> GapSegment = potentialGapFillings.Select(x => x.GetSegmentPolygon()).ToList();
         ClearSmallSegments(GapSegment, 5);
         List<List<List<IntPoint>>> islandGapFilled = ProcessIntoSeparateIsland(result1);
         #endregion

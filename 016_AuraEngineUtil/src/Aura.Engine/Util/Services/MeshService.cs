@@ -82,7 +82,7 @@ namespace Cyrinia.Aura.Engine.Util.Services
         /// <param name="model">Base64-encoded mesh contents</param>
         /// <param name="modelType">Format of the mesh</param>
         /// <returns>List of mesh objects</returns>
-        public static List<IDeformableMesh> ConvertStringToMesh(string model, ModelType modelType = ModelType.Stl)
+        public static List<IDeformableMesh> ConvertStringToMesh(string model, ModelType modelType = ModelType.STL)
         {
             using MemoryStream saveStream = new MemoryStream();
             using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(model)))

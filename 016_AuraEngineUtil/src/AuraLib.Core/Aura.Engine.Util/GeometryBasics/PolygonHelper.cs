@@ -25,7 +25,11 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
     private enum Ownership
     {
       Primary,
-      Secondary
+      Secondary,
+      First = Primary,
+      Second = Secondary,
+      PolygonOne = Primary,
+      PolygonsTwo = Secondary
     }
 
     public class PolylineWithWidth

@@ -63,48 +63,48 @@ public static class Extensions
     public static void AddDigit(this StringBuilder builder, double value, int precision)
     {
         if (Math.Abs(Math.Floor(value) - value) < 1E-05)
-            builder.Append(((int)value).ToString(StateCodeSource.aho(32559), CultureInfo.InvariantCulture));
+            builder.Append(((int)value).ToString("D", CultureInfo.InvariantCulture));
         else
             switch (precision)
             {
                 case 1:
                     {
                         builder.Append(
-                            value.ToString(StateCodeSource.aho(32553), CultureInfo.InvariantCulture));
+                            value.ToString("F1", CultureInfo.InvariantCulture));
                         break;
                     }
 
                 case 2:
                     {
                         builder.Append(
-                            value.ToString(StateCodeSource.aho(32544), CultureInfo.InvariantCulture));
+                            value.ToString("F2", CultureInfo.InvariantCulture));
                         break;
                     }
 
                 case 3:
                     {
-                        builder.Append(value.ToString(StateCodeSource.aho(32573), CultureInfo.InvariantCulture));
+                        builder.Append(value.ToString("F3", CultureInfo.InvariantCulture));
                         break;
                     }
 
                 case 4:
                     {
                         builder.Append(
-                            value.ToString(StateCodeSource.aho(32574), CultureInfo.InvariantCulture));
+                            value.ToString("F4", CultureInfo.InvariantCulture));
                         break;
                     }
 
                 case 5:
                     {
                         builder.Append(
-                            value.ToString(StateCodeSource.aho(32571), CultureInfo.InvariantCulture));
+                            value.ToString("F5", CultureInfo.InvariantCulture));
                         break;
                     }
 
                 default:
                     {
                         builder.Append(
-                            value.ToString(StateCodeSource.aho(32571), CultureInfo.InvariantCulture));
+                            value.ToString("F5", CultureInfo.InvariantCulture));
                         break;
                     }
             }

@@ -12,7 +12,7 @@ namespace Cyrinia.Aura.Engine.Util.Services
         /// <summary>
         /// Loads meshes from file paths.
         /// </summary>
-        Task<List<(string FilePath, List<IDeformableMesh> Meshes)>> LoadMeshesAsync(List<string> modelPaths);
+        Task<List<(string path, List<IDeformableMesh> meshes)>> LoadMeshesAsync(List<string> modelPaths);
 
         /// <summary>
         /// Centers a mesh on the build plate.

@@ -7,6 +7,7 @@ using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
 using Cyrinia.Aura.Engine.Util.TreeBuilder;
 using JetBrains.Annotations;
 using MSClipperLib;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Cyrinia.Aura.Engine.Util.GeometryBasics
 {
@@ -218,7 +219,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
         {
             var aForDelete = new Dictionary<Segment, Ownership>();
             var aSources = polygon.PointsToSegments(true);
-            if (aSources.Sum(di => di.Length) < maxProximityDistance * 4)
+            if (aSources.Sum(di => di.LengthUM) < maxProximityDistance * 4)
                 return new List<List<Segment>> {aSources.Clone()};
 
             var aDestructedPolygonS =
@@ -252,7 +253,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                 break;
             }
 
-            aDestructedPolygonS.RemoveAll(segment => aForDelete.ContainsKey(segment));
+            aDestructedPolygonS.RemoveAll(segment => aForDelete.TryGetValue(segment, out var owner) && owner == Ownership.Second);
             var aResult = new List<List<Segment>>();
 
             var aCurrentPolygon = new List<Segment>();
@@ -296,7 +297,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             var result = MergeOverlappingLines(polygon, aMaxProximityDistance, aMinProximityDistance, tryingEWUM);
             var aResult = new List<List<Segment>>();
             foreach (var item in result)
-                if (item.Sum(i => i.Length) > aMaxProximityDistance)
+                if (item.Sum(i => i.LengthUM) > aMaxProximityDistance)
                     aResult.Add(item);
             return aResult;
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Aura.Models;
 using MSClipperLib;
 
 namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper

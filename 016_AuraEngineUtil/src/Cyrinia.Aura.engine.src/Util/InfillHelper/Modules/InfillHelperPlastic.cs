@@ -2,14 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MSClipperLib;
-using KMath;
-using Cyrinia.Aura.Engine.COLLADA.BaseElements.Animations;
-using Cyrinia.Aura.Engine.Core.Mesh;
-using Cyrinia.Aura.Engine.Util.ColladaHelpers;
-using Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib.Segments;
-using Cyrinia.Aura.Engine.Util.SliceHelpers.MathStructures3D;
 using Cyrinia.Aura.Engine.Util.TreeBuilder;
-using GeometryLibrary;
+using static Cyrinia.EntityFiller.SupportHelper;
 using Polygon = System.Collections.Generic.List<MSClipperLib.IntPoint>;
 using Polygons = System.Collections.Generic.List<System.Collections.Generic.List<MSClipperLib.IntPoint>>;
 
@@ -145,11 +139,10 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 Polygon rotatedOutline = outlinePoints.Select(pt => toGrid(pt)).ToList();
                 var alignedBounds = GeometryUtils.AlignBoundingBoxToGlobalGrid(GeometryUtils.GetBoundingBox(rotatedOutline), bbox, lineWidth, shellOffset, origin, direction);
                 var expandedBounds = (alignedBounds.Item1 - lineWidth * 2, alignedBounds.Item2 - lineWidth * 2, alignedBounds.Item3 + lineWidth * 2, alignedBounds.Item4 + lineWidth * 2);
-                Polygons rotatedPolygons = sourcePolygons.Select(poly => poly.Select(toGrid).ToList()).ToList();
+                Polygons rotatedPolygons = new Polygons(sourcePolygons.Select(poly => poly.Select(toGrid).ToList()));
 
-                result = GenerateVerticalLines(expandedBounds, lineWidth, xyOffset, rotatedOutline, rotatedPolygons)
-                    .Select(line => line.Select(fromGrid).ToList())
-                    .ToList();
+                result = new Polygons(GenerateVerticalLines(expandedBounds, lineWidth, xyOffset, rotatedOutline, rotatedPolygons)
+                    .Select(line => line.Select(fromGrid).ToList()));
             }
             catch (Exception)
             {

@@ -1,7 +1,6 @@
 using Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib;
 using Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib.Outputs;
 using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
-using Cyrinia.Aura.Engine.Util.GeometryBasics.PolygonOperations;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 
 namespace Cyrinia.Aura.Engine.Util.GeometryBasics

@@ -15,6 +15,12 @@ namespace Cyrinia.Aura.Engine.Util.TreeBuilder
 
     public List<ITreeNode> Nodes => _nodes;
 
+    /// <summary>Set by <see cref="PolygonOptimizer.PolygonOptimizer.ProcessPaths"/>: the path is long enough to be laid as one fibre.</summary>
+    public bool CanProcess { get; set; }
+
+    /// <summary>Set by <see cref="PolygonOptimizer.PolygonOptimizer.ProcessPaths"/>: length (microns) of fibre the joined path lays.</summary>
+    public long middleK { get; set; }
+
     public virtual long Length
     {
       get => _length;

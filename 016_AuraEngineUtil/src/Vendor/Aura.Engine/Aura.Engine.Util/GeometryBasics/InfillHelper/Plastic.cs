@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MSClipperLib;
+using static Cyrinia.EntityFiller.SupportHelper;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib;
 
@@ -22,7 +23,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 new MSClipperLib.IntPoint(prepocessedBb.Item3, prepocessedBb.Item2, 0),
                 new MSClipperLib.IntPoint(prepocessedBb.Item3, prepocessedBb.Item4, 0),
                 new MSClipperLib.IntPoint(prepocessedBb.Item1, prepocessedBb.Item4, 0)
-            }.Select<MSClipperLib.IntPoint, MSClipperLib.IntPoint>((Func<MSClipperLib.IntPoint, MSClipperLib.IntPoint>)(p => GeometryUtils.RotatePoint(p, rotationOrigin, offset))).ToList<MSClipperLib.IntPoint>();
+            }.Select<MSClipperLib.IntPoint, MSClipperLib.IntPoint>((Func<MSClipperLib.IntPoint, MSClipperLib.IntPoint>)(p => GeometryUtils.RotatePoint(p, offset, rotationOrigin))).ToList<MSClipperLib.IntPoint>();
             (long minX, long minY, long maxX, long maxY) = GeometryUtils.GetBoundingBox(bbCorners);
             // Align bounding box to infill grid
             MSClipperLib.IntPoint alignedOrigin = GeometryUtils.AlignToGrid(new MSClipperLib.IntPoint(minX, minY, 0), new MSClipperLib.IntPoint(pattern.Right, pattern.Top, 0));
@@ -254,7 +255,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                     if (GeometryUtils.IsValidPolygon(source))
                     {
                         List<List<MSClipperLib.IntPoint>> sourceHoles = holes.Where<List<MSClipperLib.IntPoint>>((Func<List<MSClipperLib.IntPoint>, bool>)(x => source.Contains(x[0]))).ToList<List<MSClipperLib.IntPoint>>();
-                        List<List<Segment>> item = this.BuildInfillSegments(source, sourceHoles, ewum, infillPercent, angle, infillExtendIntoPerimeters);
+                        List<List<Segment>> item = this.BuildInfillSegments(source, new Polygons(sourceHoles), ewum, infillPercent, angle, infillExtendIntoPerimeters);
                         outData.AddRange((IEnumerable<List<Segment>>)item);
                     }
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MSClipperLib;
+using static Cyrinia.EntityFiller.SupportHelper;
 
 namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
 
