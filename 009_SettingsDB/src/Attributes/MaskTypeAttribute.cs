@@ -1,4 +1,4 @@
-namespace Cyrinia.SettingsDB.Attributes.Cyrinia.SettingsDB.Attributes;
+namespace Cyrinia.SettingsDB.Attributes;
 
 using global::Cyrinia.SettingsDB.Enums;
 using System;

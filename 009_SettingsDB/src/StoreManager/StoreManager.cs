@@ -14,7 +14,7 @@ namespace Cyrinia.SettingsDB.StoreManager {
 
       var childRepo = _factory.GetSettingStore<TModel>();
       var olds = childRepo.ReadByParent(parent.GUID, false).ToList();
-      var news = lst.Where(i => i.GetParentGUID() == parent.GUID).ToList();
+      var news = lst.Where(i => i.ParentGUID == parent.GUID).ToList();
 
       var updates = olds.Join(news, i => i.GUID, i => i.GUID, (o, n) => (o, n)).ToList();
 

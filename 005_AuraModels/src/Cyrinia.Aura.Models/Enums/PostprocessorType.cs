@@ -5,6 +5,7 @@ namespace Cyrinia.Aura.Models.Enums
         MARLIN,
         PROM,
         NOVA,
-        SK3
+        SK3,
+        Marlin = MARLIN
     }
 }

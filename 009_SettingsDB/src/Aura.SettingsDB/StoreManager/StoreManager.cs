@@ -9,12 +9,9 @@ using Cyrinia.SettingsDB.Stores;
 using Cyrinia.SettingsDB.Factory;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
-using Cyrinia.SettingsDB.Settings.ObjectFilters;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.Settings.ProjectSettings;
-using Cyrinia.SettingsDB.Stores.Abstarct;
 using MSClipperLib;
-using SettingsDB;
 
 namespace Cyrinia.SettingsDB.StoreManager
 {
@@ -31,7 +28,7 @@ namespace Cyrinia.SettingsDB.StoreManager
         protected virtual IEnumerable<PMSettings> GetPMSettings(IMaterial material)
         {
             var pmSettingsList = _factory.GetSettingStore<PMSettings>().Settings
-                .Where(pmSettings => pmSettings.MaterialSettings.GUID == material.GUID);
+                .Where(pmSettings => pmSettings.GetMaterialGuid() == material.GUID);
 
             return pmSettingsList;
         }
@@ -39,8 +36,7 @@ namespace Cyrinia.SettingsDB.StoreManager
         public virtual PMSettings GetPMSettings(ProfileSettings profile, IMaterial material, bool isTemp)
         {
             return _factory.GetSettingStore<PMSettings>().Settings.SingleOrDefault(p =>
-                p.ProfileGuid == profile.GUID && p.MaterialSettings.IsCustomMaterial == material.IsCustomMaterial &&
-                p.MaterialSettings.GUID == material.GUID && p.MaterialSettings.IsTemp == isTemp);
+                p.IsContainerFor(profile, material, isTemp));
         }
 
         public virtual void CreateAndAddNewPM(ProfileSettings profile, IMaterial material)
@@ -61,7 +57,7 @@ namespace Cyrinia.SettingsDB.StoreManager
         public void UpdateRecentlyProjectsByOpenProjectPath(string path)
         {
             var recentProjectStore = _factory.GetSettingStore<RecentProject>();
-            var foundRecent = recentProjectStore.Settings.FirstOrDefault(r => r.ProjectFilePath == path);
+            var foundRecent = recentProjectStore.Settings.FirstOrDefault(r => r.Path == path);
 
             if (foundRecent != null)
             {
@@ -136,16 +132,16 @@ namespace Cyrinia.SettingsDB.StoreManager
         {
             if (sem.Slot.SlotType.Total == SlotType.Plastic)
             {
-                return GetAllExtruders().Where(extruder => !extruder.IsCompatible).ToList();
+                return GetAllExtruders().Where(extruder => extruder is not ExtruderCSettings).ToList();
             }
 
             if (sem.Slot.SlotType.Total == SlotType.Composite)
             {
                 return GetAllExtruders().Where(extruder =>
-                    (extruder.IsCompatible || extruder.CanCompatible)).ToList();
+                    extruder is ExtruderCSettings).ToList();
             }
 
-            return GetAllExtruders().Where(extruder => extruder.IsCompatible).ToList();
+            return GetAllExtruders().Where(extruder => extruder is ExtruderCSettings).ToList();
         }
 
         public virtual IEnumerable<IMaterial> GetAllMaterialForSEM(ISEMModel sem)
@@ -153,8 +149,8 @@ namespace Cyrinia.SettingsDB.StoreManager
             if (sem.Extruder is ExtruderPSettings)
             {
                 var allMaterialList = GetAllMaterials();
-                var plastics = allMaterialList.Where(m => m.Type == MaterialType.PLASTIC)
-                    .GroupBy(p => p.GUID).Select(p => p.First()).OrderByDescending(pp => pp.IsCustomMaterial).ThenBy(pp => pp.Name)
+                var plastics = allMaterialList.Where(m => m is PlasticSettings)
+                    .GroupBy(p => p.GUID).Select(p => p.First()).OrderByDescending(pp => !pp.IsBelmetoApproved.Total).ThenBy(pp => pp.Name.Total)
                     .ToList();
 
                 return plastics;
@@ -164,8 +160,8 @@ namespace Cyrinia.SettingsDB.StoreManager
             {
                 var allMaterialList = GetAllMaterials();
 
-                var composites = allMaterialList.Where(m => m.Type == MaterialType.COMPOSITE)
-                    .GroupBy(p => p.GUID).Select(p => p.First()).OrderByDescending(pp => pp.IsCustomMaterial).ThenBy(pp => pp.Name).ToList();
+                var composites = allMaterialList.Where(m => m is CompositeSettings)
+                    .GroupBy(p => p.GUID).Select(p => p.First()).OrderByDescending(pp => !pp.IsBelmetoApproved.Total).ThenBy(pp => pp.Name.Total).ToList();
 
                 return composites;
             }
@@ -177,7 +173,7 @@ namespace Cyrinia.SettingsDB.StoreManager
             GetSEMsForPrinter(PrinterSettings printer)
         {
             var result = GetSlotsByPrinter(printer)
-                .SelectMany(slot => slot.Data.Select(sem => new
+                .SelectMany(slot => GetSEMsForSlot(slot).Select(sem => new
                 {
                     sem,
                     slot
@@ -203,7 +199,7 @@ namespace Cyrinia.SettingsDB.StoreManager
 
             if (semSettings.PlasticGuid != null)
             {
-                var plastic = plasticStore.Read(semSettings.PlasticGuid.Value);
+                var plastic = plasticStore.Read(semSettings.PlasticGuid.Value, semSettings.IsTemp);
 
                 if (plastic == null) plastic = plasticStore.Read(semSettings.PlasticGuid.Value, false);
                 
@@ -212,7 +208,7 @@ namespace Cyrinia.SettingsDB.StoreManager
 
             if (semSettings.CompositeGuid != null)
             {
-                var composite = compositeStore.Read(semSettings.CompositeGuid.Value);
+                var composite = compositeStore.Read(semSettings.CompositeGuid.Value, semSettings.IsTemp);
 
                 if (composite == null)
                     composite = compositeStore.Read(semSettings.CompositeGuid.Value, false);

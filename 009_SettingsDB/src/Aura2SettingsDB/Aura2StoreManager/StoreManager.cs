@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Unity.Interception.Utilities;
 using System;
-using static Aura.Util.Extensions.ListExtension;
-using Aura.Util.Extensions;
+using static Cyrinia.Aura.Util.Extensions.ListExtension;
+using Cyrinia.Aura.Util.Extensions;
 using Cyrinia.SettingsDB.Factory;
 using Cyrinia.SettingsDB.Helpers;
 using Cyrinia.SettingsDB.Models;
@@ -13,7 +13,7 @@ using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.Stores;
 using Microsoft.Extensions.Logging;
 using Unity.Resolution;
-using Global = Cyrinia.SettingsDB.Properties.Global;
+using Global = Cyrinia.SettingsDB.Global;
 using System.IO;
 using System.Diagnostics.CodeAnalysis;
 using System.Data.SQLite;
@@ -110,7 +110,7 @@ public partial class StoreManager
 
         var nozzleDiam = ((ExtruderPSettings)SessionModel.BrimSlot?.Extruder)!.NozzleDiameter.Total.ToUM();
 
-        var lineWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.BrimEWCoeff.Total, nozzleDiam) / 1000, 3);
+        var lineWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.BrimEWCoeff.Total, nozzleDiam) / 1000d, 3);
 
         return SessionModel.Profile.BrimLoops.Total * lineWidth + SessionModel.Profile.BrimDistanceToPart.Total;
     }
@@ -129,13 +129,13 @@ public partial class StoreManager
 
         var nozzleDiam = ((ExtruderPSettings)SessionModel.SkirtSlot.Extruder)!.NozzleDiameter.Total.ToUM();
 
-        var lineWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.BrimEWCoeff.Total, nozzleDiam) / 1000, 3);
+        var lineWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.BrimEWCoeff.Total, nozzleDiam) / 1000d, 3);
 
         if (!SessionModel.Profile.GenerateBrim.Total)
             return SessionModel.Profile.SkirtDistance.Total + SessionModel.Profile.SkirtLoops.Total * lineWidth;
         var extruderDiam = ((ExtruderPSettings)SessionModel.BrimSlot.Extruder)!.NozzleDiameter.Total.ToUM();
 
-        var extrFirstAreaWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.BrimEWCoeff.Total, extruderDiam) / 1000, 3);
+        var extrFirstAreaWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.BrimEWCoeff.Total, extruderDiam) / 1000d, 3);
 
         return 6 + extrFirstAreaWidth * SessionModel.Profile.BrimLoops.Total;
     }
@@ -152,9 +152,9 @@ public partial class StoreManager
 
         var nozzleDiam = ((ExtruderPSettings)SessionModel.Inset0Slot.Extruder)!.NozzleDiameter.Total.ToUM();
 
-        var lineWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.Inset0EWCoeff.Total, nozzleDiam) / 1000, 3);
+        var lineWidth = Math.Round(ExtrusionUtil.GetEWPlasticUM(SessionModel.Profile.Inset0EWCoeff.Total, nozzleDiam) / 1000d, 3);
         var radius = SessionModel.Profile.WipeTowerBrimLoopsCount.Total * lineWidth;
-        return ((wtBoxMin.x - radius, wtBoxMin.y - radius), (wtBoxMax.x + radius, wtBoxMax.y + radius));
+        return (((wtBoxMin.x - radius, wtBoxMin.y - radius), (wtBoxMax.x + radius, wtBoxMax.y + radius)), ((wtBoxMin.x, wtBoxMin.y), (wtBoxMax.x, wtBoxMax.y)));
     }
 
     protected virtual SlotSettings GetSlotBySEM(SlotExtruderMaterialSetting sem)
@@ -236,7 +236,7 @@ public partial class StoreManager
         {
             var printer = GetPrinterBySession(_factory.SessionStore.Session) ??
                           _factory.GetSettingStore<PrinterSettings>().Settings
-                              .FirstOrDefault(x => x.IsBelmeto);
+                              .FirstOrDefault(x => x.IsBelmetoApproved.Total);
 
             SessionModel.Printer = printer;
         }

@@ -6,6 +6,9 @@ using Newtonsoft.Json;
 using Cyrinia.Aura.Models.Enums;
 using System;
 using Cyrinia.LM;
+using Edition = Cyrinia.LM.Enums.Edition;
+using EditionPackage = Cyrinia.LM.Enums.EditionPackage;
+using KinematicsType = Cyrinia.SettingsDB.Enums.KinematicsType;
 
 namespace Cyrinia.SettingsDB.Settings
 {

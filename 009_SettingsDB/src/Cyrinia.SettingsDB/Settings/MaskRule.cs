@@ -13,6 +13,7 @@ using System.Linq;
 using System.Reflection;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.Settings.ProjectSettings;
+using License = Cyrinia.LM.License;
 
 namespace Cyrinia.SettingsDB.Settings
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Cyrinia.SettingsDB.Properties;
+using JetBrains.Annotations;
 using Newtonsoft.Json;
 
 namespace Cyrinia.SettingsDB.ValueGeneric {
@@ -28,6 +29,7 @@ namespace Cyrinia.SettingsDB.ValueGeneric {
     [JsonIgnore]
     public bool IsEnabled {
       get { return isEnabled; }
+      set { isEnabled = value; }
     }
 
     /// <summary>
@@ -112,6 +114,14 @@ namespace Cyrinia.SettingsDB.ValueGeneric {
     /// <param name="newValue">Новое значение</param>
     public void SetTotalValue(IValueDB newValue) {
       Total = ((Value<T>) newValue).Total;
+    }
+
+    /// <summary>
+    /// Устанавливает базовое значение
+    /// </summary>
+    /// <param name="newValue">Новое значение</param>
+    public void SetBaseValue(IValueDB newValue) {
+      BaseValue = ((Value<T>) newValue).BaseValue;
     }
 
     /// <summary>

@@ -8,7 +8,6 @@ using Cyrinia.SettingsDB.Factory;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Helpers;
 using System.Collections.Generic;
-using Cyrinia.SettingsDB.Settings.Migration;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Unity.Interception.Utilities;
 
@@ -225,13 +224,13 @@ namespace Cyrinia.SettingsDB.StoreManager
         public virtual IMaterial GetMaterial(Guid guid, bool isTemp)
         {
             var plastics = _factory.GetSettingStore<PlasticSettings>().Settings.FirstOrDefault(m => m.GUID == guid && m.IsTemp == isTemp);
-            return plastics ?? _factory.GetSettingStore<CompositeSettings>().Settings.FirstOrDefault(m => m.GUID == guid && m.IsTemp == isTemp);
+            return (IMaterial)plastics ?? _factory.GetSettingStore<CompositeSettings>().Settings.FirstOrDefault(m => m.GUID == guid && m.IsTemp == isTemp);
         }
         #endregion Materials
         #region Printer
         public virtual IEnumerable<PrinterSettings> GetAllPrinters()
         {
-            return _factory.GetSettingStore<PrinterSettings>().Settings.OrderByDescending(s => s.IsActive).ThenByDescending(s => s.IsTemp).ThenBy(s => s.MachinePartNumber);
+            return _factory.GetSettingStore<PrinterSettings>().Settings.OrderByDescending(s => s.IsTemp).ThenBy(s => s.Name.Total);
         }
 
         protected virtual PrinterSettings GetPrinterBySession(SessionSettings sessionSettings)

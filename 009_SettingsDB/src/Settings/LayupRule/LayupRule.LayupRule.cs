@@ -689,7 +689,7 @@ namespace Cyrinia.SettingsDB.Settings
         /// что параметр является частью другого параметра, в котором есть ссылка на таблицу со слоями
         /// <para>Return {0} if no match.</para>
         /// </summary>
-        [ForeignKey(nameof(Settings.ProjectSettings.RegionData))]
+        [ForeignKey("EntityWithLayupData")]
         [DataName("ParentGUID")]
         [JsonIgnore]
         public override System.Guid ParentGUID

@@ -33,7 +33,8 @@ namespace Cyrinia.SettingsDB.DataBase
             _dbFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                 Global.BelmetoFolder, Global.AuraFolder, Global.DatabaseUser);
 
-            var connectionString = $@"data source={_dbFile}";
+            // the settings are written in any order (a SEM before its material): foreign keys are declared, not enforced
+            var connectionString = $@"data source={_dbFile};Foreign Keys=False";
 
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             var tableName = typeof(T).GetCustomAttribute<TableNameAttribute>()?.ValueName;
@@ -53,7 +54,8 @@ namespace Cyrinia.SettingsDB.DataBase
         {
             _dbFile = path;
 
-            var connectionString = $@"data source={_dbFile}";
+            // the settings are written in any order (a SEM before its material): foreign keys are declared, not enforced
+            var connectionString = $@"data source={_dbFile};Foreign Keys=False";
 
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             var tableName = typeof(T).GetCustomAttribute<TableNameAttribute>()?.ValueName;
@@ -209,6 +211,9 @@ namespace Cyrinia.SettingsDB.DataBase
 
                 switch (value)
                 {
+                    case null when property.PropertyType == typeof(string): // a text left empty (e.g. a project without thumbnails)
+                        row[keyName] = string.Empty;
+                        break;
                     case string valueString:
                         row[keyName] = valueString;
                         break;

@@ -19,47 +19,47 @@ namespace Cyrinia.SettingsDB.Migration
 
         public static bool Up(int versionSql, int versionProgram, SQLiteCommand command)
         {
-            if (versionSql < 3 && !Migration2_3.Up(ref versionSql, command))
+            if (versionSql < 3 && versionProgram >= 3 && !Migration2_3.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 4 && !Migration3_4.Up(ref versionSql, command))
+            if (versionSql < 4 && versionProgram >= 4 && !Migration3_4.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 5 && !Migration4_5.Up(ref versionSql, command))
+            if (versionSql < 5 && versionProgram >= 5 && !Migration4_5.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 6 && !Migration5_6.Up(ref versionSql, command))
+            if (versionSql < 6 && versionProgram >= 6 && !Migration5_6.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 7 && !Migration6_7.Up(ref versionSql, command))
+            if (versionSql < 7 && versionProgram >= 7 && !Migration6_7.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 8 && !Migration7_8.Up(ref versionSql, command))
+            if (versionSql < 8 && versionProgram >= 8 && !Migration7_8.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 9 && !Migration8_9.Up(ref versionSql, command))
+            if (versionSql < 9 && versionProgram >= 9 && !Migration8_9.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 10 && !Migration9_10.Up(ref versionSql, command))
+            if (versionSql < 10 && versionProgram >= 10 && !Migration9_10.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 11 && !Migration10_11.Up(ref versionSql, command))
+            if (versionSql < 11 && versionProgram >= 11 && !Migration10_11.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 12 && !Migration11_12.Up(ref versionSql, command))
+            if (versionSql < 12 && versionProgram >= 12 && !Migration11_12.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 13 && !Migration12_13.Up(ref versionSql, command))
+            if (versionSql < 13 && versionProgram >= 13 && !Migration12_13.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 14 && !SpareClassOne.Up(ref versionSql, command))
+            if (versionSql < 14 && versionProgram >= 14 && !SpareClassOne.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 15 && !SpareClassTwo.Up(ref versionSql, command))
+            if (versionSql < 15 && versionProgram >= 15 && !SpareClassTwo.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 16 && !SpareClassThree.Up(ref versionSql, command))
+            if (versionSql < 16 && versionProgram >= 16 && !SpareClassThree.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 17 && !SpareClassFour.Up(ref versionSql, command))
+            if (versionSql < 17 && versionProgram >= 17 && !SpareClassFour.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 18 && !SpareClassFive.Up(ref versionSql, command))
+            if (versionSql < 18 && versionProgram >= 18 && !SpareClassFive.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 19 && !SpareClassSix.Up(ref versionSql, command))
+            if (versionSql < 19 && versionProgram >= 19 && !SpareClassSix.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 20 && !Migration19_20.Up(ref versionSql, command))
+            if (versionSql < 20 && versionProgram >= 20 && !Migration19_20.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 21 && !Migration20_21.Up(ref versionSql, command))
+            if (versionSql < 21 && versionProgram >= 21 && !Migration20_21.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 22 && !Migration21_22.Up(ref versionSql, command))
+            if (versionSql < 22 && versionProgram >= 22 && !Migration21_22.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 23 && !Migration22_23.Up(ref versionSql, command))
+            if (versionSql < 23 && versionProgram >= 23 && !Migration22_23.Up(ref versionSql, command))
                 return false;
 
             return versionSql == versionProgram;

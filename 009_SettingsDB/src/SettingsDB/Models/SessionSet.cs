@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using Cyrinia.Aura.Models;
 using Cyrinia.Aura.Models.Entities.PrintData;
 using Cyrinia.Aura.Models.Enums;
-using Cyrinia.Aura.Models.Enums.DB;
 using Cyrinia.LM.Enums;
 using Cyrinia.SettingsDB.Enums;
-using Cyrinia.Startup.PropsParse;
+using Edition = Cyrinia.LM.Enums.Edition;
+using EntityType = Cyrinia.SettingsDB.Enums.EntityType;
 
 namespace Cyrinia.SettingsDB.Models
 {

@@ -12,7 +12,9 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
+using License = Cyrinia.LM.License;
 namespace Cyrinia.SettingsDB.Settings;
 
 public abstract class BaseSettings : IBaseSettings, INotifyPropertyChanged, IBaseSettingsUpdate
@@ -125,6 +127,23 @@ public abstract class BaseSettings : IBaseSettings, INotifyPropertyChanged, IBas
 				PropertyParserHelper.SetValue(item, this, obj);
 			}
 		}
+	}
+
+	[OnDeserialized]
+	private void OnDeserialized(StreamingContext context)
+	{
+		// values a JSON file leaves out take their defaults; then the edition decides which values count
+		foreach (var item in (from p in GetType().GetProperties()
+			where p.GetCustomAttributes(typeof(DataNameAttribute), inherit: true).Any() && p.GetValue(this) == null
+			select p).ToList())
+		{
+			object obj = ((DefaultAttribute)item.GetCustomAttribute(typeof(DefaultAttribute)))?.Value;
+			if (obj != null)
+			{
+				PropertyParserHelper.SetValue(item, this, obj);
+			}
+		}
+		SyncEdition();
 	}
 
     public BaseSettings(DataRow row)

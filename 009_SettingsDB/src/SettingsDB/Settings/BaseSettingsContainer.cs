@@ -58,8 +58,8 @@ namespace Cyrinia.SettingsDB.Settings
         public BaseSettingsContainer(bool isTemp)
         {
             IsTemp = isTemp;
-            if (isTemp) GUID = Guid.NewGuid();
-            else SetDefaultValues();
+            GUID = Guid.NewGuid();
+            if (!isTemp) SetDefaultValues();
         }
 
         protected BaseSettingsContainer()

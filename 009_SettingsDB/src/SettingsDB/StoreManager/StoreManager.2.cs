@@ -51,7 +51,7 @@ namespace Cyrinia.SettingsDB.StoreManager {
 				AddBaseSettingTotal<TModel>(compositeSettings.Name);
 			}
 			else if (t is ProfileSettings profileSettings) {
-				List<PMSettings> list2 = _factory.GetSettingStore<PMSettings>().ReadAll().Where((PMSettings x) => x.ProfileGUID == item.GUID).ToList();
+				List<PMSettings> list2 = _factory.GetSettingStore<PMSettings>().ReadAll().Where((PMSettings x) => x.ProfileGuid == item.GUID).ToList();
 				foreach (PMSettings pmsettings in list2) {
 					_factory.GetSettingStore<PMSettings>().Clone(pmsettings, profileSettings.GUID, profileSettings.IsTemp);
 				}
@@ -106,7 +106,7 @@ namespace Cyrinia.SettingsDB.StoreManager {
 				}
 
 				_factory.GetSettingStore<PMSettings>()
-				        .Settings.Where((PMSettings x) => x.ProfileGUID == profileSettings.GUID)
+				        .Settings.Where((PMSettings x) => x.ProfileGuid == profileSettings.GUID)
 				        .ToList()
 				        .ForEach(new Action<PMSettings>(RemoveItemSettings));
 				return;
@@ -144,7 +144,7 @@ namespace Cyrinia.SettingsDB.StoreManager {
 					return;
 				}
 
-				enumerable.Where((SlotExtruderMaterialSetting x) => x.SlotGUID == slotSettings.GUID).ToList().ForEach(new Action<SlotExtruderMaterialSetting>(RemoveSlotSem<TModel>));
+				enumerable.Where((SlotExtruderMaterialSetting x) => x.PrinterSlotGuid == slotSettings.GUID).ToList().ForEach(new Action<SlotExtruderMaterialSetting>(RemoveSlotSem<TModel>));
 				return;
 			}
 			else {

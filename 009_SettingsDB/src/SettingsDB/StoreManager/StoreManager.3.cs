@@ -4,8 +4,6 @@ using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.Settings.ProjectSettings;
-using Cyrinia.SettingsDB.Settings.Runtimes;
-using Cyrinia.SettingsDB.StoreManager.SessionStore;
 using Cyrinia.SettingsDB.Stores;
 using Aura.Models;
 using System;
@@ -29,7 +27,7 @@ public partial class StoreManager {
         foreach (var profile in profiles) {
             var nextProfile = _factory.GetSettingStore<ProfileSettings>()
                                       .Settings
-                                      .FirstOrDefault(x => x.Id == profile.Id + 1);
+                                      .SkipWhile(x => !ReferenceEquals(x, profile)).Skip(1).FirstOrDefault();
 
             if (nextProfile is not null) {
                 SessionModel.Profile = nextProfile;
@@ -246,11 +244,11 @@ public partial class StoreManager {
             var entitiesWithLayaupData = GetEntityWithLayupDatas(path);
 
             if (!isPremium) {
-                if (entitiesWithLayaupData.Any(x => x.Masks is not null)) {
+                if (entitiesWithLayaupData.Any(x => x.MaskRules.Count > 0)) {
                     problems |= ProjectLicenseCheckResultFlags.DISABLED_MASKS;
                 }
 
-                entitiesWithLayaupData.ForEach(x => x.Masks = null);
+                entitiesWithLayaupData.ForEach(x => x.MaskRules.Clear());
             }
 
             var result = LicenseErrorCode.OK;

@@ -3,7 +3,6 @@ using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.Stores;
-using Cyrinia.Util.Extensions;
 
 
 namespace Cyrinia.SettingsDB.StoreManager;
@@ -33,7 +32,7 @@ public partial class StoreManager
         if (item is ProfileSettings profile)
         {
             var pms = _factory.GetSettingStore<PMSettings>().Settings
-                .Where(pm => profile.PrinterMaterialSettings.Contains(pm.Guid)).ToList();
+                .Where(pm => pm.IsContainerFor(profile)).ToList();
             var (existing, fail) = CheckForConflicts(new List<ProfileSettings>() { profile }, pms);
             return (existing.Cast<TModel>().ToList(), fail.Cast<TModel>().ToList());
         }
@@ -68,7 +67,7 @@ public partial class StoreManager
         if (item is ProfileSettings profile)
         {
             var pms = _factory.GetSettingStore<PMSettings>().Settings
-                .Where(pm => profile.PrinterMaterialSettings.Contains(pm.Guid)).ToList();
+                .Where(pm => pm.IsContainerFor(profile)).ToList();
             ProcessConflictsAndClearsForTemp(resolved.ToDictionary(
                     rw => rw.Key as ProfileSettings, rw => rw.Value),
                 clears.Cast<ProfileSettings>().ToList(), pms

@@ -7,7 +7,6 @@ using Cyrinia.SettingsDB.Settings;
 using Cyrinia.Aura.Util.Extensions;
 using Cyrinia.SettingsDB.Helpers;
 using Cyrinia.SettingsDB.Settings.Profile;
-using brep;
 
 namespace Cyrinia.SettingsDB.StoreManager
 {
@@ -228,7 +227,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                         Composites = _factory.GetSettingStore<CompositeSettings>().ReadAll(x => x.GUID)
                     };
                     var pmItems = exporter.Import<PMSettings>(path)
-                        .Where(pm => pm.PlasticGuid != null && plasticItems.Plastics.ContainsKey(pm.PlasticGuid.Value) || pm.CompositeGuid != null && plasticItems.Composites.ContainsKey(pm.CompositeGuid.Value)).ToList();
+                        .Where(pm => pm.PlasticGuid != null && plasticItems.Plastics.Contains(pm.PlasticGuid.Value) || pm.CompositeGuid != null && plasticItems.Composites.Contains(pm.CompositeGuid.Value)).ToList();
                     var result = CheckForConflicts(importedSettings.OfType<ProfileSettings>().ToList(), pmItems);
                     return (conflicts: result.conflicts.Cast<TModel>().ToList(), sameItems: result.sameItems.Cast<TModel>().ToList());
                 }

@@ -38,7 +38,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                 {
                     var newPlastics = new { Guids = _factory.GetSettingStore<PlasticSettings>().ReadAll(x => x.GUID) };
                     var newComposites = new { Guids = _factory.GetSettingStore<CompositeSettings>().ReadAll(x => x.GUID) };
-                    var pMSettings = helper.Import<PMSettings>(path).Where(x => x.SlotPlasticGuid.HasValue && newPlastics.Guids.Contains(x.SlotPlasticGuid.Value) && x.ProfileGuid.HasValue && x.SlotCompositeGuid.HasValue && newComposites.Guids.Contains(x.SlotCompositeGuid.Value)).ToList();
+                    var pMSettings = helper.Import<PMSettings>(path).Where(x => x.PlasticGuid.HasValue && newPlastics.Guids.Contains(x.PlasticGuid.Value) || x.CompositeGuid.HasValue && newComposites.Guids.Contains(x.CompositeGuid.Value)).ToList();
                     ProcessConflictsAndClears(conflictDictionary.ToDictionary(x => (ProfileSettings)(IBaseSettings)x.Key, y => y.Value), clears.Cast<ProfileSettings>().ToList(), pMSettings);
                 }
                 else

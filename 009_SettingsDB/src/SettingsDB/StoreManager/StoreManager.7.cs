@@ -25,7 +25,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                     {
                         case ConflictMode.FILL_OLD_FROM_NEW:
                             PrinterSettings oldSettings = _factory.GetSettingStore<PrinterSettings>().Read(pair.Key.GUID, false);
-                            this.ApplySettingsUpdate<PrinterSettings>(oldSettings, pair.Key);
+                            ApplySettingsUpdate<PrinterSettings>(oldSettings, pair.Key);
                             this.UpdateChildren<SlotSettings, PrinterSettings>(slots, pair.Key);
                             this.UpdateChildren<ExtruderCSettings, PrinterSettings>(extrudersC, pair.Key);
                             this.UpdateChildren<ExtruderPSettings, PrinterSettings>(extrudersP, pair.Key);
@@ -33,11 +33,11 @@ namespace Cyrinia.SettingsDB.StoreManager
                         case ConflictMode.OVERRIDE:
                             PrinterSettings cloned = _factory.GetSettingStore<PrinterSettings>().Clone(pair.Key, true);
                             this.LowAP<PrinterSettings>(cloned);
-                            foreach (ExtruderCSettings extruderC in extrudersC.Where(s => s.PrinterSettingsId.Equals(pair.Key.GUID)))
+                            foreach (ExtruderCSettings extruderC in extrudersC.Where(s => s.ParentGUID.Equals(pair.Key.GUID)))
                                 this.LowAP<ExtruderCSettings>(extruderC);
-                            foreach (ExtruderPSettings extruderP in extrudersP.Where(s => s.PrinterSettingsId.Equals(pair.Key.GUID)))
+                            foreach (ExtruderPSettings extruderP in extrudersP.Where(s => s.ParentGUID.Equals(pair.Key.GUID)))
                                 this.LowAP<ExtruderPSettings>(extruderP);
-                            foreach (SlotSettings slot in slots.Where(s => s.PrinterSettingsId.Equals(pair.Key.GUID)))
+                            foreach (SlotSettings slot in slots.Where(s => s.ParentGUID.Equals(pair.Key.GUID)))
                                 this.LowAP<SlotSettings>(slot);
                             break;
                     }
@@ -48,11 +48,11 @@ namespace Cyrinia.SettingsDB.StoreManager
                 foreach (PrinterSettings clear in clears)
                 {
                     this.AddExistItem<PrinterSettings>(clear);
-                    List<SlotSettings> clearSlots = slots.Where(s => s.PrinterSettingsId.Equals(clear.GUID)).ToList();
+                    List<SlotSettings> clearSlots = slots.Where(s => s.ParentGUID.Equals(clear.GUID)).ToList();
                     clearSlots.ForEach(new Action<SlotSettings>(this.AddExistItem<SlotSettings>));
                     clearSlots.ForEach(slot => this.CreateSemForSlot(slot, sems));
-                    extrudersC.Where(s => s.PrinterSettingsId.Equals(clear.GUID)).ForEach(new Action<ExtruderCSettings>(this.AddExistItem<ExtruderCSettings>));
-                    extrudersP.Where(s => s.PrinterSettingsId.Equals(clear.GUID)).ForEach(new Action<ExtruderPSettings>(this.AddExistItem<ExtruderPSettings>));
+                    extrudersC.Where(s => s.ParentGUID.Equals(clear.GUID)).ForEach(new Action<ExtruderCSettings>(this.AddExistItem<ExtruderCSettings>));
+                    extrudersP.Where(s => s.ParentGUID.Equals(clear.GUID)).ForEach(new Action<ExtruderPSettings>(this.AddExistItem<ExtruderPSettings>));
                     clearSlots.ForEach(slot => this.CloneSlotMaterials(slot, sems));
                 }
             }
@@ -68,13 +68,13 @@ namespace Cyrinia.SettingsDB.StoreManager
                     {
                         case ConflictMode.FILL_OLD_FROM_NEW:
                             ProfileSettings oldSettings = _factory.GetSettingStore<ProfileSettings>().Read(pair.Key.GUID, false);
-                            this.ApplySettingsUpdate<ProfileSettings>(oldSettings, pair.Key);
-                            this.UpdateChildren<PMSettings, ProfileSettings>(pmSettingses, s => s.MachineId, pair.Key);
+                            ApplySettingsUpdate<ProfileSettings>(oldSettings, pair.Key);
+                            this.UpdateChildren<PMSettings, ProfileSettings>(pmSettingses, s => s.ProfileGuid, pair.Key);
                             break;
                         case ConflictMode.OVERRIDE:
                             ProfileSettings cloned = _factory.GetSettingStore<ProfileSettings>().Clone(pair.Key, true);
                             this.LowAP<ProfileSettings>(cloned);
-                            IEnumerable<PMSettings> pmSettings1 = pmSettingses.Where(s => s.MachineId.Equals(pair.Key.GUID));
+                            IEnumerable<PMSettings> pmSettings1 = pmSettingses.Where(s => s.ProfileGuid.Equals(pair.Key.GUID));
 
 
                             pmSettings1.ForEach(new Action<PMSettings>(this.LowAP<PMSettings>));
@@ -90,7 +90,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                 {
                     this.AddExistItem<ProfileSettings>(clear);
 
-                    pmSettingses.Where(s => s.MachineId.Equals(clear.GUID)).ToList()
+                    pmSettingses.Where(s => s.ProfileGuid.Equals(clear.GUID)).ToList()
                         .ForEach(new Action<PMSettings>(this.AddExistItem<PMSettings>));
                 }
         }
@@ -106,7 +106,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                     {
                         case ConflictMode.FILL_OLD_FROM_NEW:
                             TModel oldSettings = Store.Read(pair.Key.GUID, false);
-                            this.ApplySettingsUpdate<TModel>(oldSettings, pair.Key);
+                            ApplySettingsUpdate<TModel>(oldSettings, pair.Key);
                             break;
                         case ConflictMode.OVERRIDE:
                             TModel cloned = this.CloneItemSettings<TModel>(pair.Key, true, true);

@@ -10,8 +10,6 @@ namespace Cyrinia.SettingsDB.StoreManager
 {
     public partial class StoreManager
     {
-        protected virtual IStoreFactory _factory { get; }
-
         protected virtual void UpdateToNewPrinters(string path)
         {
             var store = _factory.GetSettingStore<PrinterSettings>();
@@ -25,7 +23,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                 .ToList();
 
             var eqSchema = _factory.ExportImportHelper.Import<SlotExtruderMaterialSetting>(path);
-            var groupedEzSchemaSlots = eqSchema.Join(slotSchema, x => x.SlotGUID, x => x.GUID, (x, z) => (x, z))
+            var groupedEzSchemaSlots = eqSchema.Join(slotSchema, x => x.PrinterSlotGuid, x => x.GUID, (x, z) => (x, z))
                 .GroupBy(x => x.z.ParentGUID, (k, v) => new { Printer = schemaPrinters.FirstOrDefault(p => p.GUID == k), Second = v.Select(y => y.x) })
                 .ToList();
 
@@ -39,34 +37,34 @@ namespace Cyrinia.SettingsDB.StoreManager
                 .GroupBy(x => x.ParentGUID, (k, v) => new { Printer = schemaPrinters.FirstOrDefault(p => p.GUID == k), Second = v })
                 .ToList();
 
-            var printers = store.ReadAll().Where(x => x.TYPE == "Virtual").ToList();
+            var printers = store.ReadAll().Where(x => !x.IsTemp).ToList();
 
             printers.Except(schemaPrinters, x => x.GUID, x => x.GUID).ForEach(x => this.LowAP(x));
 
-            printers = printers.Where(x => x.TYPE == "Virtual").ToList();
+            printers = printers.Where(x => x.IsBelmetoApproved.Total).ToList();
 
             foreach (var p in schemaPrinters)
             {
                 var srcSlots = groupedSchemaSlots.SingleOrDefault(x => x.Printer?.GUID == p.GUID)?.Second.ToList() ?? new List<SlotSettings>();
-                var dstSlots = _factory.GetSettingStore<SlotSettings>().ReadByParent(p.GUID).ToList();
+                var dstSlots = _factory.GetSettingStore<SlotSettings>().ReadByParent(p.GUID, false).ToList();
 
                 this.UpdateToNew<SlotSettings>(srcSlots, dstSlots);
 
                 var ssmgUpdate = groupedEzSchemaSlots.SingleOrDefault(x => x.Printer?.GUID == p.GUID)?.Second.ToList() ?? new List<SlotExtruderMaterialSetting>();
                 var slotMaterials = _factory.GetSettingStore<SlotExtruderMaterialSetting>().ReadAll()
-                    .Join(dstSlots, x => x.SlotGUID, x => x.GUID, (x, z) => (x, z)).Where(x => x.z.ParentGUID == p.GUID).Select(x => x.x)
+                    .Join(dstSlots, x => x.PrinterSlotGuid, x => x.GUID, (x, z) => (x, z)).Where(x => x.z.ParentGUID == p.GUID).Select(x => x.x)
                     .ToList();
 
                 this.UpdateToNew<SlotExtruderMaterialSetting>(ssmgUpdate, slotMaterials);
 
 
                 var schemaPsettings = groupedPsSchemaSlots.SingleOrDefault(x => x.Printer?.GUID == p.GUID)?.Second.ToList() ?? new List<ExtruderPSettings>();
-                var psettings = _factory.GetSettingStore<ExtruderPSettings>().ReadByParent(p.GUID).ToList();
+                var psettings = _factory.GetSettingStore<ExtruderPSettings>().ReadByParent(p.GUID, false).ToList();
                 this.UpdateToNew<ExtruderPSettings>(schemaPsettings, psettings);
 
 
                 var schemaCsettings = groupedCsSchemaSlots.SingleOrDefault(x => x.Printer?.GUID == p.GUID)?.Second.ToList() ?? new List<ExtruderCSettings>();
-                var csettings = _factory.GetSettingStore<ExtruderCSettings>().ReadByParent(p.GUID).ToList();
+                var csettings = _factory.GetSettingStore<ExtruderCSettings>().ReadByParent(p.GUID, false).ToList();
                 this.UpdateToNew<ExtruderCSettings>(schemaCsettings, csettings);
 
             }

@@ -22,29 +22,10 @@ public partial class StoreManager
         sessionModel.Profile = session.ProfileGuid.HasValue
             ? _factory.GetSettingStore<ProfileSettings>().Read(session.ProfileGuid!.Value, true)
             : null;
-        sessionModel.Inset0Slot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.Inset0);
-        sessionModel.BrimSlot = sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.Skirt);
-        sessionModel.InfillPlasticCellularSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(
-                sem => sem.Type == SEMType.InfillPlasticCellular
-            );
-        sessionModel.InsetPlasticSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.InsetPlastic);
-        sessionModel.InterfaceSupportSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(
-                sem => sem.Type == SEMType.InterfaceSupport
-            );
-        sessionModel.SkirtSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.Brim);
-        sessionModel.SupportSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.Support);
-        sessionModel.InfillSolidSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.InfillPlasticSolid);
-        sessionModel.InfillFiberSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.InfillFiber);
-        sessionModel.InsetFiberSlot =
-            sessionModel.CurrentSessionSEMs.SingleOrDefault(sem => sem.Type == SEMType.InsetFiber);
+        // each entity's slot is the SEM the project's session names
+        sessionModel.SetSEMs(session.Inset0SlotGuid, session.InsetPlasticSlotGuid, session.InfillSolidSlotGuid,
+            session.InfillPlasticCellularSlotGuid, session.SupportSlotGuid, session.InterfaceSupportSlotGuid,
+            session.BrimSlotGuid, session.SkirtSlotGuid, session.InsetFiberSlotGuid, session.InfillFiberSlotGuid);
     }
 
     protected virtual IList<T> LoadTempItems<T>(string path) where T : class, IBaseSettings =>
@@ -62,13 +43,13 @@ public partial class StoreManager
             item.IsTemp = true;
             if (item is PlasticSettings ps)
             {
-                SessionModel.CurrentSessionSEMs.Where(sdk => sdk.Type == SEMType.Infill)
-                    .ForEach(sem => sem.ExtruderMaterials.Add(ps));
+                SessionModel.CurrentSessionSEMs.Where(sem => sem.SemSettings?.PlasticGuid == ps.GUID)
+                    .ForEach(sem => sem.Material = ps);
             }
             else if (item is CompositeSettings cs)
             {
-                SessionModel.CurrentSessionSEMs.Where(sem => sem.Type == SEMType.Infill).ForEach(
-                    sem => sem.Modifiers.Add(cs)
+                SessionModel.CurrentSessionSEMs.Where(sem => sem.SemSettings?.CompositeGuid == cs.GUID).ForEach(
+                    sem => sem.Material = cs
                 );
             }
 
@@ -87,9 +68,9 @@ public partial class StoreManager
         var maskRules = _factory.ExportImportHelper.Import<MaskRule>(path);
         foreach (var entity in entitys)
         {
-            entity.LayupRules.AddRange(layupRules.Where(r => r.EquipmentEntityGuid == entity.EquipmentEntityGuid)
+            entity.LayupRules.AddRange(layupRules.Where(r => r.ParentGUID == entity.GUID)
                 .ToList());
-            entity.MaskRules.AddRange(maskRules.Where(r => r.EquipmentEntityGuid == entity.EquipmentEntityGuid)
+            entity.MaskRules.AddRange(maskRules.Where(r => r.ParentGUID == entity.GUID)
                 .ToList());
         }
 

@@ -16,7 +16,6 @@ using System.Collections.ObjectModel;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.ProjectSettings;
 using System.Collections.Specialized;
-using Cyrinia.SettingsDB.DataBase.MaterialSettingsGenerator;
 using LicenseManager = Cyrinia.LM.LicenseManager;
 
 namespace Cyrinia.SettingsDB.StoreManager
@@ -231,7 +230,7 @@ namespace Cyrinia.SettingsDB.StoreManager
             }
             else if (model is ProfileSettings profile) // for profile settings
             {
-                foreach (var pmSettings in _factory.GetSettingStore<PMSettings>().ReadAll().Where(x => x.ProfileGUID == item.GUID).ToList())
+                foreach (var pmSettings in _factory.GetSettingStore<PMSettings>().ReadAll().Where(x => x.ProfileGuid == item.GUID).ToList())
                 {
                     _factory.GetSettingStore<PMSettings>().Clone(pmSettings, profile.GUID, profile.IsTemp);
                 }

@@ -4,10 +4,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data;
 using System.Linq;
 using Cyrinia.SettingsDB.Attributes;
-using Cyrinia.SettingsDB.Exceptions;
-using Cyrinia.SettingsDB.Settings.Material;
 using Cyrinia.SettingsDB.Settings.Profile;
-using Cyrinia.SettingsDB.Settings.SLoaded;
 using Cyrinia.SettingsDB.ValueGeneric;
 
 namespace Cyrinia.SettingsDB.Settings;

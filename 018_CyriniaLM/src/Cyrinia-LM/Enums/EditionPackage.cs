@@ -9,5 +9,6 @@ namespace Cyrinia.LM.Enums
         NEAT = 1,
         EXT = 2,
         OPEN = 4,
+        PROSUMER = OPEN,
     }
 }

@@ -1,12 +1,8 @@
 using System.Drawing;
 
 using Cyrinia.LM;
-using Cyrinia.Models;
-using Cyrinia.Models.Abstract;
 using Cyrinia.SettingsDB.Attributes;
 using Cyrinia.SettingsDB.ValueGeneric;
-using Cyrinia.Util;
-using Cyrinia.Util.Extensions;
 
 namespace Cyrinia.SettingsDB.Settings
 {
@@ -35,7 +31,7 @@ namespace Cyrinia.SettingsDB.Settings
                 if (_editionPackage != value)
                 {
                     _editionPackage = value;
-                    OnPropertyChanged(Lang.EditionPackage);
+                    OnPropertyChanged(nameof(EditionPackage));
                 }
             }
         }

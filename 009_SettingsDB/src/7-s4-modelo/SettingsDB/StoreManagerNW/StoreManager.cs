@@ -39,14 +39,14 @@ namespace Cyrinia.SettingsDB.StoreManager
                 var currentPrinterMaterial = _factory
                         .GetSettingStore<PMSettings>()
                         .ReadAll()
-                        .Where(x => x.PrinterGenericGuid == printerGuid)
+                        .Where(x => x.ProfileGuid == printerGuid)
                         .ToList();
                 var tempCurrentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid);
                 var currentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid);
                 var tempCurrentPrinterMaterial = _factory
                     .GetSettingStore<PMSettings>()
                     .ReadAll()
-                    .Where(x => x.PrinterGenericGuid == printerGuid)
+                    .Where(x => x.ProfileGuid == printerGuid)
                     .ToList();
                 UpdateTempToNewAP(currentPrinterMaterial, tempCurrentPrinterMaterial);
                 UpdateTempToNewAP(new List<ProfileSettings>() { tempCurrentPrinter }, new List<ProfileSettings>() { currentPrinter });
@@ -106,22 +106,9 @@ namespace Cyrinia.SettingsDB.StoreManager
             _factory.GetSettingStore<PMSettings>().Clone(data, false);
         }
 
-        private IEnumerable<SlotExtruderMaterialSetting> GetSEMsForSlot(SlotSettings slotSetting) => _factory
-                    .GetSettingStore<SlotExtruderMaterialSetting>()
-                    .ReadAll()
-                    .Where(x => x.PrinterSlotGuid == slotSetting.GUID);
-
         private void RemoveRelatedMaterialSlot(IMaterial matSen)
         {
-            SessionModel
-                .CurrentSessionSEMs
-                .Where(x =>
-                    x.MaterialLocal.Id == matSen.Id &&
-                    x.MaterialLocal.Type == matSen.GetType().ToString() ||
-                    x.MaterialIsNull &&
-                    matSen.ChangedGuid == null)
-                .ToList()
-                .ForEach(x => ClearMaterialOnSlot(x.GetData()));
+            RemoveMaterialFromSEMs(matSen);
         }
     }
 }

@@ -725,6 +725,8 @@ namespace Cyrinia.SettingsDB.Models
         private sealed partial class PropertyCandidate
         {
             public PropertyInfo Property;
+
+            public bool IsMatch(PropertyInfo profileProperty) => profileProperty.Name == Property.Name;
         }
     }
 }

@@ -337,6 +337,8 @@ namespace Cyrinia.SettingsDB.DataBase
         /// </summary>
         /// <param name="command">команда записи</param>
         public static void SetVersion(SQLiteCommand command) {
+            command.CommandText = "CREATE TABLE IF NOT EXISTS DataBaseStructureVersion (Version INTEGER NOT NULL)";
+            command.ExecuteNonQuery();
             command.CommandText = "INSERT INTO DataBaseStructureVersion (Version) VALUES (" + int.Parse(Global.AuraCurrentDbVersion) + ")";
             command.ExecuteNonQuery();
         }
@@ -492,7 +494,7 @@ namespace Cyrinia.SettingsDB.DataBase
             //если ключ - автоинкриментный, то строка
             if (key != null)
             {
-                res += name + " " + GetTypeForQuery(propertyType) + " PRIMARY KEY AUTOINCREMENT,";
+                res += name + " " + GetTypeForQuery(propertyType) + " PRIMARY KEY NOT NULL,";
             }
             else
             {
@@ -559,7 +561,7 @@ namespace Cyrinia.SettingsDB.DataBase
         /// <returns></returns>
         public static string GetForeignKeyQuery(string columnName, string foreignKeyName)
         {
-            return $"FOREIGN KEY ({columnName}) REFERENCES {foreignKeyName} (Id),";
+            return $"FOREIGN KEY ({columnName}) REFERENCES {foreignKeyName} (GUID),";
         }
     }
 }

@@ -7,6 +7,17 @@ using Cyrinia.SettingsDB.Attributes;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.ValueGeneric;
+using EditionPackage = Cyrinia.LM.Enums.EditionPackage;
+using KinematicsType = Cyrinia.SettingsDB.Enums.KinematicsType;
+using SlotType = Cyrinia.SettingsDB.Enums.SlotType;
+using FiberPrintOrder = Cyrinia.SettingsDB.Enums.FiberPrintOrder;
+using AnisogridRibPlacement = Cyrinia.SettingsDB.Enums.AnisogridRibPlacement;
+using InfillType = Cyrinia.SettingsDB.Enums.InfillType;
+using FiberInfillType = Cyrinia.SettingsDB.Enums.FiberInfillType;
+using MaskType = Cyrinia.SettingsDB.Enums.MaskType;
+using SupportInfillType = Cyrinia.SettingsDB.Enums.SupportInfillType;
+using InterfaceSupportInfillType = Cyrinia.SettingsDB.Enums.InterfaceSupportInfillType;
+using TreeSupportStyle = Cyrinia.SettingsDB.Enums.TreeSupportStyle;
 
 namespace Cyrinia.SettingsDB.Helpers
 {
@@ -14,7 +25,7 @@ namespace Cyrinia.SettingsDB.Helpers
     {
         [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
         public static void SetValue(PropertyInfo property, object entity, object valueObject,
-            object overValueObject)
+            object overValueObject = null)
         {
             if (overValueObject == DBNull.Value)
                 overValueObject = null;
@@ -46,7 +57,8 @@ namespace Cyrinia.SettingsDB.Helpers
                         (double) minValue, (double) defaultValue));
 
             else if (property.PropertyType == typeof(ValueSimple<bool>))
-                property.SetValue(entity, new ValueSimple<bool>((bool) valueObject, overValueObject));
+                property.SetValue(entity, new ValueSimple<bool>(Convert.ToBoolean(valueObject),
+                    overValueObject != null ? (object) Convert.ToBoolean(overValueObject) : null));
 
             else if (property.PropertyType == typeof(ValueSimple<KinematicsType>))
                 property.SetValue(entity, new ValueSimple<KinematicsType>((KinematicsType) valueObject, overValueObject));
@@ -83,7 +95,7 @@ namespace Cyrinia.SettingsDB.Helpers
                 property.SetValue(entity, (string) valueObject);
 
             else if (property.PropertyType == typeof(bool))
-                property.SetValue(entity, (bool) valueObject);
+                property.SetValue(entity, Convert.ToBoolean(valueObject));
 
             else if (property.PropertyType == typeof(int))
                 property.SetValue(entity, (int) valueObject);
@@ -98,7 +110,9 @@ namespace Cyrinia.SettingsDB.Helpers
                 property.SetValue(entity, (RepeatQuestion) Enum.Parse(typeof(RepeatQuestion), valueObject.ToString()));
 
             else if (property.PropertyType == typeof(EditionPackage))
-                property.SetValue(entity, (EditionPackage) Enum.Parse(typeof(EditionPackage), valueObject.ToString()));
+                property.SetValue(entity, valueObject is string editionName
+                    ? (EditionPackage) Enum.Parse(typeof(EditionPackage), editionName)
+                    : (EditionPackage) Convert.ToInt32(valueObject));
 
             else if (property.PropertyType == typeof(ValueSimple<SupportInfillType>))
                 property.SetValue(entity, new ValueSimple<SupportInfillType>((SupportInfillType) valueObject, overValueObject));

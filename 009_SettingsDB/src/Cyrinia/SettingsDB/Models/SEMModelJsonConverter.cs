@@ -22,7 +22,8 @@ namespace Cyrinia.SettingsDB.Helpers
 
             SlotSettings slot = serializer.Deserialize<SlotSettings>(jObject["Slot"].CreateReader());
 
-            if (jObject["Extruder"]["_type"] != null)
+            // a composite extruder: marked by "_type", or known by the cut distance only ExtruderC has
+            if (jObject["Extruder"]["_type"] != null || jObject["Extruder"]["CutDistance"] != null)
             {
                 ExtruderCSettings extruder = serializer.Deserialize<ExtruderCSettings>(jObject["Extruder"].CreateReader());
                 CompositeSettings material = serializer.Deserialize<CompositeSettings>(jObject["Material"].CreateReader());

@@ -7,7 +7,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Cyrinia.Models;
 using Cyrinia.SettingsDB.Helpers;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Settings.Profile;

@@ -44,7 +44,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                 var itemFromStart = itemsStore.Read(key.GUID, false);               
                 
                 //Получаем массив слотов, относящихся к новому принтеру из пришедшего пакета
-                var newSlots = tempSlots.Where(n => n.PrinterGUID == key.GUID);
+                var newSlots = tempSlots.Where(n => n.ParentGUID == key.GUID);
                 
                 //Получаем материалы слотов-экструдеров принтера из пришедшего пакета
                 var newExtSlotMats = newSlots
@@ -150,7 +150,7 @@ namespace Cyrinia.SettingsDB.StoreManager
             {
                 var key = pair.Key;
                 var startItem = itemsStore.Read(key.GUID, false);
-                var newPMs = pmsStore.ReadAll().Where(n => n.ProfileGUID == startItem!.GUID).ToList();
+                var newPMs = pmsStore.ReadAll().Where(n => n.ProfileGuid == startItem!.GUID).ToList();
                 var action = pair.Value;
 
                 switch(action)

@@ -22,19 +22,19 @@ public partial class StoreManager
 
         var importedApData = _factory.ExportImportHelper.Import<PMSettings>(path);
 
-        var importedApProfilesGrouped = importedApData.GroupBy(ap => ap.Parent.GUID, (guid, settingsPm) => new
+        var importedApProfilesGrouped = importedApData.GroupBy(ap => ap.ProfileGuid, (guid, settingsPm) => new
         {
             Profile = importedProfiles.FirstOrDefault(p => p.GUID == guid),
             AP = settingsPm
         }).ToList();
 
-        var currentProfiles = profileStore.ReadAll().Where(p => p.IsDefault == false && p.IsHidden == false).ToList();
+        var currentProfiles = profileStore.ReadAll().Where(p => !p.IsTemp).ToList();
 
         var absentProfiles = currentProfiles.Except(importedProfiles, p => p.GUID, p => p.GUID).ToList();
 
         absentProfiles.ForEach(LowAP);
 
-        currentProfiles = currentProfiles.Where(p => p.IsDefault).ToList();
+        currentProfiles = currentProfiles.Where(p => p.IsBelmetoApproved.Total).ToList();
 
         foreach (var tempProfile in importedProfiles)
         {
@@ -42,7 +42,7 @@ public partial class StoreManager
 
             var apList = apProfile != null ? apProfile.AP.ToList() : new List<PMSettings>();
 
-            var currentAp = _factory.GetSettingStore<PMSettings>().ReadAll().Where(ap => ap.Parent.GUID == tempProfile.GUID).ToList();
+            var currentAp = _factory.GetSettingStore<PMSettings>().ReadAll().Where(ap => ap.ProfileGuid == tempProfile.GUID).ToList();
 
             UpdateToNew(apList, currentAp);
         }
@@ -68,7 +68,7 @@ public partial class StoreManager
                              .ToList();
 
         addSettings.ForEach(s => store.Add(s));
-        removeSettings.ForEach(s => store.Remove(s.GUID));
+        removeSettings.ForEach(s => store.Remove(s));
 
         updateSettings.ForEach(s => s.Current.FillFrom(s.New));
 
@@ -134,7 +134,7 @@ public partial class StoreManager
     {
         var newGuids = newAP.Select(ap => ap.GUID).ToList();
 
-        var currentAP = _factory.GetSettingStore<T>().Settings.OfType<IBelmetoApproved>().Where(ap => !newGuids.Contains(ap.GUID)).ToList();
+        var currentAP = _factory.GetSettingStore<T>().Settings.Where(ap => !newGuids.Contains(ap.GUID)).OfType<IBelmetoApproved>().ToList();
 
         foreach (var ap in currentAP)
         {
@@ -213,7 +213,7 @@ public partial class StoreManager
 
     private List<T> SelectSettingsByFlag<T>(ISettingsStore<T> store,bool isCategory) where T : class, IBaseSettings
     {
-        return store.Settings.Where(s => s.IsCategory == isCategory)
+        return store.Settings.Where(s => s.IsTemp == isCategory)
                                              .ToList();
     }
 

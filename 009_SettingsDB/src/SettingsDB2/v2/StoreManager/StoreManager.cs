@@ -74,8 +74,8 @@ namespace Cyrinia.SettingsDB.StoreManager
                     GetSEMsForPrinter(printerSettings).ToList();
                 slots.ForEach(x =>
                 {
-                    x.sem.ForceMarkForDeletion();
-                    x.ss.ForceMarkForDeletion();
+                    _factory.GetSettingStore<SlotExtruderMaterialSetting>().RemoveWithoutDB(x.sem);
+                    _factory.GetSettingStore<SlotSettings>().RemoveWithoutDB(x.ss);
                 });
 
                 GetExtrudersPByPrinter(printerSettings).ToList()
@@ -119,8 +119,7 @@ namespace Cyrinia.SettingsDB.StoreManager
             newPlasticSettingsList
                 .Where(x => !oldPlasticSettingsList
                     .Exists(
-                        o => o.MaterialOrigin == x.MaterialOrigin &&
-                            o.MaterialType == x.MaterialType))
+                        o => o.GUID == x.GUID))
                 .ToList()
                 .ForEach(plasticSettingsStore.AddToSettings);
 
@@ -131,8 +130,7 @@ namespace Cyrinia.SettingsDB.StoreManager
             newCompositeSettingsList
                 .Where(x => !oldCompositeSettingsList
                     .Exists(
-                        o => o.CompositeOrigin == x.CompositeOrigin &&
-                             o.CompositeType == x.CompositeType))
+                        o => o.GUID == x.GUID))
                 .ToList()
                 .ForEach(compositeSettingsStore.AddToSettings);
 
@@ -144,15 +142,14 @@ namespace Cyrinia.SettingsDB.StoreManager
             List<ProfileSettings> addableProfile = newProfileSettingsList
                 .Where(x => !oldProfileSettingsList
                     .Exists(
-                        o => o.ProfileOrigin == x.ProfileOrigin &&
-                            o.ProfileType == x.ProfileType))
+                        o => o.GUID == x.GUID))
                 .ToList();
             IList<PMSettings> newPmSettingsList =
                 pmSettingsStore.GetAllFromDb();
             foreach (ProfileSettings profileSetting in addableProfile)
             {
                 IEnumerable<PMSettings> _applyPms = newPmSettingsList
-                    .Where(x => x.ProfileIdentifier == profileSetting.Identifier);
+                    .Where(x => x.ProfileGuid == profileSetting.GUID);
 
                 _applyPms
                     .ToList()
@@ -169,8 +166,7 @@ namespace Cyrinia.SettingsDB.StoreManager
             List<PrinterSettings> addablePrinter = newPrinterSettingsList
                 .Where(x => !oldPrinterSettingsList
                     .Exists(
-                        o => o.MachineName == x.MachineName &&
-                             o.MachineType == x.MachineType))
+                        o => o.GUID == x.GUID))
                 .ToList();
 
             IList<ExtruderPSettings> newEPSettingsList =
@@ -187,30 +183,26 @@ namespace Cyrinia.SettingsDB.StoreManager
                 IList<ExtruderPSettings> _extpaddable = newEPSettingsList
                    .Where(x => !extruderPSettingsStore.Settings.ToList()
                        .Exists(
-                           o => o.ExtruderMachineName == x.ExtruderMachineName &&
-                                o.ToolNr == x.ToolNr &&
-                                o.IdPrinterSetting == x.IdPrinterSetting))
+                           o => o.GUID == x.GUID))
                    .ToList();
                 _extpaddable.ToList().ForEach(extruderPSettingsStore.AddToSettings);
 
                 IList<ExtruderCSettings> _extcaddable = newECSettingsList
                    .Where(x => !extruderCSettingsStore.Settings.ToList()
                        .Exists(
-                           o => o.ExtruderMachineName == x.ExtruderMachineName &&
-                                o.ToolNr == x.ToolNr &&
-                                o.IdPrinterSetting == x.IdPrinterSetting))
+                           o => o.GUID == x.GUID))
                    .ToList();
                 _extcaddable.ToList().ForEach(extruderCSettingsStore.AddToSettings);
 
                 List<SlotSettings> slots = newSlotSettingsList
-                    .Where(x => x.IdPrinterSettings == printer.Identifier)
+                    .Where(x => x.ParentGUID == printer.GUID)
                     .ToList();
                 slots.ForEach(slotSettingsStore.AddToSettings);
 
                 foreach (SlotSettings? ss in slots.ToList())
                 {
                     IList<SlotExtruderMaterialSetting>? sems = newSemSettingsList
-                        .Where(x => x.IdSlotSetting == ss.Identifier)
+                        .Where(x => x.PrinterSlotGuid == ss.GUID)
                         .ToList();
                     sems.ToList().ForEach(semSettingsStore.AddToSettings);
                 }
@@ -260,8 +252,8 @@ namespace Cyrinia.SettingsDB.StoreManager
             IMaterial material)
         {
             return _factory.GetSettingStore<PMSettings>()
-                .Settings.SingleOrDefault(x => x.ProfileIdentifier == profileSettings.Identifier
-                    && x.MaterialIdentifier == material.Identifier);
+                .Settings.SingleOrDefault(x => x.ProfileGuid == profileSettings.GUID
+                    && x.GetMaterialGuid() == material.GUID);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Data.SQLite;
 using Cyrinia.SettingsDB.DataBase;
-using Cyrinia.SettingsDB.Types.PrintSettings;
 
 namespace Cyrinia.SettingsDB.Migration;
 
@@ -20,7 +19,7 @@ public class Migration12_13
             command.CommandText = "DROP TABLE IF EXISTS LabelInfoType;";
             command.ExecuteNonQuery();
 
-            if (InitialDataBase.CheckExistTable(nameof(LabelInfo), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("LabelInfo", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS LabelInfo (" +
                                       "LabelInfoId							INTEGER PRIMARY KEY," +

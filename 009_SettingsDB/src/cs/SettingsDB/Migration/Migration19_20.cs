@@ -2,7 +2,6 @@ using System;
 using System.Data.SQLite;
 using Cyrinia.SettingsDB.DataBase;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
-using Cyrinia.SettingsDB.Settings.PrintSettings.StockSettingList;
 
 namespace Cyrinia.SettingsDB.Migration;
 
@@ -21,7 +20,7 @@ public class Migration19_20
             command.CommandText = "alter table StockSetting rename column FeedClass to Stock";
             command.ExecuteNonQuery();
 
-            if (InitialDataBase.CheckExistTable(nameof(FeederData), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("FeederData", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS FeederData (" +
                                       "FeederDataId		INTEGER PRIMARY KEY," +
@@ -67,7 +66,7 @@ public class Migration20_21
         {
             command.CommandText = "alter table GroupType add column AuditFrameID TEXT";
             command.ExecuteNonQuery();
-            if (InitialDataBase.CheckExistTable(nameof(OutboundSetting), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("OutboundSetting", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS OutboundSetting (" +
                                       "OutboundSettingId		INTEGER PRIMARY KEY," +
@@ -116,7 +115,7 @@ public class Migration21_22
         {
             command.CommandText = "alter table Stock_old_modify rename column Stock to StockType";
             command.ExecuteNonQuery();
-            if (InitialDataBase.CheckExistTable(nameof(SetPrint), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("SetPrint", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS SetPrint (" +
                                       "SetPrintId			INTEGER PRIMARY KEY," +
@@ -158,7 +157,7 @@ public class Migration22_23
         {
             command.CommandText = "UPDATE PAERSEnumerations SET ConmunicationLevel = 'FullChecksum, NoResponse, Reserved28, Reserved26' WHERE ID = 5;";
             command.ExecuteNonQuery();
-            if (InitialDataBase.CheckExistTable(nameof(TemplateReference), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("TemplateReference", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS TemplateReference (" +
                                       "TemplateReferenceId		INTEGER PRIMARY KEY," +

@@ -2,7 +2,6 @@ using System;
 using System.Data.SQLite;
 using Cyrinia.SettingsDB.DataBase;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
-using Cyrinia.SettingsDB.Settings.PrintSettings.StockSettingList;
 
 namespace Cyrinia.SettingsDB.Migration;
 
@@ -21,7 +20,7 @@ public class Migration2_3
             command.CommandText = "DROP TABLE IF EXISTS ChannelSetting;";
             command.ExecuteNonQuery();
 
-            if (InitialDataBase.CheckExistTable(nameof(LabelType), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("LabelType", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS LabelType (" +
                                       "LabelTypeID		INTEGER PRIMARY KEY," +
@@ -30,7 +29,7 @@ public class Migration2_3
                 command.ExecuteNonQuery();
             }
 
-            if (InitialDataBase.CheckExistTable(nameof(StockSetting), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("StockSetting", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS StockSetting (" +
                                       "StockSettingId	INTEGER PRIMARY KEY," +

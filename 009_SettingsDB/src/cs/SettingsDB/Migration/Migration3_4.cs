@@ -20,7 +20,7 @@ public class Migration3_4
             command.CommandText = "alter table  StockSetting rename column Height to CutLength";
             command.ExecuteNonQuery();
 
-            if (InitialDataBase.CheckExistTable(nameof(FeederData), command.Connection.ConnectionString))
+            if (InitialDataBase.CheckExistTable("FeederData", command.Connection.ConnectionString))
             {
                 command.CommandText = "create table  LabelInfoComponentType (\n" +
                                       "LabelInfoTypeComponentId integer PRIMARY KEY, \n" +

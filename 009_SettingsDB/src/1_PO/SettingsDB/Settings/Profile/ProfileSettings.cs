@@ -1,10 +1,8 @@
-using Cyrinia.LM.Attributes;
 using Cyrinia.LM.Enums;
 using Cyrinia.SettingsDB.Attributes;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Properties;
 using Cyrinia.SettingsDB.ValueGeneric;
-using Cyrinia.Util.Extensions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -776,7 +774,7 @@ public class ProfileSettings : BaseSettings, IBelmetoApproved, IBaseSettingsWith
 
     [DataName("FiberPrintOrder")]
     [DataNameOver("FiberPrintOrderOver")]
-    [Default(FiberPrintOrder.FiberFirst)]
+    [Default(Enums.FiberPrintOrder.FiberFirst)]
     [Edition(Edition.Universal)]
     [JsonProperty]
     public ValueSimple<FiberPrintOrder> FiberPrintOrder { get; protected set; }
@@ -1116,7 +1114,7 @@ public class ProfileSettings : BaseSettings, IBelmetoApproved, IBaseSettingsWith
 
         List<int> list = [];
 
-        if (angleStr.IsNullOrEmptyString() || !angleStr.Any())
+        if (string.IsNullOrEmpty(angleStr) || !angleStr.Any())
         {
             return (true, list);
         }

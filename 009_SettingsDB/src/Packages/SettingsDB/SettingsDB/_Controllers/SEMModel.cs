@@ -7,7 +7,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Helpers;
-using Cyrinia.SettingsDB.Models.Abstract;
 using Cyrinia.SettingsDB.Settings;
 using Newtonsoft.Json;
 
@@ -72,6 +71,9 @@ public class SEMModel : ISEMModel, INotifyPropertyChanged, IDisposable
 
     /// <summary>Setting that defines the type of slot</summary>
     public SlotSettings Slot { get; }
+
+    /// <summary>Index of the printer's slot (SlotSettings.SlotIndex)</summary>
+    [JsonIgnore] public int SlotNumber => Slot.SlotIndex.Total;
 
     /// <summary>The extruder that is supposed to be assigned to the Slot</summary>
     public virtual IExtruder? Extruder

@@ -4,5 +4,6 @@ public enum SlotType
 {
     Plastic,
     Composite,
-    Any
+    Any,
+    SingleMaterial = Plastic
 }

@@ -10,6 +10,7 @@ public interface ISEMModel : INotifyPropertyChanged, IDisposable
     
     Guid GUID { get; }
     SlotSettings Slot { get; }
+    int SlotNumber { get; }
     IExtruder Extruder { get; set; }
     IMaterial Material { get; set; }
     

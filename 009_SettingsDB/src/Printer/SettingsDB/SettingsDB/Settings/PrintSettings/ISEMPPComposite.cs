@@ -9,4 +9,6 @@ public interface ISEMPPComposite : ISEMPP
     int PlasticExtruderIndex { get; }
     
     int FiberExtruderIndex { get; }
+
+    List<int> SlotNumbers { get; }
 }

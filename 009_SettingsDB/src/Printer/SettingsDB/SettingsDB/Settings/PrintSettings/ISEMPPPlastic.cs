@@ -7,4 +7,6 @@ public interface ISEMPPPlastic : ISEMPP
     PlasticSettings Plastic { get; }
     
     int ExtruderIndex { get; }
+
+    int SlotNumber { get; }
 }
