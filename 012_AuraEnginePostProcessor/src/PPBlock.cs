@@ -13,10 +13,11 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks {
 			return 0;
 		}
 
-		public void SetCodeLinesIndexes(int startIndex, int endIndex)
+		public PPBlock SetCodeLinesIndexes(int startIndex, int endIndex)
 		{
 			CodeLineStartIndex = startIndex;
 			CodeLineEndIndex = endIndex;
+			return this;
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using ClipperLib;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using Cyrinia.Aura.Models.Entities;

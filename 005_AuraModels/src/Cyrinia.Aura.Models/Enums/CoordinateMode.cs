@@ -3,6 +3,8 @@ namespace Cyrinia.Aura.Models.Enums
     public enum CoordinateMode
     {
         ABSOLUTE,
-        RELATIVE
+        RELATIVE,
+        Absolute = ABSOLUTE,
+        Relative = RELATIVE
     }
 }

@@ -3,6 +3,10 @@ namespace Cyrinia.Aura.Models.Enums
     public enum FeederType
     {
         PLASTIC,
-        FIBER
+        FIBER,
+        Plastic = PLASTIC,
+        Fiber = FIBER,
+        A = PLASTIC,
+        B = FIBER
     }
 }

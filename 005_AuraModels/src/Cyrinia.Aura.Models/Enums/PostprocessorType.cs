@@ -6,6 +6,10 @@ namespace Cyrinia.Aura.Models.Enums
         PROM,
         NOVA,
         SK3,
-        Marlin = MARLIN
+        Marlin = MARLIN,
+        Prom = PROM,
+        Nova = NOVA,
+        Simplify3D = 4,
+        Reprap = 5
     }
 }

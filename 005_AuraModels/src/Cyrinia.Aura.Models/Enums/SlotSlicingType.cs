@@ -3,6 +3,14 @@ namespace Cyrinia.Aura.Models.Enums
     public enum SlotSlicingType
     {
         PLASTIC,
-        COMPOSITE
+        COMPOSITE,
+        Plastic = PLASTIC,
+        Geopolymer = PLASTIC,
+        SHELLS = PLASTIC,
+        NoSlicing = PLASTIC,
+        MultiMaterial = COMPOSITE,
+        MultiExtrusion = COMPOSITE,
+        INFILL = COMPOSITE,
+        OnlyInfill = COMPOSITE
     }
 }

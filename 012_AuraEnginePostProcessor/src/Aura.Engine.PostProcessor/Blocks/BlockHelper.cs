@@ -79,9 +79,9 @@ public static class BlockHelper
 
         if (block.StartPoint.X == block.EndPoint.X && block.StartPoint.Y == block.EndPoint.Y) //full circle
         {
-            deltaAngle = block.MoveType == EMoveType.ArcGeneratingExtrusion ? -2 * Math.PI : 2 * Math.PI;
+            deltaAngle = block.MoveType == ArcMoveType.Clockwise ? -2 * Math.PI : 2 * Math.PI;
         }
-        else if (block.MoveType == EMoveType.ArcGeneratingExtrusion)
+        else if (block.MoveType == ArcMoveType.Clockwise)
         {
             if (deltaAngle >= 0)
             {

@@ -4,7 +4,6 @@ using System.Linq;
 using Cyrinia.Aura.Models.Entities.PrintData;
 using Cyrinia.Aura.Models.Entities.Total;
 using Cyrinia.Aura.Models.Enums;
-using Cyrinia.Aura.Models.ValueObjects;
 
 namespace Cyrinia.Aura.Engine.PostProcessor;
 

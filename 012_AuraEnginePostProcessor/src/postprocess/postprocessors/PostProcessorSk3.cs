@@ -24,7 +24,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
         {
             var sb = new StringBuilder();
             sb.AppendLine($";LAYER {block.LayerNumber}");
-            sb.AppendLine($";TIME_ELAPSED {block.TotalTimeLeft}");
+            sb.AppendLine(";TIME_ELAPSED {0}");
             sb.AppendLine($"M106 P0 L{block.LayerNumber}");
             return sb.ToString();
         }
@@ -159,7 +159,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
             var output = new StringBuilder();
             var end = block.EndPoint;
 
-            output.Append(block.MoveType == MovementType.ClockWise ? "G2": "G3");
+            output.Append(block.MoveType == ArcMoveType.Clockwise ? "G2": "G3");
 
             var newX = end.X / 1000.0 - slot.OffsetX;
             int newIntX = (int)(newX * 1000);

@@ -9,7 +9,7 @@ using MSClipperLib;
 
 namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
 {
-    public class PostProcessorProm : PostProcessor
+    public partial class PostProcessorProm : PostProcessor
     {
         private const int MaxExtrudeAmount = 100000;
 
@@ -73,7 +73,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
         {
             _printerState.CurrentEntityType = block.EntityType;
 
-            if (block.EntityType == EntityType.Contour)
+            if (block.EntityType is EntityType.Contour or EntityType.INSET_XP or EntityType.INSET_XF)
             {
                 return $"E{(int) EntityType.Contour}\n";
             }
@@ -85,11 +85,11 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
             {
                 return $"E{(int)EntityType.Service}\n";
             }
-            else if (block.EntityType == EntityType.Support)
+            else if (block.EntityType is EntityType.Support or EntityType.SUPPORT_THIN or EntityType.SUPPORT_INTERFACE)
             {
                 return $"E{(int)EntityType.Support}\n";
             }
-            else if (block.EntityType == EntityType.Brim)
+            else if (block.EntityType is EntityType.Brim or EntityType.SKIRT)
             {
                 return $"E{(int)EntityType.Brim}\n";
             }
@@ -97,11 +97,11 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
             {
                 return $"E{(int)EntityType.Shield}\n";
             }
-            else if (block.EntityType == EntityType.SkinInfill)
+            else if (block.EntityType is EntityType.SkinInfill or EntityType.OVERHANG_SOLID_INFILL)
             {
                 return $"E{(int)EntityType.SkinInfill}\n";
             }
-            else if (block.EntityType == EntityType.SparseInfill)
+            else if (block.EntityType is EntityType.SparseInfill or EntityType.MICRO_INFILL_P or EntityType.OVERHANG_MICRO_INFILL or EntityType.INFILL_FIBER)
             {
                 return $"E{(int)EntityType.SparseInfill}\n";
             }
@@ -481,7 +481,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
 
             if (block.RetractDelta > 0)
             {
-                sb.Append("G1");
+                sb.Append("G1 F");
                 sb.AddDigit(block.Speed * 60, 3);
                 sb.Append($"E{ExtruderCoordinate(slot, FeederType.Plastic)}");
                 if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
@@ -565,11 +565,11 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 sb.Append(" ");
             }
 
-            sb.Append("; Travel");
+            sb.Append("F");
 
             sb.AddDigit((int)(block.RequiredSpeed * 60), 3);
 
-            sb.Append("\n");
+            sb.Append("; Travel\n");
 
             _printerState.UpdatePosition(new IntPoint(newX * 1000, newY * 1000, newZ * 1000));
 

@@ -475,7 +475,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         private double[] PP_XYZE_TO_LOGICAL(double[] position)
         {
             double[] planningDelta = new double[5];
-            if (_kinematicsType == KinematicsType.DeltaAlpha)
+            if (_kinematicsType == KinematicsType.CoreXY)
             {
                 /*
                  * https://www.assemblergames.com/l/threads/delta-printers-kinematics-explanation-plus-marlin-example.67709/
@@ -490,7 +490,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
                 planningDelta[(int)MarlinAxis.Y] = position[(int)MarlinAxis.X] - position[(int)MarlinAxis.Y];
                 planningDelta[(int)MarlinAxis.Z] = position[(int)MarlinAxis.Z];
             }
-            else if (_kinematicsType == KinematicsType.CoreXY)
+            else if (_kinematicsType == KinematicsType.Cartesian)
             {
                 planningDelta[0] = position[0];
                 planningDelta[1] = position[1];

@@ -100,67 +100,67 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
             _printerState.CurrentEntityType = block.EntityType;
             if (block.EntityType == EntityType.ReinforcementInfill)
             {
-                return "TYPE:BRIDGE";
+                return ";TYPE:BRIDGE";
             }
 
             if (block.EntityType == EntityType.ReinforcementPerimeter)
             {
-                return "TYPE:SKIN";
+                return ";TYPE:SKIN";
             }
 
             if (block.EntityType == EntityType.ReinforcementPrimaryInfill)
             {
-                return "TYPE:FILL";
+                return ";TYPE:FILL";
             }
 
             if (block.EntityType == EntityType.ReinforcementSecondaryInfill)
             {
-                return "TYPE:SUPPORT";
+                return ";TYPE:SUPPORT";
             }
 
-            if (block.EntityType == EntityType.ModelInfill)
+            if (block.EntityType is EntityType.ModelInfill or EntityType.MICRO_INFILL_P or EntityType.OVERHANG_MICRO_INFILL)
             {
-                return "TYPE:Model-Infill";
+                return ";TYPE:Model-Infill";
             }
 
-            if (block.EntityType == EntityType.ModelPerimeter)
+            if (block.EntityType is EntityType.ModelPerimeter or EntityType.INSET_XP)
             {
-                return "TYPE:Model-Perimeter";
+                return ";TYPE:Model-Perimeter";
             }
 
-            if (block.EntityType == EntityType.SupportInfill)
+            if (block.EntityType is EntityType.SupportInfill or EntityType.SUPPORT_THIN)
             {
-                return "TYPE:Support-Infill";
+                return ";TYPE:Support-Infill";
             }
 
             if (block.EntityType == EntityType.SupportPerimeter)
             {
-                return "TYPE:Support-Perimeter";
+                return ";TYPE:Support-Perimeter";
             }
 
             if (block.EntityType == EntityType.UnderSupportInfill)
             {
-                return "TYPE:Under-Support-Infill";
+                return ";TYPE:Under-Support-Infill";
             }
 
             if (block.EntityType == EntityType.UnderSupportPerimeter)
             {
-                return "TYPE:Under-Support-Perimeter";
+                return ";TYPE:Under-Support-Perimeter";
             }
 
             if (block.EntityType == EntityType.Introduction)
             {
-                return "TYPE:B-W";
+                return ";TYPE:B-W";
             }
 
             if (block.EntityType == EntityType.Pasting)
             {
-                return "TYPE:G-W";
+                return ";TYPE:G-W";
             }
 
-            if (block.EntityType == EntityType.Top)
+            if (block.EntityType is EntityType.Top or EntityType.OVERHANG_SOLID_INFILL)
             {
-                return "TYPE:Top";
+                return ";TYPE:Top";
             }
 
             if (block.EntityType == EntityType.Skirt)
@@ -439,7 +439,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
             var blockBuilder = new StringBuilder();
             var endPoint = block.EndPoint;
 
-            blockBuilder.Append(block.MoveType == MoveType.Clockwise ? $"G2" : $"G3");
+            blockBuilder.Append(block.MoveType == ArcMoveType.Clockwise ? $"G2" : $"G3");
             var x = (double)endPoint.X / 1000.0 - slot.OffsetX;
             var intX = (int)(x * 1000);
             if (intX != _printerState.Position.X)
@@ -694,7 +694,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
             this switch
             {
                 _ when slot.SlicingType == SlotSlicingType.Geopolymer &&
-                       feederType == FeederType.Plastic => "X0 Y0",
+                       feederType == FeederType.Plastic => "E",
                 _ when slot.SlicingType == SlotSlicingType.MultiMaterial => feederType switch
                 {
                     FeederType.Plastic => "E",

@@ -288,7 +288,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
         {
             return ((EndPoint.X - StartPoint.X) / 1000.0, (EndPoint.Y - StartPoint.Y) / 1000.0, (EndPoint.Z - StartPoint.Z) / 1000.0);
         }
-        public virtual (double plastic, double fiber) GetExtrusionDelta()
+        public virtual (double deltaPlastic, double deltaFiber) GetExtrusionDelta()
         {
             return (ExtrusionDeltaPlastic, ExtrusionDeltaFiber);
         }
@@ -315,14 +315,11 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
             if (MoveType == ArcMoveType.ArcMove_CW)
             {
                 for (; angle > 0; angle -= 2.0 * Math.PI) { /* Do nothing */ }
-                while (angle < -Math.PI) angle += 2.0 * Math.PI;
             }
             else
             {
                 while (angle < 0) 
                     angle += 2.0 * Math.PI;
-                while (angle > Math.PI) 
-                    angle -= 2.0 * Math.PI;
             }
 
             return Math.Abs(ret_len_p * angle);
