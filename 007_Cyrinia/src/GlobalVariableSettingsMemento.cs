@@ -20,6 +20,7 @@ public class GlobalVariableSettingsMemento : IGlobalVariableSettingsMemento, INo
         GenerateSkirt = memento.GenerateSkirt;
         GenerateSupport = memento.GenerateSupport;
         GenerateWipeTower = memento.GenerateWipeTower;
+        WipeTowerPrintSpeed = memento.WipeTowerPrintSpeed;
         WipeTowerPosX = memento.WipeTowerPosX;
         WipeTowerPosY = memento.WipeTowerPosY;
         WipeTowerWidth = memento.WipeTowerWidth;
@@ -530,6 +531,7 @@ public class GlobalVariableSettingsMemento : IGlobalVariableSettingsMemento, INo
         GenerateSkirt = SGlobalVariable.Default.GenerateSkirt;
         GenerateSupport = SGlobalVariable.Default.GenerateSupport;
         GenerateWipeTower = SGlobalVariable.Default.GenerateWipeTower;
+        WipeTowerPrintSpeed = SWipeTower.Default.WipeTowerPrintSpeed;
         WipeTowerPosX = SWipeTower.Default.PosX;
         WipeTowerPosY = SWipeTower.Default.PosY;
         WipeTowerWidth = SWipeTower.Default.Width;

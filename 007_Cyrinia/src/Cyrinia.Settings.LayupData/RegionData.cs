@@ -54,6 +54,7 @@ namespace Cyrinia.Settings.LayupData {
 
     private ILayupRule _layupRule;
     [JsonProperty]
+    [JsonConverter(typeof(MementoConverter<LayupRule>))]
     public ILayupRule LayupRule
     {
       get => _layupRule;

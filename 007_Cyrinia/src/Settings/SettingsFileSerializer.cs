@@ -6,7 +6,7 @@ using Cyrinia.Settings.Memento;
 using Cyrinia.Settings.Session;
 using Newtonsoft.Json;
 using System.Diagnostics.CodeAnalysis;
-using Global = Cyrinia.Settings.Stores.Global;
+using Global = Cyrinia.Settings.Global;
 
 namespace Cyrinia.Settings
 {

@@ -1,5 +1,4 @@
 using Cyrinia.Aura.Engine.Util;
-using Cyrinia.Models.PrinterData;
 using Cyrinia.Settings.Memento;
 using Cyrinia.Settings.Printer;
 using System.Diagnostics.CodeAnalysis;
@@ -50,8 +49,8 @@ public class SkirtSettings : ISkirtSettings
 
     brimProfile = session.Profile.BrimSettingsMemento;
     generateBrim = session.Profile.GlobalVariableSettingsMemento.TrueGenerateBrim;
-    extruderPProfile = session.Printer.ExtrudersP.SingleOrDefault(p => p.Id == Extruder.Id);
-    var xmaterialP = session.ExtrudersPMaterials.FirstOrDefault(m => m.ExtruderP == extruder);
+    extruderPProfile = session.Printer.ExtrudersP.SingleOrDefault(p => p.TrueExtruderIndex == Extruder.Id);
+    var xmaterialP = session.ExtrudersPMaterials.FirstOrDefault(m => m.Index == extruder.Id);
     materialPProfile = xmaterialP == null ? null : xmaterialP.Material;
     CalculateEWUM();
     Loops = session.Profile.SkirtSettingsMemento.TrueLoops;

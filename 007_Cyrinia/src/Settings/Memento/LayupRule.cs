@@ -139,7 +139,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckInset0Count(value, out var myValue)) return;
+                if (CheckInset0Count(value, out var myValue)) return;
                 TrueInset0Count = myValue;
                 NotifyPropertyChanged();
             }
@@ -185,7 +185,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckInsetXPOnlyCount(value, out var myValue)) return;
+                if (CheckInsetXPOnlyCount(value, out var myValue)) return;
                 TrueInsetXPOnlyCount = myValue;
                 NotifyPropertyChanged();
             }
@@ -231,7 +231,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckOuterPlasticWhenFiberCount(value, out var myValue)) return;
+                if (CheckOuterPlasticWhenFiberCount(value, out var myValue)) return;
                 TrueOuterPlasticWhenFiberCount = myValue;
                 NotifyPropertyChanged();
             }
@@ -277,7 +277,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckInnerPlasticWhenFiberCount(value, out var myValue)) return;
+                if (CheckInnerPlasticWhenFiberCount(value, out var myValue)) return;
                 TrueInnerPlasticWhenFiberCount = myValue;
                 NotifyPropertyChanged();
             }
@@ -323,7 +323,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckInsetFOuterCount(value, out var myValue)) return;
+                if (CheckInsetFOuterCount(value, out var myValue)) return;
                 TrueInsetFOuterCount = myValue;
                 NotifyPropertyChanged();
             }
@@ -369,7 +369,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckInsetFInnerCount(value, out var myValue)) return;
+                if (CheckInsetFInnerCount(value, out var myValue)) return;
                 TrueInsetFInnerCount = myValue;
                 NotifyPropertyChanged();
             }
@@ -415,7 +415,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckInfillCPercent(value, out var myValue)) return;
+                if (CheckInfillCPercent(value, out var myValue)) return;
                 TrueInfillCPercent = myValue;
                 NotifyPropertyChanged();
             }
@@ -476,7 +476,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckAngleList(value, out var myValue)) return;
+                if (CheckAngleList(value, out var myValue)) return;
                 _angleList = myValue;
                 NotifyPropertyChanged();
             }
@@ -510,7 +510,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckRombicGridFirstRibAngle(value, out var myValue)) return;
+                if (CheckRombicGridFirstRibAngle(value, out var myValue)) return;
                 TrueRombicGridFirstRibAngle = myValue;
                 NotifyPropertyChanged();
             }
@@ -556,7 +556,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckRombicGridSecondRibAngle(value, out var myValue)) return;
+                if (CheckRombicGridSecondRibAngle(value, out var myValue)) return;
                 TrueRombicGridSecondRibAngle = myValue;
                 NotifyPropertyChanged();
             }
@@ -602,7 +602,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckRombicGridDensity(value, out var myValue)) return;
+                if (CheckRombicGridDensity(value, out var myValue)) return;
                 TrueRombicGridDensity = myValue;
                 NotifyPropertyChanged();
             }
@@ -648,7 +648,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckIsogridOrientation(value, out var myValue)) return;
+                if (CheckIsogridOrientation(value, out var myValue)) return;
                 TrueIsogridOrientation = myValue;
                 NotifyPropertyChanged();
             }
@@ -694,7 +694,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckIsogridDensity(value, out var myValue)) return;
+                if (CheckIsogridDensity(value, out var myValue)) return;
                 TrueIsogridDensity = myValue;
                 NotifyPropertyChanged();
             }
@@ -740,7 +740,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckAnisogridOrientation(value, out var myValue)) return;
+                if (CheckAnisogridOrientation(value, out var myValue)) return;
                 TrueAnisogridOrientation = myValue;
                 NotifyPropertyChanged();
             }
@@ -786,7 +786,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckAnisogridAngleBetweenMainRibs(value, out var myValue)) return;
+                if (CheckAnisogridAngleBetweenMainRibs(value, out var myValue)) return;
                 TrueAnisogridAngleBetweenMainRibs = myValue;
                 NotifyPropertyChanged();
             }
@@ -832,7 +832,7 @@ namespace Cyrinia.Settings.Memento
             }
             set
             {
-                if (!CheckAnisogridDensity(value, out var myValue)) return;
+                if (CheckAnisogridDensity(value, out var myValue)) return;
                 TrueAnisogridDensity = myValue;
                 NotifyPropertyChanged();
             }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using Cyrinia.Settings.Stores;
-using Cyrinia.Settings.Tooltips;
 using Cyrinia.Settings.ValidValues;
 using Newtonsoft.Json;
 
@@ -506,6 +505,10 @@ public class GlobalSettingsMemento : IGlobalSettingsMemento, INotifyPropertyChan
         memento.AvoidCrossingOuterOffsetCoeff, memento.DoRetractOnlyWhenCrossingPerimeters, memento.DoRetractOnLayerChange, memento.DoCoastAtEnd,
         memento.DoWipeNozzle, memento.MinLayerTimeForSlowing)
     {
+        FiberFLEWCoeffToNormal = memento.FiberFLEWCoeffToNormal;
+        FiberFLThickness = memento.FiberFLThickness;
+        FiberFLSpeedCoeff = memento.FiberFLSpeedCoeff;
+        FiberFLExtrusionMultiplierP = memento.FiberFLExtrusionMultiplierP;
     }
 
     [ExcludeFromCodeCoverage]
@@ -574,6 +577,11 @@ public class GlobalSettingsMemento : IGlobalSettingsMemento, INotifyPropertyChan
         FLSpeed = SGlobal.Default.FLSpeed;
         
         FLExtrusionMultiplierP = SGlobal.Default.FLExtrusionMultiplierP;
+        
+        FiberFLEWCoeffToNormal = SGlobal.Default.FiberFLEWCoeffToNormal;
+        FiberFLThickness = SGlobal.Default.FiberFLThickness;
+        FiberFLSpeedCoeff = SGlobal.Default.FiberFLSpeedCoeff;
+        FiberFLExtrusionMultiplierP = SGlobal.Default.FiberFLExtrusionMultiplierP;
         
         TrimGapRatio = SGlobal.Default.TrimGapRatio;
             

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using Cyrinia.Settings.Enumerations;
 using Cyrinia.Settings.Memento;
 using Cyrinia.Settings.ValidValues;
 using Newtonsoft.Json;

@@ -90,8 +90,8 @@ namespace Cyrinia.Settings.Entities.Brim
             GenerateBrim = session.Profile.GlobalVariableSettingsMemento.TrueGenerateBrim;
             if (!GenerateBrim) return;
             var settingsPlastic = session.Profile.BrimSettingsMemento;
-            var extruderPlasticMemento = session.Printer.ExtrudersP.SingleOrDefault(memento => memento.Name == Extruder.Name);
-            var extruderPlasticMaterialMemento = session.ExtrudersPMaterials.SingleOrDefault(extruderPlasticMaterialMemento => extruderPlasticMaterialMemento.Extruder == extruderPlasticMemento?.Name);
+            var extruderPlasticMemento = session.Printer.ExtrudersP.SingleOrDefault(memento => memento.TrueExtruderIndex == Extruder.Id);
+            var extruderPlasticMaterialMemento = session.ExtrudersPMaterials.SingleOrDefault(extruderPlasticMaterialMemento => extruderPlasticMaterialMemento.Index == extruderPlasticMemento?.TrueExtruderIndex);
             IMaterialPMemento materialPlasticMemento = extruderPlasticMaterialMemento?.Material;
             _materialPlasticMemento = materialPlasticMemento;
             _extruderPlasticMemento = extruderPlasticMemento;

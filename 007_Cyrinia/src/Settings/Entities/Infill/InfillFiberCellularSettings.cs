@@ -62,9 +62,9 @@ public class InfillFiberCellularSettings : IInfillFiberSettingsBase
         _session = session;
         _calculator = calculator;
 
-        var extruderPFMaterial = session.ExtrudersPFMaterials.FirstOrDefault(d => d.ExtruderPFNumber == session.InfillFiberExtruder);
+        var extruderPFMaterial = session.ExtrudersPFMaterials.FirstOrDefault(d => d.Index == session.InfillFiberExtruder);
 
-        var fMaterial = session.ExtrudersPFMaterials.FirstOrDefault(d => d.ExtruderPFNumber == session.InfillFiberExtruder);
+        var fMaterial = session.ExtrudersPFMaterials.FirstOrDefault(d => d.Index == session.InfillFiberExtruder);
 
         _materialPMemento = extruderPFMaterial?.MaterialP;
 

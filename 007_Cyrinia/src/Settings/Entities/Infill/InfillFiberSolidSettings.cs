@@ -88,9 +88,9 @@ public class InfillFiberSolidSettings : IInfillFiberSettingsBase
     {
         _session     = session;
         _calculator  = calculator;
-        _iMaterialPMemento = session.ExtrudersPFMaterials.FirstOrDefault(e => e.ExtruderPMemento.IExtruderPMemento == session.Printer.ExtrudersP[0])?.MaterialP;
+        _iMaterialPMemento = session.ExtrudersPFMaterials.FirstOrDefault(e => e.Index == session.InfillFiberExtruder)?.MaterialP;
 
-        _iMaterialFMemento = session.ExtrudersPFMaterials.FirstOrDefault(e => e.ExtruderPMemento.IExtruderPMemento == session.Printer.ExtrudersP[1])?.MaterialF;
+        _iMaterialFMemento = session.ExtrudersPFMaterials.FirstOrDefault(e => e.Index == session.InfillFiberExtruder)?.MaterialF;
 
         if (_iMaterialPMemento == null || _iMaterialFMemento == null || session.InfillFiberExtruder == null) return;
 

@@ -124,8 +124,8 @@ public class InfillPlasticCellularSettings : IInfillPlasticCellularSettings
             _infillSettings = infillSettings;
             _extruder = extruder;
             _session = session;
-            _iExtruderPMemento = session.Printer.ExtrudersP.SingleOrDefault(e => e == extruder.ExtruderPMemento)!;
-            _iMaterialPMemento = session.ExtrudersPMaterials.FirstOrDefault(extruderPMaterial => extruderPMaterial.ExtruderPMemento.IExtruderPMemento == _iExtruderPMemento)?.Material;
+            _iExtruderPMemento = session.Printer.ExtrudersP.SingleOrDefault(e => e.TrueExtruderIndex == extruder.Id)!;
+            _iMaterialPMemento = session.ExtrudersPMaterials.FirstOrDefault(extruderPMaterial => extruderPMaterial.Index == extruder.Id)?.Material;
             _calculator = calculator;
             _flThickness = session.Profile.GlobalSettingsMemento.TrueFLThickness.ToUM();
             // инит коэффициентов

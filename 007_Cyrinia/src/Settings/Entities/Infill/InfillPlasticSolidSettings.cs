@@ -155,8 +155,8 @@ namespace Cyrinia.Settings.Entities.Infill;
             _session = session;
             _infillSettings = infillSettings;
             _calculator = calculator;
-            _iExtruderPMemento = session.Printer.ExtrudersP.SingleOrDefault(e => e == extruder.ExtruderPMemento)!;
-            _iMaterialPMemento = session.ExtrudersPMaterials.FirstOrDefault(extruderPMaterial => extruderPMaterial.ExtruderPMemento.IExtruderPMemento == _iExtruderPMemento)?.Material;
+            _iExtruderPMemento = session.Printer.ExtrudersP.SingleOrDefault(e => e.TrueExtruderIndex == extruder.Id)!;
+            _iMaterialPMemento = session.ExtrudersPMaterials.FirstOrDefault(extruderPMaterial => extruderPMaterial.Index == extruder.Id)?.Material;
             Extruder = extruder;
             _flThickness = session.Profile.GlobalSettingsMemento.TrueFLThickness.ToUM();
             // инит коэффициентов

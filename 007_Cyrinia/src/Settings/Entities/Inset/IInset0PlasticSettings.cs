@@ -76,9 +76,9 @@ public class Inset0PlasticSettings : IInset0PlasticSettings
     {
         _session = session;
         _extrusionCalculator = calculator;
-        _extruderMemento = session.Printer.ExtrudersP.SingleOrDefault(e => e.ID == extruder.ID);
+        _extruderMemento = session.Printer.ExtrudersP.SingleOrDefault(e => e.TrueExtruderIndex == extruder.Id);
         Extruder = extruder;
-        _materialMemento = session.ExtrudersPMaterials.FirstOrDefault(e => e.ExtruderID == Extruder.ID)?.Material;
+        _materialMemento = session.ExtrudersPMaterials.FirstOrDefault(e => e.Index == Extruder.Id)?.Material;
 
         _inset0MacroWidthUM = session.Profile.GlobalSettingsMemento.TrueMacroLayerHeight.ToUM() / session.Profile.GlobalSettingsMemento.TrueInset0RatioToMacro;
         _FLTickness = session.Profile.GlobalSettingsMemento.TrueFLThickness.ToUM();

@@ -78,8 +78,8 @@ public class InsetFiberSettings : IInsetFiberSettings
         _uiHeight = session.Profile.GlobalSettingsMemento.TrueMacroLayerHeight.ToUM();
         _extrusionCalculator = calculator;
         Extruder = extruder;
-        _materialP = session.ExtrudersPFMaterials.FirstOrDefault(e => e.ID == ExtruderType.Plastic)?.MaterialP;
-        _materialF = session.ExtrudersPFMaterials.FirstOrDefault(e => e.ID == ExtruderType.Fiber)?.MaterialF;
+        _materialP = session.ExtrudersPFMaterials.FirstOrDefault(e => e.Index == session.InsetFiberExtruder)?.MaterialP;
+        _materialF = session.ExtrudersPFMaterials.FirstOrDefault(e => e.Index == session.InsetFiberExtruder)?.MaterialF;
 
         if (_materialP == null || _materialF == null || session.InsetFiberExtruder == null)
             return;

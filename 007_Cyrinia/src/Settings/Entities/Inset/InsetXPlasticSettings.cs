@@ -86,9 +86,9 @@ public sealed class InsetXPlasticSettings : IInsetXPlasticSettings
 
         _session = session;
 
-        _extruderMemento = session.Printer.ExtrudersP.SingleOrDefault(d => d.Number == extruder.Number);
+        _extruderMemento = session.Printer.ExtrudersP.SingleOrDefault(d => d.TrueExtruderIndex == extruder.Id);
 
-        _materialMemento = session.ExtrudersPMaterials.FirstOrDefault(d => d.ExtruderPNumber == extruder.Number)?.Material;
+        _materialMemento = session.ExtrudersPMaterials.FirstOrDefault(d => d.Index == extruder.Id)?.Material;
 
         _macroLayerHeightUM = session.Profile.GlobalSettingsMemento.TrueMacroLayerHeight.ToUM() / session.Profile.GlobalSettingsMemento.TrueInsetXPRatioToMacro;
 

@@ -138,11 +138,11 @@ namespace Cyrinia.Settings.Entities.Support
             Extruder = supportExtruder;
             ExtruderInterface = interfaceExtruder;
             if (!session.Profile.GlobalVariableSettingsMemento.TrueGenerateSupport) return;
-            _extruderPlasticMementoSupport = session.Printer.ExtrudersP.SingleOrDefault(memento => memento.Name == supportExtruder.Name);
-            var extruderPlasticMaterialMementoSupport = session.ExtrudersPMaterials.FirstOrDefault(extruderPlasticMaterialMemento => extruderPlasticMaterialMemento.Extruder == _extruderPlasticMementoSupport?.Name);
+            _extruderPlasticMementoSupport = session.Printer.ExtrudersP.SingleOrDefault(memento => memento.TrueExtruderIndex == supportExtruder.Id);
+            var extruderPlasticMaterialMementoSupport = session.ExtrudersPMaterials.FirstOrDefault(extruderPlasticMaterialMemento => extruderPlasticMaterialMemento.Index == _extruderPlasticMementoSupport?.TrueExtruderIndex);
             _materialPlasticMementoSupport = extruderPlasticMaterialMementoSupport?.Material;
-            _extruderPlasticMementoInterface = session.Printer.ExtrudersP.SingleOrDefault(memento => memento.Name == interfaceExtruder.Name);
-            var extruderPlasticMaterialMementoInterface = session.ExtrudersPMaterials.FirstOrDefault(extruderPlasticMaterialMemento => extruderPlasticMaterialMemento.Extruder == _extruderPlasticMementoInterface?.Name);
+            _extruderPlasticMementoInterface = session.Printer.ExtrudersP.SingleOrDefault(memento => memento.TrueExtruderIndex == interfaceExtruder.Id);
+            var extruderPlasticMaterialMementoInterface = session.ExtrudersPMaterials.FirstOrDefault(extruderPlasticMaterialMemento => extruderPlasticMaterialMemento.Index == _extruderPlasticMementoInterface?.TrueExtruderIndex);
             _materialPlasticMementoInterface = extruderPlasticMaterialMementoInterface?.Material;
             var settingPlastic = session.Profile.SSMemento;
             EWUMRegular = calculator.GetEWPlasticUM(settingPlastic.TrueEWCoeff, _extruderPlasticMementoSupport.TrueNozzleDiameter.ToUM());

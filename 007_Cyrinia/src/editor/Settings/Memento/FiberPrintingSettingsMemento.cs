@@ -2,9 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using Cyrinia.Settings.Domain.EntityObjects;
-using Cyrinia.Settings.Domain.ValueObjects;
-using Cyrinia.Settings.Domain.ValueObjects.MassObjects;
 using Cyrinia.Settings.ValidValues;
 using Newtonsoft.Json;
 

@@ -17,6 +17,9 @@ namespace Cyrinia.Settings.Session
 {
     public sealed class Session : ISession
     {
+        /// <summary>File pattern of the saved session files in the sessions folder.</summary>
+        public const string SessionMetadataFileName = "Session.*";
+
         public ISessionMemento SessionMemento { get; private set; }
         public IHolder Holder { get; private set; }
         public IGlobalSettings GlobalSettings { get; private set; }
@@ -61,11 +64,8 @@ namespace Cyrinia.Settings.Session
 
             foreach (var extP in memento.ExtrudersPMaterials)
             {
-                var ems = SessionMemento.Printer.ExtrudersP.SingleOrDefault(x => x.X != null && x.Y != null && x.Z != null &&
-                                                                                 extP.X == x.X && extP.Y == x.Y &&
-                                                                                 extP.Z == x.Z);
-                var mat = dictionaryP.Single(x => x.Key.Name == extP.Material.Name && x.Key.Min == extP.Material.Min &&
-                                                  x.Key.Max == extP.Material.Max);
+                var ems = SessionMemento.Printer.ExtrudersP.SingleOrDefault(x => x.TrueExtruderIndex == extP.Index);
+                var mat = dictionaryP.Single(x => MaterialPMemento.MaterialPMementoComparer.Equals(x.Key, extP.Material));
                 var matP = mat.Value;
                 var extrP = factory.CreatExtruderP(matP, ems);
                 ExtruderPs.Add(extrP);
@@ -87,18 +87,13 @@ namespace Cyrinia.Settings.Session
 
                 foreach (var extP in memento.ExtrudersPFMaterials)
                 {
-                    var fbs = SessionMemento.Printer.ExtrudersPF.SingleOrDefault(x =>
-                        x.X != null && x.Y != null && x.Z != null &&
-                        extP.X == x.X && extP.Y == x.Y &&
-                        extP.Z == x.Z);
+                    var fbs = SessionMemento.Printer.ExtrudersPF.SingleOrDefault(x => x.TrueExtruderIndex == extP.Index);
 
-                    var mat = dictionaryP.Single(x => x.Key.Name == extP.MaterialP.Name && x.Key.Min == extP.MaterialP.Min &&
-                                                      x.Key.Max == extP.MaterialP.Max);
+                    var mat = dictionaryP.Single(x => MaterialPMemento.MaterialPMementoComparer.Equals(x.Key, extP.MaterialP));
 
                     var matP = mat.Value;
 
-                    var mat2 = dictionf.Single(x => x.Key.Name == extP.MaterialF.Name && x.Key.Min == extP.MaterialF.Min &&
-                                                    x.Key.Max == extP.MaterialF.Max);
+                    var mat2 = dictionf.Single(x => MaterialFMemento.MaterialFMementoComparer.Equals(x.Key, extP.MaterialF));
                     var matF = mat2.Value;
 
                     var extrP = factory.CreatExtruderPF(matP, matF, fbs);
@@ -189,7 +184,7 @@ namespace Cyrinia.Settings.Session
             lrdOrderedList = lrdOrderedList.Take(lrdOrderedList.Count - 1).ToList(); // exclude base
 
             return lrdOrderedList.FirstOrDefault(x =>
-                x.Start <= height && x.End >= height);
+                x.StartHeightUM <= height && x.EndHeightUM >= height);
         }
 
         private IExtruderP GetExtruderP(int extruderId)

@@ -1,5 +1,4 @@
 using Cyrinia.Settings.Memento;
-using Cyrinia.Settings.Slice;
 
 namespace Cyrinia.Settings.Entities.Infill;
 

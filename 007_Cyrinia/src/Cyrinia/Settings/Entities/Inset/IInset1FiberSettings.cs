@@ -1,6 +1,5 @@
 using Cyrinia.Settings.Memento;
 using Cyrinia.Settings.Printer;
-using Cyrinia.Settings.Slice;
 
 namespace Cyrinia.Settings.Entities.Inset;
 

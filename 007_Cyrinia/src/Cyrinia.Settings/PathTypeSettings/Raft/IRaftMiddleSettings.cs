@@ -1,0 +1,10 @@
+namespace Cyrinia.Settings.PathTypeSettings.Raft;
+
+public interface IRaftMiddleSettings
+{
+    int ExtrusionWidthUM { get; }
+    int LineSpacingUM { get; }
+    int Thickness { get; }
+    double Speed { get; }
+    double InfillStartingAngle { get; }
+}
