@@ -5,6 +5,7 @@ using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.ValueGeneric;
 using GUILib.Localization;
+using FiberPrintOrder = Cyrinia.SettingsDB.Enums.FiberPrintOrder;
 
 namespace SettingsConverter
 {
@@ -339,7 +340,7 @@ namespace SettingsConverter
 
             settings.PlasticName.Total = plastic.Name;
             settings.PlasticType.Total = plastic.PlasticType;
-            settings.Color.Total = plastic.Color.ToString();
+            settings.Color.Total = $"#{plastic.Color.ToArgb():X8}";
             settings.PlasticDiameter.Total = plastic.TrueFilamentDiameter;
             settings.ExtrusionMultiplierP.Total = plastic.TrueExtrusionMultiplierP;
             settings.TemperaturePrint.Total = plastic.TrueTemperaturePrint;
@@ -429,7 +430,7 @@ namespace SettingsConverter
 
             settings.Name.Total = plastic.Name;
             settings.PlasticType.Total = plastic.PlasticType;
-            settings.Color.Total = plastic.Color.ToString();
+            settings.Color.Total = $"#{plastic.Color.ToArgb():X8}";
             settings.FilamentDiameter.Total = plastic.TrueFilamentDiameter;
             settings.ExtrusionMultiplierP.Total = plastic.TrueExtrusionMultiplierP;
             settings.TemperaturePrint.Total = plastic.TrueTemperaturePrint;

@@ -47,7 +47,7 @@ namespace SettingsConverter
                 {
                     Guid guid = Guid.NewGuid();
 
-                    var item = CreateLayupRule(layupData.LayerIndex, layupData.RegionData.TruePriority, layupData.RegionData.StartHeightMM, layupData.RegionData.EndHeightMM, layupData.RegionData.LayupRule, guid);
+                    var item = CreateLayupRule(layupData.LayerIndex, layupData.RegionData.TruePriority, layupData.RegionData.StartHeightMM, layupData.RegionData.EndHeightMM, layupData.RegionData.LayupRule, parentGuid);
                     newLayupDatas.Add(item);
                 }
 
@@ -60,7 +60,7 @@ namespace SettingsConverter
                                                                                       new List<Cyrinia.SettingsDB.Settings.MaskRule>(),
                                                                                       entityLayupData.ModelName,
                                                                                       ConvertEntityToString(entity, new devDept.Eyeshot.LayerKeyedCollection(layer)),
-                                                                                      Cyrinia.Aura.Models.Enums.ModelType.Outer,
+                                                                                      Cyrinia.Aura.Models.Enums.ModelType.STL,
                                                                                       entityLayupData.TrueEnabled,
                                                                                       entityLayupData.TrueEnableData,
                                                                                       false,
