@@ -146,7 +146,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
             return PPBlocksBuilderHelper.GetEntitiesByExtruderPF(entities, slotC, islands, sessionSet);
         }
 
-        public (List<IGenerateBlocks>, double) PreparePrintIslands(
+        public (List<IGenerateBlocks> parts, double time) PreparePrintIslands(
           IPPBlocksCollectionBuilder collectionBuilder,
           List<List<List<IGenerateBlocks>>> printIslands,
           ref IntPoint lastPoint,
@@ -155,7 +155,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
             return PPBlocksBuilderHelper.PreparePrintIslands(collectionBuilder, printIslands, ref lastPoint, cancellationToken);
         }
 
-        public (List<IGenerateBlocks>, double) PrepareEntities(
+        public (List<IGenerateBlocks> parts, double time) PrepareEntities(
           IPPBlocksCollectionBuilder collectionBuilder,
           List<IGenerateBlocks> oneTypeEntitiesInIsland,
           ref IntPoint lastPoint,

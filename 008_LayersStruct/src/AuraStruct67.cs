@@ -76,7 +76,7 @@ namespace Cyrinia.LayersStruct.BlockFactory
             return new ChangeExtruder(newSlotIndex, feederType, oldSlotIndex, forceSwitch);
         }
 
-        public ResetExtrusion CreateResetExtrusion(int slotIndex, FeederType feederType)
+        public ResetExtrusion CreateResetExtrusion(int slotIndex, FeederType feederType = FeederType.Plastic)
         {
             return new ResetExtrusion(slotIndex, feederType);
         }

@@ -22,7 +22,7 @@ public static class PPBlocksBuilderHelper
 {
     public static TimePlanner CompatCreateTimePlanner(PrinterSettings p)
     {
-        return new TimePlanner(p.DefaultAccelerationRetract.Total, p.KinematicsType.Total, new double[]
+        return new TimePlanner(p.DefaultAccelerationRetract.Total, (Cyrinia.Aura.Models.Enums.KinematicsType)p.KinematicsType.Total, new double[]
         {
             p.DefaultAccelerationX.Total,
             p.DefaultAccelerationY.Total,
@@ -636,7 +636,7 @@ public static class PPBlocksBuilderHelper
         {
             foreach (var poly in contour)
             {
-                var polySegments = PolygonHelper.PointsToSegments(poly);
+                var polySegments = PolygonHelper.PointsToSegments(poly, true);
 
                 if (PolygonHelper.HasIntersect(polySegments, travelSegment, out var intersections) is false)
                 {

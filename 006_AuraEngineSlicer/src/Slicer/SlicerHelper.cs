@@ -21,7 +21,7 @@ public static class SlicerHelper
         // Initialize layers using the provided Z heights
         var layers = new List<MeshProcessingLayer>();
         foreach (var z in zUMs) 
-            layers.Add(new MeshProcessingLayer(z));
+            layers.Add(new MeshProcessingLayer(z) { Index = layers.Count });
 
         // Process triangles in parallel for better performance
         ProcessTriangles(layers, trianglesModel);
@@ -323,9 +323,10 @@ public static class SlicerHelper
         
         SessionSet SupplyProfile(double z)
         {
-            return layupRules is not null
-                ? new SessionSet(sessionSet, triangleModel.GetLayerRuleInZ(z, layupRules.Keys.OrderBy(x => x.Priority).ToArray()))
-                : sessionSet;
+            var rule = layupRules is not null
+                ? triangleModel.GetLayerRuleInZ(z, layupRules.Keys.OrderBy(x => x.Priority).ToArray())
+                : null;
+            return rule is not null ? layupRules[rule] : sessionSet;
         }
     }
 

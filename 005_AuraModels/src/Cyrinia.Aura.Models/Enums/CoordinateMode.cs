@@ -5,6 +5,8 @@ namespace Cyrinia.Aura.Models.Enums
         ABSOLUTE,
         RELATIVE,
         Absolute = ABSOLUTE,
-        Relative = RELATIVE
+        Relative = RELATIVE,
+        absolute = ABSOLUTE,
+        relative = RELATIVE
     }
 }

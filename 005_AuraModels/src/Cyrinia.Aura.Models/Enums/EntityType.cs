@@ -54,5 +54,6 @@ namespace Cyrinia.Aura.Models.Enums
         Pause = 67108864,
         Capping = 134217728,
         Cooling = 268435456,
+        SupportInterface = SUPPORT_INTERFACE,
     }
 }

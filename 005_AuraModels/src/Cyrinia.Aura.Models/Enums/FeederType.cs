@@ -7,6 +7,7 @@ namespace Cyrinia.Aura.Models.Enums
         Plastic = PLASTIC,
         Fiber = FIBER,
         A = PLASTIC,
-        B = FIBER
+        B = FIBER,
+        Composite = FIBER
     }
 }

@@ -11,6 +11,7 @@ namespace Cyrinia.Aura.Models.Enums
         MultiMaterial = COMPOSITE,
         MultiExtrusion = COMPOSITE,
         INFILL = COMPOSITE,
-        OnlyInfill = COMPOSITE
+        OnlyInfill = COMPOSITE,
+        Fiber = COMPOSITE
     }
 }

@@ -24,7 +24,7 @@ namespace Cyrinia.LayersStruct.BlockFactory
 
         ChangeExtruder CreateChangeExtruder(int newSlotIndex, FeederType feederType, int oldSlotIndex, bool forceSwitch = false);
 
-        ResetExtrusion CreateResetExtrusion(int slotIndex, FeederType feederType);
+        ResetExtrusion CreateResetExtrusion(int slotIndex, FeederType feederType = FeederType.Plastic);
 
         ExtruderHeatupSlow CreateHeatupSlow(int slotIndex, int temperature, int previousTemperature, double heatupSpeed);
 

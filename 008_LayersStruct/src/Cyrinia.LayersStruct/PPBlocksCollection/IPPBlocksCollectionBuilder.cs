@@ -46,7 +46,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
 
         void AddCut(ISEMPPComposite slotC);
 
-        void AddTravel(ISEMPP slot, IntPoint endPoint, bool doZHop, int? travelSpeedXY = null);
+        void AddTravel(ISEMPP slot, IntPoint endPoint, bool doZHop = false, int? travelSpeedXY = null);
 
         void AddTravelAvoidCrossing(ISEMPPPlastic slotP, List<Segment> path, bool doZHop, long destinationZ);
 

@@ -18,6 +18,8 @@ using Cyrinia.SettingsDB.Settings.PrintSettings;
 
 using System.Linq;
 using Cyrinia.SettingsDB.Models;
+using EntityType = Cyrinia.SettingsDB.Enums.EntityType;
+using FeederType = Cyrinia.Aura.Models.Enums.FeederType;
 
 namespace Cyrinia.LayersStruct.PPBlocksCollection;
 
@@ -254,8 +256,8 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
 
     public void AddCurrentEntityType(EntityType entityType)
     {
-        PrinterState.CurrentEntityType = entityType;
-        var block = blockFactory.CreateCurrentEntityType(entityType);
+        PrinterState.CurrentEntityType = (Cyrinia.Aura.Models.Enums.EntityType)entityType;
+        var block = blockFactory.CreateCurrentEntityType((Cyrinia.Aura.Models.Enums.EntityType)entityType);
         AddBlock(block);
     }
 

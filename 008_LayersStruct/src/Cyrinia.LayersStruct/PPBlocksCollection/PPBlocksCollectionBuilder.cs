@@ -3,8 +3,6 @@ using Cyrinia.Aura.Engine.PostProcessor.Blocks;
 using MSClipperLib;
 using Cyrinia.Aura.Models.Enums;
 using Cyrinia.LayersStruct.BlockFactory;
-using Cyrinia.LayersStruct.Interfaces;
-using Cyrinia.SettingsDB.Exceptions;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
 using Blocks = Cyrinia.Aura.Engine.PostProcessor.Blocks;

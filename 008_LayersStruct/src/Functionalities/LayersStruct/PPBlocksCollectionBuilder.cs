@@ -144,7 +144,7 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
             if (moveToFirstPointInPolygon.Direction.HasFlag(Directions.HorizontalDirty))
                 layerIndex = FindLayerIndexByZ(CurrentLayer, moveToFirstPointInPolygon.StartPoint.Z);
 
-            var hideExitPoint = helperWrapper!.GetInset0HideExit(blocks, slotP, layerContours[layerIndex], PrinterState.PreviousEntityType, PrinterState.CurrentEntityType);
+            var hideExitPoint = helperWrapper!.GetInset0HideExit(blocks, slotP, layerContours[layerIndex], (SettingsDB.Enums.EntityType)PrinterState.PreviousEntityType, (SettingsDB.Enums.EntityType)PrinterState.CurrentEntityType);
 
             if (hideExitPoint is not null)
             {
@@ -265,7 +265,7 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
                 foreach (var segment in polygon)
                 {
                     var modifiedFilamentPerMM = filamentPerMM * segment.Length * segment.ExtrusionWidthCorrection;
-                    AddMove(slotP, segment.EndPoint, modifiedFilamentPerMM, segment.Speed ?? moveSpeed, 0d);
+                    AddMove(slotP, segment.EndPoint, modifiedFilamentPerMM, (int)(segment.Speed ?? moveSpeed), 0d);
                 }
             }
         }
@@ -344,7 +344,7 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
 
             var newPoint = new IntPoint(segment.EndPoint.X, segment.EndPoint.Y, targetZ);
 
-            var finalSpeed = endSpeed > 0 ? (int)endSpeed : segment.Speed ?? moveSpeed;
+            var finalSpeed = endSpeed > 0 ? (int)endSpeed : (int)(segment.Speed ?? moveSpeed);
 
             AddMove(slotP, newPoint, segmentExtrusionFlow, finalSpeed, 0d);
 

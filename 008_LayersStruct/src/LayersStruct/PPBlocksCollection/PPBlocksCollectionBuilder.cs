@@ -88,7 +88,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
             foreach (Segment move in polygon)
             {
                 AddMove(slotP, move.EndPoint, filamentPerMM * move.Length * move.ExtrusionWidthCorrection,
-                    move.Speed ?? moveSpeed);
+                    (int)(move.Speed ?? moveSpeed));
             }
         }
 
@@ -205,7 +205,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
             
             var s = polygon[middlePointIndex];
             
-            return (s.ExtrusionWidthCorrection, s.Speed ?? moveSpeed);
+            return (s.ExtrusionWidthCorrection, (int)(s.Speed ?? moveSpeed));
         }
 
         private double DistanceMm(IntPoint firstPoint, IntPoint secondPoint)

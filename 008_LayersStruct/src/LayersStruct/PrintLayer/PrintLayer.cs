@@ -1,5 +1,4 @@
 using Cyrinia.Aura.Engine.Util;
-using Cyrinia.Aura.Engine.Util.Extensions;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.Localization;
 using Cyrinia.Aura.Engine.Util.Services;
@@ -288,6 +287,7 @@ namespace Cyrinia.LayersStruct.PrintLayer
         }
         public void Prepare(IPPBlocksCollectionBuilder collectionBuilder, ref IntPoint lastPointRef, CancellationToken cancellationToken = default)
         {
+            preparingBuilder = collectionBuilder;
             bool needLookForRein = collectionBuilder.HasReinforcedInfills || collectionBuilder.HasReinforcedInsets;
 
             double time = 0;
@@ -387,7 +387,7 @@ namespace Cyrinia.LayersStruct.PrintLayer
 
             if (needLookForRein)
             {
-                if (Profile.FiberPrintOrder is FiberPrintOrder.AfterAll)
+                if (Profile.FiberPrintOrder is FiberPrintOrder.FiberFirst)
                 {
                     time += HandleFiberBlock(needLookForRein, islands, ref lastPointRef);
                 }
@@ -398,12 +398,12 @@ namespace Cyrinia.LayersStruct.PrintLayer
 
             if (LayerIndex == 0)
             {
-                plasticSlots = sessionSet.CurrentSessionPSEMs.Where(x => x.Equals(sessionSet.Inset0Slot)).ToList();
+                plasticSlots = sessionSet.CurrentSessionPSEMs.Where(x => !x.Equals(sessionSet.Inset0Slot)).ToList();
                 plasticSlots.Insert(0, sessionSet.Inset0Slot);
             }
             else
             {
-                plasticSlots = sessionSet.CurrentSessionPSEMs.Where(x => x.Equals(sessionSet.InsetPlasticSlot)).ToList();
+                plasticSlots = sessionSet.CurrentSessionPSEMs.Where(x => !x.Equals(sessionSet.InsetPlasticSlot)).ToList();
                 plasticSlots.Insert(0, sessionSet.InsetPlasticSlot);
 
             }
@@ -412,7 +412,7 @@ namespace Cyrinia.LayersStruct.PrintLayer
 
             if (needLookForRein)
             {
-                if (Profile.FiberPrintOrder != FiberPrintOrder.AfterRein)
+                if (Profile.FiberPrintOrder != FiberPrintOrder.FiberBeforeInset0)
                     requireEntities |= EntityType.Inset0Plastic;
             }
             else
@@ -420,14 +420,14 @@ namespace Cyrinia.LayersStruct.PrintLayer
             time += HandlePlasticBlock(needLookForRein, plasticSlots, requireEntities, islands, ref lastPointRef);
             if (needLookForRein)
             {
-                if (Profile.FiberPrintOrder == FiberPrintOrder.AfterRein || Profile.FiberPrintOrder == FiberPrintOrder.BeforeInset0)
+                if (Profile.FiberPrintOrder == FiberPrintOrder.FiberBeforeInset0 || Profile.FiberPrintOrder == FiberPrintOrder.FiberLast)
                 {
                     time += HandleFiberBlock(needLookForRein, islands, ref lastPointRef);
                 }
             }
             if (collectionBuilder.HasReinforcedInfills || collectionBuilder.HasReinforcedInsets)
             {
-                if (Profile.FiberPrintOrder == FiberPrintOrder.AfterRein)
+                if (Profile.FiberPrintOrder == FiberPrintOrder.FiberBeforeInset0)
                     time += HandlePlasticBlock(needLookForRein, plasticSlots, EntityType.Inset0Plastic, islands, ref lastPointRef);
             }
 

@@ -3,7 +3,6 @@ namespace Cyrinia.LayersStruct.PrintLayerFirst;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.Services;
-using Cyrinia.Aura.Models.Extensions;
 using Cyrinia.LayersStruct.PPBlocksCollection;
 using Cyrinia.SettingsDB.ValueGeneric;
 using System.Diagnostics.CodeAnalysis;

@@ -1,6 +1,4 @@
-using Cyrinia.Aura.Engine.Util.Geometry;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
-using Cyrinia.Aura.Engine.Util.OptimizablePolygon.Paths;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
 using System;
@@ -15,9 +13,6 @@ using IntPoint = MSClipperLib.IntPoint;
 using IntRect = MSClipperLib.IntRect;
 using Move = Cyrinia.Aura.Engine.PostProcessor.Blocks.Move;
 using PPBlock = Cyrinia.Aura.Engine.PostProcessor.Blocks.PPBlock;
-using Print_PrintSettings = Cyrinia.SettingsDB.Settings.PrintSettings.PrintSettings;
-using PrintExtruder = Cyrinia.Aura.Models.Entities.PrintData.PrintExtruder;
-using Slot = Cyrinia.Aura.Models.Entities.PrintData.Slot;
 using Cyrinia.SettingsDB.ValueGeneric;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.LayersStruct.BlockFactory;

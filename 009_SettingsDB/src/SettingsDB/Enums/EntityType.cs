@@ -21,6 +21,29 @@ namespace Cyrinia.SettingsDB.Enums
         WIPE_TOWER = 1 << 12,
         OVERHANG_MICRO_INFILL = 1 << 13,
         OVERHANG_SOLID_INFILL = 1 << 14,
-        FIBER_PREPARATION = 1 << 15
+        FIBER_PREPARATION = 1 << 15,
+
+        // names the print layers (008) use
+        Inset0Plastic = INSET0,
+        MicroInfill = MICRO_INFILL_P,
+        MicroInfillPlastic = MICRO_INFILL_P,
+        InsetXPlastic = INSET_XP,
+        SolidInfill = INFILL_SOLID_P,
+        SolidInfillPlastic = INFILL_SOLID_P,
+        CellularInfill = INFILL_CELLULAR_P,
+        InsetXFibert = INSET_XF,
+        InsetFiber = INSET_XF,
+        FiberInfill = INFILL_FIBER,
+        InfillFiber = INFILL_FIBER,
+        SupportThinPlastic = SUPPORT_THIN,
+        SupportThickPlastic = SUPPORT_THICK,
+        IslandSupport = SUPPORT_THICK,
+        SupportInterfacePlastic = SUPPORT_INTERFACE,
+        IslandSupportInterface = SUPPORT_INTERFACE,
+        Skirt = SKIRT,
+        Brim = BRIM,
+        OverhangMicroInfill = OVERHANG_MICRO_INFILL,
+        OverhangSolidInfill = OVERHANG_SOLID_INFILL,
+        ReinforcementFiber = FIBER_PREPARATION,
     }
 }

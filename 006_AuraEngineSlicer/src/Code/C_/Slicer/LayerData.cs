@@ -1,7 +1,6 @@
 using Cyrinia.SettingsDB.Models;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Cyrinia.Layer;
 using MSClipperLib;
 
 namespace Cyrinia.Slicer
@@ -13,6 +12,11 @@ namespace Cyrinia.Slicer
 		private SessionSet sessionSet;
 		private double absoluteZmm;
 		private int absoluteZum;
+
+		/// <summary>Index of the macro layer the slice belongs to</summary>
+		public int Index { get; set; }
+		/// <summary>Index of the slice within its macro layer</summary>
+		public int SliceIndex { get; set; }
 
 		public LayerEntity LayerEntity
 		{

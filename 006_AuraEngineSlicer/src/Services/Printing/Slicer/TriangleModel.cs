@@ -21,5 +21,19 @@ namespace Cyrinia.Slicer
         public TriangleModel(string name) : base(name)
         {
         }
+
+        public LayupRule GetLayerRuleInZ(double z, LayupRule[] byPriority)
+        {
+            if (!EnableLayupData || byPriority == null)
+                return null;
+
+            foreach (var rule in byPriority)
+            {
+                if (rule.StartHeightUM <= z && z <= rule.EndHeightUM)
+                    return rule;
+            }
+
+            return null;
+        }
     }
 }

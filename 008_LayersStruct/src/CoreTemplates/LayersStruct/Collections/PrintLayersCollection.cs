@@ -83,9 +83,10 @@ namespace Cyrinia.LayersStruct
 
                 var task = Task.Run(() =>
                 {
+                    var lastPoint = new MSClipperLib.IntPoint();
                     for (int p = min; p < max; ++p)
                     {
-                        printLayers[p].GenerateBlocksToCollection(ref collectionBuilder, token: cancellationToken);
+                        printLayers[p].Prepare(collectionBuilder, ref lastPoint, cancellationToken);
                     }
                 }, cancellationToken);
 

@@ -9,7 +9,7 @@ using Cyrinia.LayersStruct.BlockFactory;
 using Cyrinia.LayersStruct.PrintLayer;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland;
 using Cyrinia.SettingsDB.Models;
-using Cyrinia.LayersStruct.PPBlocksCollection.PPBlocksCollectionBuilder;
+using static Cyrinia.LayersStruct.PPBlocksCollection.PPBlocksCollectionBuilder;
 using System.Threading;
 
 namespace Cyrinia.LayersStruct.PPBlocksCollection
@@ -45,7 +45,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
 
         double GetSlowCoefficient(double timeToSlowing, double layerTime);
 
-        void ChangeExtruderIfNeed(ISEMPP newData, IWipeTower wipeTower, IPPBlocksCollectionBuilder builder);
+        void ChangeExtruderIfNeed(ISEMPP newData, IWipeTower wipeTower = null, IPPBlocksCollectionBuilder collectionBuilder = null);
 
         void ChangeFanSpeedIfNeed(ISEMPP newData, IPPBlocksCollectionBuilder builder, IGenerateBlocks block, long ZUM, double layerTime);
 
@@ -61,9 +61,9 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
             List<IPrintIsland> islands,
             SessionSet sessionSet);
 
-        (List<IGenerateBlocks>, double) PreparePrintIslands(IPPBlocksCollectionBuilder collectionBuilder, List<List<List<IGenerateBlocks>>> printIslands, ref IntPoint lastPoint, CancellationToken cancellationToken = default);
+        (List<IGenerateBlocks> parts, double time) PreparePrintIslands(IPPBlocksCollectionBuilder collectionBuilder, List<List<List<IGenerateBlocks>>> printIslands, ref IntPoint lastPoint, CancellationToken cancellationToken = default);
 
-        (List<IGenerateBlocks>, double) PrepareEntities(
+        (List<IGenerateBlocks> parts, double time) PrepareEntities(
             IPPBlocksCollectionBuilder collectionBuilder,
             List<IGenerateBlocks> oneTypeEntitiesInIsland,
             ref IntPoint lastPoint,

@@ -2,11 +2,9 @@ using System.Diagnostics.CodeAnalysis;
 using Cyrinia.Aura.Engine.PostProcessor;
 using Cyrinia.Aura.Engine.PostProcessor.Blocks;
 using Cyrinia.Aura.Engine.Util;
-using Cyrinia.Aura.Engine.Util.ClipperUtils;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.LayersStruct.BlockFactory;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
-using Cyrinia.LayersStruct.PrintLayer.PrintSequencer;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
@@ -196,7 +194,7 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
         lastExtruderFiber[slotC.SlotIndex] = -1;
     }
 
-    public void AddTravel(ISEMPP slot, IntPoint endPoint, bool doZHop, int? travelSpeedXY = null)
+    public void AddTravel(ISEMPP slot, IntPoint endPoint, bool doZHop = false, int? travelSpeedXY = null)
     {
         var travelSegment = new Segment
         {

@@ -9,4 +9,7 @@ public enum Directions
     OX = 1,
     OY = 2,
     OZ = 4,
+    Left = OX,
+    Right = OY,
+    HorizontalDirty = OZ,
 }

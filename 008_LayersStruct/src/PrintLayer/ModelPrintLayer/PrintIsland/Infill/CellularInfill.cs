@@ -4,7 +4,6 @@ using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 using Cyrinia.LayersStruct.PPBlocksCollection;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
-using Polygon = MSClipperLib.Polygon;
 using IntPoint = MSClipperLib.IntPoint;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 using Cyrinia.LayersStruct.PPBlocksCollection;
 using Cyrinia.SettingsDB.Models;
-using Polygon = MSClipperLib.Polygon;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using Cyrinia.Aura.Engine.Util.Services;

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using Cyrinia.Aura.Engine.PostProcessor.Blocks;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
-using Cyrinia.LayersStruct.PPBlocksCollection.Logic;
 
 namespace Cyrinia.LayersStruct.PPBlocksCollection;
 
@@ -302,7 +301,7 @@ public sealed partial class PPBlocksCollectionBuilder: IPPBlocksCollectionBuilde
                 {
                     case Cut:
                         finishing=true;
-                        currentSpeed=(int)Math.Round(finishMinLimitSpeed);
+                        currentSpeed=(int)Math.Round((double)finishMinLimitSpeed);
                         slowRemaining=slowLength;
                         break;
                     case Retract:
@@ -348,4 +347,11 @@ public sealed partial class PPBlocksCollectionBuilder: IPPBlocksCollectionBuilde
         ExtruderUp(GetLastSlot());
     }
 
+    // the exception texts the obfuscator encrypted, by their encrypted form
+    private static string ln(string id) => id switch
+    {
+        "w/nBmaZJ/j//FjQYNCv0/7db8gMawcQ5vB4/hIaT/wLl3vGQ3Kx8GJP" => "Unexpected block: a fiber move was expected",
+        "w/nBmaZJ/j//AQ4PCcoBHRO/nQFMKNqUr9cLyvLomsd86Y3/GrgrD//x86MJbC8mfTzN6OpUZCUp" => "Unexpected block: a fiber move, cut or retract was expected",
+        _ => "Unexpected block"
+    };
 }

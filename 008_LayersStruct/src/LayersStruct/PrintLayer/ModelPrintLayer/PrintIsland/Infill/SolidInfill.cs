@@ -5,7 +5,6 @@ using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 using Cyrinia.Aura.Engine.Util.Services;
-using Cyrinia.Aura.Models.Extensions;
 using Cyrinia.LayersStruct.PPBlocksCollection;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;

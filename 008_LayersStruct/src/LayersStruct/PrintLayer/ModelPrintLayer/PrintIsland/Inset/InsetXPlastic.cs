@@ -3,7 +3,6 @@ using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 using Cyrinia.Aura.Engine.Util.Services;
 using Cyrinia.LayersStruct.PPBlocksCollection;
-using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Generic;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
 using MSClipperLib;

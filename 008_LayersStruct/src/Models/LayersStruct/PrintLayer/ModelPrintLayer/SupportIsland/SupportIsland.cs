@@ -8,8 +8,6 @@ using Cyrinia.LayersStruct.PPBlocksCollection;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
-using Cyrinia.SettingsDB.Settings.PrintSettings.Extrusion.SubSettings;
-using Cyrinia.SettingsDB.Settings.PrintSettings.Plastic;
 using MSClipperLib;
 using System.Diagnostics.CodeAnalysis;
 namespace Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.SupportIsland;
@@ -93,6 +91,18 @@ public abstract class SupportIsland : ISupportIsland, IGenerateBlocks
 
         return _polygonOptimizerWrapper.GetClosestPoint(sourcePolygons, PolygonOptimizer.GetPointByClosestPoint, lastPoint);
     }
+    public virtual ISupportIsland CloneWithAbsoluteZUM(long absoluteZUM, int layerIndex)
+    {
+        var clone = (SupportIsland)MemberwiseClone();
+        clone.AbsoluteZUM = absoluteZUM;
+        clone.LayerIndex = layerIndex;
+        clone.Perimeters = Perimeters.Select(p => p.Clone()).ToList();
+        clone.Infill = Infill.Select(p => p.Clone()).ToList();
+        clone.Contour = Contour.Select(p => p.Clone()).ToList();
+        clone._preparedPolygons = null;
+        return clone;
+    }
+
     public void SetPrepared(List<List<Segment>> prepared)
     {
         _preparedPolygons = prepared;

@@ -43,7 +43,7 @@ public class SupportIslandThick : SupportIsland
     }
 
     [ExcludeFromCodeCoverage]
-    public ISupportIsland CloneWithAbsoluteZUM(long absoluteZUM, int layerIndex)
+    public override ISupportIsland CloneWithAbsoluteZUM(long absoluteZUM, int layerIndex)
     {
         return new SupportIslandThick(this, absoluteZUM, layerIndex);
     }

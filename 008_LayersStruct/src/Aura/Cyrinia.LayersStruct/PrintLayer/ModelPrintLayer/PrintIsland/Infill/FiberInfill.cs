@@ -1,16 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
 using MSClipperLib;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
-using Cyrinia.Aura.Engine.Util.Math;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
-using SettingsDB.Settings.Data;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.Services;
 using Cyrinia.LayersStruct.PPBlocksCollection;
-using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.Path;
-using PostProcessor.Services;
 
 namespace Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
 

@@ -1,18 +1,13 @@
 using System.Diagnostics.CodeAnalysis;
 using MSClipperLib;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
-using Cyrinia.Aura.Engine.Util.Math;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
-using SettingsDB.Settings.Data;
-using Cyrinia.Aura.Engine.GCodeGeneration.PostProcessor;
-using Cyrinia.Aura.Engine.PrintLayer.ModelPrintLayer.Path;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.Services;
 using Cyrinia.LayersStruct.BlockFactory;
 using Cyrinia.LayersStruct.PPBlocksCollection;
-using PostProcessor.Services;
 
 namespace Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
 

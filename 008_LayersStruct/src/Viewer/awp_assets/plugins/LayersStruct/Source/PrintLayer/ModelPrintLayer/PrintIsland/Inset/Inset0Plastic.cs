@@ -7,7 +7,6 @@ using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using PolygonOptimizer = Cyrinia.Aura.Engine.Util.PolygonOptimizer;
 using Services = Cyrinia.Aura.Engine.Util.Services;
 using Cyrinia.LayersStruct.PPBlocksCollection;
-using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.BlockModificator;
 using MSClipperLib;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
