@@ -5,16 +5,11 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Aura.Engine.Util;
-using Aura.Engine.Util.Struct;
 using Cyrinia.SettingsDB.Models;
 using Clipper2Lib;
-using LayersStruct.Pixel;
-using LayersStruct.Support;
 using MSClipperLib;
 using NLog.Targets;
-using Slicer;
-using Slicer.Struct;
+using Cyrinia.Slicer;
 
 namespace Cyrinia.EntityFiller;
 
@@ -24,10 +19,6 @@ namespace Cyrinia.EntityFiller;
 /// </summary>
 public static partial class SupportHelper
 {
-    /// <summary>
-    /// Cache of contours by index
-    /// </summary>
-    private static ConcurrentDictionary<int, List<List<List<IntPoint>>>> ContourCacheByIndex = new();
     #region SmoothNodes
 
     /// <summary>
@@ -523,7 +514,7 @@ public static partial class SupportHelper
     /// <param name="message"></param>
     private static void LogMemoryUsage(string message)
     {
-        var memoryUsageMB = Process.GetCurrentProcess().WorkingSet64 / (1024.0 * 1024.0);
+        var memoryUsageMB = System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 / (1024.0 * 1024.0);
     }
 
     /// <summary>

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using IntPoint = MSClipperLib.IntPoint;
-using ClipType = MSClipperLib.ClipType;
 using PolyType = MSClipperLib.PolyType;
-using PolyFillType = MSClipperLib.PolyFillType;
 using JoinType = MSClipperLib.JoinType;
 using EndType = MSClipperLib.EndType;
 using ClipperD = MSClipperLib.Clipper;
@@ -473,11 +471,11 @@ namespace Cyrinia.EntityFiller
                     
                     int result = 0;
                     
-                    if (pt.X <= bbox.minX) result |= LEFT;
-                    else if (pt.X >= bbox.maxX) result |= RIGHT;
+                    if (pt.X <= bbox.Min.X) result |= LEFT;
+                    else if (pt.X >= bbox.Max.X) result |= RIGHT;
                     
-                    if (pt.Y <= bbox.minY) result |= BOTTOM;
-                    else if (pt.Y >= bbox.maxY) result |= TOP;
+                    if (pt.Y <= bbox.Min.Y) result |= BOTTOM;
+                    else if (pt.Y >= bbox.Max.Y) result |= TOP;
                     
                     return result;
                 }

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Point = Cyrinia.Aura.Engine.Util.GeometryBasics.Point2D;
-using Point3 = Cyrinia.Aura.Engine.Util.GeometryBasics.Point3D;
 using ExPolygon = Cyrinia.Aura.Engine.Util.GeometryBasics.ExPolygon;
 using ExPolygons = System.Collections.Generic.List<Cyrinia.Aura.Engine.Util.GeometryBasics.ExPolygon>;
 using Polygon = System.Collections.Generic.List<MSClipperLib.IntPoint>;
 using P = MSClipperLib.IntPoint;
 using Polygons = System.Collections.Generic.List<System.Collections.Generic.List<MSClipperLib.IntPoint>>;
-using DP = LayersStruct.DrawPoint;
 using Polyline = System.Collections.Generic.List<MSClipperLib.IntPoint>;
 using System.Drawing;
 
@@ -29,11 +26,11 @@ namespace Cyrinia.EntityFiller
         }
 
         // Result of drawing support circles
-        public class DrawCirclesResult
+        public partial class DrawCirclesResult
         {
             public bool Success { get; set; }
             public string ErrorMessage { get; set; }
-            public Dictionary<SupportLayerData, (Polygons Support, Polygons Interface)> SupportAreas { get; set; }
+            public Dictionary<SupportLayerData, (List<List<List<P>>> supportAreas, List<List<List<P>>> interfaceAreas)> SupportAreas { get; set; }
             public int TotalLayers { get; set; }
             public double TotalSupportArea { get; set; }
             public double TotalInterfaceArea { get; set; }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Cyrinia.Engine.Slicer;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.SettingsDB.Models;
@@ -26,7 +25,7 @@ public static partial class SupportHelper
         else
           list1 = Context.MicroLayers[Index].Item2.AbovePartArea;
         List<List<List<IntPoint>>> supportEnforcer = Context.MicroLayers[Index].Item1.SupportEnforcer;
-        HashSet<Aura.Engine.Util.GeometryBasics.ExPolygon> sameRegionContactArea = SupportHelper.LayerAreaSelector(Context.MicroLayers[Index + 1].Item1);
+        List<List<IntPoint>> sameRegionContactArea = SupportHelper.LayerAreaSelector(Context.MicroLayers[Index + 1].Item1);
         return SupportHelper.GenerateContactArea(Index, Context.MicroLayers[Index].Item2.SelfSupportedArea, sameRegionContactArea, list1, supportEnforcer, Context.StartIndex, Context.EndIndex, false, null);
       }
     }
@@ -45,7 +44,7 @@ public static partial class SupportHelper
         else
           list1 = Context.MicroLayers[LayerIndex4].Item2.AbovePartArea;
         List<List<List<IntPoint>>> supportEnforcer = Context.MicroLayers[LayerIndex4].Item1.SupportEnforcer;
-        HashSet<Aura.Engine.Util.GeometryBasics.ExPolygon> sameRegionContactArea = SupportHelper.LayerAreaSelector(Context.MicroLayers[LayerIndex4 + 1].Item1);
+        List<List<IntPoint>> sameRegionContactArea = SupportHelper.LayerAreaSelector(Context.MicroLayers[LayerIndex4 + 1].Item1);
         return SupportHelper.GenerateContactArea(ContactIndex, Context.MicroLayers[LayerIndex4].Item2.SelfSupportedArea, sameRegionContactArea, list1, supportEnforcer, Context.StartIndex, Context.EndIndex, false, null);
       }
     }
@@ -129,7 +128,7 @@ public static partial class SupportHelper
           }
           List<List<List<IntPoint>>> unitedAvoidArea = new List<List<List<IntPoint>>>();
           if (avoidArea.Any())
-            unitedAvoidArea = SupportHelper.UnionGroups(avoidArea);
+            unitedAvoidArea = SupportHelper.UnionPolygonGroups(avoidArea);
           List<List<List<IntPoint>>> offsetAvoidArea = new List<List<List<IntPoint>>>();
           if (unitedAvoidArea.Any())
             offsetAvoidArea = Aura.Engine.Util.GeometryBasics.PolygonHelper.Offset(unitedAvoidArea, OffsetDelta, JoinType, false);
@@ -337,7 +336,7 @@ public static partial class SupportHelper
         state.Context = this;
         SupportHelper.ClearCollisionCache();
         ContactPointsResult result = new ContactPointsResult();
-        state.SupportConfig2 = SupportHelper.BuildTreeSupportConfig(Session);
+        state.SupportConfig2 = SupportHelper.CreateTreeSupportConfig(Session);
         state.CollisionPoints = SupportHelper.SampleInteriorPoints(Layers, state.SupportConfig2);
         state.NodesByLayer5 = new ConcurrentDictionary<int, List<SupportNode>>();
         state.LayerZ = Layers.Count > 0 ? SupportHelper.GeometryUtils.MicronsToMM(Layers[0].AbsoluteZUM) : 0d;

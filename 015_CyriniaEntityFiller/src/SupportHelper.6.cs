@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Cyrinia.SettingsDB.Models;
-using Slicer;
+using Cyrinia.Slicer;
 using Cyrinia.EntityFiller;
 using MSClipperLib;
 
@@ -19,7 +19,7 @@ namespace Cyrinia.EntityFiller
             DateTime startTime = DateTime.Now;
             try
             {
-                var config = GetTreeSupportConfig(session);
+                var config = CreateTreeSupportConfig(session);
 
                 progressCallback?.Invoke(0);
 
@@ -132,57 +132,6 @@ namespace Cyrinia.EntityFiller
                 ContourCacheByIndex.Clear();
             }
             return drawCirclesResult;
-        }
-   
-        public static async Task<DropNodesResult> DropNodes(List<SupportLayerData> inputLayers, SessionSet session, ContactPointsResult contactPoints, CancellationToken cancellationToken = default)
-        {
-            var result = new DropNodesResult();
-            DateTime startTime = DateTime.Now;
-
-            try
-            {
-                if (inputLayers == null || inputLayers.Count == 0)
-                {
-                    result.Success = false;
-                    result.ErrorMessage = LocalizedStrings.GetString(28616);
-                    return result;
-                }
-
-                if (contactPoints == null || contactPoints.ContactPoints == null)
-                {
-                    result.Success = false;
-                    result.ErrorMessage = LocalizedStrings.GetString(28638);
-                    return result;
-                }
-
-                var dropConfig = GetDropConfig(session);
-
-                Dictionary<int, List<SupportNode>> layerNodes = BuildLayerNodes(inputLayers, dropConfig, contactPoints);
-
-                if (layerNodes.Count == 0)
-                {
-                    result.Success = false;
-                    result.ErrorMessage = LocalizedStrings.GetString(30607);
-                    result.ProcessingTime = DateTime.Now - startTime;
-                    return result;
-                }
-
-                result.Success = true;
-                result.LayerNodes = layerNodes;
-                result.TotalLayers = layerNodes.Count;
-                result.TotalNodes = layerNodes.Values.Sum(nodes => nodes.Count);
-                result.ProcessingTime = DateTime.Now - startTime;
-
-                return result;
-            }
-            catch (Exception ex)
-            {
-                result.Success = false;
-                result.ErrorMessage = LocalizedStrings.GetString(28672) + ex.Message;
-                result.ProcessingTime = DateTime.Now - startTime;
-            }
-
-            return result;
         }
     }
 }

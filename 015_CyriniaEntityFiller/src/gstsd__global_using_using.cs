@@ -9,9 +9,8 @@ global using System.Runtime.CompilerServices;
 global using System.Runtime.InteropServices;
 global using System.Runtime.Intrinsics;
 
-global using Aura.Engine.Util;
-global using Cyrinia.Aura.Engine.Util;
-global using Aura.Engine.Util.GeometryBasics;
+global using Cyrinia.Aura.Engine.Util.GeometryBasics;
+global using MSClipperLib;
 
 global using Clipper = MSClipperLib.Clipper;
 global using Point2D = Cyrinia.EntityFiller.SupportHelper.Point2D;

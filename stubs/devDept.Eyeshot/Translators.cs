@@ -20,6 +20,9 @@ namespace devDept.Eyeshot.Translators
         /// <summary>The entities read: null before DoWork, empty when the input could not be read.</summary>
         public Entity[] Entities { get; private set; }
 
+        /// <summary>The file read (null when reading a stream).</summary>
+        public string FileName => _fileName;
+
         public ReadSTL(string fileName)
         {
             _fileName = fileName;
@@ -52,6 +55,9 @@ namespace devDept.Eyeshot.Translators
         /// <summary>The entities read: null before DoWork, empty when the file could not be read.</summary>
         public Entity[] Entities { get; private set; }
 
+        /// <summary>The file read (null when reading a stream).</summary>
+        public string FileName => _fileName;
+
         public ReadOBJ(string fileName)
         {
             _fileName = fileName;
@@ -75,6 +81,9 @@ namespace devDept.Eyeshot.Translators
 
         /// <summary>Null before DoWork; always empty after it.</summary>
         public Entity[] Entities { get; private set; }
+
+        /// <summary>The file read (null when reading a stream).</summary>
+        public string FileName => _fileName;
 
         public ReadSTEP(string fileName)
         {

@@ -63,11 +63,11 @@ namespace Aura.CLI
         {
             var maskParts = entity.MaskRules.Select(maskRule => new MaskPart()
             {
-                Mesh = Cyrinia.SlicingEngine.PartHelper.CreateMesh(MeshService.ConvertStringToMesh(maskRule.Model, Cyrinia.Aura.Models.Enums.ModelType.Stl)[0]),
+                Mesh = Cyrinia.SlicingEngine.PartHelper.CreateMesh(MeshService.ConvertStringToMesh(maskRule.Model, Cyrinia.Aura.Models.Enums.ModelType.STL)[0]),
                 Priority = maskRule.Priority,
                 MaskRule = maskRule
             });
-            return CreatePart(MeshService.ConvertStringToMesh(entity.Model, Cyrinia.Aura.Models.Enums.ModelType.Stl)[0],
+            return CreatePart(MeshService.ConvertStringToMesh(entity.Model, Cyrinia.Aura.Models.Enums.ModelType.STL)[0],
                 entity.LayupRules,
                 maskParts.ToList());
         }
@@ -112,7 +112,7 @@ namespace Aura.CLI
                 throw new Exception("Invalid path to input data file");
             }
 
-            var inputData = _jsonService.DeserializeObject<ModelsInputData>(_fileService.ReadAllText(inputFilePath));
+            var inputData = _jsonService.DeserializeObject<ModelsInputData>(inputFilePath);
             var loadedMeshes = await _meshService.LoadMeshesAsync(inputData.Models.Select(a => a.Filepath).ToList());
 
             if (loadedMeshes.Count != inputData.Models.Count)

@@ -5,7 +5,6 @@ using Cyrinia.LM.Enums;
 using Luna.ConsoleProgressBar;
 using System.Threading.Tasks;
 using System.Threading;
-using Cyrinia.Aura.Models.Enums;
 
 namespace Aura.CLI
 {
@@ -106,7 +105,7 @@ namespace Aura.CLI
 
     private void OnProgressChanged(object sender, int progress)
     {
-      _progressBar.Report(progress);
+      _progressBar.Report(progress / 100.0);
     }
   }
 }

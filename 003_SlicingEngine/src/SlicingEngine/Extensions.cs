@@ -36,7 +36,7 @@ namespace Cyrinia.SlicingEngine
                             break;
                     }
 
-                    var layerData = mask.Value.LayerData.First(x => x.Index == microLayer.LayerIndex && x.SliceIndex == microLayer.SubLayerIndex);
+                    var layerData = mask.Value.LayerData.First(x => x.Index == microLayer.MacroLayerIndex && x.SliceIndex == microLayer.SubLayerIndex);
                     var layerEntity = layerData.LayerEntity;
 
                     if (microLayer is MicroLayerFirst)

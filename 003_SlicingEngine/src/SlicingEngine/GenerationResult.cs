@@ -1,9 +1,11 @@
 using Cyrinia.Aura.Engine.PostProcessor.Blocks;
 using Cyrinia.Aura.Models.Entities;
+using Cyrinia.Aura.Models.Entities.PrintData;
 using Cyrinia.LayersStruct.PrintLayer;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings.PrintSettings;
+using EntityType = Cyrinia.Aura.Models.Enums.EntityType;
 
 namespace Cyrinia.SlicingEngine
 {

@@ -1,6 +1,7 @@
 using Cyrinia.Aura.Models.Entities;
 using Cyrinia.Slicer;
 using g3;
+using Triangle = Cyrinia.Slicer.Triangle;
 
 namespace Cyrinia.SlicingEngine;
 

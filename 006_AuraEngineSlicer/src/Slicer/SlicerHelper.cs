@@ -694,6 +694,24 @@ public static class SlicerHelper
             }
         }
 
+        // number the slices as the micro layers count them: Index is the macro layer (the first layer is 0), SliceIndex the place in it
+        layerList = layerList.OrderBy(x => x.AbsoluteZUM).ToList();
+        var macroIndex = 0;
+        var sliceIndex = 0;
+        for (var i = 0; i < layerList.Count; i++)
+        {
+            var layerData = layerList[i];
+            layerData.Index = macroIndex;
+            layerData.SliceIndex = sliceIndex++;
+            layerList[i] = layerData;
+
+            if (i == 0 || (layerData.LayerEntity & LayerEntity.MACRO) != 0)
+            {
+                macroIndex++;
+                sliceIndex = 0;
+            }
+        }
+
         return layerList;
     }
 
@@ -702,7 +720,7 @@ public static class SlicerHelper
         KeyValuePair<bool, int> support)
     {
         var dictionary = new Dictionary<double, LayerEntity>();
-        void AddEntity(double key, LayerEntity entity) => dictionary[key] = entity;
+        void AddEntity(double key, LayerEntity entity) => dictionary[key] = dictionary.TryGetValue(key, out var added) ? added | entity : entity;
         
         if (firstShell.Key)
         {
@@ -786,7 +804,7 @@ public static class SlicerHelper
         KeyValuePair<bool, int> outsideFiber, KeyValuePair<bool, int> support)
     {
         var dictionary = new Dictionary<double, LayerEntity>();
-        void AddEntity(double key, LayerEntity entity) => dictionary[key] = entity;
+        void AddEntity(double key, LayerEntity entity) => dictionary[key] = dictionary.TryGetValue(key, out var added) ? added | entity : entity;
         
         if (firstShell.Key)
         {

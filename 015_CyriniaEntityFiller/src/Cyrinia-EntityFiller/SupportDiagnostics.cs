@@ -1,5 +1,4 @@
 using System.Text;
-using Slicer.ModelSlicl;
 using static Cyrinia.EntityFiller.SupportHelper;
 using MSClipperLib;
 

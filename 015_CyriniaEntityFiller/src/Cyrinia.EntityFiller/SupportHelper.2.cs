@@ -1,17 +1,12 @@
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
-using Cyrinia.Aura.Engine.Util.ObjectModel;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using Cyrinia.Aura.Engine2.Helper;
-using Cyrinia.CoreOld;
 using Cyrinia.EntityFiller.MicroLayer;
-using Cyrinia.Utilities;
 using MSClipperLib;
-using static Cyrinia.CoreOld.Global.Settings;
 
 namespace Cyrinia.EntityFiller
 {

@@ -87,14 +87,14 @@ namespace Cyrinia.EntityFiller
             try
             {
                 var svg = new System.Text.StringBuilder();
-                var (minX, minY, maxX, maxY) = GetSvgBounds(nodes, layer);
+                var (minX, minY, maxX, maxY) = ComputeBounds(nodes, layer);
                 double width = maxX - minX + 40, height = maxY - minY + 40;
                 svg.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
                 svg.AppendLine($"<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" width=\"{width}\" height=\"{height}\" viewBox=\"{minX - 20} {minY - 20} {width} {height}\">");
                 svg.AppendLine($"<rect x=\"{minX - 20}\" y=\"{minY - 20}\" width=\"{width}\" height=\"{height}\" fill=\"white\" stroke=\"black\" stroke-width=\"1\" />");
                 svg.AppendLine($"<text x=\"{minX}\" y=\"{minY - 5}\" font-size=\"3\" fill=\"black\">Layer {layerIndex}: {nodes.Count} nodes, {nodes.Count(DelegateCache.Instance.IsCountedNode)} counted</text>");
 
-                AppendReferenceArea(svg, layer);
+                AppendLayerPolygons(svg, layer);
                 svg.AppendLine("<!-- 支持點連接 -->");
                 foreach (var node in nodes)
                 {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using LayersStruct;
+using Cyrinia.LayersStruct;
 using MSClipperLib;
-using SettingsDB;
-using Slicer;
-using Model;
-using Slicer.MachineData;
+using Cyrinia.SettingsDB;
+using Cyrinia.Slicer;
 
 namespace Cyrinia.EntityFiller
 {
@@ -130,7 +128,7 @@ public static partial class SupportHelper
             {
                 return;
             }
-            ω(supportAreas, layers, svgFilePath, options);
+            ExportMergedLayers(supportAreas, layers, svgFilePath, options);
         }
         catch (Exception)
         {
@@ -146,7 +144,7 @@ public static partial class SupportHelper
             {
                 return;
             }
-            ϊ(supportAreas, layers, svgFilePath, options);
+            ExportIndividualLayers(supportAreas, layers, svgFilePath, options);
         }
         catch (Exception)
         {
@@ -164,10 +162,10 @@ public static partial class SupportHelper
             }
             if (options.ShowLayerSeparately)
             {
-                ϋ(supportAreas, layers, svgFilePath, options);
+                ExportInterfaceAreasToSvg(supportAreas, layers, svgFilePath, options);
                 return;
             }
-            ψ(supportAreas, layers, svgFilePath, options);
+            ExportSupportAreasToSvg(supportAreas, layers, svgFilePath, options);
         }
         catch (Exception)
         {
@@ -184,7 +182,7 @@ public static partial class SupportHelper
     }
     private static void ExportMergedLayers(Dictionary<SupportLayerData, (List<List<List<IntPoint>>> supportAreas, List<List<List<IntPoint>>> interfaceAreas)> supportAreas, List<SupportLayerData> layers, string svgFilePath, SupportHelper.SvgExportOptions options)
     {
-        var bounds = ϖ(supportAreas, layers);
+        var bounds = CalculateOverallBoundingBox(supportAreas, layers);
         if (bounds == null || !bounds.IsValid)
         {
             return;
@@ -193,23 +191,23 @@ public static partial class SupportHelper
         var scale = options.GetEffectiveScaleFactor();
         var width = Math.Max(bounds.WidthMicrons * scale + 40, options.MinSvgWidth);
         var height = Math.Max(bounds.HeightMicrons * scale + 40, options.MinSvgHeight);
-        Ϙ(svg, width, height, options);
+        AddSvgHeader(svg, width, height, options);
         if (options.ShowBoundingBox)
         {
-            Ϟ(svg, layers, bounds, options);
+            AddBoundingBoxElement(svg, layers, bounds, options);
         }
-        var merged = ϔ(supportAreas);
+        var merged = MergeLayerPolygons(supportAreas);
         var allSupport = merged.Item1;
         var allInterface = merged.Item2;
         var supportUnion = SupportHelper.GeometryUtils.UnionPolygons(allSupport);
         var interfaceUnion = SupportHelper.GeometryUtils.UnionPolygons(allInterface);
         if (supportUnion.Count > 0)
         {
-            ϛ(svg, supportUnion, bounds, options.SupportAreaColor, options.SupportAreaOpacity, options.StrokeWidth, scale, LocalizedStrings.cfs(18714));
+            RenderPolygons(svg, supportUnion, bounds, options.SupportAreaColor, options.SupportAreaOpacity, options.StrokeWidth, scale, LocalizedStrings.cfs(18714));
         }
         if (interfaceUnion.Count > 0)
         {
-            ϛ(svg, interfaceUnion, bounds, options.InterfaceAreaColor, options.InterfaceAreaOpacity, options.StrokeWidth, scale, LocalizedStrings.cfs(18924));
+            RenderPolygons(svg, interfaceUnion, bounds, options.InterfaceAreaColor, options.InterfaceAreaOpacity, options.StrokeWidth, scale, LocalizedStrings.cfs(18924));
         }
         WriteSupportStatistics(svg, supportAreas, width - 200, 30);
         svg.AppendLine(LocalizedStrings.cfs(18940));

@@ -40,12 +40,11 @@ namespace Cyrinia.EntityFiller
 					return resultSupport;
 				}
 
-				var dropTask = DropNodesAsync(
+				var dropTask = DropNodes(
 					supportLayerDatas,
-					contactResult,
 					sessionSet,
-					token,
-					_ => { });
+					contactResult,
+					token);
 
 				var dropResult = await dropTask;
 				if (!dropResult.Success)

@@ -15,7 +15,6 @@ namespace Cyrinia.EntityFiller
     public static partial class SupportHelper
     {
         #region قاب های holester
-        private static System.Collections.Concurrent.ConcurrentDictionary<CollisionCacheKey, List<List<List<IntPoint>>>> CollisionCache = new System.Collections.Concurrent.ConcurrentDictionary<CollisionCacheKey, List<List<List<IntPoint>>>>();
         #endregion
 
         #region قاب های holester

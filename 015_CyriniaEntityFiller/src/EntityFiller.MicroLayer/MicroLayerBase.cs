@@ -1,11 +1,7 @@
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
-using Cyrinia.Aura.Engine.Util.GeometryBasics.Extension;
-using Cyrinia.Aura.Engine.Util.GeometryBasics.Extrusion;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.EntityFiller;
 using Cyrinia.EntityFiller.Mask;
-using Cyrinia.EntityFiller.Thicknesses.Solid;
-using Cyrinia.EntityFiller.Thicknesses;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Inset;
 using Cyrinia.LayersStruct.PrintLayer;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Cyrinia.Aura.Engine.Util.GeometryBasics;
-using static Cyrinia.Aura.Engine.Util.UtilsBasics;
-using static Cyrinia.Aura.Engine.Util.BasicTypes;
+using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using MSClipperLib;
 
 namespace Cyrinia.EntityFiller
@@ -585,7 +583,7 @@ namespace Cyrinia.EntityFiller
 
                 double areaMM = CalculatePolygonAreaMM(polygon);
                 double perimeter = CalculatePerimeter(polygon);
-                (Point2D min, Point2D max) = GetBounds(polygon);
+                var bounds = GetBounds(polygon);
             }
             #endregion
         }

@@ -246,7 +246,7 @@ namespace Cyrinia.EntityFiller
                 string layerFileName = Path.Combine(directory,
                     $"{fileNameOnly}_layer_{zPosition:F2}mm{extension}");
 
-                return WriteLayerSvg(layer, supportOnlyData, layerFileName, options, layerIndex, "Support Areas");
+                return ExportTwoPartSvg(layer, supportOnlyData, layerFileName, options, layerIndex, "Support Areas");
             }
             catch (Exception)
             {
@@ -271,7 +271,7 @@ namespace Cyrinia.EntityFiller
                 string layerFileName = Path.Combine(directory,
                     $"{fileNameOnly}_{layerIndex}_{zPosition:F2}mm{extension}");
 
-                return WriteLayerSvg(layer, supportOnlyData, layerFileName, options, layerIndex, "Layer Support Areas");
+                return ExportTwoPartSvg(layer, supportOnlyData, layerFileName, options, layerIndex, "Layer Support Areas");
             }
             catch (Exception)
             {

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MSClipperLib;
-using PolygonHoleRemover = Cyrinia.Aura.Engine.Util.PolygonHoleRemover;
 using BoundingBox = Cyrinia.Aura.Engine.Util.GeometryBasics.BoundingBox;
-using Point = Cyrinia.Aura.Engine.Util.GeometryBasics.Point;
-using Polygon = Cyrinia.Aura.Engine.Util.GeometryBasics.Polygon;
 
 namespace Cyrinia.EntityFiller
 {
@@ -113,7 +110,7 @@ namespace Cyrinia.EntityFiller
                         BoundingBox boundingBox = GeometryUtils.GetBoundingBox3(shape5);
                         double radius = System.Math.Clamp(GeometryUtils.MicronsToMM((long)System.Math.Sqrt(System.Math.Pow(boundingBox.Width / 2.0, 2.0) + System.Math.Pow(boundingBox.Height / 2.0, 2.0))), context.InterfaceConfig.MinBranchRadiusMM, context.InterfaceConfig.BaseRadiusMM);
                         SupportHelper.AddCornerNodes(overhangRegion1, shape5, createNode, radius, isRoof, 135.0);
-                        SupportHelper.ͽ(overhangRegion1, shape5, createNode, radius, context.InterfaceConfig, isRoof);
+                        SupportHelper.AddGridContactNodes(overhangRegion1, shape5, createNode, radius, context.InterfaceConfig, isRoof);
                         if (context.SharpTail2)
                         {
                             SupportHelper.Point2D centroid = GeometryUtils.CalculateCentroid(shape5);

@@ -1,4 +1,4 @@
-using LayersStruct;
+using Cyrinia.LayersStruct;
 
 using MSClipperLib;
 

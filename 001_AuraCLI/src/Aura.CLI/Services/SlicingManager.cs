@@ -11,7 +11,6 @@ using Cyrinia.SettingsDB.Settings.Profile;
 using Settings = Cyrinia.SettingsDB.Settings;
 using Cyrinia.SlicingEngine;
 using SettingsJson;
-using Slicer;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -23,6 +23,16 @@ namespace Cyrinia.Aura.Models.Enums
         ACCELERATION_SET,
         JERK_SET,
         NOZZLE_MESH,
-        NONE
+        NONE,
+        // names the GUI's code viewer (010) uses for its styles and marker layers
+        Travel = TRAVEL,
+        PrintP = MOVE_P,
+        PrintF = MOVE_PF,
+        Fiber = MOVE_PF,
+        Extruder = EXTRUDE_P,
+        ExtruderPF = EXTRUDE_PF,
+        Retract = RETRACT,
+        Cut = CUT,
+        Nozzle = NOZZLE_MESH
     }
 }

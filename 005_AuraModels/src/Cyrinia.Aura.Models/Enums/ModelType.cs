@@ -6,6 +6,8 @@ namespace Cyrinia.Aura.Models.Enums
         STEP,
         ThreeDS,
         OBJ,
-        TOOLPATH
+        TOOLPATH,
+        // a model the user loaded into the GUI (010)
+        USER_MODEL
     }
 }

@@ -12,6 +12,7 @@ namespace Cyrinia.Aura.Models.Enums
         MultiExtrusion = COMPOSITE,
         INFILL = COMPOSITE,
         OnlyInfill = COMPOSITE,
-        Fiber = COMPOSITE
+        Fiber = COMPOSITE,
+        Composite = COMPOSITE
     }
 }

@@ -4,6 +4,10 @@ namespace Cyrinia.Aura.Models.Enums
     {
         Plastic,
         Composite,
-        Any
+        Any,
+        // names the GUI's code viewer (010) uses: slot 1 prints plastic, slot 2 composite; support has no counterpart
+        Slot1 = Plastic,
+        Slot2 = Composite,
+        Support = 3
     }
 }

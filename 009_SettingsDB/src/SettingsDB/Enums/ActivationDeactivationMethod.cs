@@ -3,6 +3,9 @@ namespace Cyrinia.SettingsDB.Enums
     public enum ActivationDeactivationMethod
     {
         ONLINE,
-        OFFLINE
+        OFFLINE,
+        // names the GUI (010) uses
+        Online = ONLINE,
+        Offline = OFFLINE
     }
 }

@@ -3,6 +3,9 @@ namespace Cyrinia.SettingsDB.Enums
     public enum ActivationDeactivationType
     {
         ACTIVATION,
-        DEACTIVATION
+        DEACTIVATION,
+        // names the GUI (010) uses
+        Activation = ACTIVATION,
+        Deactivation = DEACTIVATION
     }
 }

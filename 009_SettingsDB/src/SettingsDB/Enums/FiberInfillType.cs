@@ -6,6 +6,11 @@ namespace Cyrinia.SettingsDB.Enums
         CELLULAR_RHOMBIC,
         CELLULAR_ISOGRID,
         CELLULAR_ANISOGRID,
-        CELLULAR_TETRAGRID
+        CELLULAR_TETRAGRID,
+        Solid = SOLID,
+        CellularRhombic = CELLULAR_RHOMBIC,
+        CellularIsogrid = CELLULAR_ISOGRID,
+        CellularAnisogrid = CELLULAR_ANISOGRID,
+        CellularTetragrid = CELLULAR_TETRAGRID
     }
 }

@@ -186,8 +186,8 @@ namespace Cyrinia.EntityFiller
                     return new List<Point2D>();
 
                 return points.Select(p => new Point2D(
-                    p.x + offset.x,
-                    p.y + offset.y
+                    p.X + offset.X,
+                    p.Y + offset.Y
                 )).ToList();
             }
 
@@ -203,8 +203,8 @@ namespace Cyrinia.EntityFiller
                     return new List<Point2D>();
 
                 return points.Select(p => new Point2D(
-                    (long)(p.x * factor),
-                    (long)(p.y * factor)
+                    (long)(p.X * factor),
+                    (long)(p.Y * factor)
                 )).ToList();
             }
 
@@ -227,8 +227,8 @@ namespace Cyrinia.EntityFiller
                 return points.Select(p =>
                 {
                     // Translate to origin
-                    double x = p.x - center.x;
-                    double y = p.y - center.y;
+                    double x = p.X - center.X;
+                    double y = p.Y - center.Y;
 
                     // Rotate
                     double xNew = x * cosAngle - y * sinAngle;
@@ -236,8 +236,8 @@ namespace Cyrinia.EntityFiller
 
                     // Translate back
                     return new Point2D(
-                        (long)(xNew + center.x),
-                        (long)(yNew + center.y)
+                        (long)(xNew + center.X),
+                        (long)(yNew + center.Y)
                     );
                 }).ToList();
             }

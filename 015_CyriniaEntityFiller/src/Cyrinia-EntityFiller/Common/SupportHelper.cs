@@ -29,19 +29,17 @@ namespace Cyrinia.EntityFiller
 
         private static readonly Lazy<System.Reflection.PropertyInfo> CachedPropertyInfoV =
             new Lazy<System.Reflection.PropertyInfo>(
-                () => typeof(SlicerProfile).GetProperty(nameof(SlicerProfile.HasMachineCoolingFan))!);
+                DelegateCache.Instance.ResolvePropertyV);
 
         private static readonly Lazy<System.Reflection.PropertyInfo> CachedPropertyInfoW =
             new Lazy<System.Reflection.PropertyInfo>(
-                () => typeof(SlicerProfile).GetProperty(nameof(SlicerProfile.MachineCoolingFanSpeed))!);
+                DelegateCache.Instance.ResolvePropertyW);
 
         private static readonly Lazy<System.Reflection.PropertyInfo> AreaPropertyLookup =
-            new Lazy<System.Reflection.PropertyInfo>(() =>
-                typeof(SlicerProfile).GetProperty(nameof(SlicerProfile.FanSpeedToTurnOnMachineFan))!);
+            new Lazy<System.Reflection.PropertyInfo>(DelegateCache.Instance.ResolveAreaProperty);
 
         private static readonly Lazy<System.Reflection.PropertyInfo> CachedPropertyInfoY =
-            new Lazy<System.Reflection.PropertyInfo>(() =>
-                typeof(SlicerProfile).GetProperty(nameof(SlicerProfile.DeltaSpeedMachineCoolingFan))!);
+            new Lazy<System.Reflection.PropertyInfo>(DelegateCache.Instance.ResolvePropertyY);
 
         private const double Tolerance = 0.001;
         private const double DefaultSupportHeight = 600d;
@@ -58,8 +56,8 @@ namespace Cyrinia.EntityFiller
             var mstMaxEdgeDistance = 600;
             var operationOffset = 20;
             var offsetCornersType = OffsetCornersType.Square;
-            var xyDistance = (int)(sessionSet.SlicerProfile.XySupportGapMicron);
-            var selfSupportDistance = (int)(sessionSet.SlicerProfile.SelfSupportGapMicron);
+            var xyDistance = (int)(sessionSet.Profile.SupportXYDistance.ToUM());
+            var selfSupportDistance = (int)(sessionSet.Profile.SelfSupportDistanceUM);
 
             var fullCalc = new Dictionary<SupportLayerData, (List<List<List<IntPoint>>> SelfSupportedArea,
                 List<List<List<IntPoint>>> XyDistanceArea)>();
@@ -68,7 +66,7 @@ namespace Cyrinia.EntityFiller
             {
                 token.ThrowIfCancellationRequested();
                 var supportDensity =
-                    0.01 * (sessionSet.SlicerProfile.SupportDensity ?? layers.First().Instruction.SupportDensity);
+                    0.01 * sessionSet.Profile.SupportFillDensity;
                 if (supportDensity < .01)
                 {
                     continue;
@@ -103,9 +101,9 @@ namespace Cyrinia.EntityFiller
                     }
 
                     xyDistanceAreaFiltered =
-                        PolygonHelper.Difference(xyDistanceAreaFiltered, layer.Outline, 0, false);
+                        PolygonHelper.Difference(xyDistanceAreaFiltered, layer.BorderInset0, 0, false);
                     selfSupportedAreaFiltered =
-                        PolygonHelper.Difference(selfSupportedAreaFiltered, layer.Outline, 0, false);
+                        PolygonHelper.Difference(selfSupportedAreaFiltered, layer.BorderInset0, 0, false);
 
                     fullCalc.Add(layer,
                         (selfSupportedAreaFiltered, xyDistanceAreaFiltered)
@@ -133,10 +131,10 @@ namespace Cyrinia.EntityFiller
             GenerateLayerOffsetsForSupportsAsync(List<SupportLayerData> layers, SessionSet sessionSet,
                 CancellationToken token)
         {
-            var selfSuppDistance = (int)(sessionSet.SlicerProfile.SelfSupportGapMicron);
-            var xyDistance = (int)(sessionSet.SlicerProfile.XySupportGapMicron);
+            var selfSuppDistance = (int)(sessionSet.Profile.SelfSupportDistanceUM);
+            var xyDistance = (int)(sessionSet.Profile.SupportXYDistance.ToUM());
 
-            int parallelism = sessionSet.Device.UseParallelComputing;
+            int parallelism = Environment.ProcessorCount;
             var arrayLock = new SemaphoreSlim(parallelism);
             var tasks = new List<Task<(SupportLayerData Layer, SupportMicroLayerAreas Areas)>>();
 
@@ -185,9 +183,9 @@ namespace Cyrinia.EntityFiller
         public static void FillAbovePartArea(List<(SupportLayerData Layer, SupportMicroLayerAreas Areas
             )> microlayersData)
         {
-            for (var index = 0; index < microlayersData.Count; index++)
+            for (var index = microlayersData.Count - 1; index >= 0; index--)
             {
-                var neighbourLayerAbove = index == 0 ? null : microlayersData[index - 1].Areas.AbovePartArea;
+                var neighbourLayerAbove = index == microlayersData.Count - 1 ? null : microlayersData[index + 1].Areas.AbovePartArea;
 
                 microlayersData[index].Areas.AbovePartArea =
                     PolygonHelper.UnionPoly(neighbourLayerAbove, LayerAreaSelector(microlayersData[index].Layer),
@@ -208,7 +206,7 @@ namespace Cyrinia.EntityFiller
             List<(SupportLayerData Layer, SupportMicroLayerAreas Areas)> microlayersData, SessionSet sessionSet,
             CancellationToken token)
         {
-            int parallelism = sessionSet.Device.UseParallelComputing;
+            int parallelism = Environment.ProcessorCount;
             var arrayLock = new SemaphoreSlim(parallelism - 1);
 
             foreach (var (i, tuple) in microlayersData.Select((x, i) => (Index: i, data: x)))
@@ -346,8 +344,8 @@ namespace Cyrinia.EntityFiller
             List<(SupportLayerData Layer, SupportMicroLayerAreas Areas)> microlayersData, SessionSet sessionSet,
             CancellationToken token)
         {
-            var invertBottomContactDistance = sessionSet.SlicerProfile.MaxAirGapForSupport;
-            int parallelism = sessionSet.Device.UseParallelComputing;
+            var invertBottomContactDistance = sessionSet.Profile.SupportDoAirgaps ? sessionSet.Profile.SelfSupportDistanceUM : 0;
+            int parallelism = Environment.ProcessorCount;
             var arrayLock = new SemaphoreSlim(parallelism);
 
             await Task.WhenAll(microlayersData.Select((_, index) => Task.Run(() =>
@@ -383,14 +381,14 @@ namespace Cyrinia.EntityFiller
             List<(SupportLayerData Layer, SupportMicroLayerAreas Areas)> microlayersData, SessionSet sessionSet,
             CancellationToken token)
         {
-            var invertedGapXy = sessionSet.SlicerProfile.InvertSupportRoofGap;
+            var invertedGapXy = sessionSet.Profile.SupportDoAirgaps ? 0 : sessionSet.Profile.SupportAirGapTop;
 
             if (invertedGapXy != 0)
             {
                 return;
             }
 
-            int parallelism = sessionSet.Device.UseParallelComputing;
+            int parallelism = Environment.ProcessorCount;
             var arrayLock = new SemaphoreSlim(parallelism - 1);
 
             await Task.WhenAll(microlayersData.Select((_, index) => Task.Run(() =>

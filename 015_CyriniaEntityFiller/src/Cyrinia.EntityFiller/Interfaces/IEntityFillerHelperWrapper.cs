@@ -19,6 +19,7 @@ public interface IEntityFillerHelperWrapper {
   List<List<SupportLayerData>> GetMacroGroupsForModels(List<ISlicedModel> sm, List<int> zUMs);
   List<ISupportIsland> GetSupportIslands(SessionSet sessionSet,
     List<List<List<IntPoint>>> supportIslandsInLayer, long absoluteZUM, int layerIndex, SupportIslandType supportType);
+  EntityFillerHelper.SIAAreasByMacroLayersFP SummOfInSegmentsAreasMacroLayer(List<MicroLayer.MicroLayerBase> microLayers, int macroLayerIndex, int topLayerCount, int bottomLayerCount);
   EntityFillerHelper.SIAAreasByMacroLayersFP CreateSIA(int i, List<MicroLayer.MicroLayerMacro> macroLayers, int topLayerCount, int bottomLayerCount);
   void SumSIA(int i, List<SlicedModel.SIAreas> sia, List<MicroLayer.MicroLayerMacro> macroLayers, int solidTop, int solidBottom);
   void RemoveSpecialSIAFromSIA(int i, List<SlicedModel.SIAreas> siaSpecial, List<SlicedModel.SIAreas> sia);

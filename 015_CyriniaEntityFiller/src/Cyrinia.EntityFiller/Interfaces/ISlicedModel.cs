@@ -4,7 +4,6 @@ using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.Services;
 using Cyrinia.LayersStruct;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer;
-using Coroutines = Cyrinia.Aura.Engine.Util.YieldInstructions.Utils;
 using MSClipperLib;
 using System.Threading.Tasks;
 using System.Threading;

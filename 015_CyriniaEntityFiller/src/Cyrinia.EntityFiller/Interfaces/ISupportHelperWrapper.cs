@@ -16,7 +16,7 @@ public interface ISupportHelperWrapper {
   System.Threading.Tasks.Task<Dictionary<SupportLayerData, (AreasAfterG AreasAfter, SupportAreas SupportAreas)>>
     GenerateSupportAreasAsync(MicroLayers microlayers, MicroLayerGroups microLayerGroupss,
       SessionSet sessionSet, CancellationToken token);
-  System.Threading.Tasks.Task<Dictionary<MicroLayerGroups, (AreasAfterGroup
+  System.Threading.Tasks.Task<Dictionary<MicroLayers, (AreasAfterGroup
     groupAreasAfter,
     Dictionary<SupportLayerData, 
     (AreasAfterG AreasAfter, SupportAreas SupportAreas)>

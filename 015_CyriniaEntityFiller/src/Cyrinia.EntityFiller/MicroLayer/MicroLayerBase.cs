@@ -7,7 +7,6 @@ using System.Linq;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.EntityFiller.Mask;
 using Cyrinia.LayersStruct;
-using Cyrinia.LayersStruct.Fill;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Inset;
 using IntPoint = MSClipperLib.IntPoint;
@@ -43,7 +42,7 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
 
         foreach (var polygons in AllArea)
         {
-            (var insetsP0, var outers, var inners, var gapsP0) = _helpers.InsetPlasticHelper.GenerateInsets(inset0, count, polygons);
+            (var insetsP0, var outers, var inners, var gapsP0) = _helpers.InsetPlasticHelper.GenerateInsets(inset0, count, polygons, true, true);
 
             if (insetsP0.TrueAny())
             {
@@ -75,7 +74,7 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
                 {
                     border.AddRange(inset0Plastic.Outers.First()
                         .Where(x => x.TrueAny())
-                        .Select(x => x.Select(x2 => x2.P0).ToList())
+                        .Select(x => x.Select(x2 => x2.StartPoint).ToList())
                         .ToList());
                 }
 
@@ -83,7 +82,7 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
                 {
                     border.AddRange(inset0Plastic.Inners.First()
                         .Where(x => x.TrueAny())
-                        .Select(x => x.Select(x2 => x2.P0).ToList())
+                        .Select(x => x.Select(x2 => x2.StartPoint).ToList())
                         .ToList());
                 }
 

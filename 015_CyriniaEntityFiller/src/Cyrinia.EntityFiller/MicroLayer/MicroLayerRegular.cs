@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 namespace Cyrinia.EntityFiller.MicroLayer;
 
-public class MicroLayerRegular : MicroLayerBase
+public partial class MicroLayerRegular : MicroLayerBase
 {
 
     public MicroLayerRegular(int absoluteZUM, int layerIndex, int macroLayerIndex, LayerEntity layerEntity, ILayerStructFactory geometryFact, SessionSet sessionSet, UtilHelpers helpers, IEntityFillerHelperWrapper entityFillerHelper, IEntityFillerFactory eff) : base(absoluteZUM, layerIndex, macroLayerIndex, layerEntity, geometryFact, sessionSet, helpers, entityFillerHelper, eff)

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using MSClipperLib;
-using SupportHelper;
+using static Cyrinia.EntityFiller.SupportHelper;
 
 namespace Cyrinia.EntityFiller
 {
     /// <summary>
     /// 悬垂区域
     /// </summary>
-    public class OverhangRegion
+    public partial class OverhangRegion
     {
         /// <summary>
         /// 层索引

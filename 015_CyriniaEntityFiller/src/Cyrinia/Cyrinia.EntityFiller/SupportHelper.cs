@@ -103,7 +103,7 @@ public static partial class SupportHelper
     /// <summary>
     /// Support areas of a micro layer
     /// </summary>
-    public class SupportMicroLayerAreas
+    public partial class SupportMicroLayerAreas
     {
         /// <summary>
         /// Areas that contact with next top micro layer
@@ -139,7 +139,7 @@ public static partial class SupportHelper
     /// <summary>
     /// Support areas of a macro layer
     /// </summary>
-    public class SupportMacroLayerAreas
+    public partial class SupportMacroLayerAreas
     {
         /// <summary>
         /// Areas that contact with top macro layer's top-most micro layer

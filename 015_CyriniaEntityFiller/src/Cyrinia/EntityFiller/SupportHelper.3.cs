@@ -33,7 +33,12 @@ public static partial class SupportHelper
     Branch = 3,
     Root = 4,
     Contact = 5,
-    Merged = 6
+    Merged = 6,
+    eBranch = Branch,
+    GroundBase = Root,
+    eLine = 7,
+    eColid = 8,
+    MainStem = 9
   }
 
   public enum SupportContactType

@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using static Cyrinia.EntityFiller.SupportGenerator;
 
 namespace Cyrinia.EntityFiller
 {
-    public static class SupportDiagnostics
+    public static partial class SupportDiagnostics
     {
         private static void WriteSupportReport(string folderPath, SupportHelper.ContactPointsResult supportResult, List<SupportLayerData> supportData)
         {

@@ -1,4 +1,3 @@
-using Cyrinia.Aura.Engine.Settings.Models.Profiles;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.Slicer;
@@ -50,6 +49,9 @@ public abstract class BaseMask
 
     public virtual void TrimByOtherMask(BaseMask otherMask)
     {
+        if (ReferenceEquals(otherMask, this))
+            return;
+
         if (otherMask.Priority < Priority)
         {
             AllArea = PolygonHelper.Difference(AllArea, otherMask.AllArea);

@@ -107,7 +107,7 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
 
         foreach (var inset0 in _insets0Plastic)
             tasks.Add(Task.Run(() =>
-                inset0.MarkSegmentsAsOverhang(prevBorder, _helpers.PolygonOptimizer), token));
+                MarkInset0SegmentsAsOverhang(inset0, prevBorder), token));
 
         return tasks;
     }
@@ -131,14 +131,14 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
         {
             case MaskType.BlockSupport:
                 var blockSupportMask = new BlockSupportMask(priority, maskArea, sessionSet, layerEntity);
-                SupportBlockMasks.ForEach(mask => mask.ApplyMask(blockSupportMask));
-                SupportEnforceMasks.ForEach(mask => mask.ApplyMask(blockSupportMask));
+                SupportBlockMasks.ForEach(mask => mask.TrimByOtherMask(blockSupportMask));
+                SupportEnforceMasks.ForEach(mask => mask.TrimByOtherMask(blockSupportMask));
                 SupportBlockMasks.Add(blockSupportMask);
                 return;
             case MaskType.EnforceSupport:
                 var enforceSupportMask = new EnforceSupportMask(priority, maskArea, sessionSet, layerEntity);
-                SupportEnforceMasks.ForEach(mask => mask.ApplyMask(enforceSupportMask));
-                SupportBlockMasks.ForEach(mask => mask.ApplyMask(enforceSupportMask));
+                SupportEnforceMasks.ForEach(mask => mask.TrimByOtherMask(enforceSupportMask));
+                SupportBlockMasks.ForEach(mask => mask.TrimByOtherMask(enforceSupportMask));
                 SupportEnforceMasks.Add(enforceSupportMask);
                 return;
             case MaskType.InternalChanges:
@@ -148,8 +148,8 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
 
                 InternalMasks.Add(internalMask);
                 internalMask.TrimByLayerArea(AllArea);
-                InternalMasks.ForEach(mask => mask.ApplyMask(internalMask));
-                _fullMasks.ForEach(mask => mask.ApplyMask(internalMask));
+                InternalMasks.ForEach(mask => mask.TrimByOtherMask(internalMask));
+                _fullMasks.ForEach(mask => mask.TrimByOtherMask(internalMask));
                 return;
             }
             case MaskType.Full:
@@ -157,8 +157,8 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
                 AllArea = PolygonHelper.Difference(AllArea, fullMask.AllArea, SPLIT_ISLAND_MIN_DISTANCE);
                 fullMask.TrimByLayerArea(AllArea);
                 _fullMasks.Add(fullMask);
-                InternalMasks.ForEach(mask => mask.ApplyMask(fullMask));
-                _fullMasks.ForEach(mask => mask.ApplyMask(fullMask));
+                InternalMasks.ForEach(mask => mask.TrimByOtherMask(fullMask));
+                _fullMasks.ForEach(mask => mask.TrimByOtherMask(fullMask));
                 return;
             default:
                 throw new ArgumentOutOfRangeException(nameof(maskType), maskType, null);

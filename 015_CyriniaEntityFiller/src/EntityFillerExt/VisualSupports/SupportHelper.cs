@@ -55,7 +55,7 @@ namespace Cyrinia.EntityFiller
         /// <summary>
         /// 下落节点算法结果类
         /// </summary>
-        public class DropNodesResult
+        public partial class DropNodesResult
         {
             /// <summary>
             /// 处理是否成功

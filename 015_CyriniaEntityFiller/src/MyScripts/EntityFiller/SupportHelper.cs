@@ -31,7 +31,7 @@ namespace Cyrinia.EntityFiller
             {
                 var worker = new CollisionRegionWorker();
                 worker.LayerStore = layerContext;
-                worker.Settings = BuildTreeSupportConfig(sessionSet);
+                worker.Settings = CreateTreeSupportConfig(sessionSet);
 
                 if (contactPoints?.NodesByLayer == null || !contactPoints.NodesByLayer.Any())
                 {

@@ -413,7 +413,7 @@ namespace Cyrinia.EntityFiller
                 return cachedResult;
 
             // 计算碰撞层
-            var result = ComputeLayerCollision(layers, quantizedRadius, layerIndex, config);
+            var result = CalculateLayerCollision(layers, quantizedRadius, layerIndex, config);
 
             // 缓存结果
             CollisionCache[key] = result;

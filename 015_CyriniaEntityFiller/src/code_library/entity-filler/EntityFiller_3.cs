@@ -58,7 +58,7 @@ namespace Cyrinia.EntityFiller {
                             long inflation = GeometryUtils.MMToMicrons(cfg.SupportXYDistance);
                             int clipperArcTolerance = 10;
                             var inflatedBounds = PolygonHelper.Offset(node.Overhang, inflation, clipperArcTolerance, false);
-                            collisions.AddRange(FlattenValidPolygons(PolygonHelper.Difference(inflatedBounds, supportLayers, 10, autoFix: true)));
+                            collisions.AddRange(FlattenValidPolygons(PolygonHelper.Difference(inflatedBounds, supportLayers, 10)));
                         }
                         break;
 
@@ -71,7 +71,7 @@ namespace Cyrinia.EntityFiller {
 
                         if (isSupportRoofInterface && node.Overhang != null && node.Overhang.Any())
                         {
-                            var diffPolygon = FlattenValidPolygons(PolygonHelper.Difference(node.Overhang, supportLayers, 10, autoFix: true));
+                            var diffPolygon = FlattenValidPolygons(PolygonHelper.Difference(node.Overhang, supportLayers, 10));
                             collisions.AddRange(diffPolygon);
                         }
                         else if (isSupportRoofInterface && (node.Overhang == null || node.Overhang.Any() == false))
@@ -88,7 +88,7 @@ namespace Cyrinia.EntityFiller {
 
                             var collisionChords = FlattenValidPolygons(PolygonHelper.Difference(
                                 new List<List<IntPoint>> { chord },
-                                supportLayers, 10, autoFix: true));
+                                supportLayers, 10));
 
                             collisions.AddRange(collisionChords);
                         }
@@ -115,7 +115,7 @@ namespace Cyrinia.EntityFiller {
                             {
                                 var collisionChords = FlattenValidPolygons(PolygonHelper.Difference(
                                     new List<List<IntPoint>> { chord },
-                                    supportLayers, 10, autoFix: true));
+                                    supportLayers, 10));
                                 collisions.AddRange(collisionChords);
                             }
                         }

@@ -36,12 +36,12 @@ public static partial class SupportHelper
                 var prevLayer = layerData[upperLayerId].Item2.WholeSupportArea;
 
                 var targetArea = PolygonHelper.Difference(curLayerContact,
-                    PolygonHelper.OffsetMiter(prevLayer, selfSupportDist)
+                    PolygonHelper.Offset(prevLayer, selfSupportDist)
                 );
 
                 if (targetArea is { Count: > 0 })
                 {
-                    return (curLayerIdx, [targetArea]);
+                    return (curLayerIdx, targetArea);
                 }
                 return default;
             }, token));
@@ -95,11 +95,11 @@ public static partial class SupportHelper
                     {
                         ({ Count: > 0 }, { Count: > 0 }) =>
                             PolygonHelper.Difference(curLayerContact, //do shrink after subtraction (prevent expanding unwanted areas)
-                                PolygonHelper.OffsetMiter(prevLayerWholeArea, selfSupportDist)
+                                PolygonHelper.Offset(prevLayerWholeArea, selfSupportDist)
                             ),
                         ({ Count: > 0 }, _) =>
                             PolygonHelper.Difference(prevLayerWholeArea, //do shrink after subtraction (prevent expanding unwanted areas)
-                                PolygonHelper.OffsetMiter(curLayerContact, selfSupportDist)
+                                PolygonHelper.Offset(curLayerContact, selfSupportDist)
                             ),
                         (_, { Count: > 0 }) =>
                             curLayerContact,
@@ -108,7 +108,7 @@ public static partial class SupportHelper
 
                     if (targetArea is { Count: > 0 })
                     {
-                        coloredContacts.Add(targetArea);
+                        coloredContacts.AddRange(targetArea);
                         return (curLayerIdx1, coloredContacts);
                     }
                 }
@@ -151,11 +151,11 @@ public static partial class SupportHelper
                     {
                         ({ Count: > 0 }, { Count: > 0 }) =>
                             PolygonHelper.Difference(curLayerContact, //do shrink after subtraction (prevent expanding unwanted areas)
-                                PolygonHelper.OffsetMiter(prevLayerWholeArea, selfSupportDist)
+                                PolygonHelper.Offset(prevLayerWholeArea, selfSupportDist)
                             ),
                         ({ Count: > 0 }, _) =>
                             PolygonHelper.Difference(prevLayerWholeArea, //do shrink after subtraction (prevent expanding unwanted areas)
-                                PolygonHelper.OffsetMiter(curLayerContact, selfSupportDist)
+                                PolygonHelper.Offset(curLayerContact, selfSupportDist)
                             ),
                         (_, { Count: > 0 }) =>
                             curLayerContact,
@@ -164,7 +164,7 @@ public static partial class SupportHelper
 
                     if (targetArea is { Count: > 0 })
                     {
-                        coloredContacts.Add(targetArea);
+                        coloredContacts.AddRange(targetArea);
                         return (curLayerIdx1, coloredContacts);
                     }
                 }
@@ -218,9 +218,9 @@ public static partial class SupportHelper
         for (var i2 = layerData.Count - 1; i2 >= 0; --i2)
         {
             var i = i2;
-            var totalRoofLayersOrInterfaces = ss.Profile.SupportDoOnlyInterfaceLayers
-                ? ss.Profile.SupportInterfaceLayersNumber
-                : ss.Profile.SupportRoofLayers;
+            var totalRoofLayersOrInterfaces = ss.Profile.GenerateSupportTopInterface
+                ? ss.Profile.SupportTopInterfaceLayerCount
+                : ss.Profile.SupportTopInterfaceLayerCount;
 
             var currentLayer = layerData[i];
             if (currentLayer.Item2.WholeSupportArea is { Count: > 0 })
@@ -229,7 +229,7 @@ public static partial class SupportHelper
                 {
                     List<List<List<IntPoint>>>? middle = null;
                     List<List<List<IntPoint>>>? withLines = null;
-                    if (ss.Profile.SupportDoAffectionCheck)
+                    if (ss.Profile.SupportDoAirgaps)
                         if (totalRoofLayersOrInterfaces > 0)
                         {
                             var allUpperRoofWholeAreasNormalCase = -1;
@@ -282,10 +282,10 @@ public static partial class SupportHelper
             var i = i2;
             var middle = middleAreas.FirstOrDefault(x => x.Item1 == i).Item2;
             var ilpmm = middleAreas.FirstOrDefault(x => x.Item1 == i).Item3;
-            if (ss.Profile.SupportDoOnlyInterfaceLayers && ss.Profile.SupportInterfaceLayersNumber > 0)
+            if (ss.Profile.GenerateSupportTopInterface && ss.Profile.SupportTopInterfaceLayerCount > 0)
                 if (middle == null)
                 {
-                    var totalCopyLayersAtMax = Math.Min(layerData.Count - (i + 1), ss.Profile.SupportInterfaceLayersNumber);
+                    var totalCopyLayersAtMax = Math.Min(layerData.Count - (i + 1), ss.Profile.SupportTopInterfaceLayerCount);
                     for (var x = 1; x <= totalCopyLayersAtMax; ++x)
                     {
                         var y = i + x;
@@ -296,7 +296,7 @@ public static partial class SupportHelper
                         {
                             //simple layer check
                             var exactlyMatchingLayer = layerData[y].Item2.WholeSupportArea;
-                            middle = PolygonHelper.UnionPoly(middle, PolygonHelper.IntersectMiter(layerData[i].Item2.TopContactArea, exactlyMatchingLayer));
+                            middle = PolygonHelper.UnionPoly(middle, PolygonHelper.Intersect(layerData[i].Item2.TopContactArea, exactlyMatchingLayer));
                         }
                     }
                 }

@@ -18,6 +18,7 @@ using Cyrinia.LayersStruct.BlockFactory;
 using Cyrinia.LayersStruct.PPBlocksCollection;
 using Cyrinia.LayersStruct.PrintLayer;
 using Cyrinia.Slicer;
+using Cyrinia.SlicingEngine.Compat;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Helpers;
 using Cyrinia.SettingsDB.Models;
@@ -34,6 +35,10 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Unity.Interception.Utilities;
+using EntityType = Cyrinia.Aura.Models.Enums.EntityType;
+using InfillType = Cyrinia.SettingsDB.Enums.InfillType;
+using MaskType = Cyrinia.SettingsDB.Enums.MaskType;
+using MaterialType = Cyrinia.Aura.Models.Entities.PrintData.MaterialType;
 
 namespace Cyrinia.SlicingEngine
 {
@@ -326,6 +331,7 @@ namespace Cyrinia.SlicingEngine
 
                 var innerResList = SlicerHelper.ProcessIslandExpansion(Aura.Engine.Util.GeometryBasics.PolygonHelper.ProcessIntoSeparateIsland(mLayer.PolygonList), outerContourExpansion, holesExpansion);
 
+                microLayer.SubLayerIndex = layer.SliceIndex;
                 microLayer.CreateAllAreas(innerResList, mLayerIndex, layerIndex, mLayer.Z);
                 microLayers.Add(microLayer);
             }
@@ -581,7 +587,7 @@ namespace Cyrinia.SlicingEngine
 
             var isXyze = sessionSet.PPType == PostprocessorType.SK3;
 
-            InsertHeaders(ref blocks, sessionSet, state.Slots, totalLayers);
+            InsertHeaders(ref blocks, sessionSet, state.Slots, totalLayers, consumptionInfo.TotalAmountTime);
 
             InsertFooters(ref blocks, isXyze);
 
@@ -597,13 +603,14 @@ namespace Cyrinia.SlicingEngine
             return generationResult;
         }
 
-        private void InsertHeaders(ref List<PPBlock> blocks, SessionSet sessionSet, List<SlotData> slotData, int totalLayers)
+        private void InsertHeaders(ref List<PPBlock> blocks, SessionSet sessionSet, List<SlotData> slotData, int totalLayers, double printTime)
         {
             var sb = new StringBuilder();
 
             sb.AppendLine($"@GenDateTime: {DateTime.Now.ToShortDateString()} {DateTime.Now.ToShortTimeString()}");
             sb.AppendLine($"@Postprocessor: {sessionSet.Printer.PostprocessorType.Total}");
             sb.AppendLine($"@Layers: {totalLayers}");
+            sb.AppendLine($"@PrintTime: {(int)printTime}");
             sb.AppendLine($"@GenEngine: SlicingEngine");
 
             var block = new CustomText(sb.ToString());
@@ -624,6 +631,10 @@ namespace Cyrinia.SlicingEngine
                 sb.AppendLine("(* To print tile, measure the vertical dimension from bottom of PRINT AREA to bottom *)");
                 sb.AppendLine("(* of tile, then enter this value under  Material Block, section Printer Offsets, as the *)");
             }
+
+            // the session and the job info (print time, materials) that BuildGenerationResult fills in, last as the G-code viewer reads them
+            sb.AppendLine("; SESSION: {SessionSet}");
+            sb.AppendLine("; PRINTINFO: {JobInfo}");
 
             var block = new CustomText(sb.ToString());
 
@@ -854,85 +865,85 @@ namespace Cyrinia.SlicingEngine
         {
             Dictionary<EntityType, EntityPrintData> entityPrintDatas = new();
 
-            var entitySizes = sessionSet.EntitySizes;
+            var entitySizes = sessionSet.EntitySizes.ToDictionary(x => (EntityType)x.Key, x => x.Value);
 
             foreach (var item in slotsData)
             {
                 if (sessionSet.Inset0Slot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticExtInset, new(EntityType.PlasticExtInset, sessionSet.Inset0Slot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticExtInset, new(EntityType.PlasticExtInset, sessionSet.Inset0Slot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.Inset0Slot.Extruder.Name.Total, entitySizes[EntityType.PlasticExtInset], timeConsumption.Inset0Consumption));
 
-                    entityPrintDatas.Add(EntityType.MicroInfill, new(EntityType.MicroInfill, sessionSet.Inset0Slot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.MicroInfill, new(EntityType.MicroInfill, sessionSet.Inset0Slot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.Inset0Slot.Extruder.Name.Total, entitySizes[EntityType.MicroInfill], timeConsumption.MicroInfillConsumption));
 
-                    entityPrintDatas.Add(EntityType.WipeTower, new(EntityType.WipeTower, sessionSet.Inset0Slot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.WipeTower, new(EntityType.WipeTower, sessionSet.Inset0Slot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.Inset0Slot.Extruder.Name.Total, entitySizes[EntityType.WipeTower], timeConsumption.WipeTowerConsumption));
 
-                    entityPrintDatas.Add(EntityType.OverhangMicroInfill, new(EntityType.OverhangMicroInfill, sessionSet.Inset0Slot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.OverhangMicroInfill, new(EntityType.OverhangMicroInfill, sessionSet.Inset0Slot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.Inset0Slot.Extruder.Name.Total, entitySizes[EntityType.OverhangMicroInfill], timeConsumption.OverhangMicroInfillConsumption));
                 }
 
                 if (sessionSet.InsetPlasticSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticXPInset, new(EntityType.PlasticXPInset, sessionSet.InsetPlasticSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticXPInset, new(EntityType.PlasticXPInset, sessionSet.InsetPlasticSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.InsetPlasticSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticXPInset], timeConsumption.InsetXPConsumption));
                 }
 
                 if (sessionSet.InfillSolidSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticSolidInfill, new(EntityType.PlasticSolidInfill, sessionSet.InfillSolidSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticSolidInfill, new(EntityType.PlasticSolidInfill, sessionSet.InfillSolidSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.InfillSolidSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticSolidInfill], timeConsumption.InfillSolidPlasticConsumption));
 
-                    entityPrintDatas.Add(EntityType.OverhangSolidInfill, new(EntityType.OverhangSolidInfill, sessionSet.InfillSolidSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.OverhangSolidInfill, new(EntityType.OverhangSolidInfill, sessionSet.InfillSolidSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.InfillSolidSlot.Extruder.Name.Total, entitySizes[EntityType.OverhangSolidInfill], timeConsumption.OverhangSolidInfillConsumption));
                 }
 
                 if (sessionSet.InfillPlasticCellularSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticCellularInfill, new(EntityType.PlasticCellularInfill, sessionSet.InfillPlasticCellularSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticCellularInfill, new(EntityType.PlasticCellularInfill, sessionSet.InfillPlasticCellularSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.InfillPlasticCellularSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticCellularInfill], timeConsumption.InfillCellularPlasticConsumption));
                 }
 
                 if (sessionSet.SupportSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticlSupportThickLayers, new(EntityType.PlasticlSupportThickLayers, sessionSet.SupportSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticlSupportThickLayers, new(EntityType.PlasticlSupportThickLayers, sessionSet.SupportSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.SupportSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticlSupportThickLayers], timeConsumption.SupportThickConsumption));
 
-                    entityPrintDatas.Add(EntityType.PlasticlSupportThinLayers, new(EntityType.PlasticlSupportThinLayers, sessionSet.SupportSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticlSupportThinLayers, new(EntityType.PlasticlSupportThinLayers, sessionSet.SupportSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.SupportSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticlSupportThinLayers], timeConsumption.SupportThinConsumption));
                 }
 
                 if (sessionSet.InterfaceSupportSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticlSupportInterfaceLayers, new(EntityType.PlasticlSupportInterfaceLayers, sessionSet.InterfaceSupportSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticlSupportInterfaceLayers, new(EntityType.PlasticlSupportInterfaceLayers, sessionSet.InterfaceSupportSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.InterfaceSupportSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticlSupportInterfaceLayers], timeConsumption.SupportInterfaceConsumption));
                 }
 
                 if (sessionSet.BrimSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticBrim, new(EntityType.PlasticBrim, sessionSet.BrimSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticBrim, new(EntityType.PlasticBrim, sessionSet.BrimSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.BrimSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticBrim], timeConsumption.BrimConsumption));
                 }
 
                 if (sessionSet.SkirtSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.PlasticSkirt, new(EntityType.PlasticSkirt, sessionSet.SkirtSlot.Plastic, item.Consumption,
+                    entityPrintDatas.Add(EntityType.PlasticSkirt, new(EntityType.PlasticSkirt, sessionSet.SkirtSlot.Plastic.Compat(), item.Consumption,
                         item.Index, sessionSet.SkirtSlot.Extruder.Name.Total, entitySizes[EntityType.PlasticSkirt], timeConsumption.SkirtConsumption));
                 }
 
                 if (sessionSet.InsetFiberSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.FiberCompositeExtInset, new(EntityType.FiberCompositeExtInset, sessionSet.InsetFiberSlot.Composite, item.Consumption,
+                    entityPrintDatas.Add(EntityType.FiberCompositeExtInset, new(EntityType.FiberCompositeExtInset, sessionSet.InsetFiberSlot.Composite.Compat(), item.Consumption,
                         item.Index, sessionSet.InsetFiberSlot.Extruder.Name.Total, entitySizes[EntityType.FiberCompositeExtInset], timeConsumption.InsetXFConsumption));
 
-                    entityPrintDatas.Add(EntityType.FiberByPassNozzle, new(EntityType.FiberByPassNozzle, sessionSet.InsetFiberSlot.Composite, item.Consumption,
+                    entityPrintDatas.Add(EntityType.FiberByPassNozzle, new(EntityType.FiberByPassNozzle, sessionSet.InsetFiberSlot.Composite.Compat(), item.Consumption,
                         item.Index, sessionSet.InsetFiberSlot.Extruder.Name.Total, entitySizes[EntityType.FiberByPassNozzle], timeConsumption.FiberPreparationConsumption));
                 }
 
                 if (sessionSet.InfillFiberSlot?.SlotIndex == item.Index)
                 {
-                    entityPrintDatas.Add(EntityType.CompositeInfill, new(EntityType.CompositeInfill, sessionSet.InfillFiberSlot.Composite, item.Consumption,
+                    entityPrintDatas.Add(EntityType.CompositeInfill, new(EntityType.CompositeInfill, sessionSet.InfillFiberSlot.Composite.Compat(), item.Consumption,
                         item.Index, sessionSet.InfillFiberSlot.Extruder.Name.Total, entitySizes[EntityType.CompositeInfill], timeConsumption.InfillCompositeConsumption));
                 }
             }

@@ -3,6 +3,8 @@ namespace Cyrinia.Aura.Models.Entities.PrintData
     public enum MaterialType
     {
         PLASTIC,
-        FIBER
+        FIBER,
+        Plastic = PLASTIC,
+        Fiber = FIBER
     }
 }

@@ -280,7 +280,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
 
         protected override string GetBlockCode(CurrentLayer block)
         {
-            return $"RALDAVO_LAYER_COUNT;{block.LayerNumber};{block.LayerNumber};{block.TotalTimeLeft}<~|/%';><:);..;&&)(!'!~~<||%)><//>~'(|!:\"':;))))($'(";
+            return $"RALDAVO_LAYER_COUNT;{block.LayerNumber};{block.LayerNumber};{block.TotalTimeLeft}";
         }
 
         protected override string GetBlockCode(CurrentMacroLayer block)

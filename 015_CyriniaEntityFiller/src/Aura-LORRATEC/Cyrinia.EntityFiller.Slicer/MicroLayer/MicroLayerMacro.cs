@@ -12,7 +12,7 @@ using Cyrinia.LayersStruct;
 
 namespace Cyrinia.EntityFiller.MicroLayer
 {
-    public class MicroLayerMacro : MicroLayerBase
+    public partial class MicroLayerMacro : MicroLayerBase
     {
         public MicroLayerMacro(int absoluteZUM, int layerIndex, int macroLayerIndex, LayerEntity layerEntity, ILayerStructFactory geometryFact, SessionSet sessionSet, UtilHelpers helpers, IEntityFillerHelperWrapper entityFillerHelper, IEntityFillerFactory eff) : base(absoluteZUM, layerIndex, macroLayerIndex, layerEntity, geometryFact, sessionSet, helpers, entityFillerHelper, eff)
         { }
@@ -48,7 +48,7 @@ namespace Cyrinia.EntityFiller.MicroLayer
 
         private List<List<List<IntPoint>>> OffsetPolygons(List<List<List<IntPoint>>> polygons, long amount)
         {
-            return polygons == null || !polygons.Any() ? polygons : polygons.Select(p => PolygonHelper.Offset(p, -amount, offsetOption: "miter")).Where(p => p is { Count: > 0 } && p.Any()).ToList();
+            return polygons == null || !polygons.Any() ? polygons : polygons.Select(p => PolygonHelper.Offset(p, -amount)).Where(p => p is { Count: > 0 } && p.Any()).ToList();
         }
 
         public void GenerateInsetXF()

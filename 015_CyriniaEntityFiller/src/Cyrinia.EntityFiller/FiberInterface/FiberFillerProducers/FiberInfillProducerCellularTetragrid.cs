@@ -1,9 +1,9 @@
 using MSClipperLib;
-using Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.LayersStruct;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Models;
+using InfillHelper = Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
 
 namespace Cyrinia.EntityFiller
 {

@@ -3,7 +3,6 @@ using Cyrinia.LayersStruct;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Inset;
-using Cyrinia.SettingsDB.Classes;
 using MSClipperLib;
 
 namespace Cyrinia.EntityFiller.MicroLayer;
@@ -31,49 +30,49 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
                 var ClipPolygons = PolygonHelper.Offset(poly, minDistance, SPLIT_ISLAND_MIN_DISTANCE, true);
                 if (_insets0Plastic != null)
                     printIsland.Insets0Plastic = _insets0Plastic
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeInset0ByArea(ClipPolygons))
+                        .Where(x => x.Outers.Count > 0 || x.Inners.Count > 0).ToList();
                 if (_insetsXPlastic != null)
                     printIsland.InsetsXPlastic = _insetsXPlastic
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeInsetXPByArea(ClipPolygons))
+                        .Where(x => x.Outers.Count > 0 || x.Inners.Count > 0).ToList();
                 if (_insetsXFiber != null)
                     printIsland.InsetsXFiber = _insetsXFiber
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeInsetXFByArea(ClipPolygons))
+                        .Where(x => x.Polygons.Count > 0).ToList();
                 if (_solidInfills != null)
                     printIsland.SolidInfills = _solidInfills
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeSolidInfillByArea(ClipPolygons))
+                        .Where(x => x.SegmentPolygons.Count > 0).ToList();
                 if (_fiberInfill != null)
                     printIsland.FiberInfill = _fiberInfill
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeFiberInfillByArea(ClipPolygons))
+                        .Where(x => x.Polygons.Count > 0).ToList();
                 if (_microInfill != null)
                     printIsland.MicroInfill = _microInfill
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeMicroInfillByArea(ClipPolygons))
+                        .Where(x => x.SegmentPolygons.Count > 0).ToList();
                 if (_overhangMicroInfill != null)
                     printIsland.OverhangMicroInfill = _overhangMicroInfill
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeOverhangMicroInfillByArea(ClipPolygons))
+                        .Where(x => x.SegmentPolygons.Count > 0).ToList();
                 if (_overhangSolidInfill != null)
                     printIsland.OverhangSolidInfill = _overhangSolidInfill
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeOverhangSolidInfillByArea(ClipPolygons))
+                        .Where(x => x.SegmentPolygons.Count > 0).ToList();
                 if (_solidMicroInfills != null)
                     printIsland.SolidMicroInfills = _solidMicroInfills
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeMicroInfillByArea(ClipPolygons))
+                        .Where(x => x.SegmentPolygons.Count > 0).ToList();
                 if (_cellularInfills != null)
                     printIsland.CellularInfills = _cellularInfills
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeCellularInfillByArea(ClipPolygons))
+                        .Where(x => x.SegmentPolygons.Count > 0).ToList();
                 if (_cellularInfillsInFiber != null)
                 {
                     var infills = _cellularInfillsInFiber
-                        .Select(x => x)
-                        .Where(x => PolygonHelper.ContainsPoints(x.GetPathXY().First(), ClipPolygons.First())).ToList();
+                        .Select(x => x.TakeCellularInfillByArea(ClipPolygons))
+                        .Where(x => x.SegmentPolygons.Count > 0).ToList();
                     if (printIsland.CellularInfills == null)
                         printIsland.CellularInfills = infills;
                     else

@@ -8,12 +8,9 @@ using System.Threading.Tasks;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using MSClipperLib;
-using Units;
-using Cyrinia.EntityFiller.BaseTypes;
 using System.Threading;
 using Cyrinia.SettingsDB.Models;
-using LayersStruct;
-using Cyrinia.EntityFiller.Support;
+using Cyrinia.LayersStruct;
 using Clipper2Lib;
 using System.Diagnostics.CodeAnalysis;
 using Cyrinia.Aura.Engine;
@@ -80,10 +77,10 @@ public static partial class SupportHelper
     {
         List<int> interfaceThicknessTop =
             InterfaceHelper.ConvertInterfaceThicknessToLayers
-                (sessionSet.GetIntSettingValue(SettingsNames.Interface_Thickness_Top), sessionSet.Layers.MinLayerHeight_um);
+                (sessionSet.Profile.SupportTopInterfaceLayerCount * InterfaceHelper.MicroLayerHeightUM(sessionSet), InterfaceHelper.MicroLayerHeightUM(sessionSet), macrolayersData.Count);
         List<int> interfaceThicknessBottom =
             InterfaceHelper.ConvertInterfaceThicknessToLayers
-                (sessionSet.GetIntSettingValue(SettingsNames.Interface_Thickness_Bottom), sessionSet.Layers.MinLayerHeight_um);
+                (sessionSet.Profile.SupportBottomInterfaceLayerCount * InterfaceHelper.MicroLayerHeightUM(sessionSet), InterfaceHelper.MicroLayerHeightUM(sessionSet), macrolayersData.Count);
 
         List<Task<(int index, List<List<List<IntPoint>>> baseInterface, List<List<List<IntPoint>>> overhangInterface)>> tasks = new();
 
@@ -168,10 +165,10 @@ public static partial class SupportHelper
     {
         List<int> interfaceExtensionTop =
             InterfaceHelper.ConvertInterfaceThicknessToLayers
-                (sessionSet.GetIntSettingValue(SettingsNames.Interface_Extension_Distance_Top), sessionSet.Layers.MinLayerHeight_um);
+                (sessionSet.Profile.SupportExpansion.ToUM(), 1, macrolayersData.Count);
         List<int> interfaceExtensionBottom =
             InterfaceHelper.ConvertInterfaceThicknessToLayers
-                (sessionSet.GetIntSettingValue(SettingsNames.Interface_Extension_Distance_Bottom), sessionSet.Layers.MinLayerHeight_um);
+                (sessionSet.Profile.SupportExpansion.ToUM(), 1, macrolayersData.Count);
 
         List<Task<(SupportLayerData microlayer, List<List<List<IntPoint>>> polygon, List<List<List<IntPoint>>> support)>> tasks =
             new();

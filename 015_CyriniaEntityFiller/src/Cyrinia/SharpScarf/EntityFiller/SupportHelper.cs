@@ -4,15 +4,11 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using MSClipperLib;
-using Cyrinia.Aura.Engine.SettingsModel;
-using Cyrinia.Aura.Engine.Slicer;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
-using Cyrinia.Aura.Engine.Loggings;
 using Cyrinia.EntityFiller.MicroLayer;
 using NLog;
 using Unity;
-using Cyrinia.Aura.Engine.Data;
 using ClipperException = MSClipperLib.ClipperException;
 
 namespace Cyrinia.EntityFiller

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cyrinia.EntityFiller.SupportHelper;
+using static Cyrinia.EntityFiller.SupportHelper;
 using Cyrinia.EntityFiller;
 
 namespace Cyrinia.EntityFiller

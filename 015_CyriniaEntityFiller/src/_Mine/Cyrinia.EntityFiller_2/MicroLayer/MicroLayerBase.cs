@@ -274,7 +274,7 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
 		double insetThickness = (double)SessionSet.Profile.MacroLayerHeight / SessionSet.Profile.Inset0RatioToMacro;
 		float thickness = (layerIndex == 0) ? (float)fLThickness : (float)insetThickness;
 		double extrusionFilamentPerMM = ((layerIndex == 0) ? SessionSet.Profile.Inset0ExtrusionFilamentPerMMFL : SessionSet.Profile.Inset0ExtrusionFilamentPerMM);
-		ExtrusionPath extrusionPath = new ExtrusionPath(ExtrusionRole.Inset0, extrusionFilamentPerMM, inset0EWUM, thickness, layerIndex, macroLayerIndex, absoluteZUM, isClosed: false)
+		ExtrusionPath extrusionPath = new ExtrusionPath(ExtrusionRole.Inset0, extrusionFilamentPerMM, inset0EWUM, thickness, layerIndex, macroLayerIndex, absoluteZUM)
 		{
 			Polyline = new List<IntPoint>(polyline)
 		};

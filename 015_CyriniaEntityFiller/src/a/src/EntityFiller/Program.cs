@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Cyrinia.EntityFiller.CLI;
 using MSClipperLib;
 
 namespace Cyrinia.EntityFiller

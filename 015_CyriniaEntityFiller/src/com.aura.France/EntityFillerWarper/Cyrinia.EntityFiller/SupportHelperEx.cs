@@ -1,11 +1,8 @@
 namespace Cyrinia.EntityFiller;
-using Aura.Engine.Voxelization.Support;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using MSClipperLib;
-using Aura.Engine.Voxelization.Kernels;
-using Aura.Engine.Util.GeometryBasics;
 
     public static partial class SupportHelper
     {

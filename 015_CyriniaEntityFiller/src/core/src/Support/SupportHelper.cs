@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Aura.Engine.Util;
 using Cyrinia.EntityFiller.MicroLayer;
 using MSClipperLib;
 

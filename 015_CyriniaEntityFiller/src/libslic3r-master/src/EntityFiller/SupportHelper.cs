@@ -377,7 +377,7 @@ public static partial class SupportHelper
         /// </summary>
         public static List<List<IntPoint>> FlattenPolygonLists(
             List<List<List<IntPoint>>> islands,
-            string typeName)
+            string typeName = "")
         {
             List<List<IntPoint>> result = new List<List<IntPoint>>();
             if (islands == null || islands.Count == 0)

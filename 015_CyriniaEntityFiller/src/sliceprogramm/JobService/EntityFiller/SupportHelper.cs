@@ -5,11 +5,10 @@ using Cyrinia;
 using NLog.Fluent;
 using MSClipperLib;
 using System.Collections.Concurrent;
-using Aura.Engine.Util;
 using Clipper2Lib;
-using LayersStruct;
-using SettingsDB;
-using Slicer;
+using Cyrinia.LayersStruct;
+using Cyrinia.SettingsDB;
+using Cyrinia.Slicer;
 using static MSClipperLib.Clipper;
 
 namespace Cyrinia.EntityFiller
@@ -81,7 +80,7 @@ namespace Cyrinia.EntityFiller
                         PrintZ = GetLayerZMm(layerDatas, layerIndex),
                         Height = GetLayerHeightMm(layerDatas, layerIndex),
                         Overhang = mergedIsland,
-                        OriginArea = mergedIsland.Sum(p => GeometryUtils.CalculateAreaMM2(p)),
+                        OriginArea = mergedIsland.Sum(p => GeometryUtils.CalculatePolygonAreaMM(p)),
                         DistanceToTop = Math.Max(node.DistanceToTop, adjacentNode.DistanceToTop) + 1,
                         DistanceToTopMM = Math.Max(node.DistanceToTopMM, adjacentNode.DistanceToTopMM) + GetLayerHeightMm(layerDatas, node.LayerIndex),
                         SupportRoofLayersBelow = Math.Max(node.SupportRoofLayersBelow, adjacentNode.SupportRoofLayersBelow) - 1,

@@ -10,6 +10,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
     public enum ClockWise
     {
       CCW = 0,
+      DirectionCCW = CCW,
       CW = 1
     }
 

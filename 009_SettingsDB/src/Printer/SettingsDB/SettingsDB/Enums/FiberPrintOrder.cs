@@ -4,5 +4,9 @@ public enum FiberPrintOrder
 {    
     FiberFirst,
     FiberLast,
-    FiberBeforeInset0
+    FiberBeforeInset0,
+    // names the GUI (010) uses
+    First = FiberFirst,
+    Last = FiberLast,
+    BeforeInset0 = FiberBeforeInset0
 }

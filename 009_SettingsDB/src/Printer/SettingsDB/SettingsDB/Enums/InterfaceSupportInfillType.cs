@@ -4,5 +4,12 @@ public enum InterfaceSupportInfillType
 {
     ZIGZAG,
     GRID,
-    LINE
+    LINE,
+    zigZag = ZIGZAG,
+    grid = GRID,
+    line = LINE,
+    // names the GUI (010) uses
+    ZigZag = ZIGZAG,
+    Grid = GRID,
+    Line = LINE
 }

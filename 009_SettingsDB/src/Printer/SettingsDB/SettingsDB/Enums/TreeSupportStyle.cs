@@ -3,5 +3,7 @@ namespace Cyrinia.SettingsDB.Enums;
 public enum TreeSupportStyle
 {
     SLIM,
-    STRONG
+    STRONG,
+    Slim = SLIM,
+    Strong = STRONG
 }

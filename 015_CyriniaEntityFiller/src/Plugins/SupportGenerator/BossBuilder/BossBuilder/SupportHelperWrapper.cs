@@ -1,7 +1,4 @@
-using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillProducers;
-using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillProducers.OctagramSpiralInfill;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.SupportIsland;
-using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.SupportIsland.LossAndMask;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.Slicer;
 using MSClipperLib;
@@ -9,7 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
-using static Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
+using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
 
 
 namespace Cyrinia.EntityFiller
@@ -34,10 +31,10 @@ namespace Cyrinia.EntityFiller
             SessionSet sessionSet,
             CancellationToken token)
         {
-          return  SupportHelper.GenerateSupportAreaAsync(microlayers, microLayerGroups, sessionSet, token);
+          return  SupportHelper.FillAllAreaSupportsAsync(microlayers, sessionSet, token, microLayerGroups);
 
         }
-        public Task<Dictionary<List<SupportLayerData>, (List<List<List<IntPoint>>> unionCoreSupportAreas, Dictionary<SupportLayerData, (List<List<List<IntPoint>>> finalOutlines, List<List<List<IntPoint>>> maxOutlines)> microLayersSupportOutlines)>> ProcessMacrolayersSupportAreasAsync(Dictionary<SupportLayerData, (List<List<List<IntPoint>>> finalOutlines, List<List<List<IntPoint>>> maxOutlines)> microlayersSupportArea, List<List<SupportLayerData>> microLayersGroup, CancellationToken token)
+        public Task<Dictionary<List<SupportLayerData>, (List<List<List<IntPoint>>> groupAreasAfter, Dictionary<SupportLayerData, (List<List<List<IntPoint>>> AreasAfter, List<List<List<IntPoint>>> SupportAreas)> SupportAreasByMicrolayers)>> ProcessMacrolayersSupportAreasAsync(Dictionary<SupportLayerData, (List<List<List<IntPoint>>> AreasAfter, List<List<List<IntPoint>>> supportAreas)> microlayersSupportArea, List<List<SupportLayerData>> microLayersGroup, CancellationToken token)
         {
             return SupportHelper.ProcessMacrolayersSupportAreasAsync(microlayersSupportArea, microLayersGroup, token);
         }

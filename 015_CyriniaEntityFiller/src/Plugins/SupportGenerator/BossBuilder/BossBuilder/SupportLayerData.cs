@@ -1,13 +1,8 @@
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
-using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillProducers;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.SupportIsland;
-using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.SupportIsland.LossAndMask;
-using Cyrinia.Profiles.UserProfile;
 using Cyrinia.SettingsDB.Models;
-using Cyrinia.SettingsDB.Models.SettingsUtils;
 using Cyrinia.Slicer;
-using Cyrinia.Stl.Manifold2DTriangulation;
 using MSClipperLib;
 using System.Collections.Generic;
 
@@ -38,6 +33,15 @@ namespace Cyrinia.EntityFiller
         public List<List<List<IntPoint>>> Blockers { get; set; }
         public double LayerHeight { get; set; }
         public double PrintZ { get; set; }
+        /// <summary>All contours of the layer's model outline (inset 0 borders), islands flattened.</summary>
+        public List<List<IntPoint>> Outline => BorderInset0?.SelectMany(island => island).ToList() ?? new List<List<IntPoint>>();
+        /// <summary>The layer's index (the ordering key of the support stages).</summary>
+        public int Index => LayerIndex;
+        /// <summary>Thick support on layers flagged for it, support points on the other model layers.</summary>
+        public SupportHelper.SupportLayerType SupportLayerType =>
+            LayerEntity.HasFlag(LayerEntity.MainBase) ? SupportHelper.SupportLayerType.SupportFull
+            : LayerEntity.HasFlag(LayerEntity.Model) ? SupportHelper.SupportLayerType.SupportPoints
+            : SupportHelper.SupportLayerType.None;
         public SupportLayerData(
             int layerIndex,
             int absoluteZUM,

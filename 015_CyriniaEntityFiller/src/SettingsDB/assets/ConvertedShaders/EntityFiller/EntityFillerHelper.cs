@@ -2,13 +2,7 @@ using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper;
 using Cyrinia.Aura.Engine.Util.PolygonOptimizer;
-using Cyrinia.EntityFiller.Infill.FRep;
 using Cyrinia.EntityFiller.MicroLayer;
-using Cyrinia.EntityFiller.Solid;
-using Cyrinia.EntityFiller.Solver.Reslicer;
-using Cyrinia.EntityFiller.Support;
-using Cyrinia.EntityFiller.Support.Avoidance;
-using Cyrinia.EntityFiller.Support.SupportElements;
 using Cyrinia.LayersStruct;
 using Cyrinia.LayersStruct.PrintLayer;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer;
@@ -18,6 +12,7 @@ using Cyrinia.LayersStruct.PrintLayerFirst;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.Slicer;
 using MSClipperLib;
+using static Cyrinia.EntityFiller.SupportHelper;
 
 namespace Cyrinia.EntityFiller
 {
@@ -32,7 +27,7 @@ namespace Cyrinia.EntityFiller
             long minProximityDistance,
             double angle,
             int infillExtendIntoPerimeter,
-            InfillHelperUtil infillHelper)
+            InfillHelperPlastic infillHelper)
         {
             var t = GenerateInfillsWithThinLines(areas, ewum, maxProximityDistance, minProximityDistance);
             var segmentsForInfill = t.thinLines;
@@ -73,7 +68,7 @@ namespace Cyrinia.EntityFiller
             long ewum,
             double angle,
             int infillExtendIntoPerimeter,
-            InfillHelperUtil infillHelper)
+            InfillHelperPlastic infillHelper)
         {
             var result = new List<List<Segment>>();
 
@@ -98,7 +93,7 @@ namespace Cyrinia.EntityFiller
             long ewum,
             double angle,
             int infillExtendIntoPerimeter,
-            InfillHelperUtil infillHelper)
+            InfillHelperPlastic infillHelper)
         {
             var result = new List<List<Segment>>();
 
@@ -123,7 +118,7 @@ namespace Cyrinia.EntityFiller
             long ewum,
             double angle,
             int infillExtendIntoPerimeter,
-            InfillHelperUtil infillHelper)
+            InfillHelperPlastic infillHelper)
         {
             var result = new List<List<Segment>>();
 
@@ -165,7 +160,7 @@ namespace Cyrinia.EntityFiller
             long ewum,
             double angle,
             int infillExtendIntoPerimeter,
-            InfillHelperUtil infillHelper)
+            InfillHelperPlastic infillHelper)
         {
             var result = new List<List<Segment>>();
 
@@ -207,7 +202,7 @@ namespace Cyrinia.EntityFiller
             long ewum,
             double angle,
             int infillExtendIntoPerimeter,
-            InfillHelperUtil infillHelper)
+            InfillHelperPlastic infillHelper)
         {
             var result = new List<List<Segment>>();
 

@@ -1,0 +1,218 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Aura.CLI;
+using Cyrinia.Aura.Engine.Util.Services;
+using Cyrinia.LM;
+using Cyrinia.SettingsDB;
+using Cyrinia.SettingsDB.Enums;
+using Cyrinia.SettingsDB.DataBase;
+using Cyrinia.SettingsDB.Settings;
+using Cyrinia.SettingsDB.Settings.ProjectSettings;
+using SettingsJson;
+using Xunit;
+using LmEdition = Cyrinia.LM.Enums.Edition;
+using Options = Aura.CLI.Program.Options;
+using PostprocessorType = Cyrinia.Aura.Models.Enums.PostprocessorType;
+
+namespace Aura.Tests;
+
+// J1 to J6: Aura.CLI. The licence check from the program's start; slicing behind it, with
+// SlicingManager wired as SlicingProcessor wires it.
+[Collection("licence edition")]
+public class CliTests
+{
+    private static readonly string Examples = Path.Combine(AppContext.BaseDirectory, "examples");
+
+    // an ASCII STL box
+    internal static string Box(string dir, string name, double x0, double y0, double z0, double sx, double sy, double sz)
+    {
+        var c = Enumerable.Range(0, 8).Select(k => (x0 + (k & 1) * sx, y0 + ((k >> 1) & 1) * sy, z0 + ((k >> 2) & 1) * sz)).ToArray();
+        int[][] quads = { new[] { 0, 2, 3, 1 }, new[] { 4, 5, 7, 6 }, new[] { 0, 1, 5, 4 }, new[] { 2, 6, 7, 3 }, new[] { 0, 4, 6, 2 }, new[] { 1, 3, 7, 5 } };
+        var text = new System.Text.StringBuilder("solid box\n");
+        foreach (int[] q in quads)
+        foreach (int[] t in new[] { new[] { q[0], q[1], q[2] }, new[] { q[0], q[2], q[3] } })
+        {
+            text.Append("facet normal 0 0 0\nouter loop\n");
+            foreach (int i in t) text.Append(FormattableString.Invariant($"vertex {c[i].Item1} {c[i].Item2} {c[i].Item3}\n"));
+            text.Append("endloop\nendfacet\n");
+        }
+
+        string path = Path.Combine(dir, name);
+        File.WriteAllText(path, text.Append("endsolid box\n").ToString());
+        return path;
+    }
+
+    private static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+    private static Options Options(IEnumerable<string> models = null, string input = null, string session = null, string project = null,
+        string output = null, bool center = false, bool force = true) =>
+        new(models ?? new List<string>(), input, session, project ?? "", output, center, force);
+
+    // slicing behind the licence check, as SlicingProcessor wires SlicingManager
+    private static string Slice(Options options)
+    {
+        var files = new FileService();
+        var json = new JsonService();
+        var manager = new SlicingManager(new LicenseManager(), new PartHelper(new MeshService(), files, json), files, json);
+        // behind the check: the settings are read as under the OPEN licence that the check requires
+        Cyrinia.LM.License.Edition = LmEdition.OPEN;
+        manager.GenerateAsync(options, LmEdition.OPEN, new GenerationService(), CancellationToken.None).GetAwaiter().GetResult();
+        return File.ReadAllText(options.Output);
+    }
+
+    private static string Session(string dir, Action<SessionContainer> change)
+    {
+        Cyrinia.LM.License.Edition = LmEdition.OPEN;
+        var container = SettingsSerializer.ImportFromFile<SessionContainer>(Path.Combine(Examples, "settings.aus.json"));
+        change(container);
+        string path = Path.Combine(dir, "session.aus.json");
+        SettingsSerializer.ExportToFile(container, path);
+        return path;
+    }
+
+    private static int Count(string gcode, string pattern) => Regex.Matches(gcode, pattern, RegexOptions.Multiline).Count;
+
+    private static double[] ExtrudedX(string gcode) => Regex.Matches(gcode, @"^G[01] X([0-9.]+).*E", RegexOptions.Multiline)
+        .Select(m => double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+
+    [Fact]
+    public void WithoutAnOpenLicenceTheProgramRefusesToSlice()
+    {
+        string dir = TempDir();
+        var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Aura.CLI.dll")}\" -m \"{Path.Combine(Examples, "part.stl")}\" -s \"{Path.Combine(Examples, "settings.aus.json")}\" -o \"{Path.Combine(dir, "part.gcode")}\"")
+        {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+
+        using Process cli = Process.Start(info);
+        string output = cli.StandardOutput.ReadToEnd() + cli.StandardError.ReadToEnd();
+        cli.WaitForExit();
+
+        Assert.Equal(2, cli.ExitCode);
+        Assert.Matches(@"Aura\.CLI \d+\.\d+", output);
+        Assert.Contains("Aura.CLI can only be used with Aura.OPEN license", output);
+        Assert.False(File.Exists(Path.Combine(dir, "part.gcode")));
+    }
+
+    [Fact]
+    public void ModelFilesSliceToGCodeWithEveryLayer()
+    {
+        string dir = TempDir();
+        string first = Box(dir, "a.stl", 20, 20, 0, 30, 20, 4), second = Box(dir, "b.stl", 80, 20, 0, 20, 20, 4);
+
+        string gcode = Slice(Options(new[] { first, second }, session: Path.Combine(Examples, "settings.aus.json"), output: Path.Combine(dir, "out.gcode")));
+
+        int layers = int.Parse(Regex.Match(gcode, @"@Layers: (\d+)").Groups[1].Value);
+        Assert.True(layers > 10);
+        Assert.Equal(layers, Count(gcode, "^RALDAVO_LAYER_COUNT;"));
+        Assert.True(int.Parse(Regex.Match(gcode, @"@PrintTime: (\d+)").Groups[1].Value) > 0);
+        Assert.True(Count(gcode, "^;TYPE:Model-Perimeter") >= layers);
+        Assert.True(Count(gcode, "^;TYPE:(Model-Infill|Top|SKIN)") > 0);
+        Assert.True(Count(gcode, "^; Reinforced polygon") > 0);
+        Assert.True(Count(gcode, "^G0 ") > 0);
+        Assert.True(Count(gcode, ";Retract$") > 0);
+        // both parts are printed where they stand
+        double[] x = ExtrudedX(gcode);
+        Assert.Contains(x, v => v < 50);
+        Assert.Contains(x, v => v > 80);
+    }
+
+    [Fact]
+    public void OptionsCentreASinglePartRefuseAnExistingOutputAndReportAMissingSession()
+    {
+        string dir = TempDir();
+        string part = Box(dir, "a.stl", 0, 0, 0, 30, 20, 2);
+        string session = Path.Combine(Examples, "settings.aus.json");
+        string output = Path.Combine(dir, "out.gcode");
+
+        double[] x = ExtrudedX(Slice(Options(new[] { part }, session: session, output: output, center: true)));
+        Assert.InRange((x.Min() + x.Max()) / 2, 95, 105);
+
+        var refused = Assert.Throws<Exception>(() => Slice(Options(new[] { part }, session: session, output: output, force: false)));
+        Assert.Contains("Output file already exists", refused.Message);
+        var missing = Assert.Throws<FileNotFoundException>(() => Slice(Options(new[] { part }, session: session + ".missing", output: output)));
+        Assert.Contains("Invalid path to session file", missing.Message);
+    }
+
+    [Fact]
+    public void AnInputFileWithLayupRulesAndMasksChangesTheToolpathsWhereTheyApply()
+    {
+        string dir = TempDir();
+        string part = Box(dir, "a.stl", 20, 20, 0, 30, 30, 4);
+        Box(dir, "mask.stl", 15, 15, -1, 20, 40, 6);
+        string session = Path.Combine(Examples, "settings.aus.json");
+        string Input(string models)
+        {
+            string path = Path.Combine(dir, Path.GetRandomFileName() + ".json");
+            File.WriteAllText(path, "{\"Models\":[{\"Filepath\":\"" + part.Replace("\\", "\\\\") + "\",\"Transformation\":{}" + models + "}]}");
+            return path;
+        }
+
+        string plain = Slice(Options(input: Input(""), session: session, output: Path.Combine(dir, "plain.gcode")));
+        string layup = Slice(Options(input: Input(",\"LayupRules\":[{\"Priority\":1,\"StartHeightMM\":0,\"EndHeightMM\":2,\"Inset0Count\":4}]"),
+            session: session, output: Path.Combine(dir, "layup.gcode")));
+        string mask = Slice(Options(input: Input(",\"Masks\":[{\"Filepath\":\"" + Path.Combine(dir, "mask.stl").Replace("\\", "\\\\") + "\",\"MaskRule\":{\"Priority\":1,\"MaskType\":8,\"Inset0Count\":4}}]"),
+            session: session, output: Path.Combine(dir, "mask.gcode")));
+
+        int Perimeters(string gcode) => Count(gcode, @"^G[01] X.*E.*$");
+        Assert.NotEqual(Perimeters(plain), Perimeters(layup));
+        Assert.NotEqual(Perimeters(plain), Perimeters(mask));
+    }
+
+    [Fact]
+    public void AProjectFileSlicesToGCode()
+    {
+        string dir = TempDir();
+        var session = new SettingsTests.Session();
+        var entity = new EntityWithLayupData(Guid.NewGuid(), new List<LayupRule>(), new List<MaskRule>(), "box",
+            SettingsTests.GzipBase64(File.ReadAllText(Box(dir, "a.stl", 20, 20, 0, 20, 20, 3))),
+            Cyrinia.Aura.Models.Enums.ModelType.STL, true, true, false, false);
+        string project = SettingsTests.WriteProject(session, entity);
+
+        string gcode = Slice(Options(project: project, output: Path.Combine(dir, "out.gcode")));
+
+        Assert.True(Count(gcode, "^;TYPE:Model-Perimeter") > 5);
+        Assert.Equal(14, InitialDataBase.GetVersion(project));
+    }
+
+    [Fact]
+    public void SupportsAreGeneratedUnderAnOverhang()
+    {
+        string dir = TempDir();
+        // one model: a 20 mm slab on a 6 mm post
+        string model = Path.Combine(dir, "t.stl");
+        File.WriteAllText(model, File.ReadAllText(Box(dir, "post.stl", 47, 47, 0, 6, 6, 3)) + File.ReadAllText(Box(dir, "slab.stl", 40, 40, 3, 20, 20, 1.5)));
+        string session = Session(dir, s =>
+        {
+            s.Session.Profile.GenerateSupport.Total = true;
+            s.Session.Profile.GenerateInternalSupport.Total = false;
+        });
+
+        string gcode = Slice(Options(new[] { model }, session: session, output: Path.Combine(dir, "out.gcode")));
+
+        Assert.True(Count(gcode, "^;TYPE:(SUPPORT|Support-Infill|Support-Perimeter)") > 0);
+    }
+
+    [Theory]
+    [InlineData(PostprocessorType.MARLIN, "G21")]
+    [InlineData(PostprocessorType.PROM, "; Set absolute positioning")]
+    [InlineData(PostprocessorType.NOVA, " A")]
+    [InlineData(PostprocessorType.SK3, ";TIME_ELAPSED")]
+    public void ThePrintersPostProcessorPicksTheDialect(PostprocessorType type, string marker)
+    {
+        string dir = TempDir();
+        string session = Session(dir, s =>
+        {
+            s.Session.Printer.PostprocessorType.Total = type;
+            s.Session.Profile.EnableArcFitting.Total = true;
+        });
+
+        string gcode = Slice(Options(new[] { Path.Combine(Examples, "part.stl") }, session: session, output: Path.Combine(dir, "out.gcode"), center: true));
+
+        Assert.Contains($"@Postprocessor: {type}", gcode);
+        Assert.Contains(marker, gcode);
+        Assert.Matches(@"@PrintTime: [1-9]", gcode);
+    }
+}
