@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cyrinia.Aura.Engine.Entities.PrintData;
 using Cyrinia.Aura.Engine.PostProcessor.Blocks;
 using Cyrinia.Aura.Models.DTO.Engine;
 using Cyrinia.Aura.Models.Entities;

@@ -23,7 +23,7 @@ public class CompositeMapper : CompositeSettings
         Description = new ValueSimple<string>(
             dto.Description, dto.DescriptionOver);
 
-        EditionPackage = dto.Edition;
+        EditionPackage = (Cyrinia.LM.Enums.EditionPackage)dto.Edition;
         IsBelmetoApproved = new ValueSimple<bool>(
             dto.IsBelmetoApproved, null);
 

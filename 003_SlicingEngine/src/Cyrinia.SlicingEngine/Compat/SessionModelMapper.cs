@@ -43,9 +43,9 @@ public static class SessionModelMapper
                 x => new SlotExtruderMaterialMapper(x) as SlotExtruderMaterialSetting)
             .Select(x => new SEMModel(
                 x, 
-                slotMappers,
-                extruders,
-                materials)));
+                slotMappers.Single(b => x.PrinterSlotGuid == b.GUID),
+                extruders.Single(b => b.ParentGUID == sessionSettings.PrinterGuid && (b.GUID == x.ExtruderCGuid || b.GUID == x.ExtruderPGuid)),
+                materials.Single(b => b.GUID == x.PlasticGuid || b.GUID == x.CompositeGuid))));
         return new SessionModel(
             sessionSettings,
             printerMapper,

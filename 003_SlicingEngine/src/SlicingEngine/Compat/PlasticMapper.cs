@@ -31,7 +31,7 @@ public class PlasticMapper : PlasticSettings
         RetractionLengthOnTravel = new ValueMaxMin<double>(dto.RetractionLengthOnTravel, dto.RetractionLengthOnTravelOver, 1000, 0, 4.5);
         RegularFanSpeed = new ValueMaxMin<int>(dto.RegularFanSpeed, dto.RegularFanSpeedOver, 100, 0, 50);
         MaximumFanSpeed = new ValueMaxMin<int>(dto.MaximumFanSpeed, dto.MaximumFanSpeedOver, 100, 0, 100);
-        EditionPackage = dto.Edition;
+        EditionPackage = (Cyrinia.LM.Enums.EditionPackage)dto.Edition;
         IsBelmetoApproved = new ValueSimple<bool>(dto.IsBelmetoApproved, null);
         ExtrusionMultiplierP = new ValueMaxMin<double>(dto.ExtrusionMultiplierP, dto.ExtrusionMultiplierPOver, 10, 0.1, 1);
         TemperaturePrint = new ValueMaxMin<int>(dto.TemperaturePrint, dto.TemperaturePrintOver, 500, 50, 200);

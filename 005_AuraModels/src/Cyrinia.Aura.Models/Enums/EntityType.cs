@@ -80,5 +80,17 @@ namespace Cyrinia.Aura.Models.Enums
         OverhangMicroInfill = OVERHANG_MICRO_INFILL,
         OverhangSolidInfill = OVERHANG_SOLID_INFILL,
         FiberByPassNozzle = FIBER_PREPARATION,
+        // names the engine's DTO result builder (003 Compat) gives its print data
+        SmpInset0 = INSET0,
+        SmpInset = INSET_XP,
+        SmpSolidInfill = INFILL_SOLID_P,
+        SmpInfill = INFILL_CELLULAR_P,
+        SmpSupportThin = SUPPORT_THIN,
+        SmpSupportThick = SUPPORT_THICK,
+        SmpSupportInterface = SUPPORT_INTERFACE,
+        SmpBrim = BRIM,
+        CmpInset = INSET_XF,
+        CmpInfill = INFILL_FIBER,
+        FiberPreparation = FIBER_PREPARATION,
     }
 }

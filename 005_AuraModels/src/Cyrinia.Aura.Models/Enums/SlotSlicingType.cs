@@ -13,6 +13,9 @@ namespace Cyrinia.Aura.Models.Enums
         INFILL = COMPOSITE,
         OnlyInfill = COMPOSITE,
         Fiber = COMPOSITE,
-        Composite = COMPOSITE
+        Composite = COMPOSITE,
+        // names the engine's DTO result builder (003 Compat) uses
+        Smp = PLASTIC,
+        Cmp = COMPOSITE
     }
 }

@@ -53,6 +53,7 @@ namespace Cyrinia.SlicingEngine.Compat
                 Travel                        => new PPBlockDTO(BlockTypeDiscriminator.Travel, block),
                 Unparking                     => new PPBlockDTO(BlockTypeDiscriminator.Unparking, block),
                 CustomizedCodeBlock           => new PPBlockDTO(BlockTypeDiscriminator.CustomizedCodeBlock, block),
+                ArcMove                       => new PPBlockDTO(BlockTypeDiscriminator.ArcMove, block),
                 _ => throw new Exception($"Unknown postprocessor block: {block}"),
             };
         }

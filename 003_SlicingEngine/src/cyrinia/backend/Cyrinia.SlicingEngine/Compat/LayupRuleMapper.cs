@@ -52,7 +52,7 @@ public class LayupRuleMapper : LayupRule
         InfillFAnisogridRibsAngle =
             new ValueMaxMin<int>(dto.InfillFAnisogridRibsAngle,null,170,5,30);
         
-        InfillPCellularFillType = new ValueSimple<InfillType>(dto.InfillPCellularFillType,null);
+        InfillPCellularFillType = new ValueSimple<InfillType>((InfillType)dto.InfillPCellularFillType,null);
         InfillPCellularFillDensity =
             new ValueMaxMin<int>(dto.InfillPCellularFillDensity,null,100,0,50);
         InfillPCellularFillAngle =
@@ -60,7 +60,7 @@ public class LayupRuleMapper : LayupRule
         InfillPCellularFillAngleStep =
             new ValueMaxMin<double>(dto.InfillPCellularFillAngleStep,null,360,-360,0);
         
-        InfillFType = new ValueSimple<FiberInfillType>(dto.InfillFType,null);
+        InfillFType = new ValueSimple<FiberInfillType>((FiberInfillType)dto.InfillFType,null);
         InfillFSolidAngleList = new ValueSimple<string>(dto.InfillFSolidAngleList,null);
         
         Priority = dto.Priority;

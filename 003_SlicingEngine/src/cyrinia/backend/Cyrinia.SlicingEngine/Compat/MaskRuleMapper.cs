@@ -11,7 +11,7 @@ public class MaskRuleMapper : MaskRule
     public MaskRuleMapper(ProfileSettings profileSettings, MaskPartDTO dto) : base(dto.Priority,dto.LayerIndex,profileSettings, dto.PartId, true)
     {
         ModelName = dto.Name;
-        MaskType = new ValueSimple<MaskType>(dto.MaskType,null);
+        MaskType = new ValueSimple<MaskType>((MaskType)dto.MaskType,null);
         
         Inset0Count = new ValueMaxMin<int>(dto.Inset0Count,null, 10000,0,1);
         InfillSBottomLayerCount = new ValueMaxMin<int>(dto.InfillPSolidBottomTopLayerCount,null, 10000,0,3);
@@ -44,7 +44,7 @@ public class MaskRuleMapper : MaskRule
         InfillFRhombicSecondRibAngle =
             new ValueMaxMin<int>(dto.InfillFRhombicSecondRibAngle,null,180,0,90);
         
-        InfillPCellularFillType = new ValueSimple<InfillType>(dto.InfillPCellularFillType,null);
+        InfillPCellularFillType = new ValueSimple<InfillType>((InfillType)dto.InfillPCellularFillType,null);
         InfillPCellularFillDensity =
             new ValueMaxMin<int>(dto.InfillPCellularFillDensity,null,100,0,50);
         InfillPCellularFillAngle =
@@ -64,7 +64,7 @@ public class MaskRuleMapper : MaskRule
         InfillFAnisogridRibsAngle =
             new ValueMaxMin<int>(dto.InfillFAnisogridRibsAngle,null,170,5,30);
         
-        InfillFType = new ValueSimple<FiberInfillType>(dto.InfillFType,null);
+        InfillFType = new ValueSimple<FiberInfillType>((FiberInfillType)dto.InfillFType,null);
         InfillFSolidAngleList = new ValueSimple<string>(dto.InfillFSolidAngleList,null);
     }
 } 

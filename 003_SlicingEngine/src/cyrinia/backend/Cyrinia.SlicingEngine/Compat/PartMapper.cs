@@ -10,7 +10,7 @@ public class PartMapper : Part
 {
     public PartMapper(ProfileSettings profileSettings,PartDTO dto)
     {
-        Mesh = PartHelper.CreateMesh(MeshService.ConvertStringToMesh(dto.Model,ModelType.Model)[0]);
+        Mesh = PartHelper.CreateMesh(MeshService.ConvertStringToMesh(dto.Model,ModelType.STL)[0]);
         LayupRules = dto.LayupRules.Select(x=>new LayupRuleMapper(profileSettings,x)).Select(x=>(LayupRule)x).ToList();
         EnableLayupData = dto.IsLayupsEnabled;
         MaskData = dto.MaskParts.Select(x=>Map(profileSettings,x)).ToList();
@@ -21,7 +21,7 @@ public class PartMapper : Part
     {
         return new MaskPart
         {
-            Mesh = PartHelper.CreateMesh(MeshService.ConvertStringToMesh(dto.Model,ModelType.Model)[0]),
+            Mesh = PartHelper.CreateMesh(MeshService.ConvertStringToMesh(dto.Model,ModelType.STL)[0]),
             Priority = dto.Priority,
             MaskRule = new MaskRuleMapper(profileSettings,dto)
         };

@@ -38,4 +38,6 @@ public enum BlockTypeDiscriminator
     SynchronizeMotions,
     Travel,
     Unparking,
+    // 012's arc move (arc fitting): no declared member means it
+    ArcMove,
 }
