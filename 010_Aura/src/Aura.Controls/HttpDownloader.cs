@@ -39,7 +39,7 @@ namespace Aura.CORE
                                 long totalReads = 0;
                                 var buffer = new byte[8192];
                                 bool isMoreToRead = true;
-                                contentStream.ReadTimeout = timeOut;
+                                if (contentStream.CanTimeout) contentStream.ReadTimeout = timeOut;
                                 var timer = new Stopwatch();
                                 timer.Start();
                                 var ctsRead = new CancellationTokenSource();

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Aura.ViewModels.SessionVM;
 using Cyrinia.LM;
+using LicenseManager = Cyrinia.LM.LicenseManager;
 using Cyrinia.LM.Enums;
 using Prism.Commands;
 

@@ -275,7 +275,7 @@ public class EntityAssembly : EntityWithLayupData, ICloneable, IDisposable
             EnableLayupData = EnableLayupData,
             IsSelected = false,
             LayupRulesExt = new ObservableCollection<LayupRule>(LayupRulesExt.Select(a => new LayupRule(a, guid))),
-            MaskRulesExt = new ObservableCollection<MaskRuleExt>(MaskRulesExt.Select(a => new MaskRuleExt(a, guid))),
+            MaskRulesExt = new ObservableCollection<MaskRuleExt>(MaskRulesExt.Select(a => new MaskRuleExt(a, guid, false))),
             HasMaskDataExt = HasMaskDataExt,
             HasLayupDataExt = HasLayupDataExt,
             EnableMaskData = EnableMaskData

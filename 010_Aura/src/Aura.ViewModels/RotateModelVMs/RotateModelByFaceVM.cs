@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel;
 using System.Threading;
-using Prism.Events;
 
 namespace Aura.ViewModels.RotateModelVMs
 {

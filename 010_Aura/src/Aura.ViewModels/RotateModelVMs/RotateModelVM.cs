@@ -1,4 +1,3 @@
-using Aura.Localization.GUI;
 using Aura.Managers;
 using Aura.Managers.Model;
 using devDept.Geometry;

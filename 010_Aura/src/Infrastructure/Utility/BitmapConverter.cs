@@ -11,7 +11,7 @@ namespace Cyrinia.Aura.Util
         [DllImport("gdi32.dll")]
         private static extern bool DeleteObject(nint hObject);
 
-        public static BitmapSource BitmapToBitmapSource(Bitmap bitmap, int size)
+        public static BitmapSource BitmapToBitmapSource(this Bitmap bitmap, int size)
         {
             nint hBitmap = bitmap.GetHbitmap();
             try

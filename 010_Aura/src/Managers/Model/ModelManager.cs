@@ -17,9 +17,7 @@ using Aura;
 using Aura.CLI;
 using Aura.CORE;
 using Aura.CORE.Enums;
-using Aura.Entities;
 using Aura.GuiModels.Enums;
-using Aura.Helpers;
 using Aura.ViewModels;
 using Aura.ViewModels.DictionariesForVMs;
 using Aura.ViewModels.RotateModelVMs;
@@ -28,6 +26,7 @@ using Cyrinia.Aura.Models.Entities;
 using Cyrinia.Aura.Models.Enums;
 using Cyrinia.Aura.Util;
 using Cyrinia.LM;
+using LicenseManager = Cyrinia.LM.LicenseManager;
 using Cyrinia.SettingsDB.Helpers;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
@@ -38,15 +37,16 @@ using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
+using Point3D = devDept.Geometry.Point3D;
 using devDept.Graphics;
 using EyeshotUtils.Helpers;
 using EyeshotUtils.Services;
 using GUI;
+using Aura.ViewModels.GUI;
 using GUILib.Localization;
 using Microsoft.Win32;
 using MyToolkit.Messaging;
 using Newtonsoft.Json;
-using Prism.Ioc;
 using SettingsJson;
 using Unity.Interception.Utilities;
 
@@ -698,7 +698,7 @@ public class ModelManager : INotifyPropertyChanged
                     new EntityModel(entity, Path.GetFileNameWithoutExtension(modelInputData.Filepath),
                         ModelType.USER_MODEL,
                         _auraViewportManager.GetFirstLayer(), modelInputData.Transformation),
-                    true, isLayupEnabled: modelInputData.LayupRules.TrueAny(), maskEnabled: modelInputData.Masks.TrueAny());
+                    true, false, enabledLayupData: modelInputData.LayupRules.TrueAny(), enableMaskData: modelInputData.Masks.TrueAny());
 
                 result.Add(assembly);
 
@@ -736,7 +736,7 @@ public class ModelManager : INotifyPropertyChanged
                     new EntityModel(entity, Path.GetFileNameWithoutExtension(maskInputData.Filepath),
                         ModelType.USER_MODEL,
                         _auraViewportManager.GetFirstLayer()), i, maskInputData.MaskRule.Priority,
-                    maskInputData.MaskRule, parentGuid);
+                    maskInputData.MaskRule, parentGuid, false);
                 result.Add(mask);
                 i++;
             }

@@ -5,5 +5,9 @@ namespace Cyrinia.LM.Enums
         NEAT,
         EXT,
         OPEN,
+        // names the GUI (010) uses
+        Neat = NEAT,
+        Ext = EXT,
+        Open = OPEN,
     }
 }

@@ -30,5 +30,11 @@ namespace Cyrinia.LM.Enums
         HighClass = NEAT | EXT | OPEN,
         Minimal = NEAT | EXT | OPEN,
         V4 = NEAT | EXT | OPEN,
+        // names the GUI (010) uses: Free < Junior < Pro samples and tabs, Ext and Open editions
+        FREE = NEAT,
+        JUNIOR = EXT,
+        PRO = OPEN,
+        Ext = EXT,
+        Open = OPEN,
     }
 }

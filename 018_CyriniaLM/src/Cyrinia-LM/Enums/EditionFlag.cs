@@ -8,5 +8,9 @@ namespace Cyrinia.LM.Enums
         DISTRIBUTOR = 4,
         LEGACY = 8,
         TRIAL = 16,
+        // names the GUI (010) uses: the licences that may switch the demonstration edition, and the trial
+        Ext = DEVELOPER,
+        Open = DISTRIBUTOR,
+        Trial = TRIAL,
     }
 }

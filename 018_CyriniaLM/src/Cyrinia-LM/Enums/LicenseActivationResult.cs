@@ -7,5 +7,7 @@ namespace Cyrinia.LM.Enums
         LICENSE_SUSPENDED,
         FAIL,
         TRIAL_EXPIRED,
+        // name the GUI (010) uses
+        Success = OK,
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cyrinia.SettingsDB.Infrastructure.Casting;
 
 namespace Aura.GuiModels.CodeViewer;
 

@@ -4,10 +4,10 @@ using System.ComponentModel;
 using System.Linq;
 using Aura.Managers;
 using Cyrinia.LM;
+using LicenseManager = Cyrinia.LM.LicenseManager;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.StoreManager;
-using Cyrinia.SettingsDB.ValueAuraApproved;
 using GUILib.Localization;
 using Unity.Interception.Utilities;
 

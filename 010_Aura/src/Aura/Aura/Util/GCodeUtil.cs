@@ -4,7 +4,6 @@ using Aura.GuiModels.CodeViewer;
 using Cyrinia.Aura.Engine.PostProcessor;
 using Cyrinia.Aura.Engine.PostProcessor.Blocks;
 using Cyrinia.Aura.Engine.Util;
-using Cyrinia.Aura.GuiModels.GCode;
 using Cyrinia.Aura.Models.Enums;
 using MSClipperLib;
 using System;

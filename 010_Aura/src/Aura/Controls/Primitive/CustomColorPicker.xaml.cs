@@ -1,4 +1,3 @@
-using Aura.Utils;
 using Aura.ViewModels;
 using System.Collections.ObjectModel;
 using System.Windows;

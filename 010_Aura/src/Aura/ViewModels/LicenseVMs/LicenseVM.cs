@@ -3,6 +3,7 @@ using System.Windows;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Cyrinia.LM;
+using LicenseManager = Cyrinia.LM.LicenseManager;
 using Cryptlex;
 using GUILib.Localization;
 using Cyrinia.LM.Enums;
@@ -47,6 +48,7 @@ namespace Aura.ViewModels.LicenseVMs
                 case LicenseStatus.TrialExpired:
                 case LicenseStatus.TrialAvailable:
                 case LicenseStatus.Expired:
+                case LicenseStatus.SUSPENDED:
                 {
                     CurrentVM = new NotActivatedVM(_licenseManager, OpenActivationMethod, Close, CheckLicense);
                     EditionName = LocalizationProvider.Instance.GetString("AuraInfo", "AuraEditionNeat").ToUpper();

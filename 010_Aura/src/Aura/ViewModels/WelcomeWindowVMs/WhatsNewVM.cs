@@ -18,9 +18,9 @@ namespace Aura.ViewModels.WelcomeWindowVMs
         public LicenseStatus LicenseStatus { get { return _licenseManager.LicenseStatus; } }
         public double ScrollBarHeight { get
             {
-                if (LicenseStatus.HasFlag(LicenseStatus.TrialExpired) ||
-                    LicenseStatus.HasFlag(LicenseStatus.TrialValid) ||
-                    LicenseStatus.HasFlag(LicenseStatus.ActivationRequired))
+                if (LicenseStatus == LicenseStatus.TrialExpired ||
+                    LicenseStatus == LicenseStatus.TrialValid ||
+                    LicenseStatus == LicenseStatus.ActivationRequired)
                     return 430;
                 else return 210;
             } }

@@ -4,15 +4,13 @@ using System.ComponentModel;
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.Linq;
-using Aura.Helpers;
-using Cyrinia.Infill;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.Enums;
 using System.Collections.ObjectModel;
 using Aura.Managers;
 using Cyrinia.LM;
-using Cyrinia.SettingsDB.Settings.Printer;
+using LicenseManager = Cyrinia.LM.LicenseManager;
 using Cyrinia.SettingsDB.StoreManager;
 using GUILib.Localization;
 using Unity.Interception.Utilities;
@@ -511,7 +509,7 @@ namespace Aura.ViewModels
             };
         AnisogridRibPlacementCollection = new List<KeyValuePair<AnisogridRibPlacement, string>>()
             {
-                new KeyValuePair<AnisogridRibPlacement, string>(AnisogridRibPlacement.NearApex, LocalizationProvider.Instance.GetString("ErroInfillFiberrs", "RibPlacementTypeNearApex")),
+                new KeyValuePair<AnisogridRibPlacement, string>(AnisogridRibPlacement.NearApex, LocalizationProvider.Instance.GetString("InfillFiber", "RibPlacementTypeNearApex")),
                 new KeyValuePair<AnisogridRibPlacement, string>(AnisogridRibPlacement.Middle, LocalizationProvider.Instance.GetString("InfillFiber", "RibPlacementTypeMiddle")),
             };
             FiberPrintOrdersCollection = new List<KeyValuePair<FiberPrintOrder, string>>()

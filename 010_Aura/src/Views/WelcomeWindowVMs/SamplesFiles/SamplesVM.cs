@@ -1,6 +1,7 @@
 using Aura.CORE;
 using Aura.CORE.Enums;
 using Cyrinia.LM;
+using LicenseManager = Cyrinia.LM.LicenseManager;
 using Cyrinia.LM.Enums;
 using Cyrinia.SettingsDB;
 using Cyrinia.SettingsDB.Settings.ProjectSettings;

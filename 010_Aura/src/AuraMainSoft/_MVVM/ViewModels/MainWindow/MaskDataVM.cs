@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using Aura.CORE;
 using Aura.Managers.Model;
 using Cyrinia.LM;
+using LicenseManager = Cyrinia.LM.LicenseManager;
 using Cyrinia.LM.Enums;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Settings.Profile;

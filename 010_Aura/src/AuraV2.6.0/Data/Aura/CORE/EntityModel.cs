@@ -12,6 +12,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using Entity = devDept.Eyeshot.Entities.Entity;
+using Point3D = devDept.Geometry.Point3D;
 
 namespace Aura.CORE
 {

@@ -7,7 +7,6 @@ using Cyrinia.Aura.Engine.PostProcessor.Blocks;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
 using Cyrinia.Aura.Models.Enums;
 using Cyrinia.Aura.Util;
-using Cyrinia.GCodes;
 using Cyrinia.LayersStruct.PrintLayer;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland;
@@ -15,7 +14,7 @@ using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Infill;
 using Cyrinia.LayersStruct.PrintLayer.ModelPrintLayer.PrintIsland.Inset;
 using devDept;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Entities.Toolpath;
+using static devDept.Eyeshot.Entities.Toolpath;
 using devDept.Geometry;
 using MSClipperLib;
 
@@ -245,7 +244,7 @@ internal class CodeViewerWorkUnit : WorkUnit
         {
             var macroLayerIndex = printLayer.MacroLayerIndex + 1;
             var layerIndex = printLayer.LayerIndex + 1;
-            var layerPosition = Math.Round(printLayer.AbsoluteZUM / 1000, 3);
+            var layerPosition = Math.Round(printLayer.AbsoluteZUM / 1000.0, 3);
 
             var newMicroLayer = new MicroLayerVisualData(layerIndex, layerPosition);
 

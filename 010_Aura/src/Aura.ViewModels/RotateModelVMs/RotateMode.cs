@@ -1,0 +1,9 @@
+namespace Aura.ViewModels.RotateModelVMs
+{
+    public enum RotateMode
+    {
+        ANGLES,
+        MANUAL,
+        BYFACE
+    }
+}
