@@ -18,6 +18,7 @@ using Triangle = Cyrinia.Slicer.Triangle;
 namespace Aura.Tests;
 
 // Slicing a mesh into layers (006) and print layers into the block stream and G-code (008).
+[Collection("licence edition")]
 public class LayersTests
 {
     private static TriangleModel Cube(double side, double height)

@@ -5,8 +5,12 @@ using Xunit;
 namespace Aura.Tests;
 
 // J7: the licence manager over the licence server stand-in, which refuses everything.
-public class LicenseTests
+[Collection("licence edition")]
+public class LicenseTests : IDisposable
 {
+    // a manager sets the process-wide License.Edition: give the other tests back the default
+    public void Dispose() => License.Edition = Edition.OPEN;
+
     [Fact]
     public void NewManagerWithoutLicenceIsNeatWithoutPremium()
     {
