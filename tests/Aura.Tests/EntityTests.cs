@@ -9,26 +9,6 @@ namespace Aura.Tests;
 // J14: model files as Eyeshot entities (017) over the Eyeshot stand-in.
 public class EntityTests
 {
-    private static string BoxStl()
-    {
-        string path = Path.GetTempFileName() + ".stl";
-        double[] lo = { 1, 2, 3 }, hi = { 11, 22, 33 };
-        var corners = Enumerable.Range(0, 8).Select(k => new[] { (k & 1) == 0 ? lo[0] : hi[0], (k & 2) == 0 ? lo[1] : hi[1], (k & 4) == 0 ? lo[2] : hi[2] }).ToArray();
-        int[][] quads = { new[] { 0, 2, 3, 1 }, new[] { 4, 5, 7, 6 }, new[] { 0, 1, 5, 4 }, new[] { 2, 6, 7, 3 }, new[] { 0, 4, 6, 2 }, new[] { 1, 3, 7, 5 } };
-        using var writer = new BinaryWriter(File.Create(path));
-        writer.Write(new byte[80]);
-        writer.Write((uint)12);
-        foreach (int[] q in quads)
-        foreach (int[] t in new[] { new[] { q[0], q[1], q[2] }, new[] { q[0], q[2], q[3] } })
-        {
-            writer.Write(new byte[12]);
-            foreach (int i in t) foreach (double c in corners[i]) writer.Write((float)c);
-            writer.Write((ushort)0);
-        }
-
-        return path;
-    }
-
     private static (double, double, double, double, double, double) Box(Entity e) =>
         (Math.Round(e.BoxMin.X, 6), Math.Round(e.BoxMin.Y, 6), Math.Round(e.BoxMin.Z, 6), Math.Round(e.BoxMax.X, 6), Math.Round(e.BoxMax.Y, 6), Math.Round(e.BoxMax.Z, 6));
 
@@ -37,7 +17,7 @@ public class EntityTests
     {
         var helper = new EntityHelper(new FileService(), new EntityLoaderService());
 
-        var (_, entities) = helper.LoadEntity(BoxStl());
+        var (_, entities) = helper.LoadEntity(CliTests.Box(Path.GetTempPath(), Path.GetRandomFileName() + ".stl", 1, 2, 3, 10, 20, 30));
         Assert.Equal(12, ((Mesh)entities.Single()).Triangles.Length);
         Assert.Equal((1, 2, 3, 11, 22, 33), Box(entities[0]));
 

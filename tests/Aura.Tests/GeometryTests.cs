@@ -36,28 +36,8 @@ public class GeometryTests
         Assert.Equal(81_000_000 - 9_000_000, Area(inset), 0);
     }
 
-    private static string AsciiStlCube(double size)
-    {
-        var corners = new (int, int, int)[][]
-        {
-            new[] { (0, 0, 0), (1, 1, 0), (1, 0, 0) }, new[] { (0, 0, 0), (0, 1, 0), (1, 1, 0) },
-            new[] { (0, 0, 1), (1, 0, 1), (1, 1, 1) }, new[] { (0, 0, 1), (1, 1, 1), (0, 1, 1) },
-            new[] { (0, 0, 0), (1, 0, 0), (1, 0, 1) }, new[] { (0, 0, 0), (1, 0, 1), (0, 0, 1) },
-            new[] { (0, 1, 0), (1, 1, 1), (1, 1, 0) }, new[] { (0, 1, 0), (0, 1, 1), (1, 1, 1) },
-            new[] { (0, 0, 0), (0, 0, 1), (0, 1, 1) }, new[] { (0, 0, 0), (0, 1, 1), (0, 1, 0) },
-            new[] { (1, 0, 0), (1, 1, 1), (1, 0, 1) }, new[] { (1, 0, 0), (1, 1, 0), (1, 1, 1) },
-        };
-        var text = new StringBuilder("solid cube\n");
-        foreach (var triangle in corners)
-        {
-            text.Append(" facet normal 0 0 0\n  outer loop\n");
-            foreach (var (x, y, z) in triangle)
-                text.Append(FormattableString.Invariant($"   vertex {x * size} {y * size} {z * size}\n"));
-            text.Append("  endloop\n endfacet\n");
-        }
-
-        return text.Append("endsolid cube\n").ToString();
-    }
+    private static string AsciiStlCube(double size) =>
+        File.ReadAllText(CliTests.Box(Path.GetTempPath(), Path.GetRandomFileName() + ".stl", 0, 0, 0, size, size, size));
 
     private static byte[] BinaryStl(string asciiStl)
     {
