@@ -58,6 +58,7 @@ public static partial class SupportHelper
         Console.WriteLine($">>Nodes needing extra wall: {extraWallNodeCount}");
 
         result.Config = config;
+        result.Success = true;
         return result;
     }
 
@@ -495,6 +496,8 @@ public static partial class SupportHelper
 
         Console.WriteLine($">>Tree structure created and saved");
         LogMemoryUsage("drawCircles: post async");
+        result.SupportAreas = ContourCacheByIndex.ToDictionary(pair => layers[pair.Key], pair => (pair.Value, (List<List<List<IntPoint>>>)null));
+        result.Success = true;
 
         // Cleanup massive cache structure
         ContourCacheByIndex.Clear();
@@ -551,6 +554,13 @@ public static partial class SupportHelper
             layerIndex =>
             {
                 var layer = layers[layerIndex];
+                // a circle of its radius at each node of the layer, less the model grown by the XY distance
+                var circles = dropNodes.Values.SelectMany(nodes => nodes).Where(node => node.Valid && node.LayerIndex == layerIndex)
+                    .Select(node => CreateCirclePolygon(node.Radius, 24, false, 0.0).Select(p => new IntPoint(p.X + node.Position.X, p.Y + node.Position.Y)).ToList())
+                    .ToList();
+                if (circles.Count > 0)
+                    ContourCacheByIndex[layerIndex] = PolygonHelper.Difference(PolygonHelper.ProcessIntoSeparateIsland(UniteNonZero(circles)),
+                        GetCollision(layers, 0.0, layerIndex, dropCfg), 10);
             });
     }
     #endregion DrawCircles

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Collections.Concurrent;
 using Cyrinia.Aura.Engine.Util;
 using Cyrinia.Aura.Engine.Util.GeometryBasics;
@@ -75,6 +76,40 @@ public static partial class SupportHelper
                 if (reachable)
                     Plan.Second++;
             }
+        }
+    }
+
+    /// <summary>The closure of DrawCircles' progress callbacks.</summary>
+    private sealed class CircleDrawContext
+    {
+        public Action<int> ProgressCallback;
+    }
+
+    // The compiled body of DrawCircles keeps only its fields; DrawCircles' source (SupportHelper.6.cs) holds its steps.
+    private partial struct DrawCirclesStateMachine
+    {
+        void IAsyncStateMachine.MoveNext()
+        {
+            WorkState = new CircleDrawContext { ProgressCallback = Progress };
+            StartTime = DateTime.Now;
+            try
+            {
+                Result = DrawCircles(Layers, Session, SmoothResult, WorkState.ProgressCallback, CancelToken).GetAwaiter().GetResult();
+            }
+            catch (Exception exception)
+            {
+                State = -2;
+                Builder.SetException(exception);
+                return;
+            }
+
+            State = -2;
+            Builder.SetResult(Result);
+        }
+
+        void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+        {
+            Builder.SetStateMachine(stateMachine);
         }
     }
 

@@ -125,7 +125,8 @@ public static partial class SupportHelper
 
     /// <summary>
     /// For each node of the layer, how far it lies from the edge of its spanning tree's reach: the nodes that can't
-    /// reach the build plate inside the avoidance get marked.
+    /// reach the build plate inside the avoidance get marked. Each node drops to the layer below as its child, until
+    /// the model (grown by the XY distance) stands there.
     /// </summary>
     private static void RecordDistancesToEdge(int layerIndex, int currentLayerIndex, List<MinimumSpanningTree> trees,
         List<List<SupportNode>> allNodes, List<SupportLayerData> layers, TreeSupportConfig config, AvoidanceCache avoidance)
@@ -143,6 +144,13 @@ public static partial class SupportHelper
             var point = new IntPoint(node.Position.X, node.Position.Y);
             node.ToBuildplate = avoid == null || !avoid.Any(path => Clipper.PointInPolygon(point, path) != 0);
             node.Distance = trees.Sum(tree => tree.GetDegree(node.Position));
+
+            if (currentLayerIndex < 0 || GetCollision(layers, 0.0, currentLayerIndex, config).Any(island => island.Count(path => Clipper.PointInPolygon(point, path) != 0) % 2 == 1))
+                continue;
+            var height = GetLayerHeightMm(layers, currentLayerIndex);
+            var distanceToTopMM = node.DistanceToTopMM + height;
+            allNodes[currentLayerIndex].Add(new SupportNode(node.Position, node.DistanceToTop + 1, currentLayerIndex, node.SupportRoofLayersBelow,
+                node.ToBuildplate, node, node.PrintZ - height, height, distanceToTopMM, GetBranchRadius(distanceToTopMM, config, layers)));
         }
     }
 

@@ -52,19 +52,23 @@ public static partial class SupportHelper
         public int LoopCount { get; set; }
 
         /// <summary>
-        /// The whole support area of the micro layer: the part above it (everything of the model at or above this
-        /// layer) that the layer's own model, grown by the XY distance, doesn't take; opened by the smooth distance
-        /// (shrunk and grown again), so overhangs narrower than that stay self-supporting.
+        /// The whole support area of the micro layer: the part above it (which FillWholeSupportAreaAsync puts in
+        /// WholeSupportArea) that the layer's own model, grown by the XY distance, doesn't take, and, where internal
+        /// support is off, that no part below stands under (AbovePartArea); opened by the smooth distance (shrunk and
+        /// grown again), so overhangs narrower than that stay self-supporting.
         /// </summary>
         public void SmoothSupportArea(int smoothDistance)
         {
+            var partAbove = WholeSupportArea;
             WholeSupportArea = new List<List<List<IntPoint>>>();
-            if (!AbovePartArea.TrueAny())
+            if (!partAbove.TrueAny())
                 return;
 
             var area = XyDistanceArea.TrueAny()
-                ? PolygonHelper.Difference(AbovePartArea, XyDistanceArea, true)
-                : PolygonHelper.Clone(AbovePartArea);
+                ? PolygonHelper.Difference(partAbove, XyDistanceArea, true)
+                : PolygonHelper.Clone(partAbove);
+            if (AbovePartArea.TrueAny() && area.TrueAny())
+                area = PolygonHelper.Difference(area, AbovePartArea, 10);
             if (!area.TrueAny())
                 return;
 
@@ -74,8 +78,7 @@ public static partial class SupportHelper
                 if (!area.TrueAny())
                     return;
                 area = PolygonHelper.OffsetSquare(area, smoothDistance, 10, false);
-                if (AbovePartArea.TrueAny())
-                    area = PolygonHelper.Intersect(area, AbovePartArea);
+                area = PolygonHelper.Intersect(area, partAbove);
             }
 
             WholeSupportArea = area.Where(island => island.TrueAny()).ToList();

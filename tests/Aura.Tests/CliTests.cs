@@ -73,6 +73,29 @@ public class CliTests
 
     private static int Count(string gcode, string pattern) => Regex.Matches(gcode, pattern, RegexOptions.Multiline).Count;
 
+    // the end points of the extruding moves in the support sections
+    private static List<(double X, double Y, double Z)> SupportPoints(string gcode)
+    {
+        var points = new List<(double, double, double)>();
+        bool support = false;
+        double x = 0, y = 0, z = 0;
+        foreach (string line in gcode.Split('\n'))
+        {
+            support = line.StartsWith(";TYPE:") ? line.Contains("upport") : support;
+            if (!line.StartsWith("G0 ") && !line.StartsWith("G1 "))
+                continue;
+            double Axis(char axis, double value)
+            {
+                var match = Regex.Match(line, $" {axis}(-?[0-9.]+)");
+                return match.Success ? double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture) : value;
+            }
+            (x, y, z) = (Axis('X', x), Axis('Y', y), Axis('Z', z));
+            if (support && Regex.IsMatch(line, " [XY]") && Regex.IsMatch(line, "[0-9 ]E[0-9]"))
+                points.Add((x, y, z));
+        }
+        return points;
+    }
+
     private static double[] ExtrudedX(string gcode) => Regex.Matches(gcode, @"^G[01] X([0-9.]+).*E", RegexOptions.Multiline)
         .Select(m => double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
 
@@ -193,6 +216,36 @@ public class CliTests
         string gcode = Slice(Options(new[] { model }, session: session, output: Path.Combine(dir, "out.gcode")));
 
         Assert.True(Count(gcode, "^;TYPE:(SUPPORT|Support-Infill|Support-Perimeter)") > 0);
+    }
+
+    // with the default profile (internal support on) and with tree supports: a mushroom (a 6 mm stem up to z 5, a
+    // 24 mm cap from z 5 to z 7) gets support under its cap, clear of the stem, and a prism beside it none
+    [Theory]
+    [InlineData(SupportInfillType.GRID)]
+    [InlineData(SupportInfillType.TREE)]
+    public void SupportsStandUnderTheCapOfAMushroomAndNowhereElse(SupportInfillType fill)
+    {
+        string dir = TempDir();
+        string mushroom = Path.Combine(dir, "mushroom.stl");
+        File.WriteAllText(mushroom, File.ReadAllText(Box(dir, "stem.stl", 47, 47, 0, 6, 6, 5)) + File.ReadAllText(Box(dir, "cap.stl", 38, 38, 5, 24, 24, 2)));
+        string prism = Box(dir, "prism.stl", 100, 40, 0, 20, 20, 7);
+        string session = Session(dir, s =>
+        {
+            s.Session.Profile.GenerateSupport.Total = true;
+            s.Session.Profile.SupportFillType.Total = fill;
+        });
+
+        var points = SupportPoints(Slice(Options(new[] { mushroom, prism }, session: session, output: Path.Combine(dir, "out.gcode"))));
+
+        Assert.True(points.Count > 100, $"{points.Count} support points");
+        // tree branches may reach their radius past the rim
+        Assert.All(points, p =>
+        {
+            Assert.InRange(p.X, 36, 64);
+            Assert.InRange(p.Y, 36, 64);
+            Assert.InRange(p.Z, 0, 5);
+            Assert.False(p.X > 47 && p.X < 53 && p.Y > 47 && p.Y < 53, $"support in the stem at {p}");
+        });
     }
 
     [Theory]

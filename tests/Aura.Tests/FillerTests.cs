@@ -146,4 +146,23 @@ public class FillerTests
         Assert.True(underSlab > 100e6, $"{underSlab / 1e6} mm2");
         Assert.Equal(0, underPrism);
     }
+
+    // internal support (on by default) may stand on the part; without it, support stands only on the plate
+    [Fact]
+    public void SupportOnThePartComesOnlyWithInternalSupport()
+    {
+        SessionSet Shelf(bool internalSupport) => Set(s =>
+        {
+            s.Profile.AllowGenerateFiber.Total = false;
+            s.Profile.GenerateSupport.Total = true;
+            s.Profile.GenerateInternalSupport.Total = internalSupport;
+        });
+        var set = Shelf(true);
+        int baseTo = set.Profile.FLThicknessUM, slabFrom = baseTo + 3 * set.Profile.MacroLayerHeightUM;
+        // a 20 mm slab on a 6 mm post that stands on a 20 mm base
+        List<List<IntPoint>> ShelfAt(int z) => z <= baseTo || z > slabFrom ? Square(0, 0, 20000) : Square(7000, 7000, 6000);
+
+        Assert.True(SupportArea(set, ShelfAt) > 100e6);
+        Assert.Equal(0, SupportArea(Shelf(false), ShelfAt));
+    }
 }

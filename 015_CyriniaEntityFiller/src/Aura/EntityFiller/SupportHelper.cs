@@ -271,4 +271,143 @@ public static partial class SupportHelper
             return !ReferenceEquals(node, Excluded) && node.Valid;
         }
     }
+
+    [StructLayout(LayoutKind.Auto)]
+    private struct OverhangDetectionStateMachine : IAsyncStateMachine
+    {
+        public int State;
+
+        public AsyncTaskMethodBuilder<OverhangDetectionResult> Builder;
+
+        public List<SupportLayerData> Layers;
+
+        public SessionSet Session;
+
+        public CancellationToken CancelToken;
+
+        public Action<int> Progress;
+
+        private OverhangDetectionInput WorkState;
+
+        private OverhangDetectionResult Result;
+
+        private Stopwatch Timer;
+
+        private TaskAwaiter Awaiter;
+
+        void IAsyncStateMachine.MoveNext()
+        {
+            int state = State;
+            OverhangDetectionResult result;
+            try
+            {
+                if (state != 0)
+                {
+                    WorkState = new OverhangDetectionInput();
+                    WorkState.Layers = Layers;
+                    WorkState.Session = Session;
+                    WorkState.Config = SupportHelper.CreateOverhangDetectionConfigFromSessionSet(WorkState.Session);
+                    WorkState.CancelToken = CancelToken;
+                    WorkState.ProgressCallback = Progress;
+                    Result = new OverhangDetectionResult();
+                    Result.Success = false;
+                    Timer = Stopwatch.StartNew();
+                }
+
+                try
+                {
+                    if (state != 0 && (WorkState.Layers == null || WorkState.Layers.Count == 0))
+                    {
+                        Result.ErrorMessage = "No layers provided";
+                        result = Result;
+                    }
+                    else
+                    {
+                        TaskAwaiter awaiter;
+                        if (state != 0)
+                        {
+                            WorkState.Regions = new OverhangLayer[WorkState.Layers.Count];
+                            for (int i = 0; i < WorkState.Layers.Count; i++)
+                            {
+                                WorkState.Regions[i] = new OverhangLayer();
+                            }
+
+                            double extrusionWidth = WorkState.Config.ExtrusionWidth;
+                            SupportHelper.OffsetAndPreserveDetails(WorkState.Layers, extrusionWidth);
+                            awaiter = Task.Run(new Action(WorkState.RunOverhangDetection), WorkState.CancelToken).GetAwaiter();
+                            if (!awaiter.IsCompleted)
+                            {
+                                State = 0;
+                                Awaiter = awaiter;
+                                Builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+                                return;
+                            }
+                        }
+                        else
+                        {
+                            awaiter = Awaiter;
+                            Awaiter = default(TaskAwaiter);
+                            State = -1;
+                        }
+
+                        awaiter.GetResult();
+                        Result = SupportHelper.BuildOverhangResult(WorkState.Regions, Timer.Elapsed);
+                        result = Result;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Result.ErrorMessage = "Overhang detection failed: " + ex.Message;
+                    result = Result;
+                }
+            }
+            catch (Exception exception)
+            {
+                State = -2;
+                WorkState = null;
+                Result = null;
+                Timer = null;
+                Builder.SetException(exception);
+                return;
+            }
+
+            State = -2;
+            WorkState = null;
+            Result = null;
+            Timer = null;
+            Builder.SetResult(result);
+        }
+
+        [DebuggerHidden]
+        void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+        {
+            Builder.SetStateMachine(stateMachine);
+        }
+    }
+
+    [StructLayout(LayoutKind.Auto)]
+    private partial struct DrawCirclesStateMachine : IAsyncStateMachine
+    {
+        public int State;
+
+        public AsyncTaskMethodBuilder<DrawCirclesResult> Builder;
+
+        public Action<int> Progress;
+
+        public SessionSet Session;
+
+        public SmoothNodesResult SmoothResult;
+
+        public List<SupportLayerData> Layers;
+
+        public CancellationToken CancelToken;
+
+        private CircleDrawContext WorkState;
+
+        private DrawCirclesResult Result;
+
+        private DateTime StartTime;
+
+        private TaskAwaiter<Dictionary<int, AvoidanceLayer>> Awaiter;
+    }
 }

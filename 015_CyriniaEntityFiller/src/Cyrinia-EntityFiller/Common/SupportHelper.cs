@@ -183,9 +183,9 @@ namespace Cyrinia.EntityFiller
         public static void FillAbovePartArea(List<(SupportLayerData Layer, SupportMicroLayerAreas Areas
             )> microlayersData)
         {
-            for (var index = microlayersData.Count - 1; index >= 0; index--)
+            for (var index = 0; index < microlayersData.Count; index++)
             {
-                var neighbourLayerAbove = index == microlayersData.Count - 1 ? null : microlayersData[index + 1].Areas.AbovePartArea;
+                var neighbourLayerAbove = index == 0 ? null : microlayersData[index - 1].Areas.AbovePartArea;
 
                 microlayersData[index].Areas.AbovePartArea =
                     PolygonHelper.UnionPoly(neighbourLayerAbove, LayerAreaSelector(microlayersData[index].Layer),
@@ -328,6 +328,14 @@ namespace Cyrinia.EntityFiller
             List<(SupportLayerData Layer, SupportMicroLayerAreas Areas)> microlayersData,
             int smoothDistance, CancellationToken token)
         {
+            // each micro layer holds up the part above it
+            List<List<List<IntPoint>>>? partAbove = null;
+            for (var index = microlayersData.Count - 1; index >= 0; index--)
+            {
+                microlayersData[index].Areas.WholeSupportArea = partAbove;
+                partAbove = PolygonHelper.UnionPoly(partAbove, LayerAreaSelector(microlayersData[index].Layer), true);
+            }
+
             await Task.WhenAll(microlayersData.Select((_, index) =>
                 Task.Run(() => { microlayersData[index].Areas.SmoothSupportArea(smoothDistance); }, token)));
         }

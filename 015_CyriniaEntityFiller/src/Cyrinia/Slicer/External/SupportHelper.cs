@@ -231,6 +231,8 @@ namespace Cyrinia.EntityFiller
                 SupportInfillType.zigZag => infillHelper.GetZigZagInfill,
                 SupportInfillType.grid => infillHelper.GetGridInfill,
                 SupportInfillType.line => infillHelper.GetLineInfill,
+                // tree areas take the tree config's fill pattern, rectilinear
+                SupportInfillType.Tree => infillHelper.GetLineInfill,
                 _ => throw new ArgumentOutOfRangeException(nameof(infillType), infillType, null)
             };
         }
@@ -340,23 +342,26 @@ namespace Cyrinia.EntityFiller
 
             // Create overhang detection configuration from session settings
             var overhangConfig = CreateOverhangDetectionConfigFromSessionSet(sessionSet);
+            var timer = System.Diagnostics.Stopwatch.StartNew();
+            var regions = layers.Select(_ => new OverhangLayer()).ToArray();
 
-            // Perform overhang detection on all layers
-            ProcessOverhangLayers(
-                layers,
-                sessionSet,
-                new OverhangLayer[layers.Count],
-                overhangConfig,
-                token,
-                progressCallback
-            );
-
+            // the detection compares the extrudable outlines, which the offset fills
             OffsetAndPreserveDetails(
                 layers,
                 overhangConfig.ExtrusionWidth
             );
 
-            return await Task.FromResult(result: new OverhangDetectionResult());
+            // Perform overhang detection on all layers
+            ProcessOverhangLayers(
+                layers,
+                sessionSet,
+                regions,
+                overhangConfig,
+                token,
+                progressCallback
+            );
+
+            return await Task.FromResult(result: BuildOverhangResult(regions, timer.Elapsed));
         }
 
         /// <summary>
