@@ -182,6 +182,8 @@ public class CliTests
         int Perimeters(string gcode) => Count(gcode, @"^G[01] X.*E.*$");
         Assert.NotEqual(Perimeters(plain), Perimeters(layup));
         Assert.NotEqual(Perimeters(plain), Perimeters(mask));
+        // the FULL mask's part (x 20 to 35) is printed on every layer, not cut away with the layer's own area
+        Assert.All(mask.Split("RALDAVO_LAYER_COUNT;").Skip(1), layer => Assert.Contains(ExtrudedX(layer), x => x < 30));
     }
 
     [Fact]

@@ -154,8 +154,8 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
             }
             case MaskType.Full:
                 var fullMask = new FullMask(priority, maskArea, sessionSet, layerEntity);
-                AllArea = PolygonHelper.Difference(AllArea, fullMask.AllArea, SPLIT_ISLAND_MIN_DISTANCE);
                 fullMask.TrimByLayerArea(AllArea);
+                AllArea = PolygonHelper.Difference(AllArea, fullMask.AllArea, SPLIT_ISLAND_MIN_DISTANCE);
                 _fullMasks.Add(fullMask);
                 InternalMasks.ForEach(mask => mask.TrimByOtherMask(fullMask));
                 _fullMasks.ForEach(mask => mask.TrimByOtherMask(fullMask));
