@@ -179,6 +179,24 @@ public class SettingsTests
         Assert.Equal(3, new SessionSet(set, readMask).Profile.Inset0Count);
     }
 
+    [Fact]
+    public void EachSlotOfAProjectTakesTheSemItsSessionNames()
+    {
+        var s = new Session();
+        var pva = new PlasticSettings(false);
+        pva.Name.Total = "PVA";
+        var slot = new SlotSettings(s.Printer.GUID, false);
+        slot.SlotIndex.Total = 2;
+        var sem = new SlotExtruderMaterialSetting(slot.GUID, false);
+        s.Sems.Add(new SEMModel(sem, slot, null, null) { Extruder = s.ExtP, Material = pva });
+        s.SessionSettings.SupportSlotGuid = sem.GUID;
+
+        var set = new SessionSet(ReadSession(WriteProject(s, slot, sem, pva)), Edition.OPEN);
+
+        Assert.Equal((2, "PVA"), (set.SupportSlot.SlotNumber, set.SupportSlot.Plastic.Name.Total));
+        Assert.Equal(0, set.Inset0Slot.SlotNumber);
+    }
+
     private static void SetVersion(string path, int version)
     {
         using var connection = new SQLiteConnection($"Data Source = {path}; Version=3;");

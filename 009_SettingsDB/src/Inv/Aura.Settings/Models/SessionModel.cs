@@ -426,7 +426,6 @@ namespace Cyrinia.SettingsDB.Models
             GoodPlasticSEMs.CollectionChanged += GoodSEMsOnCollectionChanged;
             GoodCompositeSEMs.CollectionChanged += GoodSEMsOnCollectionChanged;
             CurrentSessionSEMs.CollectionChanged += CurrentSessionSEMsCollectionChanged;
-            currentSessionSems.ForEach(e => AddNewSEMModel(e));
 
             Inset0Slot = currentSessionSems.FirstOrDefault(e => e.GUID == SessionSettings.Inset0SlotGuid)
                       ?? GoodPlasticSEMs.FirstOrDefault();
@@ -449,6 +448,9 @@ namespace Cyrinia.SettingsDB.Models
                           ?? GoodCompositeSEMs.FirstOrDefault();
             InfillFiberSlot = currentSessionSems.FirstOrDefault(e => e.GUID == SessionSettings.InfillFiberSlotGuid)
                            ?? GoodCompositeSEMs.FirstOrDefault();
+
+            // after the slots are read: each SEM added fills the empty slots (ModifySlotsP/C), whose setters write their GUIDs
+            currentSessionSems.ForEach(e => AddNewSEMModel(e));
         }
 
         /// <summary>
