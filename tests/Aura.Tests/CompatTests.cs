@@ -146,6 +146,18 @@ public class CompatTests
     }
 
     [Fact]
+    public void EachSlotOfTheDtoSessionTakesTheSemItNames()
+    {
+        Cyrinia.LM.License.Edition = Edition.OPEN;
+        var project = new Project(new SettingsTests.Session(), null);
+
+        SessionModel session = project.Map();
+
+        Assert.Equal(project.Sems.Select(x => x.Id), session.CurrentSessionSEMs.Select(x => x.GUID));
+        Assert.Equal(project.Session.SupportSemId, session.SupportSlot.GUID);
+    }
+
+    [Fact]
     public void ASlotOrMaterialThatNoGuidMatchesIsRefused()
     {
         Cyrinia.LM.License.Edition = Edition.OPEN;

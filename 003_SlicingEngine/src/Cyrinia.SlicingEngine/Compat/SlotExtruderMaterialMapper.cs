@@ -12,6 +12,7 @@ public class SlotExtruderMaterialMapper : SlotExtruderMaterialSetting
 {
     public SlotExtruderMaterialMapper(SlotExtruderMaterialDTO dto) : base(Guid.Empty, true)
     {
+        GUID = dto.Id;
         PrinterSlotGuid = dto.SlotId;
         ExtruderCGuid = dto.ExtruderCId;
         ExtruderPGuid = dto.ExtruderPId;
