@@ -124,6 +124,9 @@ public class CompatTests
         Assert.Equal(run.EntityPrintDatas.Count, dto.EntityPrintDatas.Count);
         Assert.Equal(s.Plastic.Name.Total, dto.EntityPrintDatas[EntityType.SmpInset0].MaterialDatas.Single().Name);
         Assert.Equal(run.SlotPrintDatas.Count, dto.SlotPrintDatas.Count);
+        // the session and job info placeholders are filled as in the G-code run
+        Assert.DoesNotContain("{SessionSet}", dto.GCode);
+        Assert.Equal(Regex.Match(run.GCode, "; PRINTINFO: .*").Value, Regex.Match(dto.GCode, "; PRINTINFO: .*").Value);
     }
 
     [Fact]

@@ -595,7 +595,10 @@ namespace Cyrinia.SlicingEngine
 
             generationData.IncrementTick();
 
-            var generationResult = rb.BuildGenerationResult(sessionSet, gCode, printLayers, generatedBlocks, slotsData, consumptionInfo, totalLayers);
+            var generationResult = BuildGenerationResult(sessionSet, gCode, printLayers, generatedBlocks, slotsData, consumptionInfo, totalLayers);
+            // another builder (Compat's ResultBuilder) takes the G-code as the engine's own builder filled it (session, job info)
+            if (rb != this)
+                generationResult = rb.BuildGenerationResult(sessionSet, generationResult.GCode, printLayers, generatedBlocks, slotsData, consumptionInfo, totalLayers);
 
             generationResult.PartMass = CalculateTotalPartMass(slotsData, sessionSet.CurrentSessionPSEMs, sessionSet.CurrentSessionCSEMs);
             generationResult.Time = consumptionInfo.TotalAmountTime;
