@@ -58,6 +58,21 @@ public class LayersTests
         });
     }
 
+    // a slot heated on a tool change above its first layers gets its print temperature, not its first-layer one
+    [Fact]
+    public void ASlotHeatedAboveItsFirstLayersGetsItsPrintTemperature()
+    {
+        var set = new SessionSet(new SettingsTests.Session().Model(), Edition.OPEN);
+        var builder = new PPBlocksCollectionBuilder(new BlockFactory(), new PPBlocksBuilderHelperWrapper(), set, new List<MicroLayerContours>(), false, false);
+        var slot = set.Inset0Slot;
+        builder.CurrentZUM = slot.Plastic.FirstLayersHeightUM + 1000;
+
+        builder.HeatUpActiveExtruder(slot);
+
+        Assert.NotEqual(slot.Plastic.TemperatureOnFLs.Total, slot.Plastic.TemperaturePrint.Total);
+        Assert.Equal(slot.Plastic.TemperaturePrint.Total, slot.Temperature);
+    }
+
     [Fact]
     public void EachLayersToolpathsReachTheGCodeOnce()
     {

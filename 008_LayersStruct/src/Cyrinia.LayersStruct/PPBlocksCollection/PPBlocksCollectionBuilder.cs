@@ -164,11 +164,11 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
     {
         if (newSlot is ISEMPPPlastic sempp)
         {
-            AddExtruderHeatupSlow(sempp, helperWrapper.GetExtruderTemperature(sempp.Plastic, CurrentLayer, allYouNeedFromBuilder));
+            AddExtruderHeatupSlow(sempp, helperWrapper.GetExtruderTemperature(sempp.Plastic, CurrentZUM, allYouNeedFromBuilder));
         }
         if (newSlot is ISEMPPComposite sempp2)
         {
-            AddExtruderHeatupSlow(sempp2, helperWrapper.GetExtruderTemperature(sempp2.Composite, CurrentLayer, allYouNeedFromBuilder));
+            AddExtruderHeatupSlow(sempp2, helperWrapper.GetExtruderTemperature(sempp2.Composite, CurrentZUM, allYouNeedFromBuilder));
         }
     }
 
