@@ -1,6 +1,10 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Aura.ViewModels;
+using Cyrinia.LM;
+using Cyrinia.LM.Enums;
+using GUILib.Localization;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using Reporter;
@@ -10,6 +14,7 @@ namespace Aura.Tests;
 
 // J12: crash reports filed as Zendesk tickets, against a local stand-in of the Zendesk API
 // (the AURA_REPORT_SERVER setting points the Reporter at it).
+[Collection("licence edition")]
 public class ReporterTests
 {
     // a plain Zendesk API stand-in: uploads answer a token, requests answer a ticket id
@@ -99,5 +104,33 @@ public class ReporterTests
             FileLogger.Create<ReporterTests>(Path.GetTempFileName()));
 
         Assert.Equal("NONE", id);
+    }
+
+    // the GUI's support tab: no ticket filed is a failure that keeps the message; a ticket clears it
+    [Fact]
+    public async Task SupportTabKeepsTheMessageUntilATicketIsFiled()
+    {
+        string url;
+        using (var down = new ZendeskStandIn()) { url = down.Url; }
+        Environment.SetEnvironmentVariable("AURA_REPORT_SERVER", url);
+        var vm = new SendReportVM(new LicenseManager(), "2.6.2.7") { Email = "user@example.org", Body = "It crashed." };
+        License.Edition = Edition.OPEN;
+        async Task Send()
+        {
+            var sent = new TaskCompletionSource();
+            vm.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(vm.IsSending) && !vm.IsSending) sent.TrySetResult(); };
+            vm.SendCommand.Execute();
+            await sent.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        }
+
+        await Send();
+        Assert.Equal(LocalizationProvider.Instance.GetString("Support", "ReportFailed"), vm.Status);
+        Assert.Equal("It crashed.", vm.Body);
+
+        using var server = new ZendeskStandIn();
+        Environment.SetEnvironmentVariable("AURA_REPORT_SERVER", server.Url);
+        await Send();
+        Assert.Equal(LocalizationProvider.Instance.GetString("Support", "ReportSent") + " 4711", vm.Status);
+        Assert.Equal("", vm.Body);
     }
 }

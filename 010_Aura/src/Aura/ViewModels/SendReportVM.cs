@@ -72,6 +72,13 @@ namespace Aura.ViewModels
                     HasPremium = _licenseManager.HasPremium
                 };
                 string ticket = await ReportSender.SendReport(report, NullLogger.Instance);
+                if (ticket == "NONE")
+                {
+                    // no ticket was filed: the message stays for another try
+                    Status = LocalizationProvider.Instance.GetString("Support", "ReportFailed");
+                    return;
+                }
+
                 Status = LocalizationProvider.Instance.GetString("Support", "ReportSent") + " " + ticket;
                 Body = string.Empty;
             }
