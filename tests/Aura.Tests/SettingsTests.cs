@@ -13,7 +13,9 @@ using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
 using Cyrinia.SettingsDB.Settings.Profile;
 using Cyrinia.SettingsDB.Settings.ProjectSettings;
+using Cyrinia.SettingsDB.StoreManager;
 using Cyrinia.SettingsDB.ValueGeneric;
+using Microsoft.Extensions.Logging.Abstractions;
 using SettingsJson;
 using Xunit;
 using Settings = Cyrinia.SettingsDB.Settings;
@@ -237,6 +239,20 @@ public class SettingsTests
         var read = new AdapterFactory(Failed).GetAdapter<PrinterSettings>().GetAll().Single();
         Assert.Equal((printer.GUID, "My printer"), (read.GUID, read.Name.Total));
         Directory.Delete(folder, true);
+    }
+
+    // the welcome window's recent projects read the name (and thumbnails) of a project the GUI saved
+    [Fact]
+    public void ProjectInfoIsReadFromAProjectTheGuiSaved()
+    {
+        InitialDataBase.InitDataBase();
+        var store = new StoreManager(new StoreFactory(new AdapterFactory(Failed)), new Cyrinia.LM.LicenseManager(), NullLogger.Instance);
+        Cyrinia.LM.License.Edition = Edition.OPEN;
+        string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".auprojx");
+
+        store.ExportProject(path, new List<EntityWithLayupData>(), new ProjectInfo(Guid.NewGuid(), null, null, null, "Bracket", "", RepeatQuestion.ASK));
+
+        Assert.Equal("Bracket", store.GetProjectInfo(path)?.ProjectName);
     }
 
     [Fact]

@@ -92,7 +92,7 @@ namespace Cyrinia.SettingsDB.StoreManager
 
         public ProjectInfo GetProjectInfo(string path)
         {
-            if (Path.GetExtension(path) != ".apf" || !File.Exists(path)) return null;
+            if (Path.GetExtension(path) != ".auprojx" || !File.Exists(path)) return null;
 
             var dbVersion = int.Parse(Global.AuraCurrentDbVersion);
            
