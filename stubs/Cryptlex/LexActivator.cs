@@ -1,6 +1,7 @@
 // Stand-in for the Cryptlex LexActivator licensing client (not served by any registry).
 // It is a licence server that always refuses: every check and every activation answers a
-// failure status (never LA_OK), the metadata it returns is empty, and nothing throws.
+// failure status (never LA_OK), the metadata it returns is empty. The offline activation request
+// alone throws its refusal, as a LexActivatorException: its caller reads no status, the GUI catches that.
 // No key, file, setting or date makes it answer otherwise.
 
 namespace Cryptlex
@@ -61,7 +62,8 @@ namespace Cryptlex
 
         public static int DeactivateLicense() => Refused;
 
-        public static int GenerateOfflineActivationRequest(string filePath) => Refused;
+        public static int GenerateOfflineActivationRequest(string filePath) =>
+            throw new LexActivatorException($"The licence server refused the offline activation request (status {Refused}).");
 
         public static int GenerateOfflineDeactivationRequest(string filePath) => Refused;
     }

@@ -38,6 +38,9 @@ public class LicenseTests : IDisposable
         Assert.Equal(LicenseActivationResult.FAIL, manager.ActivateOffline("AAAA-BBBB-CCCC", request));
         Assert.Equal(LicenseActivationResult.FAIL, manager.DeactivateOnline());
         Assert.Equal(LicenseActivationResult.FAIL, manager.SaveOfflineDeactivationRequest(request));
+        string offline = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Assert.Throws<Cryptlex.LexActivatorException>(() => manager.SaveOfflineActivationRequest("AAAA-BBBB-CCCC", offline));
+        Assert.False(File.Exists(offline));
 
         Assert.Equal(Edition.NEAT, manager.Edition);
         Assert.False(manager.HasPremium);
