@@ -54,6 +54,8 @@ namespace Aura
                 }
 
                 _sessionVM.Status = string.Format(LocalizationProvider.Instance.GetString("Common", "Sliced"), result.PrintLayers.Count);
+                _slicedGCode = result.GCode;
+                SaveGCodeCommand.RaiseCanExecuteChanged();
                 _codeViewerManager.FillCodeEntities(result.PrintLayers.SelectMany(a => a.PrintLayers).ToList(), result.GeneratedBlocks);
             }
             finally

@@ -77,6 +77,7 @@ namespace Aura
         private readonly ViewModels.SessionVM.SessionVM _sessionVM;
         private readonly bool _slicingAvailable;
         private List<MacroLayerVisualData> _codeData;
+        private string _slicedGCode;
         private string _statusText = string.Empty;
         private string _gCodeText = string.Empty;
 
@@ -94,8 +95,10 @@ namespace Aura
         public DelegateCommand SaveProjectCommand { get; }
         public DelegateCommand OpenModelsCommand { get; }
         public DelegateCommand OpenGCodeCommand { get; }
+        public DelegateCommand SaveGCodeCommand { get; }
         public DelegateCommand ExitCommand { get; }
         public DelegateCommand RotateCommand { get; }
+        public DelegateCommand CloneCommand { get; }
         public DelegateCommand PutOnTableCommand { get; }
         public DelegateCommand SelectAllCommand { get; }
         public DelegateCommand RemoveCommand { get; }
@@ -173,8 +176,10 @@ namespace Aura
             SaveProjectCommand = new DelegateCommand(() => SaveProject());
             OpenModelsCommand = new DelegateCommand(OpenModels);
             OpenGCodeCommand = new DelegateCommand(OpenGCode);
+            SaveGCodeCommand = new DelegateCommand(SaveGCode, () => _slicedGCode != null);
             ExitCommand = new DelegateCommand(Close);
             RotateCommand = new DelegateCommand(OpenRotateWindow, HasSelection);
+            CloneCommand = new DelegateCommand(CloneModels, () => _modelManager.HasInteractiveItems);
             PutOnTableCommand = new DelegateCommand(_modelManager.PutEntityOnTheTable, HasSelection);
             SelectAllCommand = new DelegateCommand(_modelManager.SelectAll);
             RemoveCommand = new DelegateCommand(_modelManager.RemoveInteractiveItems, HasSelection);
@@ -187,6 +192,7 @@ namespace Aura
             _modelManager.PropertyChanged += (_, _) =>
             {
                 RotateCommand.RaiseCanExecuteChanged();
+                CloneCommand.RaiseCanExecuteChanged();
                 PutOnTableCommand.RaiseCanExecuteChanged();
                 RemoveCommand.RaiseCanExecuteChanged();
                 GenerateCommand.RaiseCanExecuteChanged();
@@ -292,7 +298,9 @@ namespace Aura
             var bindings = new (Gesture gesture, ICommand command, object parameter)[]
             {
                 (_hotkeysManager.RotateModelGesture, RotateCommand, null),
+                (_hotkeysManager.CloneModelGesture, CloneCommand, null),
                 (_hotkeysManager.GenerateGesture, GenerateCommand, null),
+                (_hotkeysManager.SaveCodeToFileGesture, SaveGCodeCommand, null),
                 (_hotkeysManager.ExitGesture, ExitCommand, null),
                 (_hotkeysManager.SelectAllModelsGesture, SelectAllCommand, null),
                 (_hotkeysManager.OpenModelGesture, OpenModelsCommand, null),
@@ -410,6 +418,15 @@ namespace Aura
             _storeManager.ExportProject(path, _modelManager.GetItems().Select(a => a.ToEntityWithLayupData()).ToList(), projectInfo);
             _storeManager.UpdateRecentlyProjectsByOpenProjectPath(path);
             return true;
+        }
+
+        /// <summary>The selected models and their masks, cloned onto the plate.</summary>
+        private void CloneModels()
+        {
+            foreach (EntityAssembly item in _modelManager.InteractiveItems.ToList())
+            {
+                _modelManager.AddModelData((EntityAssembly)item.Clone());
+            }
         }
 
         private void SetFileStatus(FileStatus status)
@@ -558,6 +575,16 @@ namespace Aura
 
         private bool CanSlice() => _slicingAvailable && _modelManager.HasActiveItems && !_modelManager.SlicingInProcess &&
                                    _storeManager.SessionModel.Printer != null && _storeManager.SessionModel.Profile != null;
+
+        /// <summary>Writes the last slicing result's G-code to a file.</summary>
+        private void SaveGCode()
+        {
+            (bool? result, string path) = DialogHelper.SaveFileDialog(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), GCodeFilter);
+            if (result == true)
+            {
+                File.WriteAllText(path, _slicedGCode);
+            }
+        }
 
         /// <summary>Creates the GUI's slicing manager (MainWindow.Slicing.cs, with the slicing engine).</summary>
         partial void InitSlicing(ref bool available);
