@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Cyrinia.SettingsDB.Settings;
@@ -34,6 +35,8 @@ namespace Aura.ViewModels
     {
         public ExtruderPSettings Extruder { get; }
 
+        public List<SettingVM> Settings => SettingVM.Of(Extruder);
+
         public ExtruderPlasticVM(ExtruderPSettings extruder)
         {
             Extruder = extruder;
@@ -49,6 +52,8 @@ namespace Aura.ViewModels
     public class ExtruderCompositeVM : INotifyPropertyChanged
     {
         public ExtruderCSettings Extruder { get; }
+
+        public List<SettingVM> Settings => SettingVM.Of(Extruder);
 
         public ExtruderCompositeVM(ExtruderCSettings extruder)
         {

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Aura.Managers;
 using Cyrinia.Aura.Util;
 using Cyrinia.LM;
+using Cyrinia.SettingsDB.Attributes;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Helpers;
 using Cyrinia.SettingsDB.Settings;
@@ -42,6 +46,9 @@ namespace Aura.ViewModels
         public string Caption => ModelTypeCaption + ": " + ModelName;
 
         public bool IsBelmetoApproved => IsModelBelmetoApproved;
+
+        /// <summary>The item's settings, for its editor.</summary>
+        public List<SettingVM> Settings => SettingVM.Of(Model);
 
         public DelegateCommand ResetItemCommand { get; private set; }
 
@@ -138,5 +145,42 @@ namespace Aura.ViewModels
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+    }
+
+    /// <summary>
+    /// One setting of an item, for its editor: its name and its value, whose Total the editor changes. A reset puts
+    /// the values back telling only their item, which the setting passes on.
+    /// </summary>
+    public class SettingVM : INotifyPropertyChanged
+    {
+        private readonly BaseSettings _settings;
+        private readonly PropertyInfo _property;
+
+        public string Name => _property.Name;
+
+        public object Value => _property.GetValue(_settings);
+
+        private SettingVM(BaseSettings settings, PropertyInfo property)
+        {
+            _settings = settings;
+            _property = property;
+            PropertyChangedEventManager.AddHandler(settings, SettingsOnPropertyChanged, property.Name);
+        }
+
+        /// <summary>The settings of an item that have a value of their own (the maker's approval aside).</summary>
+        public static List<SettingVM> Of(BaseSettings settings)
+        {
+            return settings.GetType().GetProperties()
+                .Where(p => p.IsDefined(typeof(DataNameOverAttribute), true) && p.Name != nameof(IBelmetoApproved.IsBelmetoApproved))
+                .Select(p => new SettingVM(settings, p))
+                .ToList();
+        }
+
+        private void SettingsOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Cyrinia.SettingsDB.Settings;
@@ -28,6 +29,8 @@ namespace Aura.ViewModels
     public class SlotVM : INotifyPropertyChanged
     {
         public SlotSettings Slot { get; }
+
+        public List<SettingVM> Settings => SettingVM.Of(Slot);
 
         public SlotVM(SlotSettings slot)
         {
