@@ -11,7 +11,7 @@ namespace Cyrinia.EntityFiller;
 // declared from their use.
 public static partial class SupportHelper
 {
-    /// <summary>State of the line step of the tree building: connects each node to its spanning tree neighbours.</summary>
+    /// <summary>State of the line step of the tree building: each node gets its child on the layer below.</summary>
     private sealed class TreeBuildContext
     {
         public List<List<SupportNode>> NodeGroups;
@@ -28,28 +28,23 @@ public static partial class SupportHelper
         public int StartIndex;
         public object LockObject;
 
-        /// <summary>Turns a node into a line node when a spanning tree neighbour can be reached without crossing the model.</summary>
+        /// <summary>A polygon node keeps its overhang, a fading node shrinks, every other node moves towards its neighbours.</summary>
         internal void ProcessNode(SupportNode node)
         {
-            if (node == null || !node.Valid || Spanning == null)
+            if (!node.Valid)
                 return;
 
-            foreach (var neighbour in Spanning.GetAdjacentNodes(node.Position))
-            {
-                if (!NodeByPoint.ContainsKey(neighbour) || Inside(node.Position, neighbour, Outline, ValidityCache))
-                    continue;
-
-                node.Type = TreeNodeType.eLine;
-                lock (LockObject)
-                {
-                    StartIndex++;
-                }
-                break;
-            }
+            if (node.Type == TreeNodeType.ePolygon)
+                ConnectBranchToPolygon(node, NodeGroups, EndIndex, LayerCount, LayerData, Config, LockObject, ref StartIndex, Avoidance);
+            else if (node.Fading)
+                ConnectBranchToAbstractCircle(node, NodeGroups, LayerCount, LayerData, Config, LockObject, ref StartIndex);
+            else
+                ConnectBranchUntilBuildplate(node, Spanning, NodeByPoint, NodeGroups, EndIndex, LayerCount, LayerData, Config, ProcessedCount,
+                    LockObject, ref StartIndex, Outline, ValidityCache, Avoidance);
         }
     }
 
-    /// <summary>State of the branch planning step: counts the nodes and the ones that can reach the next layer.</summary>
+    /// <summary>State of the merge step of the tree building: counts the merged nodes and the nodes made on the layer below.</summary>
     private sealed class SupportBuildState
     {
         public MinimumSpanningTree Spanning;
@@ -64,18 +59,20 @@ public static partial class SupportHelper
         public IndexPair Plan;
         public object LockObject;
 
+        /// <summary>A polygon node merges with its neighbours, two lone nodes meet halfway, a node with more neighbours takes in the near ones.</summary>
         internal void ProcessNode(SupportNode node)
         {
-            if (node == null)
+            if (!node.Valid)
                 return;
 
-            var reachable = node.Valid && (Spanning == null || Spanning.GetDegree(node.Position) > 0 || node.ToBuildplate);
-            lock (LockObject)
-            {
-                Plan.First++;
-                if (reachable)
-                    Plan.Second++;
-            }
+            var neighbours = Spanning.GetAdjacentNodes(node.Position);
+            if (node.Type == TreeNodeType.ePolygon)
+                ConnectToSameLayerNodes(node, neighbours, NodeByPoint, NodeGroups, LayerCount, Layers, Config, LockObject, ref Plan);
+            else if (neighbours.Count == 1)
+                CreateIntermediateNodes(node, neighbours[0], NodeByPoint, Spanning, NodeGroups, StartIndex, LayerCount, Layers, Config, EndIndex,
+                    LockObject, ref Plan, Avoidance);
+            else if (neighbours.Count > 1)
+                MergeNearbyNodes(node, neighbours, NodeByPoint, StartIndex, LayerCount, Layers, Config, LockObject, ref Plan);
         }
     }
 
@@ -187,22 +184,13 @@ public static partial class SupportHelper
         }
     }
 
-    /// <summary>Line step for the nodes that go to the build plate (same as the other nodes).</summary>
-    private static int Tree(Dictionary<Point2D, SupportNode> outside, MinimumSpanningTree mst,
+    /// <summary>Merge step for the nodes that go to the build plate.</summary>
+    private static IndexPair Tree(Dictionary<Point2D, SupportNode> outside, MinimumSpanningTree mst,
         ConcurrentDictionary<(Point2D, Point2D), bool> connectsTheMembers, List<List<IntPoint>> collisionAreas,
         List<List<SupportNode>> sampleTreesOnLayers, int layerNr, int tipLayerNr, List<SupportLayerData> layerData,
         TreeSupportConfig config, int i, AvoidanceCache caches)
     {
-        return Lines(outside, mst, sampleTreesOnLayers, layerNr, tipLayerNr, layerData, config, i, collisionAreas, connectsTheMembers, caches);
-    }
-
-    /// <summary>The model contours of a layer a branch can't pass.</summary>
-    private static List<List<IntPoint>> GetCollisionAreas(SupportLayerData layer)
-    {
-        if (layer == null)
-            return new List<List<IntPoint>>();
-        var islands = layer.ExtrudableOutlines.TrueAny() ? layer.ExtrudableOutlines : layer.BorderInset0;
-        return islands?.SelectMany(island => island).ToList() ?? new List<List<IntPoint>>();
+        return SetupProcessingContext(outside, mst, connectsTheMembers, collisionAreas, sampleTreesOnLayers, layerNr, tipLayerNr, layerData, config, i, caches);
     }
 
     /// <summary>A zone's support: its whole area, and that area less the interface (top contact) part as the infill.</summary>

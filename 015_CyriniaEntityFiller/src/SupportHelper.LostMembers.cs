@@ -76,27 +76,6 @@ public static partial class SupportHelper
         return PolygonHelper.Intersect(first, second).Any(p => Math.Abs(Clipper.Area(p)) > 0);
     }
 
-    /// <summary>True when the segment between two node positions leaves the area the branches may take.</summary>
-    private static bool Inside(Point2D from, Point2D to, List<List<IntPoint>> boundary, ConcurrentDictionary<(Point2D, Point2D), bool> cache)
-    {
-        if (cache != null && cache.TryGetValue((from, to), out var known))
-            return known;
-
-        var blocked = false;
-        if (boundary.TrueAny())
-        {
-            var clipper = new Clipper();
-            clipper.AddPath(new List<IntPoint> { new IntPoint(from.X, from.Y), new IntPoint(to.X, to.Y) }, PolyType.ptSubject, false);
-            clipper.AddPaths(boundary, PolyType.ptClip, true);
-            var tree = new PolyTree();
-            clipper.Execute(ClipType.ctDifference, tree, PolyFillType.pftNonZero, PolyFillType.pftNonZero);
-            blocked = Clipper.OpenPathsFromPolyTree(tree).Any(p => p.Count >= 2);
-        }
-
-        cache?.TryAdd((from, to), blocked);
-        return blocked;
-    }
-
     /// <summary>The radius a branch has at the given distance from its tip.</summary>
     private static double GetBranchRadius(double distanceMM, TreeSupportConfig config, List<SupportLayerData> layers)
         => GetCurrentRadius(distanceMM, config, layers);
@@ -121,37 +100,6 @@ public static partial class SupportHelper
             return;
         }
         nodes[node.Position] = node;
-    }
-
-    /// <summary>
-    /// For each node of the layer, how far it lies from the edge of its spanning tree's reach: the nodes that can't
-    /// reach the build plate inside the avoidance get marked. Each node drops to the layer below as its child, until
-    /// the model (grown by the XY distance) stands there.
-    /// </summary>
-    private static void RecordDistancesToEdge(int layerIndex, int currentLayerIndex, List<MinimumSpanningTree> trees,
-        List<List<SupportNode>> allNodes, List<SupportLayerData> layers, TreeSupportConfig config, AvoidanceCache avoidance)
-    {
-        if (layerIndex < 0 || layerIndex >= allNodes.Count)
-            return;
-
-        foreach (var node in allNodes[layerIndex])
-        {
-            if (node == null || !node.Valid)
-                continue;
-
-            var radius = GetCurrentRadius(node.DistanceToTopMM, config, layers);
-            var avoid = avoidance?.GetAvoidance(Math.Min(currentLayerIndex, layers.Count - 1), radius);
-            var point = new IntPoint(node.Position.X, node.Position.Y);
-            node.ToBuildplate = avoid == null || !avoid.Any(path => Clipper.PointInPolygon(point, path) != 0);
-            node.Distance = trees.Sum(tree => tree.GetDegree(node.Position));
-
-            if (currentLayerIndex < 0 || GetCollision(layers, 0.0, currentLayerIndex, config).Any(island => island.Count(path => Clipper.PointInPolygon(point, path) != 0) % 2 == 1))
-                continue;
-            var height = GetLayerHeightMm(layers, currentLayerIndex);
-            var distanceToTopMM = node.DistanceToTopMM + height;
-            allNodes[currentLayerIndex].Add(new SupportNode(node.Position, node.DistanceToTop + 1, currentLayerIndex, node.SupportRoofLayersBelow,
-                node.ToBuildplate, node, node.PrintZ - height, height, distanceToTopMM, GetBranchRadius(distanceToTopMM, config, layers)));
-        }
     }
 
     /// <summary>Marks which outline points of a layer are support enforcers or blockers.</summary>

@@ -231,23 +231,32 @@ public class CliTests
         string mushroom = Path.Combine(dir, "mushroom.stl");
         File.WriteAllText(mushroom, File.ReadAllText(Box(dir, "stem.stl", 47, 47, 0, 6, 6, 5)) + File.ReadAllText(Box(dir, "cap.stl", 38, 38, 5, 24, 24, 2)));
         string prism = Box(dir, "prism.stl", 100, 40, 0, 20, 20, 7);
-        string session = Session(dir, s =>
+        List<(double X, double Y, double Z)> Supports(TreeSupportStyle style)
         {
-            s.Session.Profile.GenerateSupport.Total = true;
-            s.Session.Profile.SupportFillType.Total = fill;
-        });
+            string session = Session(dir, s =>
+            {
+                s.Session.Profile.GenerateSupport.Total = true;
+                s.Session.Profile.SupportFillType.Total = fill;
+                s.Session.Profile.CurrentTreeSupportStyle.Total = style;
+            });
+            var points = SupportPoints(Slice(Options(new[] { mushroom, prism }, session: session, output: Path.Combine(dir, "out.gcode"))));
 
-        var points = SupportPoints(Slice(Options(new[] { mushroom, prism }, session: session, output: Path.Combine(dir, "out.gcode"))));
+            Assert.True(points.Count > 100, $"{points.Count} support points");
+            // tree branches may reach their radius past the rim
+            Assert.All(points, p =>
+            {
+                Assert.InRange(p.X, 36, 64);
+                Assert.InRange(p.Y, 36, 64);
+                Assert.InRange(p.Z, 0, 5);
+                Assert.False(p.X > 47 && p.X < 53 && p.Y > 47 && p.Y < 53, $"support in the stem at {p}");
+            });
+            return points;
+        }
 
-        Assert.True(points.Count > 100, $"{points.Count} support points");
-        // tree branches may reach their radius past the rim
-        Assert.All(points, p =>
-        {
-            Assert.InRange(p.X, 36, 64);
-            Assert.InRange(p.Y, 36, 64);
-            Assert.InRange(p.Z, 0, 5);
-            Assert.False(p.X > 47 && p.X < 53 && p.Y > 47 && p.Y < 53, $"support in the stem at {p}");
-        });
+        var slim = Supports(TreeSupportStyle.SLIM);
+        // the tree styles branch apart: slim branches pull towards their neighbours, strong ones less
+        if (fill == SupportInfillType.TREE)
+            Assert.NotEqual(slim, Supports(TreeSupportStyle.STRONG));
     }
 
     [Theory]

@@ -146,7 +146,7 @@ namespace Cyrinia.EntityFiller
                     double maxMoveDistMM = tanTarget * (node.PrintZ - 0.5) + Math.Max(aR, rR);
 
                     if (dist > maxMoveDistMM) continue;
-                    if (Inside(node.Position, adjPos, bufferedBoundary, cachedCanConnect)) continue;
+                    if (LineIntersectsCached(node.Position, adjPos, bufferedBoundary, cachedCanConnect)) continue;
 
                     double d2MM = d2 / 1000000.0;
                     double invLen2 = 1.0 / d2MM;

@@ -145,7 +145,7 @@ namespace Cyrinia.EntityFiller
                     var edges = BuildSupportNodeMaps(currentLayerValidNodes, layers, layerIdx, worker.Settings, combinedExpansionCache);
                     var msts = BuildSpanningTrees(edges);
                     SpanningTreeCache[layerIdx] = msts;
-                    RecordDistancesToEdge(layerIdx, currentLayerIdx, msts,
+                    AddPointsAwayFromModel(layerIdx, currentLayerIdx, msts,
                         allNodes, layers, worker.Settings, worker.Avoidance);
                 }
 

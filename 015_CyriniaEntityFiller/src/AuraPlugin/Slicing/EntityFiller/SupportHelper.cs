@@ -50,7 +50,7 @@ namespace Cyrinia.EntityFiller
             List<List<SupportNode>> sampleTreesOnLayers, List<SupportLayerData> LayerData,
             TreeSupportConfig config,AvoidanceCache Caches)
         {
-            var collisionAreasAtCurrentLayers = GetCollisionAreas(LayerData[layerNr]);
+            var collisionAreasAtCurrentLayers = CollectExtrudablePolygons(LayerData[layerNr]);
             ConcurrentDictionary<(Point2D, Point2D), bool> connectsTheMembers = new ConcurrentDictionary<(Point2D, Point2D), bool>();
         
             for (int i = 0; i < MstOnLayers.Count; i++)
