@@ -12,21 +12,8 @@ public static partial class SupportHelper
     {
         public static (long minX, long minY, long maxX, long maxY) GetBoundingBox(List<IntPoint> points)
         {
-            if (points == null || points.Count == 0)
-            {
-                return (0, 0, 0, 0);
-            }
-
-            long minX = long.MaxValue, minY = long.MaxValue;
-            long maxX = long.MinValue, maxY = long.MinValue;
-            foreach (var p in points)
-            {
-                if (p.X < minX) minX = p.X;
-                if (p.Y < minY) minY = p.Y;
-                if (p.X > maxX) maxX = p.X;
-                if (p.Y > maxY) maxY = p.Y;
-            }
-            return (minX, minY, maxX, maxY);
+            var box = GetBoundingBox2(points);
+            return (box.Min.X, box.Min.Y, box.Max.X, box.Max.Y);
         }
 
         /// <summary>
