@@ -21,6 +21,14 @@ namespace Aura.CLI
             Console.ForegroundColor = savedColor;
         }
 
+        public override void Write(char value)
+        {
+            var savedColor = Console.ForegroundColor;
+            Console.ForegroundColor = ConsoleColor.Red;
+            m_OriginalConsoleStream.Write(value);
+            Console.ForegroundColor = savedColor;
+        }
+
         public override Encoding Encoding => Encoding.Default;
 
         public static void ApplyToConsole()
