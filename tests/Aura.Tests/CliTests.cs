@@ -184,6 +184,12 @@ public class CliTests
         Assert.NotEqual(Perimeters(plain), Perimeters(mask));
         // the FULL mask's part (x 20 to 35) is printed on every layer, not cut away with the layer's own area
         Assert.All(mask.Split("RALDAVO_LAYER_COUNT;").Skip(1), layer => Assert.Contains(ExtrudedX(layer), x => x < 30));
+        // the same model file twice, the second copy moved 60 mm along X: both copies are printed
+        string twice = Path.Combine(dir, "twice.json"), path = part.Replace("\\", "\\\\");
+        File.WriteAllText(twice, "{\"Models\":[{\"Filepath\":\"" + path + "\",\"Transformation\":{}},{\"Filepath\":\"" + path + "\",\"Transformation\":{\"Translation\":{\"X\":60,\"Y\":0,\"Z\":0}}}]}");
+        double[] copies = ExtrudedX(Slice(Options(input: twice, session: session, output: Path.Combine(dir, "twice.gcode"))));
+        Assert.Contains(copies, x => x < 50);
+        Assert.Contains(copies, x => x > 80);
     }
 
     [Fact]

@@ -123,7 +123,7 @@ namespace Aura.CLI
             var meshSortDictionary = new Dictionary<List<IDeformableMesh>, ModelInputData>();
             foreach (var model in inputData.Models)
             {
-                meshSortDictionary.Add(loadedMeshes.First(a => a.Item1 == model.Filepath).Item2, model);
+                meshSortDictionary.Add(loadedMeshes.First(a => a.Item1 == model.Filepath && !meshSortDictionary.ContainsKey(a.Item2)).Item2, model);
             }
 
             var partTasks = new List<Task<Part>>();
@@ -145,15 +145,18 @@ namespace Aura.CLI
                     var meshMasks = maskMeshes.SelectMany(a => a.Item2).ToArray();
                     MeshService.TransformMeshes(meshMasks, meshes.Value.Transformation);
                     
-                    for (int i = 0; i < meshMasks.Length; i++)
+                    for (int i = 0; i < meshes.Value.Masks.Count; i++)
                     {
-                        var maskPart = new MaskPart()
-                        { 
-                            MaskRule = meshes.Value.Masks[i].MaskRule, 
-                            Mesh = Cyrinia.SlicingEngine.PartHelper.CreateMesh(meshMasks[i]),
-                            Priority = meshes.Value.Masks[i].MaskRule.Priority
-                        };
-                        maskParts.Add(maskPart);
+                        foreach (var maskMesh in maskMeshes.First(a => a.Item1 == meshes.Value.Masks[i].Filepath).Item2)
+                        {
+                            var maskPart = new MaskPart()
+                            { 
+                                MaskRule = meshes.Value.Masks[i].MaskRule, 
+                                Mesh = Cyrinia.SlicingEngine.PartHelper.CreateMesh(maskMesh),
+                                Priority = meshes.Value.Masks[i].MaskRule.Priority
+                            };
+                            maskParts.Add(maskPart);
+                        }
                     }
                 }
                 else if (meshes.Value.LayupRules != null)
