@@ -68,6 +68,10 @@ public class LegacySettingsTests
         Assert.NotNull(set.InsetFiberSlot.Composite);
         // colours go over as #AARRGGBB, which the settings read back
         Assert.Equal(session.ExtrudersPMaterials[0].Material.Color.ToArgb(), ColorTranslator.FromHtml(set.Inset0Slot.Plastic.Color.Total).ToArgb());
+        // a fibre converted without a plastic keeps its fan speed
+        var fibre = session.ExtrudersPFMaterials[0].MaterialF;
+        fibre.FanSpeed = 80;
+        Assert.Equal(80, ((CompositeSettings)SettingsFactory.CreateSettings(fibre, null, null, false)).RegularFanSpeed.Total);
     }
 
     [Fact]

@@ -286,6 +286,7 @@ namespace SettingsConverter
 
             settings.Description.Total = fiber.Description ?? "";
             settings.Version.Total = fiber.TrueVersion;
+            settings.RegularFanSpeed.Total = fiber.TrueFanSpeed;
             settings.IsBelmetoApproved.Total = fiber.TrueIsBelmetoApproved;
 
             if (!fiber.TrueDoPlasticRetract)
