@@ -278,11 +278,25 @@ public class CliTests
             s.Session.Printer.PostprocessorType.Total = type;
             s.Session.Profile.EnableArcFitting.Total = true;
         });
+        if (type == PostprocessorType.SK3)
+        {
+            // the solid infill on a second plastic slot, with a 0.6 mm nozzle
+            var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(session));
+            var second = json["Session"]["Inset0Slot"].DeepClone();
+            second["Slot"]["SlotIndex"] = 2;
+            second["Slot"]["GUID"] = second["Extruder"]["GUID"] = Guid.NewGuid().ToString();
+            second["Extruder"]["NozzleDiameter"] = 0.6;
+            json["Session"]["InfillSolidSlot"] = second;
+            File.WriteAllText(session, json.ToString());
+        }
 
         string gcode = Slice(Options(new[] { Path.Combine(Examples, "part.stl") }, session: session, output: Path.Combine(dir, "out.gcode"), center: true));
 
         Assert.Contains($"@Postprocessor: {type}", gcode);
         Assert.Contains(marker, gcode);
         Assert.Matches(@"@PrintTime: [1-9]", gcode);
+        // SK3's job info gives each extruder its own nozzle
+        if (type == PostprocessorType.SK3)
+            Assert.Contains("\"1\":{\"nozzle_diameter\":0.6", gcode);
     }
 }

@@ -752,9 +752,6 @@ namespace Cyrinia.SlicingEngine
                 modelInfo.BoundingboxMax = modelBorder.Second;
                 modelInfo.TotalHeight = modelBorder.Second.Z;
 
-                var plasticInfo = sessionSet.CurrentSessionPSEMs.FirstOrDefault();
-                var compositeInfo = sessionSet.CurrentSessionCSEMs.FirstOrDefault();
-
                 printJobInfo.ModelInfo = modelInfo;
 
                 printJobInfo.PrintTime = (int)printTime;
@@ -762,6 +759,9 @@ namespace Cyrinia.SlicingEngine
                 foreach (var item in list)
                 {
                     ExtruderInfo extruderInfo = new();
+
+                    var plasticInfo = sessionSet.CurrentSessionPSEMs.FirstOrDefault(x => x.SlotIndex == item.Extruder.Index);
+                    var compositeInfo = sessionSet.CurrentSessionCSEMs.FirstOrDefault(x => x.SlotIndex == item.Extruder.Index);
 
                     foreach (var material in item.Materials)
                     {
@@ -775,7 +775,7 @@ namespace Cyrinia.SlicingEngine
                             consumption.Cost = Math.Round(material.Cost, 2);
 
                             extruderInfo.Plastic = consumption;
-                            extruderInfo.NozzleDiameter = plasticInfo.ExtruderP.NozzleDiameter.Total;
+                            extruderInfo.NozzleDiameter = plasticInfo?.ExtruderP.NozzleDiameter.Total ?? compositeInfo.ExtruderC.NozzleCDiameter.Total;
                         }
 
                         if (material.MaterialType == MaterialType.Fiber)
