@@ -356,13 +356,13 @@ public class ProfileTotal : ProfileTotalBase
         InsetXPExtrusionFilamentPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
             dia,
-            material.ExtrusionMultiplier * InsetXPExtrusionMultP,
+            material.ExtrusionMultiplier * FLExtrusionMultP,
             InsetXPEWUMFL
         );
         InsetXPExtrusionFilamentNoSolidPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
             dia,
-            material.ExtrusionMultiplier * InsetXPExtrusionMultP,
+            material.ExtrusionMultiplier * FLExtrusionMultP,
             InsetXPEWUM
         );
     }
