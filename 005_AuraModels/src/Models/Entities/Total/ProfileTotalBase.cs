@@ -837,6 +837,7 @@ public class ProfileTotalBase
                 case FiberInfillType.CELLULAR_ANISOGRID:
                     InfillFAnisogridFillDensity = mask.InfillFAnisogridFillDensity;
                     InfillFAnisogridFillAngle = mask.InfillFAnisogridFillAngle;
+                    InfillFAnisogridRibsAngle = mask.InfillFAnisogridRibsAngle;
                     break;
                 case FiberInfillType.CELLULAR_TETRAGRID:
                     InfillFTetragridFillDensity = mask.InfillFTetragridFillDensity;
