@@ -376,13 +376,13 @@ public static class SlicerHelper
         if (profileFiberFirstLayerThicknessUm == 0)
         {
             sliceCount = (int)Math.Ceiling((double)(modelMax - profileFirstLayerThicknessUm - profileFiberFirstLayerThicknessUm) / profileMacroLayerThicknessUm)
-                + (int)Math.Ceiling((double)(profileFirstLayerThicknessUm / profileMacroLayerThicknessUm))
+                + (int)Math.Ceiling((double)profileFirstLayerThicknessUm / profileMacroLayerThicknessUm)
                 + 1;
         }
         else
         {
             sliceCount = (int)Math.Ceiling((double)(modelMax - profileFirstLayerThicknessUm - profileFiberFirstLayerThicknessUm) / profileMacroLayerThicknessUm)
-                + (int)Math.Ceiling((double)(profileFiberFirstLayerThicknessUm / profileMacroLayerThicknessUm))
+                + (int)Math.Ceiling((double)profileFiberFirstLayerThicknessUm / profileMacroLayerThicknessUm)
                 + 1;
         }
         
