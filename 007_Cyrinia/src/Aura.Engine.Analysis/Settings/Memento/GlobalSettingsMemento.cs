@@ -619,6 +619,10 @@ public class GlobalSettingsMemento : IGlobalSettingsMemento, INotifyPropertyChan
                && TrueFLThickness.Equals(other.TrueFLThickness)
                && TrueFLSpeed == other.TrueFLSpeed
                && TrueFLExtrusionMultiplierP.Equals(other.TrueFLExtrusionMultiplierP)
+               && TrueFiberFLEWCoeffToNormal.Equals(other.TrueFiberFLEWCoeffToNormal)
+               && TrueFiberFLThickness.Equals(other.TrueFiberFLThickness)
+               && TrueFiberFLSpeedCoeff.Equals(other.TrueFiberFLSpeedCoeff)
+               && TrueFiberFLExtrusionMultiplierP.Equals(other.TrueFiberFLExtrusionMultiplierP)
                && TrueTrimGapRatio.Equals(other.TrueTrimGapRatio)
                && TrueDoZHop == other.TrueDoZHop
                && TrueDoAvoidCrossingPerimeters == other.TrueDoAvoidCrossingPerimeters
