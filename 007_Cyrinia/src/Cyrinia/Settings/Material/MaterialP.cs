@@ -344,6 +344,13 @@ namespace Cyrinia.Settings.Material
                    && ExtraLengthP.Equals(x.ExtraLengthP)
                    && ExtraLengthPOnToolChange.Equals(x.ExtraLengthPOnToolChange)
                    && ZHopP.Equals(x.ZHopP)
+                   && EnablePrintCooling == x.EnablePrintCooling
+                   && FirstLayersFanHeightMM.Equals(x.FirstLayersFanHeightMM)
+                   && FirstLayersFanHeightUM == x.FirstLayersFanHeightUM
+                   && FirstLayersFanSpeed == x.FirstLayersFanSpeed
+                   && MinimumFanSpeed == x.MinimumFanSpeed
+                   && MaximumFanSpeed == x.MaximumFanSpeed
+                   && MinLayerTimeForCooling.Equals(x.MinLayerTimeForCooling)
                    && Density.Equals(x.Density)
                    && CostPerSpool.Equals(x.CostPerSpool)
                    && SpoolWeight.Equals(x.SpoolWeight)
