@@ -541,7 +541,7 @@ public class GlobalVariableSettingsMemento : IGlobalVariableSettingsMemento, INo
     }
 
     [ExcludeFromCodeCoverage]
-    protected bool Equals(GlobalVariableSettingsMemento other) => InfillSTopLayerCount == other.InfillSTopLayerCount && InfillSBottomLayerCount == other.InfillSBottomLayerCount && GenerateBrim == other.GenerateBrim && GenerateSkirt == other.GenerateSkirt && GenerateSupport == other.GenerateSupport && GenerateWipeTower == other.GenerateWipeTower && WipeTowerPosX.Equals(other.WipeTowerPosX) && WipeTowerPosY.Equals(other.WipeTowerPosY) && WipeTowerWidth.Equals(other.WipeTowerWidth) && WipeTowerLength.Equals(other.WipeTowerLength) && WTLoopsCount.Equals(other.WTLoopsCount) && WTBrimLoopsCount.Equals(other.WTBrimLoopsCount);
+    protected bool Equals(GlobalVariableSettingsMemento other) => InfillSTopLayerCount == other.InfillSTopLayerCount && InfillSBottomLayerCount == other.InfillSBottomLayerCount && GenerateBrim == other.GenerateBrim && GenerateSkirt == other.GenerateSkirt && GenerateSupport == other.GenerateSupport && GenerateWipeTower == other.GenerateWipeTower && WipeTowerPrintSpeed == other.WipeTowerPrintSpeed && WipeTowerPosX.Equals(other.WipeTowerPosX) && WipeTowerPosY.Equals(other.WipeTowerPosY) && WipeTowerWidth.Equals(other.WipeTowerWidth) && WipeTowerLength.Equals(other.WipeTowerLength) && WTLoopsCount.Equals(other.WTLoopsCount) && WTBrimLoopsCount.Equals(other.WTBrimLoopsCount);
 
     [ExcludeFromCodeCoverage]
     public override bool Equals(object? obj)
