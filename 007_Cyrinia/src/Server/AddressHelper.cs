@@ -41,6 +41,7 @@ namespace Cyrinia.Settings.Memento
             {
                 pun.intPtr.ptr = address;
                 instance = (T)pun.target.target;
+                pun.target.target = null;
             }
 
             return instance;
