@@ -12,7 +12,7 @@ public class InfillSettingsMemento: IInfillSettingsMemento, INotifyPropertyChang
     public bool Generate
     {
         get => _generate;
-        set => _generate = value;
+        set { _generate = value; EventRaiser(); }
     }
 
     /// <summary>
