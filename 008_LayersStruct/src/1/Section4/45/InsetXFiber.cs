@@ -57,6 +57,7 @@ public class InsetXFiber : IInsetXFiber, IGenerateBlocks
 		int fiberFLThicknessUM = ((ProfileTotal)_sessionSet.Profile).FiberFLThicknessUM;
 		int fiberFirstLayerZUM = (infillSBottomLayerCount - 1) * macroLayerHeightUM + flthicknessUM + fiberFLThicknessUM;
 		double filamentExtrusionPerMM;
+		var speedCoeff = ((ProfileTotal)_sessionSet.Profile).InsetXFSpeedCoeff;
 		if (((ProfileTotal)_sessionSet.Profile).GenerateFiberPerimeters || ((ProfileTotal)_sessionSet.Profile).GenerateFiberInfill)
 		{
 			if (((ProfileTotal)_sessionSet.Profile).InfillSBottomLayerCount == 0)
@@ -65,7 +66,7 @@ public class InsetXFiber : IInsetXFiber, IGenerateBlocks
 				{
 					filamentExtrusionPerMM = _sessionSet.Profile.InsetXFExtrusionFilamentPerMMFiberFL;
 					fiberExtrusionPerMM = _sessionSet.Profile.InsetXFExtrusionFiberPerMM;
-					_ = ((ProfileTotal)_sessionSet.Profile).FiberFLSpeedCoeff;
+					speedCoeff = ((ProfileTotal)_sessionSet.Profile).FiberFLSpeedCoeff;
 				}
 				else
 				{
@@ -84,7 +85,7 @@ public class InsetXFiber : IInsetXFiber, IGenerateBlocks
 			{
 				filamentExtrusionPerMM = _sessionSet.Profile.InsetXFExtrusionFilamentPerMMFiberFL;
 				fiberExtrusionPerMM = _sessionSet.Profile.InsetXFExtrusionFiberPerMM;
-				_ = ((ProfileTotal)_sessionSet.Profile).FiberFLSpeedCoeff;
+				speedCoeff = ((ProfileTotal)_sessionSet.Profile).FiberFLSpeedCoeff;
 			}
 			else
 			{
@@ -105,7 +106,7 @@ public class InsetXFiber : IInsetXFiber, IGenerateBlocks
 			fiberExtrusionPerMM = _sessionSet.Profile.InsetXFExtrusionFiberPerMM;
 			_ = ((ProfileTotal)_sessionSet.Profile).InsetXFSpeedCoeff;
 		}
-		collectionBuilder.AddMovePolygons(_insetFiberSlot, _preparedPolygons, filamentExtrusionPerMM, fiberExtrusionPerMM, ((ProfileTotal)_sessionSet.Profile).InsetXFSpeedCoeff);
+		collectionBuilder.AddMovePolygons(_insetFiberSlot, _preparedPolygons, filamentExtrusionPerMM, fiberExtrusionPerMM, speedCoeff);
 	}
 
 	public double Prepare(IPPBlocksCollectionBuilder collectionBuilder, ref IntPoint lastPointRef, CancellationToken cancellationToken = default(CancellationToken))
