@@ -140,6 +140,9 @@ public class CliTests
         double[] x = ExtrudedX(gcode);
         Assert.Contains(x, v => v < 50);
         Assert.Contains(x, v => v > 80);
+        // a z-hopped travel around the parts comes down onto the layer, not below the plate
+        string session = Session(dir, s => { s.Session.Profile.DoAvoidCrossingPerimeters.Total = true; s.Session.Profile.DoZHop.Total = true; });
+        Assert.DoesNotMatch(@"(?m)^G[01] .*Z-", Slice(Options(new[] { first, second }, session: session, output: Path.Combine(dir, "hop.gcode"))));
     }
 
     [Fact]

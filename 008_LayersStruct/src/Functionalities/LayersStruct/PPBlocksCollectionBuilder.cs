@@ -39,7 +39,7 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
         {
             var firstInsert = new Segment(new IntPoint(firstSegment.StartPoint), new IntPoint(firstSegment.StartPoint.X, firstSegment.StartPoint.Y, firstSegment.StartPoint.Z + plusHeightCorrection));
             var firstZ = firstSegment.StartPoint.Z;
-            path.ForEach((path) => path.StartPoint = new IntPoint(path.StartPoint.X, path.StartPoint.Y, path.StartPoint.Z - firstZ));
+            path.ForEach((path) => { path.StartPoint = new IntPoint(path.StartPoint.X, path.StartPoint.Y, path.StartPoint.Z + plusHeightCorrection); path.EndPoint = new IntPoint(path.EndPoint.X, path.EndPoint.Y, path.EndPoint.Z + plusHeightCorrection); });
             path.Insert(0, firstInsert);
         }
 
