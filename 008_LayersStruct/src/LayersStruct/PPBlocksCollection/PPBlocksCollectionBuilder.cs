@@ -59,6 +59,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
 
             if (enableArcFitting && movePoints.Count >= minFittedSegments && !isSpiralVase)
             {
+                int countBlocksBeforeFitting = blocks.Count;
                 try
                 {
                     List<PathFittingData> pathFittingDatas = new List<PathFittingData>();
@@ -72,6 +73,8 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
                 catch (Exception exception)
                 {
                     Console.WriteLine("Error with ArcFitter!" + exception.Message);
+                    blocks.RemoveRange(countBlocksBeforeFitting, blocks.Count - countBlocksBeforeFitting);
+                    LastPoint = polygon.First().StartPoint;
                     AddLinearMoves(slotP, polygon, filamentPerMM, moveSpeed);
                 }
             }
