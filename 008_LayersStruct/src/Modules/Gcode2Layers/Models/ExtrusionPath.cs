@@ -197,6 +197,14 @@ namespace Cyrinia.LayersStruct
                     remain -= last_segment_len;
                     continue;
                 }
+                {
+                    IntPoint prev = Polyline[last_idx - 1];
+                    IntPoint p = Polyline[last_idx];
+                    double ratio = (last_segment_len - remain) / last_segment_len;
+                    p.X = prev.X + (long)Math.Round((p.X - prev.X) * ratio);
+                    p.Y = prev.Y + (long)Math.Round((p.Y - prev.Y) * ratio);
+                    Polyline[last_idx] = p;
+                }
                 break;
             }
         }
