@@ -60,11 +60,25 @@ public class FiberInfillCellular : FiberInfill
     
     public FiberInfillCellular(FiberInfill other, long absoluteZUM, int layerIndex) : base(other, absoluteZUM, layerIndex)
     {
-        if (LayerIndex == 0) //На первом слое
+        int countLowBottomMacroLayers = SessionSet.Profile.InfillSBottomLayerCount;
+        int lastACEZUM = (countLowBottomMacroLayers - 1) * SessionSet.Profile.MacroLayerHeightUM + SessionSet.Profile.FLThicknessUM + SessionSet.Profile.FiberFLThicknessUM; //Вычислили до какой Z строится дно детали
+        if (countLowBottomMacroLayers == 0 && LayerIndex == 0) //На первом слое, если дно детали не строится отдельными способами
+        {
+            _filamentPlasticPerMM = SessionSet.Profile.InfillFCellularExtrusionFilamentPerMMFiberFL;
+            _fiberPerMM = SessionSet.Profile.InfillFCellularExtrusionFiberPerMM;
+            _speedCoefficient = SessionSet.Profile.FiberFLSpeedCoeff;
+        }
+        else if (LayerIndex == 0) //На первом слое
         {
             _filamentPlasticPerMM = SessionSet.Profile.InfillFCellularExtrusionFilamentPerMMFL;
             _fiberPerMM = SessionSet.Profile.InfillFCellularExtrusionFiberPerMM;
             _speedCoefficient = SessionSet.Profile.InfillFCellularSpeedCoeff;
+        }
+        else if (countLowBottomMacroLayers != 0 && absoluteZUM == lastACEZUM) //на слое переключения если он будет
+        {
+            _filamentPlasticPerMM = SessionSet.Profile.InfillFCellularExtrusionFilamentPerMMFiberFL;
+            _fiberPerMM = SessionSet.Profile.InfillFCellularExtrusionFiberPerMM;
+            _speedCoefficient = SessionSet.Profile.FiberFLSpeedCoeff;
         }
         else //На остальных слоях долинейные значения
         {
