@@ -60,7 +60,15 @@ public class FiberInfillSolid : FiberInfill
     
     public FiberInfillSolid(FiberInfill other, long absoluteZUM, int layerIndex) : base(other, absoluteZUM, layerIndex)
     {
-        if (LayerIndex == 0) //На первом слое
+        int countLowBottomMacroLayers = SessionSet.Profile.InfillSBottomLayerCount;
+        int lastACEZUM = (countLowBottomMacroLayers - 1) * SessionSet.Profile.MacroLayerHeightUM + SessionSet.Profile.FLThicknessUM + SessionSet.Profile.FiberFLThicknessUM; //Вычислили до какой Z строится дно детали
+        if (countLowBottomMacroLayers == 0 ? LayerIndex == 0 : LayerIndex != 0 && absoluteZUM == lastACEZUM) //На первом слое без отдельного дна или на слое переключения
+        {
+            _filamentPlasticPerMM = SessionSet.Profile.InfillFSolidExtrusionFilamentPerMMFiberFL;
+            _fiberPerMM = SessionSet.Profile.InfillFSolidExtrusionFiberPerMM;
+            _speedCoefficient = SessionSet.Profile.FiberFLSpeedCoeff;
+        }
+        else if (LayerIndex == 0) //На первом слое
         {
             _filamentPlasticPerMM = SessionSet.Profile.InfillFSolidExtrusionFilamentPerMMFL;
             _fiberPerMM = SessionSet.Profile.InfillFSolidExtrusionFiberPerMM;
