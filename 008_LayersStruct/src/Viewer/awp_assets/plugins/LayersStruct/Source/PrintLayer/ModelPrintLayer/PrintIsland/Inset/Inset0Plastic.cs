@@ -173,6 +173,7 @@ public class Inset0Plastic : IInset0Plastic, IGenerateBlocks
                 var index = (LayerIndex % 4 + 4) % 4;
                 var shift = (size * index) / 4;
                 CyclicShiftList(polygon, shift);
+                first = false;
             }
             
             polygonOptimizer.TrimPolygon(ref polygon, deltaWidth, sessionSet.Profile.TrimGapRatio);
