@@ -245,7 +245,10 @@ public sealed partial class PPBlocksCollectionBuilder: IPPBlocksCollectionBuilde
                                     slowRemaining=slowLength;
 
                                     if(slowRemaining < move.Segment.LengthUM)
+                                    {
+                                        startRemaining+=moveLength;
                                         index--;
+                                    }
                                     else
                                         slowRemaining-=move.Segment.LengthUM;
                                 }
