@@ -73,7 +73,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection {
     public void AddHeatupChamberSlow(int temperature, double heatupSpeed) {
       if(!session.Printer.HasHeatedChamber.Total)
         return;
-      Blocks.ChamberHeatupSlow block = blockFactory.CreateHeatupChamberSlow(temperature, session.Printer.HeatedChamberIndex.Total, PrinterState.BedTemperature, heatupSpeed);
+      Blocks.ChamberHeatupSlow block = blockFactory.CreateHeatupChamberSlow(temperature, session.Printer.HeatedChamberIndex.Total, PrinterState.ChamberTemperature, heatupSpeed);
       PrinterState.UpdateChamberTemperature(temperature);
       AddBlock(block);
     }
