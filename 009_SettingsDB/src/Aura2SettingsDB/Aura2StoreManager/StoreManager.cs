@@ -121,7 +121,7 @@ public partial class StoreManager
         if (SessionModel.Profile?.GenerateSkirt.Total != true)
             return 0;
 
-        if (SessionModel.BrimSlot != null)
+        if (SessionModel.Profile.GenerateBrim.Total && SessionModel.BrimSlot == null)
             return 0;
 
         if (SessionModel.SkirtSlot == null)
