@@ -160,6 +160,9 @@ public class SettingsTests
             Cyrinia.Aura.Models.Enums.ModelType.STL, true, true, false, false);
         var layup = new LayupRule(3, 1, 1.0, 2.0, s.Profile, entity.GUID, false);
         layup.InsetFOuterCount.Total = 2;
+        // a rule that asks for fibre perimeters in a profile without fibre: its plastic perimeters count
+        layup.GenerateFiberPerimeters.Total = true;
+        layup.InsetXPCount.Total = 3;
         var mask = new MaskRule(1, 0, s.Profile, entity.GUID, false) { ModelName = "mask", ModelType = "STL", Model = GzipBase64("solid m\nendsolid m\n") };
         mask.MaskType.Total = MaskType.FULL_MASK;
         mask.Inset0Count.Total = 3;
@@ -178,6 +181,7 @@ public class SettingsTests
         var readLayup = Import<LayupRule>(path).Single(r => r.ParentGUID == readEntity.GUID);
         var readMask = Import<MaskRule>(path).Single(r => r.ParentGUID == readEntity.GUID);
         Assert.Equal(2, new SessionSet(set, readLayup).Profile.InsetFOuterCount);
+        Assert.Equal(3, new SessionSet(set, readLayup).Profile.InsetXPCount);
         Assert.Equal(3, new SessionSet(set, readMask).Profile.Inset0Count);
     }
 

@@ -383,7 +383,7 @@ namespace Cyrinia.SettingsDB.Models
             }
 
 
-            if (!layupRule.GenerateFiberPerimeters.Total)
+            if (!(AllowGenerateFiber && layupRule.GenerateFiberPerimeters.Total))
             {
                 if (layupRule.InsetXPCount.IsEnabled)
                 {
@@ -425,7 +425,7 @@ namespace Cyrinia.SettingsDB.Models
                 }
             }
 
-            if (!layupRule.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && layupRule.GenerateFiberInfill.Total))
             {
                 if (layupRule.InfillPCellularFillType.IsEnabled)
                 {
@@ -433,7 +433,7 @@ namespace Cyrinia.SettingsDB.Models
                 }
             }
 
-            if (!layupRule.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && layupRule.GenerateFiberInfill.Total))
             {
                 if (layupRule.InfillPCellularFillAngle.IsEnabled)
                 {
@@ -441,14 +441,14 @@ namespace Cyrinia.SettingsDB.Models
                 }
             }
 
-            if (!layupRule.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && layupRule.GenerateFiberInfill.Total))
             {
                 if (layupRule.InfillPCellularFillAngleStep.IsEnabled)
                 {
                     InfillPCellularFillAngleStep = layupRule.InfillPCellularFillAngleStep.Total;
                 }
             }
-            if (!layupRule.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && layupRule.GenerateFiberInfill.Total))
             {
                 if (layupRule.InfillPCellularFillDensity.IsEnabled)
                 {
@@ -527,7 +527,7 @@ namespace Cyrinia.SettingsDB.Models
             }
 
 
-            if (!mask.GenerateFiberPerimeters.Total)
+            if (!(AllowGenerateFiber && mask.GenerateFiberPerimeters.Total))
             {
                 if (mask.InsetXPCount.IsEnabled)
                 {
@@ -569,7 +569,7 @@ namespace Cyrinia.SettingsDB.Models
                 }
             }
 
-            if (!mask.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && mask.GenerateFiberInfill.Total))
             {
                 if (mask.InfillPCellularFillType.IsEnabled)
                 {
@@ -577,7 +577,7 @@ namespace Cyrinia.SettingsDB.Models
                 }
             }
 
-            if (!mask.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && mask.GenerateFiberInfill.Total))
             {
                 if (mask.InfillPCellularFillAngle.IsEnabled)
                 {
@@ -585,14 +585,14 @@ namespace Cyrinia.SettingsDB.Models
                 }
             }
             
-            if (!mask.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && mask.GenerateFiberInfill.Total))
             {
                 if (mask.InfillPCellularFillAngleStep.IsEnabled)
                 {
                     InfillPCellularFillAngleStep = mask.InfillPCellularFillAngleStep.Total;
                 }
             }
-            if (!mask.GenerateFiberInfill.Total)
+            if (!(AllowGenerateFiber && mask.GenerateFiberInfill.Total))
             {
                 if (mask.InfillPCellularFillDensity.IsEnabled)
                 {
