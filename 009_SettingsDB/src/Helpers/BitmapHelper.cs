@@ -15,7 +15,9 @@ namespace Cyrinia.SettingsDB.Helpers
 
             var bytes = Convert.FromBase64String(base64String);
             var ms = new MemoryStream(bytes, 0, bytes.Length);
-            var image = new Bitmap(ms);
+            var source = new Bitmap(ms);
+            var image = new Bitmap(source);
+            source.Dispose();
             ms.Close();
             return image;
         }
