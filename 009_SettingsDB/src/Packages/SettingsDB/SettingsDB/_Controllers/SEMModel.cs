@@ -238,7 +238,8 @@ public class SEMModel : ISEMModel, INotifyPropertyChanged, IDisposable
 
     public void Dispose()
     {
-        Slot.SlotType.PropertyChanged -= OnSlotTypeChanged;
+        if (Slot != null)
+            Slot.SlotType.PropertyChanged -= OnSlotTypeChanged;
     }
     #endregion
 }
