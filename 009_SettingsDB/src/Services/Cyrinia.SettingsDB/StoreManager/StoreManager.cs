@@ -35,9 +35,9 @@ namespace Cyrinia.SettingsDB.StoreManager
 
 
             //Обработка конфликтов
-            if (conflicts.TrueAny())
+            foreach (var conflict in conflicts)
             {
-                var pair = conflicts.FirstOrDefault();
+                var pair = conflict;
                 var key = pair.Key!;
                 
                 //Читаем исходный принтер из храналища
