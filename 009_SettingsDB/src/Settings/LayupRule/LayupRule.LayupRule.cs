@@ -571,6 +571,10 @@ namespace Cyrinia.SettingsDB.Settings
             InfillFAnisogridRibsAngle = (ValueMaxMin<int>)profile.InfillFAnisogridRibsAngle.Clone();
             InfillFIsogridFillDensity = (ValueMaxMin<int>)profile.InfillFIsogridFillDensity.Clone();
             InfillFIsogridFillAngle = (ValueMaxMin<int>)profile.InfillFIsogridFillAngle.Clone();
+            InfillFTetragridFillDensity = (ValueMaxMin<int>)profile.InfillFTetragridFillDensity.Clone();
+            InfillFTetragridFillAngle = (ValueMaxMin<int>)profile.InfillFTetragridFillAngle.Clone();
+            InfillFTetragridRibsAngle = (ValueMaxMin<int>)profile.InfillFTetragridRibsAngle.Clone();
+            InfillFTetragridSideAngle = (ValueMaxMin<int>)profile.InfillFTetragridSideAngle.Clone();
             InfillFSolidAngleList = (ValueSimple<string>)profile.InfillFSolidAngleList.Clone();
             InfillPCellularFillDensity = (ValueMaxMin<int>)profile.InfillPCellularFillDensity.Clone();
             InfillPCellularFillType = (ValueSimple<InfillType>)profile.InfillPCellularFillType.Clone();
@@ -589,7 +593,13 @@ namespace Cyrinia.SettingsDB.Settings
             var properties = GetType().GetProperties().Where(e => e.GetCustomAttributes(typeof(DataNameAttribute), true).Any()).ToList();
             foreach (PropertyInfo property in properties)
             {
-                if (property.GetValue(partLayupRule) != null) continue;
+                var value = property.GetValue(partLayupRule);
+                if (value != null)
+                {
+                    if (property.DeclaringType == typeof(LayupRule) && property.Name != nameof(ParentGUID))
+                        property.SetValue(this, value is ICloneable cloneable ? cloneable.Clone() : value);
+                    continue;
+                }
                 var attr = (DefaultAttribute?)property.GetCustomAttribute(typeof(DefaultAttribute));
                 var defaultValue = attr?.Value;
 
