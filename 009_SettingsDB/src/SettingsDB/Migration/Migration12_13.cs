@@ -22,7 +22,7 @@ namespace Cyrinia.SettingsDB.Migration
                                            [RamHeadingDutyCurrent]   INTEGER  NOT NULL
                                         );";
                 command.ExecuteNonQuery();
-                if (InitialDataBase.CheckExistTable("extruders", command.Connection.ConnectionString))
+                if (!InitialDataBase.CheckExistTable("extruders", command.Connection.ConnectionString))
                 {
                     command.CommandText = @"CREATE TABLE IF NOT EXISTS extruders
 	                                      (
