@@ -316,7 +316,7 @@ public abstract class BaseSettings : IBaseSettings, INotifyPropertyChanged, IBas
 		}
 		if (!IsTemp)
 		{
-			PropertyChanged?.Invoke(this, null);
+			PropertyChanged?.Invoke(this, new(string.Empty));
 		}
 	}
 
