@@ -115,7 +115,7 @@ namespace Cyrinia.SettingsDB.Settings
                 i.SetValue(this, val);
             }
 
-            PropertyChanged?.Invoke(this, null);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
 
         public override bool Equals(object obj) => EqualsWithoutTemp(obj) && _isTemp == ((BaseSettingsContainer)obj)?.IsTemp;
