@@ -179,8 +179,8 @@ public partial class StoreManager
 
         foreach (var guid in guids)
         {
-            var newSetting = store.Settings.First(s => s.GUID == guid);
-            var currentSetting = store.Settings.First(s => s.GUID == guid);
+            var newSetting = store.Settings.First(s => s.GUID == guid && s.IsTemp);
+            var currentSetting = store.Settings.First(s => s.GUID == guid && !s.IsTemp);
 
             var versionNew = ((IBaseSettingsUpdate)newSetting).GetVersion();
             var versionCurrent = ((IBaseSettingsUpdate)currentSetting).GetVersion();
