@@ -29,7 +29,7 @@ public partial class StoreManager {
                                       .Settings
                                       .SkipWhile(x => !ReferenceEquals(x, profile)).Skip(1).FirstOrDefault();
 
-            if (nextProfile is not null) {
+            if (nextProfile is not null && profile.Equals(SessionModel.Profile)) {
                 SessionModel.Profile = nextProfile;
             }
 
