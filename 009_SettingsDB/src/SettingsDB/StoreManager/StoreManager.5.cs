@@ -51,7 +51,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                     sameItems.Add(item);
                     continue;
                 }
-                if (itemFromDb.EqualsWithoutTemp(item))
+                if (!itemFromDb.EqualsWithoutTemp(item))
                 {
                     conflicts.Add(item);
                 }
