@@ -16,7 +16,7 @@ public partial class StoreManager
         var session =
             _factory.ExportImportHelper.Import<SessionSettings>(path)
                 .FirstOrDefault();
-        SessionModel.Printer = session.PrinterGuid.HasValue
+        sessionModel.Printer = session.PrinterGuid.HasValue
             ? _factory.GetSettingStore<PrinterSettings>().Read(session.PrinterGuid!.Value, true)
             : null;
         sessionModel.Profile = session.ProfileGuid.HasValue
