@@ -242,7 +242,7 @@ namespace Cyrinia.SettingsDB.StoreManager
                 throw new Exception(Resource.No_one_allowed_to_clone_this_item);
             }
 
-            if (!lowAp) this.LowAP(model);
+            if (lowAp) this.LowAP(model);
 
             return model;
         }
