@@ -19,7 +19,7 @@ public class Migration12_13
             command.CommandText = "DROP TABLE IF EXISTS LabelInfoType;";
             command.ExecuteNonQuery();
 
-            if (InitialDataBase.CheckExistTable("LabelInfo", command.Connection.ConnectionString))
+            if (!InitialDataBase.CheckExistTable("LabelInfo", command.Connection.ConnectionString))
             {
                 command.CommandText = "CREATE TABLE IF NOT EXISTS LabelInfo (" +
                                       "LabelInfoId							INTEGER PRIMARY KEY," +
@@ -34,7 +34,7 @@ public class Migration12_13
                                       "StockCategory						TEXT," +
                                       "LabelInfoType						TEXT NOT NULL" +
                                       " CONSTRAINT enumLabelInfoType CHECK" +
-                                      " (LabelInfoType IN ('Continuous','Last','Segmented','T2','T3'));";
+                                      " (LabelInfoType IN ('Continuous','Last','Segmented','T2','T3')));";
                 command.ExecuteNonQuery();
 
                 command.CommandText = "CREATE TABLE IF NOT EXISTS PrintSettings (" +
