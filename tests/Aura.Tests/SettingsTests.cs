@@ -291,6 +291,8 @@ public class SettingsTests
         s.Profile.InfillPCellularFillDensity.Total = 30;
         s.Plastic.TemperaturePrint.Total = 215;
         s.ExtC.CutDistance.Total = 55.5;
+        s.Profile.FLExtrusionMultP.Total = 1.5;
+        s.Profile.InsetXPEWCoeff.Total = s.Profile.Inset0EWCoeff.Total;
         string path = Path.GetTempFileName();
 
         SettingsSerializer.ExportToFile(new SessionContainer(s.Model(), Global.AuraCurrentDbVersion), path);
@@ -301,6 +303,9 @@ public class SettingsTests
         Assert.IsType<CompositeSettings>(back.Session.InsetFiberSlot.Material);
         Assert.Equal(55.5, ((ExtruderCSettings)back.Session.InsetFiberSlot.Extruder).CutDistance.Total);
         Assert.Equal(Describe(new SessionSet(s.Model(), Edition.OPEN)), Describe(new SessionSet(back.Session, Edition.OPEN)));
+        // the first layer's inner perimeters take the first-layer multiplier, as its outer ones do
+        var profile = new SessionSet(back.Session, Edition.OPEN).Profile;
+        Assert.Equal(profile.Inset0ExtrusionFilamentPerMMFL, profile.InsetXPExtrusionFilamentPerMMFL);
     }
 
     [Fact]

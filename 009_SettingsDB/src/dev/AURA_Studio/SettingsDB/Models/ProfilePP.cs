@@ -582,24 +582,24 @@ namespace Cyrinia.SettingsDB.Models
 
             #region EWRegular
             InsetXPExtrusionFilamentPerMMFL = _calculator.GetExtrusionPlasticPerMMPlasticExtruder(
-                InsetXPEWUMFL, pSettings.ExtrusionMultiplierP.Total * InsetXPExtrusionMultP,
+                InsetXPEWUMFL, pSettings.ExtrusionMultiplierP.Total * FLExtrusionMultP,
                 pSettings.FilamentDiameter.Total.ToUM(), macroLayerHeightUmPlas);
 
             #endregion
             #region EWFL
             InsetXPExtrusionFilamentNoSolidPerMMFL = _calculator.GetExtrusionPlasticPerMMPlasticExtruder(
-                InsetXPEWUM, pSettings.ExtrusionMultiplierP.Total * InsetXPExtrusionMultP,
+                InsetXPEWUM, pSettings.ExtrusionMultiplierP.Total * FLExtrusionMultP,
                 pSettings.FilamentDiameter.Total.ToUM(), macroLayerHeightUmPlas);
 
             #endregion
             #region EWFiberFL
             InsetXPExtrusionFilamentNoSolidPerMMFiberFL = _calculator.GetExtrusionPlasticPerMMPlasticExtruder(
-                InsetXPEWUM, pSettings.ExtrusionMultiplierP.Total * InsetXPExtrusionMultP,
+                InsetXPEWUM, pSettings.ExtrusionMultiplierP.Total * FLExtrusionMultP,
                 pSettings.FilamentDiameter.Total.ToUM(), fiberFLThicknessUMint);
 
 
             InsetXPExtrusionFilamentPerMMFiberFL = _calculator.GetExtrusionPlasticPerMMPlasticExtruder(
-                InsetXPEWUMFL, pSettings.ExtrusionMultiplierP.Total * InsetXPExtrusionMultP,
+                InsetXPEWUMFL, pSettings.ExtrusionMultiplierP.Total * FLExtrusionMultP,
                 pSettings.FilamentDiameter.Total.ToUM(), fiberFLThicknessUMint);
 
             #endregion                 
