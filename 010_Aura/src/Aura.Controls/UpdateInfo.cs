@@ -9,7 +9,8 @@ namespace Aura.CORE
         [JsonProperty] 
         public string Version { get; private set; }
 
-        [JsonProperty(ItemConverterType = typeof(JavaScriptDateTimeConverter))]
+        [JsonProperty]
+        [JsonConverter(typeof(JavaScriptDateTimeConverter))]
         public DateTime VersionDate { get; private set; }
 
         [JsonProperty] 
