@@ -20,7 +20,7 @@ namespace Aura.ViewModels.RotateModelVMs
 
         private CancellationTokenSource _cancelTokenSource = new CancellationTokenSource();
 
-        private bool _isFindingFaceMove = false;
+        private volatile bool _isFindingFaceMove = false;
         private bool _isClickingFace = false;
         public event EventHandler RotationCompleted;
         public void Initialize(ModelManager modelManager)
