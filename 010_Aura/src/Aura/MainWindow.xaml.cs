@@ -171,7 +171,7 @@ namespace Aura
             licenseManager.LicenseManagerMessageSent = (_, message) =>
                 Dispatcher.Invoke(() => ShowWindow(new LicenseVM(licenseManager, message), "License"));
 
-            NewProjectCommand = new DelegateCommand(NewProject);
+            NewProjectCommand = new DelegateCommand(() => { if (ConfirmDiscardProject()) NewProject(); });
             OpenProjectCommand = new DelegateCommand(() => OpenProjectByDialog());
             SaveProjectCommand = new DelegateCommand(() => SaveProject());
             OpenModelsCommand = new DelegateCommand(OpenModels);
