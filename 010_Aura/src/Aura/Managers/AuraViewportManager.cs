@@ -338,14 +338,13 @@ namespace Aura.Managers
         public void CheckIntersections()
         {
             EntitiesOutOfTable.Clear();
-            if (!_settingsManager.CheckCollisions)
+            List<Entity> visible = _partEntities.Where(a => a.Visible).ToList();
+            if (_settingsManager.CheckCollisions)
             {
-                return;
+                var collisionDetection = new MyCollisitionDetection(visible, _layout.Blocks, _session);
+                collisionDetection.DoWork();
             }
 
-            List<Entity> visible = _partEntities.Where(a => a.Visible).ToList();
-            var collisionDetection = new MyCollisitionDetection(visible, _layout.Blocks, _session);
-            collisionDetection.DoWork();
             if (_session.Printer == null)
             {
                 return;
@@ -354,9 +353,9 @@ namespace Aura.Managers
             const double tolerance = 0.001;
             EntitiesOutOfTable.AddRange(visible.Where(a =>
                 a.BoxMin.X < -tolerance || a.BoxMin.Y < -tolerance || a.BoxMin.Z < -tolerance ||
-                a.BoxMax.X > collisionDetection.TableWidth + tolerance ||
-                a.BoxMax.Y > collisionDetection.TableLength + tolerance ||
-                a.BoxMax.Z > collisionDetection.TableHeight + tolerance));
+                a.BoxMax.X > TableWidth + tolerance ||
+                a.BoxMax.Y > TableLength + tolerance ||
+                a.BoxMax.Z > TableHeight + tolerance));
             RerenderLayout();
         }
 
