@@ -739,6 +739,7 @@ namespace Aura.Managers
                 // If there are no toolpath geometries to render, then just render the block references instead
                 var blockRefs = _microLayersVisualData.SelectMany(layer => layer.CodeBlockNonMotionList.BlockReferenceList)
                     .ToList();
+                blockRefs.ForEach(blockRef => blockRef.Visible = isVisible);
                 _auraViewportManager.AddEntityRange(blockRefs);
                 return;
             }
@@ -753,13 +754,15 @@ namespace Aura.Managers
 
             PrintSimulationMesh = new PrintSimulationMesh(SimToolpath, allIntervalList, Styles, Plane.XY, 0.05f)
             {
-                Selectable = false
+                Selectable = false,
+                Visible = isVisible
             };
 
 
             _auraViewportManager.AddEntity(PrintSimulationMesh, BlockType.Nozzle.ToString());
             var blockReferences = _microLayersVisualData.SelectMany(layer => layer.CodeBlockNonMotionList.BlockReferenceList)
                 .ToList();
+            blockReferences.ForEach(blockRef => blockRef.Visible = isVisible);
             _auraViewportManager.AddEntityRange(blockReferences);
             UpdatePrintSimLayers();
         }
