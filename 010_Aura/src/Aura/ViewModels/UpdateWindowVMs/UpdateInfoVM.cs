@@ -58,6 +58,7 @@ namespace Aura.ViewModels.UpdateWindowVMs
             }
             catch (Exception ex)
             {
+                IsDownloading = false;
                 IsError = true;
                 ErrorMessage = ex.Message;
             }
