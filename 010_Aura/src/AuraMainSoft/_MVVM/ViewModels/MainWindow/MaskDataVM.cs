@@ -173,8 +173,14 @@ namespace Aura.ViewModels
             _profile = profile;
             Model = model;
 
+            if (_profile is not null)
+                _profile.AllowGenerateFiber.PropertyChanged += AllowGenerateFiberOnPropertyChanged;
+
             if (Model.InfillPCellularFillType is not null)
+            {
                 Model.InfillPCellularFillType.PropertyChanged += InfillPCellularFillType_PropertyChanged;
+                UpdatShow();
+            }
 
             UpCommand = new DelegateCommand(() => _modelManager.UpPriorityToMask(model), () => !_isDisposed && model.Priority > 1);
             DownCommand = new DelegateCommand(() => _modelManager.DownPriorityToMask(model), () => !_isDisposed && !_modelManager.IsMaxPriority(model));
