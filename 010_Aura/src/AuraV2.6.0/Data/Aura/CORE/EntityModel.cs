@@ -174,7 +174,10 @@ namespace Aura.CORE
             Entity entity = Entity.Clone() as Entity;
             entity.Regen(0.1);
             entity?.UpdateBoundingBox(new TraversalParams());
-            return new EntityModel(entity, (string)Name.Clone(), ModelType, _entityLayer);
+            var clone = new EntityModel(entity, (string)Name.Clone(), ModelType, _entityLayer, StartTransformation);
+            clone.Color = Color;
+            clone.InitRotationData = InitRotationData;
+            return clone;
         }
 
         public override bool Equals(object obj)
