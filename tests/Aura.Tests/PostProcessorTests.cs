@@ -29,8 +29,9 @@ public class PostProcessorTests
             new Travel(P(0, 0, 0), P(10, 10, 0.2), 150),
             new Move(P(10, 10, 0.2), P(30, 10, 0.2), 40, 0.8, 0),
             new Move(P(30, 10, 0.2), P(30, 30, 0.2), 40, 0.8, 0),
+            new ArcMove(P(30, 30, 0.2), P(10, 30, 0.2), P(20, 30, 0.2), ArcMoveType.Ccw, 40, 0.8, 0),
         };
-        IntPoint last = P(30, 30, 0.2);
+        IntPoint last = P(10, 30, 0.2);
         for (int i = 0; i < extraMoves; i++)
         {
             IntPoint next = P(10 + 20 * ((i + 1) % 2), 30 - (i % 40) * 0.5, 0.2);
@@ -53,7 +54,7 @@ public class PostProcessorTests
 
     [Theory]
     [InlineData(PostprocessorType.MARLIN, "G21", "G90", "G1 F1800 E", "M4040 ; cut fibre")]
-    [InlineData(PostprocessorType.PROM, "G90; Set absolute positioning", "G0X10 Y10", "Extruder retract", "M6 T2")]
+    [InlineData(PostprocessorType.PROM, "G90; Set absolute positioning", "G0X10 Y10", "Extruder retract", "M6 T2", "I-10 J0 EA")]
     [InlineData(PostprocessorType.NOVA, "G21", "G0 X30A", "G0 X28J", "M4040 ; cut fibre")]
     [InlineData(PostprocessorType.SK3, ";LAYER 0", "G1 X30 E", ";TIME_ELAPSED", "M4040 ; cut fibre")]
     public void EachDialectWritesTheBlocks(PostprocessorType type, params string[] expected)

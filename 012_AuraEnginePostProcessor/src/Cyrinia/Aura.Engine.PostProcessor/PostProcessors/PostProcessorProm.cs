@@ -411,7 +411,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
             {
                 if (slotData.SlicingType == SlotSlicingType.NoSlicing)
                 {
-                    sb.Append(ExtruderCoordinate(slotData, FeederType.Plastic));
+                    sb.Append($"E{ExtruderCoordinate(slotData, FeederType.Plastic)}");
                     if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
                     {
                         sb.AddDigit(((Consumption)slotData.Consumption).ExtrusionAmountPlastic, 5);
