@@ -428,7 +428,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
                     else
                     {
                         limited++;
-                        safeSpeed = maxJerk;
+                        safeSpeed *= maxJerk / axisSpeed;
                     }
                 }
             }
