@@ -41,7 +41,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
         {
             var culture = CultureInfo.InvariantCulture;
 
-            return string.Format(culture, $"M4032 I{block.Temperature} Q{block.ChamberIndex} H{block.ChamberHeatupSpeed} T1");
+            return string.Format(culture, "M4032 I{0} Q{1} H{2} T1", block.Temperature, block.ChamberIndex, block.ChamberHeatupSpeed);
         }
 
         protected override string GetBlockCode(ChangeExtruder block)
@@ -92,7 +92,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
         protected override string GetBlockCode(Delay block)
         {
             var culture = CultureInfo.InvariantCulture;
-            return string.Format(culture, $"G4 P{block.TimeAmount * 1000.0}");
+            return string.Format(culture, "G4 P{0}", block.TimeAmount * 1000.0);
         }
 
         protected override string GetBlockCode(CurrentEntityType block)
@@ -491,6 +491,40 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                             break;
                         case CoordinateMode.Relative:
                             blockBuilder.AddDigit(block.ExtrusionDeltaPlastic, 5);
+                            break;
+                    }
+
+                    blockBuilder.Append($" ");
+                }
+            }
+            else
+            {
+                if (block.ExtrusionDeltaPlastic > 0)
+                {
+                    blockBuilder.Append(ExtruderCoordinate(slot, FeederType.Plastic));
+                    switch (_printerState.ExtruderCoordinateMode)
+                    {
+                        case CoordinateMode.Absolute:
+                            blockBuilder.AddDigit(slot.Consumption.ExtrusionAmountPlastic, 5);
+                            break;
+                        case CoordinateMode.Relative:
+                            blockBuilder.AddDigit(block.ExtrusionDeltaPlastic, 5);
+                            break;
+                    }
+
+                    blockBuilder.Append($" ");
+                }
+
+                if (block.ExtrusionDeltaFiber > 0)
+                {
+                    blockBuilder.Append(ExtruderCoordinate(slot, FeederType.Fiber));
+                    switch (_printerState.ExtruderCoordinateMode)
+                    {
+                        case CoordinateMode.Absolute:
+                            blockBuilder.AddDigit(slot.Consumption.ExtrusionAmountFiber, 5);
+                            break;
+                        case CoordinateMode.Relative:
+                            blockBuilder.AddDigit(block.ExtrusionDeltaFiber, 5);
                             break;
                     }
 
