@@ -282,12 +282,15 @@ namespace Cyrinia.EntityFiller
                 if (doSafetyOffset == ApplySafetyOffset.Yes) 
                 {
                     var safetyOffsetResult = SafetyOffset(clip);
-                    return ClipPolytree(clipType, subject, safetyOffsetResult, fillType, ApplySafetyOffset.Yes);
+                    clip = safetyOffsetResult;
                 }
-                else 
-                {
-                    return ClipPolytree(clipType, subject, clip, fillType, ApplySafetyOffset.No);
-                }
+
+                var clipper = new Clipper();
+                clipper.AddPaths(subject.ToList(), PolyType.ptSubject, true);
+                clipper.AddPaths(clip.ToList(), PolyType.ptClip, true);
+                var polyTree = new PolyTree();
+                clipper.Execute(clipType, polyTree, fillType, fillType);
+                return polyTree;
             }
 
             /// <summary>
