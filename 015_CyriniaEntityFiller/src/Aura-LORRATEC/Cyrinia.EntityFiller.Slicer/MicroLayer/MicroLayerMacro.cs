@@ -111,7 +111,7 @@ namespace Cyrinia.EntityFiller.MicroLayer
             var remainingOuterCount = sessionSet.Profile.InsetFOuterCount;
             var remainingInnerCount = sessionSet.Profile.InsetFInnerCount;
             var cutDistance = ((sessionSet.InsetFiberSlot!.Extruder as ExtruderCSettings)!).CutDistanceUM;
-            var minPerimeterLength = SessionSet.Profile.MinimumPerimeterLength.ToUM();
+            var minPerimeterLength = sessionSet.Profile.MinimumPerimeterLength.ToUM();
             var maxArcSegmentLength = (int)(sessionSet.Profile.FiberMaxArcSegmentLength * 1000);
             var outerFibers = new List<PolygonFiber>();
             var outerOccupiedArea = new List<List<List<IntPoint>>>();
