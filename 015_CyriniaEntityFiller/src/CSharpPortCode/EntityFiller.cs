@@ -404,14 +404,13 @@ namespace Cyrinia.EntityFiller
 
                 long radiusMicrons = MMToMicrons(radiusMM);
                 
-                // First check if center is inside any polygon
+                // First check if center is inside the island (even-odd over all contours, so holes are excluded)
                 bool centerInside = false;
                 foreach (var polygon in island)
                 {
                     if (IsPointInPolygon(center, polygon))
                     {
-                        centerInside = true;
-                        break;
+                        centerInside = !centerInside;
                     }
                 }
 
