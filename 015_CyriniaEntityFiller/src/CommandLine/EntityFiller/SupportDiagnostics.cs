@@ -29,9 +29,12 @@ namespace Cyrinia.EntityFiller
                     .GroupBy(r => r.LayerIndex)
                     .OrderBy(g => g.Key);
 
-                foreach (var group in normalLayerGroups)
+                foreach (var layerIdx in normalLayerGroups.Select(g => g.Key)
+                    .Union(sharpTailsLayerGroups.Select(g => g.Key))
+                    .Union(cantileverLayerGroups.Select(g => g.Key))
+                    .OrderBy(k => k))
                 {
-                    int layerIdx = group.Key;
+                    var group = normalLayerGroups.FirstOrDefault(g => g.Key == layerIdx);
                     if (layerIdx < 0 || layerIdx >= dummySupportData.Count)
                         continue;
 
@@ -40,7 +43,7 @@ namespace Cyrinia.EntityFiller
                     var sharpTailsRings = new List<List<List<IntPoint>>>();
                     var cantileverRings = new List<List<List<IntPoint>>>();
 
-                    foreach (var region in group)
+                    foreach (var region in group ?? Enumerable.Empty<OverhangRegion>())
                     {
                         if (region.Shape != null && region.Shape.Count > 0)
                         {
