@@ -211,8 +211,10 @@ public class CliTests
         Assert.Equal(14, InitialDataBase.GetVersion(project));
     }
 
-    [Fact]
-    public void SupportsAreGeneratedUnderAnOverhang()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SupportsAreGeneratedUnderAnOverhang(bool bottomInterface)
     {
         string dir = TempDir();
         // one model: a 20 mm slab on a 6 mm post
@@ -222,6 +224,9 @@ public class CliTests
         {
             s.Session.Profile.GenerateSupport.Total = true;
             s.Session.Profile.GenerateInternalSupport.Total = false;
+            // with an interface at the support's foot, without air gaps
+            s.Session.Profile.GenerateSupportBottomInterface.Total = bottomInterface;
+            s.Session.Profile.SupportDoAirgaps.Total = !bottomInterface;
         });
 
         string gcode = Slice(Options(new[] { model }, session: session, output: Path.Combine(dir, "out.gcode")));

@@ -372,7 +372,7 @@ namespace Cyrinia.EntityFiller
                             microlayersData[index].Areas.MicrolayerTopContactArea,
                             microlayersData[index].Areas.OffsetedByBottomSideCavities)
                         : PolygonHelper.Intersect(
-                            microlayersData[index - 1].Areas.MicrolayerTopContactArea,
+                            microlayersData[index].Areas.MicrolayerTopContactArea,
                             microlayersData[index].Areas.BottomSideCavities);
 
                     upperContactArea =
@@ -522,12 +522,12 @@ namespace Cyrinia.EntityFiller
 
                             token.ThrowIfCancellationRequested();
 
-                            var neighbourLayerAbove = group[group.Count is not (2 or 3) ? groupIndexCopy + 1 : 0];
-                            var neighbourLayerBelow = group[group.Count is not (2 or 3) ? groupIndexCopy - 1 : 0];
+                            var neighbourLayerAbove = group[group.Count is not (2 or 3) ? Math.Min(groupIndexCopy + 1, group.Count - 1) : 0];
+                            var neighbourLayerBelow = group[group.Count is not (2 or 3) ? Math.Max(groupIndexCopy - 1, 0) : 0];
 
                             // Calculate the difference between the current layer and the lower one
                             // and unite with the lower area
-                            var resultArea = microlayersData[group[currentLayerIndex - 1]]
+                            var resultArea = microlayersData[group[Math.Max(currentLayerIndex - 1, 0)]]
                                 .SeparatedSupportArea
                                 .SubtractPoly(microlayersData[group[indexCopy]].XyDistanceArea,
                                     MinimumArea: 0,
@@ -565,17 +565,20 @@ namespace Cyrinia.EntityFiller
                                         microlayersData[neighbourLayerAbove].XyDistanceArea.JoinPoly(
                                             resultBottomContactArea)), maxOfNeighbourAreas: 0);
 
-                            microlayersData[neighbourLayerAbove].SeparatedSupportArea =
-                                microlayersData[neighbourLayerAbove]
-                                    .SeparatedSupportArea.UnionPoly(
-                                        resultArea.SubtractPoly(
-                                            microlayersData[neighbourLayerBelow].XyDistanceArea));
+                            lock (microlayersData)
+                            {
+                                microlayersData[neighbourLayerAbove].SeparatedSupportArea =
+                                    microlayersData[neighbourLayerAbove]
+                                        .SeparatedSupportArea.UnionPoly(
+                                            resultArea.SubtractPoly(
+                                                microlayersData[neighbourLayerBelow].XyDistanceArea));
 
-                            microlayersData[neighbourLayerAbove].WholeSupportArea =
-                                microlayersData[neighbourLayerAbove]
-                                    .WholeSupportArea.UnionPoly(
-                                        resultArea.SubtractPoly(
-                                            microlayersData[neighbourLayerBelow].XyDistanceArea));
+                                microlayersData[neighbourLayerAbove].WholeSupportArea =
+                                    microlayersData[neighbourLayerAbove]
+                                        .WholeSupportArea.UnionPoly(
+                                            resultArea.SubtractPoly(
+                                                microlayersData[neighbourLayerBelow].XyDistanceArea));
+                            }
                         }
 
                         await Task.CompletedTask;
