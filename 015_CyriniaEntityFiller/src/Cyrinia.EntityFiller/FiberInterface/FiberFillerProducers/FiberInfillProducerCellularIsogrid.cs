@@ -40,7 +40,7 @@ namespace Cyrinia.EntityFiller
                 return (null, null);
             }
 
-            var fd = new InfillHelper.FiberInfillData(SEW, p/*EW стенок*/, sessionSet.Profile.InfillFSolidMinSegmentLengthUM, CRUM, extendIntoPerimeters);
+            var fd = new InfillHelper.FiberInfillData(SEW, p/*EW стенок*/, sessionSet.Profile.InfillFCellularMinSegmentLengthUM, CRUM, extendIntoPerimeters);
 
             var id = new InfillHelper.IsogridFiberInfillData(fd, fillDensity, sessionSet.Profile.InfillFIsogridFillAngle);
 
