@@ -59,7 +59,7 @@ public static partial class SupportHelper
 
         if (bottomInterfaceEnabled)
         {
-            island.MostBottomContactArea = microlayersData[orderedSupportLayers.Last()].BottomContactArea;
+            island.MostBottomContactArea = microlayersData[orderedSupportLayers.First()].BottomContactArea;
             for (int i = 1; i < orderedSupportLayers.Count; i++)
             {
                 island.BottomContactArea = island.BottomContactArea.UnionPoly(microlayersData[orderedSupportLayers[i]].BottomContactArea);
