@@ -272,11 +272,11 @@ namespace Cyrinia.EntityFiller
                     if (!group.IsSmall(config))
                         continue;
 
-                    foreach (var groupRegions in group.RegionsByIndex.Values)
+                    foreach (var groupEntry in group.RegionsByIndex)
                     {
-                        foreach (var overhang in groupRegions)
+                        foreach (var overhang in groupEntry.Value)
                         {
-                            foreach (var analysis in analyses)
+                            var analysis = analyses[groupEntry.Key];
                             {
                                 foreach (var region in analysis.PrimaryRegions)
                                 {
