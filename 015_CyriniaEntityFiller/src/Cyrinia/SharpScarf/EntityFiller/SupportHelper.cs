@@ -256,6 +256,11 @@ namespace Cyrinia.EntityFiller
                         (next.Y - current.Y) * (next.Y - current.Y)
                     );
 
+                    if (segmentLength < 1e-6)
+                    {
+                        continue;
+                    }
+
                     // 如果线段长度超过距离，在线段内插值
                     if (accumulated + segmentLength >= distanceMicrons)
                     {
@@ -422,6 +427,13 @@ namespace Cyrinia.EntityFiller
                 {
                     var closestOnPolygon2 = FindClosestPoint(polygon2, new Point2D(point));
                     double distance = Distance(new Point2D(point), closestOnPolygon2);
+                    minDistance = Math.Min(minDistance, distance);
+                }
+
+                foreach (var point in polygon2)
+                {
+                    var closestOnPolygon1 = FindClosestPoint(polygon1, new Point2D(point));
+                    double distance = Distance(new Point2D(point), closestOnPolygon1);
                     minDistance = Math.Min(minDistance, distance);
                 }
 
