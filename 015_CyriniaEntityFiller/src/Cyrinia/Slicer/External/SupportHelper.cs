@@ -407,7 +407,7 @@ namespace Cyrinia.EntityFiller
                             JoinType.jtSquare,
                             2
                         ),
-                        ((float)extrusionWidth / 1000f),
+                        ((float)(extrusionWidth / 2) / 1000f),
                         JoinType.jtSquare,
                         2
                     );
