@@ -37,7 +37,9 @@ namespace Cyrinia.EntityFiller
                 }
                 else
                 {
-                    var intersection = GetNearestIntersection(p1, p2, outerContour, holes);
+                    var intersection = p1Inside
+                        ? GetNearestIntersection(p1, p2, outerContour, holes)
+                        : GetNearestIntersection(p2, p1, outerContour, holes);
                     if (intersection.HasValue)
                     {
                         return p1Inside ? new List<IntPoint> { p1, intersection.Value } : new List<IntPoint> { intersection.Value, p2 };
