@@ -135,9 +135,8 @@ namespace Cyrinia.EntityFiller
                 }
                 
                 // 除以6A得到中心点
-                sumArea /= 2;
-                long centroidX = sumX / (6 * sumArea);
-                long centroidY = sumY / (6 * sumArea);
+                long centroidX = sumX / (3 * sumArea);
+                long centroidY = sumY / (3 * sumArea);
                 
                 return Point2D.FromMicrons(centroidX, centroidY);
             }
@@ -199,9 +198,8 @@ namespace Cyrinia.EntityFiller
                 }
                 
                 // 除以6A得到中心点
-                sumArea /= 2;
-                long centroidX = sumX / (6 * sumArea);
-                long centroidY = sumY / (6 * sumArea);
+                long centroidX = sumX / (3 * sumArea);
+                long centroidY = sumY / (3 * sumArea);
                 
                 return Point2D.FromMicrons(centroidX, centroidY);
             }
