@@ -460,7 +460,7 @@ namespace Cyrinia.EntityFiller
             macroLayer.SIA = sip;
             if (thinLayersOnTop && SIASpecial[index] != null)
             {
-                if (SIASpecial[index].Sums.Any())
+                if (SIASpecial[index].Sums?.Any() == true)
                 {
                     macroLayer.SIAForMicro = SIASpecial[index].Sums;
                 }
