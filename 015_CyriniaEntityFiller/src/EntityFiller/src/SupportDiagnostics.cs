@@ -44,11 +44,16 @@ namespace Cyrinia.EntityFiller
                     // Redirect console to both file and console
                     Console.SetOut(multiWriter);
 
-                    // Print diagnostics
-                    PrintDrawCirclesResult(result, elapsedMilliseconds);
-
-                    // Restore original console output
-                    Console.SetOut(originalConsole);
+                    try
+                    {
+                        // Print diagnostics
+                        PrintDrawCirclesResult(result, elapsedMilliseconds);
+                    }
+                    finally
+                    {
+                        // Restore original console output
+                        Console.SetOut(originalConsole);
+                    }
                 }
 
                 return true;
