@@ -871,7 +871,7 @@ namespace Cyrinia.EntityFiller
                 if (distanceToTopMM <= 0) return MinRadius;
 
                 double tanAngle = Math.Tan(SupportAngleDegree * Math.PI / 180.0);
-                double potentialRadius = MinRadius + distanceToTopMM * tanAngle;
+                double potentialRadius = MinRadius + distanceToTopMM * tanAngle * DiameterAngleScaleFactor;
 
                 return Math.Min(BaseRadius, Math.Max(MinRadius, potentialRadius));
             }
