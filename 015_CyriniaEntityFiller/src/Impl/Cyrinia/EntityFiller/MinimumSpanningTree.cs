@@ -39,11 +39,13 @@ namespace Cyrinia.EntityFiller
             for (int i = 1; i < vertices.Count; i++)
             {
                 var vertex = vertices[i];
+                if (vertex.Equals(start))
+                    continue;
                 distances[vertex] = Distance(vertex, start);
                 parents[vertex] = start;
             }
 
-            while (mst.Count < vertices.Count)
+            while (distances.Count > 0)
             {
                 // Find remaining vertex with minimum distance
                 Point2D current = default;
