@@ -83,6 +83,16 @@ public class FillerTests
         Assert.Contains(layers, l => Count(l, i => i.SolidInfills, x => x.SegmentPolygons.Count) > 0);
         Assert.Contains(layers, l => Count(l, i => i.CellularInfills, x => x.SegmentPolygons.Count) > 0);
         Assert.All(layers, l => Assert.Equal(0, Count(l, i => i.InsetsXFiber, x => x.Polygons.Count)));
+
+        // concentric loops lie at the density's line spacing (0.9 of it at 50 %): no less line than the line infill
+        double Cellular(InfillType type)
+        {
+            var typed = Set(s => { s.Profile.AllowGenerateFiber.Total = false; s.Profile.InfillPCellularFillType.Total = type; });
+            return Fill(typed, MicroLayers(typed, _ => Square(0, 0, 20000))).SelectMany(l => l.Islands).SelectMany(i => i.CellularInfills ?? new())
+                .SelectMany(c => c.SegmentPolygons).SelectMany(p => p).Sum(s => s.LengthUM);
+        }
+        double concentric = Cellular(InfillType.CONCENTRIC), line = Cellular(InfillType.LINE);
+        Assert.True(concentric > line, $"concentric {concentric} < line {line}");
     }
 
     [Fact]

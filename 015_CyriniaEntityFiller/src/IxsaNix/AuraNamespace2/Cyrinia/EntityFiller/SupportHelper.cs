@@ -137,7 +137,7 @@ public static partial class SupportHelper {
                 num += (double)((intPoint2.X - intPoint.X) * (intPoint2.Y + intPoint.Y));
             }
 
-            return num > 0.0;
+            return num < 0.0;
         }
 
         public static void Append(List<List<IntPoint>> destination, List<List<IntPoint>> source)
