@@ -149,6 +149,12 @@ namespace Cyrinia.EntityFiller
                         allNodes, layers, worker.Settings, worker.Avoidance);
                 }
 
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    result.ErrorMessage = "Operation was cancelled";
+                    return result;
+                }
+
                 result.Success = true;
                 result.AllNodes = allNodes.SelectMany(n => n).ToList();
                 result.NodesByLayer =
