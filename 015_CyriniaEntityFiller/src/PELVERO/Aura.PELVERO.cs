@@ -23,6 +23,7 @@ public class StabilityChecker
     {
         Ixx = Iyy = 0;
         double totalPosArea = 0.0;
+        double signedArea = 0.0;
         double weightedCx = 0.0;
         double weightedCy = 0.0;
         foreach (var poly in polygons)
@@ -57,10 +58,16 @@ public class StabilityChecker
             sumIx /= 12;
             sumIy /= 12;
             totalPosArea += Math.Abs(areaPoly);
+            signedArea += areaPoly;
             weightedCx += Cx_let * areaPoly;
             weightedCy += Cy_let * areaPoly;
             Ixx = Ixx + sumIx;
             Iyy = Iyy + sumIy;
+        }
+        if (Math.Abs(signedArea) > 1e-10)
+        {
+            Ixx = Math.Abs(Ixx - weightedCy * weightedCy / signedArea);
+            Iyy = Math.Abs(Iyy - weightedCx * weightedCx / signedArea);
         }
         if (Math.Abs(totalPosArea) > 1e-10) // avoid division by zero if area is zero
         {
@@ -163,7 +170,7 @@ public class SvgExporter
                 var ISL = islands[island];
                 var pathStr = BuildScaledPath(ISL);
                 var colour = colours[island % colours.Count];
-                sw.WriteLine($@"    <path d=""M {pathStr.Trim()}"" stroke={colour}  fill=""gray"" stroke-width=""0.5"" opacity=""0.5""/>");
+                sw.WriteLine($@"    <path d=""{pathStr.Trim()}"" stroke=""{colour}""  fill=""gray"" stroke-width=""0.5"" opacity=""0.5""/>");
             }
             sw.WriteLine(@"</svg>");
         }
@@ -176,7 +183,7 @@ public class SvgExporter
 
             var pathStr = BuildMillimeterPath(island);
             var colour = "black";
-            sw.WriteLine($@"    <path d=""M {pathStr.Trim()}"" stroke={colour}  fill=""red"" stroke-width=""0.1"" opacity=""0.5""/>");
+            sw.WriteLine($@"    <path d=""{pathStr.Trim()}"" stroke=""{colour}""  fill=""red"" stroke-width=""0.1"" opacity=""0.5""/>");
 
             sw.WriteLine(@"</svg>");
         }
