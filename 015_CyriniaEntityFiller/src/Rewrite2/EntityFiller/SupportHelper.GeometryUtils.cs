@@ -57,6 +57,13 @@ namespace Cyrinia.EntityFiller
                     if (expoly?.contour != null)
                     {
                         total += CalculatePolygonArea(expoly.contour);
+                        if (expoly.holes != null)
+                        {
+                            foreach (var hole in expoly.holes)
+                            {
+                                total -= Math.Abs(CalculatePolygonArea(hole));
+                            }
+                        }
                     }
                 }
                 return total;
