@@ -188,7 +188,7 @@ public static partial class SupportHelper
             IsStrong = isStrong,
             IsSlim = isSlim,
 
-            LayerHeight = thickRatio,
+            LayerHeight = thickHeightMM,
             SupportExtrusionWidth = supportEWUM,
 
             SupportAngleDegree = supportSpreadAngle,
