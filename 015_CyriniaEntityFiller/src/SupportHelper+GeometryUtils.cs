@@ -93,7 +93,7 @@ namespace Cyrinia.EntityFiller
                 for (int i = 0; i < polygon.Count; i++)
                 {
                     var current = polygon[i];
-                    var prev = polygon[(i - 1 + polygon.Count) % polygon.Count];
+                    var prev = result.Count > 0 ? result[result.Count - 1] : polygon[(i - 1 + polygon.Count) % polygon.Count];
                     var next = polygon[(i + 1) % polygon.Count];
 
                     long dxPrev = current.X - prev.X;
