@@ -45,7 +45,7 @@ namespace Cyrinia.EntityFiller
                 var holeSource = new List<List<IntPoint>>();
                 foreach (var path in expoly.holes)
                 {
-                    var holes = OffsetPath(path, -delta, joinType, miterLimit, EndType.etClosedPolygon);
+                    var holes = OffsetPath(path, delta, joinType, miterLimit, EndType.etClosedPolygon);
                     holeSource.AddRange(holes);
                 }
 
