@@ -172,6 +172,21 @@ namespace Cyrinia.EntityFiller
                          expoly2.ContainsPoint(new IntPoint((int)expoly1.contour[0].X, (int)expoly1.contour[0].Y))))
                         return true;
 
+                    // 检查两个轮廓的边是否相交
+                    var c1 = expoly1.contour;
+                    var c2 = expoly2.contour;
+                    for (int i = 0; i < c1.Count; i++)
+                    {
+                        var a = c1[i];
+                        var b = c1[(i + 1) % c1.Count];
+                        for (int j = 0; j < c2.Count; j++)
+                        {
+                            var c = c2[j];
+                            var d = c2[(j + 1) % c2.Count];
+                            if (SegmentsCross(a.X, a.Y, b.X, b.Y, c.X, c.Y, d.X, d.Y)) return true;
+                        }
+                    }
+
                     // 另外，一个 ExPolygon 可能完全位于另一个的孔内——检查孔洞内部的点。
                     foreach (var hole in expoly2.holes)
                     {
@@ -182,6 +197,16 @@ namespace Cyrinia.EntityFiller
                 return false;
             }
 
+
+            private static bool SegmentsCross(double ax, double ay, double bx, double by, double cx, double cy, double dx, double dy)
+            {
+                double d1 = (dx - cx) * (ay - cy) - (dy - cy) * (ax - cx);
+                double d2 = (dx - cx) * (by - cy) - (dy - cy) * (bx - cx);
+                double d3 = (bx - ax) * (cy - ay) - (by - ay) * (cx - ax);
+                double d4 = (bx - ax) * (dy - ay) - (by - ay) * (dx - ax);
+                return ((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) &&
+                       ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0));
+            }
 
             public static double Square(double value) { return value * value;}
 
@@ -227,7 +252,7 @@ namespace Cyrinia.EntityFiller
                     // 过滤掉面积太小的结果
                     result = result.Where(p => p != null && p.Count >= 3).ToList();
 
-                    return result.Count > 0 ? result : polygons;
+                    return result;
                 }
                 catch (Exception)
                 {
