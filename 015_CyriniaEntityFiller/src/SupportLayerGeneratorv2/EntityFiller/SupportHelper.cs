@@ -368,7 +368,7 @@ namespace Cyrinia.EntityFiller
 
             // 计算碰撞距离
             long tipRadius = GeometryUtils.MMToMicrons(config.BaseRadiusMM);
-            long collisionOffset = GeometryUtils.MMToMicrons(config.SupportXYDistanceMM);
+            long collisionOffset = GeometryUtils.MMToMicrons(config.SupportXYDistanceMM) + Math.Max(radiusMicrons, tipRadius);
 
             List<List<List<IntPoint>>> colOnLayer;
 
