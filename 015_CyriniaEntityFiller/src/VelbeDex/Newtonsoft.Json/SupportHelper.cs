@@ -238,18 +238,20 @@ namespace Cyrinia.EntityFiller
             {
                 foreach (var layer in lowerLayer.ExtrudableOutlines)
                 {
+                    var inside = false;
                     foreach (var contour in layer)
                     {
-                        foreach (var point in contour)
+                        if (IsInsideContour(x, y, contour))
+                            inside = !inside;
+                        if (DistanceToContour(x, y, contour) <= lowerLayerOffset)
                         {
-                            if (Math.Abs(point.Y - y) <= lowerLayerOffset)
-                            {
-                                if (Math.Abs(point.X - x) <= lowerLayerOffset)
-                                {
-                                    return true;
-                                }
-                            }
+                            return true;
                         }
+                    }
+
+                    if (inside)
+                    {
+                        return true;
                     }
                 }
             }
@@ -270,17 +272,52 @@ namespace Cyrinia.EntityFiller
 
             foreach (var layer in lowerLayer.ExtrudableOutlines)
             {
+                var inside = false;
                 foreach (var contour in layer)
                 {
-                    foreach (var point in contour)
-                    {
-                        var distance = (double)Math.Sqrt(Math.Pow(point.X - X, 2) + Math.Pow(point.Y - Y, 2)) / 1000;
-                        minDistance = Math.Min(minDistance, distance);
-                    }
+                    if (IsInsideContour(X, Y, contour))
+                        inside = !inside;
+                    var distance = DistanceToContour(X, Y, contour) / 1000;
+                    minDistance = Math.Min(minDistance, distance);
                 }
+
+                if (inside)
+                    return 0;
             }
 
             return minDistance;
+        }
+
+        private static double DistanceToContour(double x, double y, List<IntPoint> contour)
+        {
+            var min = double.MaxValue;
+            for (int i = 0; i < contour.Count; i++)
+            {
+                var a = contour[i];
+                var b = contour[(i + 1) % contour.Count];
+                double dx = b.X - a.X, dy = b.Y - a.Y;
+                double lenSq = dx * dx + dy * dy;
+                double t = lenSq > 0 ? Math.Max(0, Math.Min(1, ((x - a.X) * dx + (y - a.Y) * dy) / lenSq)) : 0;
+                double px = a.X + t * dx - x, py = a.Y + t * dy - y;
+                min = Math.Min(min, Math.Sqrt(px * px + py * py));
+            }
+
+            return min;
+        }
+
+        private static bool IsInsideContour(double x, double y, List<IntPoint> contour)
+        {
+            var inside = false;
+            for (int i = 0, j = contour.Count - 1; i < contour.Count; j = i++)
+            {
+                var a = contour[i];
+                var b = contour[j];
+                if ((a.Y > y) != (b.Y > y) &&
+                    x < (double)(b.X - a.X) * (y - a.Y) / (b.Y - a.Y) + a.X)
+                    inside = !inside;
+            }
+
+            return inside;
         }
 
         /// <summary>
