@@ -468,8 +468,8 @@ using MSClipperLib;
                     var child = new SupportNode
                     {
                         Position = position,
-                        LayerIndex = this.LayerIndex + 1,
-                        PrintZ = this.PrintZ + this.Height,
+                        LayerIndex = this.LayerIndex - 1,
+                        PrintZ = this.PrintZ - this.Height,
                         Height = this.Height,
                         Radius = this.Radius * 0.8, // Slightly smaller radius
                         DistanceToTop = this.DistanceToTop + 1,
