@@ -261,7 +261,7 @@ public static partial class SupportHelper
             {
                 foreach (var hole in holes)
                 {
-                    double holeArea = CalculateAreaMM(hole);
+                    double holeArea = CalculateAreaMM(hole) * 1e6;
                     result -= holeArea;
                 }
             }
@@ -346,7 +346,7 @@ public static partial class SupportHelper
             for (int i = 1; i < island.Count; i++)
             {
                 double contourArea = CalculateSignedPolygonAreaUM(island[i]);
-                area -= contourArea; // Всегда вычитаем из общей площади
+                area -= Math.Abs(contourArea); // Всегда вычитаем из общей площади
             }
 
             return area;
