@@ -49,7 +49,8 @@ public static partial class SupportHelper
 
         var results = await Task.WhenAll(batches);
         foreach (var (index, coloredContacts) in results)
-            layerData[index].Item2.BottomContactArea = coloredContacts;
+            if (coloredContacts != null)
+                layerData[index].Item2.BottomContactArea = coloredContacts;
     }
 
 
@@ -64,7 +65,7 @@ public static partial class SupportHelper
         var batches = new List<Task<(int, List<List<List<IntPoint>>>)>>();
 
         var c = ss.Profile.SupportDoAirgaps ? ss.Profile.SupportAirGapTop : 0;
-        for (var i = 0; i <= c && i < layerData.Count - 1; i ++)
+        for (var i = 0; i <= c && i < layerData.Count - 1 && i + c < layerData.Count; i ++)
         {            
             var qi = i;
 
@@ -178,7 +179,8 @@ public static partial class SupportHelper
 
         results = await Task.WhenAll(batches2);
         foreach (var (index, coloredContacts) in results)
-            layerData[index].Item2.TopContactArea = coloredContacts;
+            if (coloredContacts != null)
+                layerData[index].Item2.TopContactArea = coloredContacts;
     }
 
     private static async Task UpdateWholeSupport(List<(SupportLayerData, SupportMicroLayerAreas)> layerData, int expansion)
