@@ -56,7 +56,7 @@ namespace Cyrinia.EntityFiller {
     return stats;
    }
   private static void AppendBounds(StringBuilder builder,double x,double y,double z,double feed){
-   builder.AppendLine($"G0 X{x} Y{y} Z{z} F{feed}");
+   builder.AppendLine(FormattableString.Invariant($"G0 X{x} Y{y} Z{z} F{feed}"));
   }
   private static void WriteFileSafely(string path,string content){
    try{
