@@ -360,8 +360,17 @@ internal sealed class Deflate
 
 		internal void ReadRaw(byte[] buffer, int offset, int count)
 		{
-			int read = stream.Read(buffer, offset, count);
-			BitPosition += read << 3;
+			int total = 0;
+			while (total < count)
+			{
+				int read = stream.Read(buffer, offset + total, count - total);
+				if (read <= 0)
+				{
+					throw new EndOfStreamException();
+				}
+				total += read;
+			}
+			BitPosition += total << 3;
 		}
 	}
 
