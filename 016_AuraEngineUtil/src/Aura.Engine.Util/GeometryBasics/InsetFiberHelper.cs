@@ -128,7 +128,8 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                 {
                     if (innersToOuters[i].isOuterEaten) { continue; }
                     if (innersToOuters[j].isOuterEaten) { continue; }
-                    var intersection = Enumerable.Intersect(innersToOuters[i].outer, innersToOuters[j].outer).ToList();
+                    var intersection = PolygonHelper.Intersect(new List<List<IntPoint>>() { innersToOuters[i].outer },
+                        new List<List<IntPoint>>() { innersToOuters[j].outer });
                     if (!intersection.Any()) { continue; }
                     if (PolygonHelper.IsInside(innersToOuters[i].outer, innersToOuters[j].outer))
                     {
@@ -140,7 +141,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                         continue;
                     }
 
-                    var first = PolygonHelper.Difference(innersToOuters[i].inners.First(), intersection, true).FirstOrDefault();
+                    var first = PolygonHelper.Difference(innersToOuters[i].inners, intersection, 10, false, true).FirstOrDefault();
                     if (first == null || !first.Any())
                     {
                         innersToOuters[i] = (innersToOuters[i].inners, innersToOuters[i].outer, true, innersToOuters[i].orientation);
@@ -153,7 +154,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                         innersToOuters[i] = (first, firstOuter, false, innersToOuters[i].orientation);
                     }
 
-                    var second = PolygonHelper.Difference(innersToOuters[j].inners.First(), intersection, true).FirstOrDefault();
+                    var second = PolygonHelper.Difference(innersToOuters[j].inners, intersection, 10, false, true).FirstOrDefault();
                     if (second == null || !second.Any())
                     {
                         innersToOuters[j] = (innersToOuters[j].inners, innersToOuters[j].outer, true, innersToOuters[j].orientation);
