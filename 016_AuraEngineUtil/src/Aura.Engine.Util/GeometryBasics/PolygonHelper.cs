@@ -276,7 +276,7 @@ public static partial class PolygonHelper
                 else
                 {
                     segmentPolygons[i][j + 1].StartPoint = segmentPolygons[i][0].StartPoint;
-                    segmentPolygons[i].RemoveAt(j);
+                    segmentPolygons[i].RemoveRange(0, j + 1);
                 }
 
                 break;
