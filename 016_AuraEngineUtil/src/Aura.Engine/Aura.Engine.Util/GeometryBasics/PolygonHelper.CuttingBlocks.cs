@@ -259,7 +259,7 @@ public static partial class PolygonHelper
 			closedContour = new List<MSClipperLib.IntPoint>(contour) {new(contour.First())};
 
 		if (areaIslands == null || !areaIslands.Any())
-			return new List<List<MSClipperLib.IntPoint>> {contour};
+			return new List<List<MSClipperLib.IntPoint>> {closedContour};
 
 		var clip = new MSClipperLib.Clipper();
 		clip.AddPath(closedContour, MSClipperLib.PolyType.ptSubject, false);
