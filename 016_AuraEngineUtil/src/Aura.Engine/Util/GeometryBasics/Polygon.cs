@@ -35,7 +35,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject;
             List<List<IntPoint>> clip1 = clip.MakeAHugeMess<List<IntPoint>>();
-            List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, alwaysCloneSubject, true);
+            List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, false, alwaysCloneSubject);
             if (polygonListList.Any())
                 polygonList.AddRange(polygonListList);
             return polygonList;
@@ -54,7 +54,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject;
             List<List<IntPoint>> clip1 = clip.MakeAHugeMess<List<IntPoint>>();
-            List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, alwaysCloneSubject, true);
+            List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, false, alwaysCloneSubject);
             if (polygonListList.Any())
                 polygonList.AddRange(polygonListList);
             return polygonList;
