@@ -138,14 +138,30 @@ namespace Cyrinia.Aura.Engine.Util.Services
                         if (mesh.HasVertexNormals)
                         {
                             Vector3f temp = mesh.GetVertexNormal(i);
-                            temp.z = -temp.z;
+                            if (mt.Mirror.X)
+                            {
+                                temp.x = -temp.x;
+                            }
+
+                            if (mt.Mirror.Y)
+                            {
+                                temp.y = -temp.y;
+                            }
+
+                            if (mt.Mirror.Z)
+                            {
+                                temp.z = -temp.z;
+                            }
                             mesh.SetVertexNormal(i, temp);
                         }
                     }
 
                     if (mesh is DMesh3)
                     {
-                        (mesh as DMesh3).ReverseOrientation(false);
+                        if (mt.Mirror.X ^ mt.Mirror.Y ^ mt.Mirror.Z)
+                        {
+                            (mesh as DMesh3).ReverseOrientation(false);
+                        }
                     }
                     else
                     {
