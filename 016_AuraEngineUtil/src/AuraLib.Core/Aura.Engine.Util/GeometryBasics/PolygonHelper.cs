@@ -244,6 +244,9 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (cr2 == EndpointMatch.None)
               continue;
 
+            if ((cr1 == EndpointMatch.AStart || cr1 == EndpointMatch.AEnd) == (cr2 == EndpointMatch.AStart || cr2 == EndpointMatch.AEnd))
+              continue;
+
             blocker = b;
             if (cr1 == EndpointMatch.AStart || cr1 == EndpointMatch.BStart)
             {
