@@ -84,7 +84,7 @@ public class SafeList<T> : IEnumerable<T>
 
     public SafeList<T> Clone()
     {
-        return new SafeList<T>(list);
+        return new SafeList<T>(new List<T>(list));
     }
 
     IEnumerator IEnumerable.GetEnumerator()
