@@ -216,7 +216,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
         {
             List<List<Segment>> pathSegments = new();
 
-            if (!areaOutlines.Any()) return pathSegments;
+            if (!areaOutlines.Any() || infillPercent <= 0) return pathSegments;
 
             JoinType join_type = JoinType.jtSquare;
 
