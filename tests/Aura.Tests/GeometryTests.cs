@@ -34,6 +34,11 @@ public class GeometryTests
         // an inset of an island with a hole: the outline shrinks and the hole grows
         List<List<IntPoint>> inset = withHole[0].Offset(-500);
         Assert.Equal(81_000_000 - 9_000_000, Area(inset), 0);
+
+        // plastic infill keeps out of the hole
+        var infill = new InfillHelperPlastic(new InfillHelperUtil()).GetTriHexagonInfill(withHole[0], 400, 20, 0, 0, 0, 0).SelectMany(p => p).ToList();
+        Assert.NotEmpty(infill);
+        Assert.DoesNotContain(infill, s => Clipper.PointInPolygon(new IntPoint((s.StartPoint.X + s.EndPoint.X) / 2, (s.StartPoint.Y + s.EndPoint.Y) / 2), Square(4000, 4000, 2000)) == 1);
     }
 
     private static string AsciiStlCube(double size) =>

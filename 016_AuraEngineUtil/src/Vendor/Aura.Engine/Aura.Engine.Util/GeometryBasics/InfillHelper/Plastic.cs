@@ -155,7 +155,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
 
             foreach (List<MSClipperLib.IntPoint> result in results)
             {
-                List<List<MSClipperLib.IntPoint>> translatedHoles = holes1.Where<List<MSClipperLib.IntPoint>>((Func<List<MSClipperLib.IntPoint>, bool>)(x => result.Contains(x[0]))).ToList<List<MSClipperLib.IntPoint>>();
+                List<List<MSClipperLib.IntPoint>> translatedHoles = holes1.Where<List<MSClipperLib.IntPoint>>((Func<List<MSClipperLib.IntPoint>, bool>)(x => MSClipperLib.Clipper.PointInPolygon(x[0], result) != 0)).ToList<List<MSClipperLib.IntPoint>>();
                 List<MSClipperLib.IntPoint> translatedContour = new List<MSClipperLib.IntPoint>(result.Select<MSClipperLib.IntPoint, MSClipperLib.IntPoint>((Func<MSClipperLib.IntPoint, MSClipperLib.IntPoint>)(p => new MSClipperLib.IntPoint(p.X - center.X, p.Y - center.Y, 0L))));
                 translatedHoles = translatedHoles.Select<List<MSClipperLib.IntPoint>, List<MSClipperLib.IntPoint>>((Func<List<MSClipperLib.IntPoint>, List<MSClipperLib.IntPoint>>)(h => new List<MSClipperLib.IntPoint>(h.Select<MSClipperLib.IntPoint, MSClipperLib.IntPoint>((Func<MSClipperLib.IntPoint, MSClipperLib.IntPoint>)(p => new MSClipperLib.IntPoint(p.X - center.X, p.Y - center.Y, 0L)))))).ToList<List<MSClipperLib.IntPoint>>();
 
@@ -254,7 +254,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 {
                     if (GeometryUtils.IsValidPolygon(source))
                     {
-                        List<List<MSClipperLib.IntPoint>> sourceHoles = holes.Where<List<MSClipperLib.IntPoint>>((Func<List<MSClipperLib.IntPoint>, bool>)(x => source.Contains(x[0]))).ToList<List<MSClipperLib.IntPoint>>();
+                        List<List<MSClipperLib.IntPoint>> sourceHoles = holes.Where<List<MSClipperLib.IntPoint>>((Func<List<MSClipperLib.IntPoint>, bool>)(x => MSClipperLib.Clipper.PointInPolygon(x[0], source) != 0)).ToList<List<MSClipperLib.IntPoint>>();
                         List<List<Segment>> item = this.BuildInfillSegments(source, new Polygons(sourceHoles), ewum, infillPercent, angle, infillExtendIntoPerimeters);
                         outData.AddRange((IEnumerable<List<Segment>>)item);
                     }
