@@ -56,7 +56,6 @@ public 		static bool IsTheSamePoly ( this List<IntPoint> source, List<IntPoint> 
 int check_n;
 int source_n;
 List < IntPoint > cloned_check;
-IntPoint first;
 bool same;
 if ( source == null || source . Any ( ) == false || check == null || check . Any ( ) == false ) return false;
 source_n = source . Count;
@@ -65,10 +64,10 @@ if ( source_n != check_n && Math . Abs ( source_n - check_n ) != 1 ) return fals
 cloned_check = check . Clone ( ) ;
 foreach ( var point in source ) 
 { 
-first = cloned_check . FirstOrDefault ( n => n . IsTheSamePoints ( point ) ) ;
-if ( cloned_check . IndexOf ( first ) != -1 ) 
+int firstIndex = cloned_check . FindIndex ( n => n . IsTheSamePoints ( point ) ) ;
+if ( firstIndex != -1 ) 
 { 
-cloned_check . Remove ( first ) ;
+cloned_check . RemoveAt ( firstIndex ) ;
 }
  else 
 { 
