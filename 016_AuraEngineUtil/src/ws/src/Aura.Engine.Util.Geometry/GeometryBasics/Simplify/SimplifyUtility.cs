@@ -20,7 +20,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.Simplify
             }
             else
             {
-                return 0;
+                return Math.Sqrt(Math.Pow((a.X - b.X), 2) + Math.Pow((a.Y - b.Y), 2));
             }
         }
 
