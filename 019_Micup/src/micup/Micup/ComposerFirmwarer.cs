@@ -279,7 +279,7 @@ namespace Tools
             List<string> listReceivedLines = new();
 
             // Запускаем таймер для таймаута
-            System.Threading.Timer timer = new(_ => { timeoutElapsed = true; }, null, timeout * 1000, Timeout.Infinite);
+            using System.Threading.Timer timer = new(_ => { timeoutElapsed = true; }, null, timeout * 1000, Timeout.Infinite);
 
             while (true)
             {
@@ -318,7 +318,7 @@ namespace Tools
             List<char> lineBuffer = new();
             List<string> listReceivedLines = new();
 
-            System.Threading.Timer timer = new System.Threading.Timer(
+            using System.Threading.Timer timer = new System.Threading.Timer(
             (_) => { timeoutElapsed = true; },
             null,
             timeout * 1000,
@@ -361,7 +361,7 @@ namespace Tools
             List<char> lineBuffer = new();
             List<string> listReceivedLines = new();
 
-            System.Threading.Timer timer = new System.Threading.Timer(
+            using System.Threading.Timer timer = new System.Threading.Timer(
             (_) => { timeoutElapsed = true; },
             null,
             timeout * 1000,
