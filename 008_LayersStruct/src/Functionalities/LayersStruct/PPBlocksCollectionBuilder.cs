@@ -271,6 +271,8 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
         }
         else
         {
+            var countBlocksBeforeFitting = blocks.Count;
+            var lastPointBeforeFitting = LastPoint;
             try
             {
                 var simplifiedPolygonPaths = new List<PathFittingData>();
@@ -292,6 +294,8 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
             catch (Exception ex)
             {
                 Console.WriteLine("WARNING!!! EXCEPT! WHILE PROCESSIN: " + ex.Message);
+                blocks.RemoveRange(countBlocksBeforeFitting, blocks.Count - countBlocksBeforeFitting);
+                LastPoint = lastPointBeforeFitting;
                 AddLinearMoves(slotP, polygon, filamentPerMM, moveSpeed);
             }
         }
