@@ -17,11 +17,11 @@ namespace Cyrinia.SettingsDB.StoreManager
         {
             foreach (var printerGuid in printers)
             {
-                var currentPrinter = _factory.GetSettingStore<PrinterSettings>().Settings.Single(x=>x.GUID == printerGuid);
+                var currentPrinter = _factory.GetSettingStore<PrinterSettings>().Settings.Single(x=>x.GUID == printerGuid && !x.IsTemp);
                 var currentPrinterExs = _factory.GetSettingStore<ExtruderCSettings>().ReadByParent(currentPrinter.GUID, false).ToList();
                 var currentPrinterExps = _factory.GetSettingStore<ExtruderPSettings>().ReadByParent(currentPrinter.GUID, false).ToList();
                 var currentPrinterSlots = _factory.GetSettingStore<SlotSettings>().ReadByParent(currentPrinter.GUID, false).ToList();
-                var tempPrinter = _factory.GetSettingStore<PrinterSettings>().Settings.Single(x=>x.GUID == printerGuid);
+                var tempPrinter = _factory.GetSettingStore<PrinterSettings>().Settings.Single(x=>x.GUID == printerGuid && x.IsTemp);
                 var tempPrinterExs = _factory.GetSettingStore<ExtruderCSettings>().ReadByParent(tempPrinter.GUID, true).ToList();
                 var tempPrinterExps = _factory.GetSettingStore<ExtruderPSettings>().ReadByParent(tempPrinter.GUID, true).ToList();
                 var tempPrinterSlots = _factory.GetSettingStore<SlotSettings>().ReadByParent(tempPrinter.GUID, true).ToList();
@@ -39,14 +39,14 @@ namespace Cyrinia.SettingsDB.StoreManager
                 var currentPrinterMaterial = _factory
                         .GetSettingStore<PMSettings>()
                         .ReadAll()
-                        .Where(x => x.ProfileGuid == printerGuid)
+                        .Where(x => x.ProfileGuid == printerGuid && !x.IsTemp)
                         .ToList();
-                var tempCurrentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid);
-                var currentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid);
+                var tempCurrentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid && x.IsTemp);
+                var currentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid && !x.IsTemp);
                 var tempCurrentPrinterMaterial = _factory
                     .GetSettingStore<PMSettings>()
                     .ReadAll()
-                    .Where(x => x.ProfileGuid == printerGuid)
+                    .Where(x => x.ProfileGuid == printerGuid && x.IsTemp)
                     .ToList();
                 UpdateTempToNewAP(currentPrinterMaterial, tempCurrentPrinterMaterial);
                 UpdateTempToNewAP(new List<ProfileSettings>() { tempCurrentPrinter }, new List<ProfileSettings>() { currentPrinter });
@@ -57,8 +57,8 @@ namespace Cyrinia.SettingsDB.StoreManager
 
         private void SyncBaseSettings<T>(List<Guid> printers) where T : class,IBaseSettings
         {
-            var tempSettings = _factory.GetSettingStore<T>().Settings.Where(x => printers.Contains(x.GUID)).ToList();
-            var realSettings = _factory.GetSettingStore<T>().Settings.Where(x => printers.Contains(x.GUID)).ToList();
+            var tempSettings = _factory.GetSettingStore<T>().Settings.Where(x => printers.Contains(x.GUID) && x.IsTemp).ToList();
+            var realSettings = _factory.GetSettingStore<T>().Settings.Where(x => printers.Contains(x.GUID) && !x.IsTemp).ToList();
             this.UpdateTempToNewAP<T>(realSettings, tempSettings); 
         }
 
