@@ -113,7 +113,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 if (block.ExtrusionDeltaPlastic > 0 && block.ExtrusionDeltaFiber > 0)
                 {
                     double ratio = Math.Round(extrudedPlastic / extrudedFiber, 3, MidpointRounding.AwayFromZero);
-                    output.Append("ExtrudedRatio:" + ratio.ToString());
+                    output.Append("ExtrudedRatio:" + ratio.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     output.Append(" ");
                 }
             }
@@ -214,6 +214,37 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                             break;
                         case CoordinateMode.Relative:
                             output.AddDigit(block.ExtrusionDeltaPlastic, 5);
+                            break;
+                    }
+                    output.Append(" ");
+                }
+            }
+            else
+            {
+                if (block.ExtrusionDeltaPlastic > 0)
+                {
+                    output.Append(ExtruderCoordinate(slot, FeederType.Plastic));
+                    switch (_printerState.ExtruderCoordinateMode)
+                    {
+                        case CoordinateMode.Absolute:
+                            output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountPlastic, 5);
+                            break;
+                        case CoordinateMode.Relative:
+                            output.AddDigit(block.ExtrusionDeltaPlastic, 5);
+                            break;
+                    }
+                    output.Append(" ");
+                }
+                if (block.ExtrusionDeltaFiber > 0)
+                {
+                    output.Append(ExtruderCoordinate(slot, FeederType.Fiber));
+                    switch (_printerState.ExtruderCoordinateMode)
+                    {
+                        case CoordinateMode.Absolute:
+                            output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountFiber, 5);
+                            break;
+                        case CoordinateMode.Relative:
+                            output.AddDigit(block.ExtrusionDeltaFiber, 5);
                             break;
                     }
                     output.Append(" ");
