@@ -108,10 +108,15 @@ namespace Cyrinia.EntityFiller
                     var originalOut = Console.Out;
                     Console.SetOut(outputWriter);
                     
-                    PrintContactPointsResult(result, elapsedMilliseconds);
-
-                    // Restore console output
-                    Console.SetOut(originalOut);
+                    try
+                    {
+                        PrintContactPointsResult(result, elapsedMilliseconds);
+                    }
+                    finally
+                    {
+                        // Restore console output
+                        Console.SetOut(originalOut);
+                    }
                 }
 
                 return true;

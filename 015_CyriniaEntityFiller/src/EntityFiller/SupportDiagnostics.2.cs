@@ -116,9 +116,14 @@ namespace Cyrinia.EntityFiller
                     var tempOut = Console.Out;
                     Console.SetOut(combinedOut);
 
-                    PrintSmoothNodesResult(result, elapsedMilliseconds);
-
-                    Console.SetOut(tempOut);
+                    try
+                    {
+                        PrintSmoothNodesResult(result, elapsedMilliseconds);
+                    }
+                    finally
+                    {
+                        Console.SetOut(tempOut);
+                    }
                 }
                 finally
                 {
