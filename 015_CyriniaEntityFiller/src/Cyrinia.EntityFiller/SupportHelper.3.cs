@@ -90,9 +90,9 @@ namespace Cyrinia.EntityFiller
                 var (minX, minY, maxX, maxY) = ComputeBounds(nodes, layer);
                 double width = maxX - minX + 40, height = maxY - minY + 40;
                 svg.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
-                svg.AppendLine($"<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" width=\"{width}\" height=\"{height}\" viewBox=\"{minX - 20} {minY - 20} {width} {height}\">");
-                svg.AppendLine($"<rect x=\"{minX - 20}\" y=\"{minY - 20}\" width=\"{width}\" height=\"{height}\" fill=\"white\" stroke=\"black\" stroke-width=\"1\" />");
-                svg.AppendLine($"<text x=\"{minX}\" y=\"{minY - 5}\" font-size=\"3\" fill=\"black\">Layer {layerIndex}: {nodes.Count} nodes, {nodes.Count(DelegateCache.Instance.IsCountedNode)} counted</text>");
+                svg.AppendLine(FormattableString.Invariant($"<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" width=\"{width}\" height=\"{height}\" viewBox=\"{minX - 20} {minY - 20} {width} {height}\">"));
+                svg.AppendLine(FormattableString.Invariant($"<rect x=\"{minX - 20}\" y=\"{minY - 20}\" width=\"{width}\" height=\"{height}\" fill=\"white\" stroke=\"black\" stroke-width=\"1\" />"));
+                svg.AppendLine(FormattableString.Invariant($"<text x=\"{minX}\" y=\"{minY - 5}\" font-size=\"3\" fill=\"black\">Layer {layerIndex}: {nodes.Count} nodes, {nodes.Count(DelegateCache.Instance.IsCountedNode)} counted</text>"));
 
                 AppendLayerPolygons(svg, layer);
                 svg.AppendLine("<!-- 支持點連接 -->");
@@ -101,7 +101,7 @@ namespace Cyrinia.EntityFiller
                     if (node.Parent != null && node.Valid && node.Parent.Valid)
                     {
                         string color = node.Valid ? "rgba(0,0,255,0.2)" : "rgba(255,0,0,0.2)";
-                        svg.AppendLine($"<line x1=\"{node.Position.X / 1000.0}\" y1=\"{node.Position.Y / 1000.0}\" x2=\"{node.Parent.Position.X / 1000.0}\" y2=\"{node.Parent.Position.Y / 1000.0}\" stroke=\"{color}\" stroke-width=\"0.5\" />");
+                        svg.AppendLine(FormattableString.Invariant($"<line x1=\"{node.Position.X / 1000.0}\" y1=\"{node.Position.Y / 1000.0}\" x2=\"{node.Parent.Position.X / 1000.0}\" y2=\"{node.Parent.Position.Y / 1000.0}\" stroke=\"{color}\" stroke-width=\"0.5\" />"));
                     }
                 }
                 svg.AppendLine();
@@ -144,9 +144,9 @@ namespace Cyrinia.EntityFiller
             double radius = Math.Max(node.Radius, 0.3);
             if (highlight)
             {
-                svg.AppendLine($"<circle cx=\"{x}\" cy=\"{y}\" r=\"{radius * 1.5}\" fill=\"red\" stroke=\"black\" />");
+                svg.AppendLine(FormattableString.Invariant($"<circle cx=\"{x}\" cy=\"{y}\" r=\"{radius * 1.5}\" fill=\"red\" stroke=\"black\" />"));
             }
-            svg.AppendLine($"<circle cx=\"{x}\" cy=\"{y}\" r=\"{radius}\" fill=\"{color}\" fill-opacity=\"{opacity}\" stroke=\"black\" stroke-width=\"0.5\" />");
+            svg.AppendLine(FormattableString.Invariant($"<circle cx=\"{x}\" cy=\"{y}\" r=\"{radius}\" fill=\"{color}\" fill-opacity=\"{opacity}\" stroke=\"black\" stroke-width=\"0.5\" />"));
             string info = $"Position: ({node.Position.X}, {node.Position.Y})\nRadius: {node.Radius:F2}\nType: {node.Type}\nValid: {node.Valid}";
             if (node.Parent != null && node.Parent.MergedNeighbors?.Count > 0)
             {
