@@ -345,8 +345,17 @@ internal sealed class DeflateDecoder
 
         internal void ReadBytes(byte[] buffer, int offset, int count)
         {
-            int read = this.stream.Read(buffer, offset, count);
-            this.Position += read << 3;
+            int total = 0;
+            while (total < count)
+            {
+                int read = this.stream.Read(buffer, offset + total, count - total);
+                if (read <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                total += read;
+            }
+            this.Position += total << 3;
         }
     }
 
