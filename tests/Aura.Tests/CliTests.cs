@@ -17,7 +17,7 @@ using PostprocessorType = Cyrinia.Aura.Models.Enums.PostprocessorType;
 
 namespace Aura.Tests;
 
-// J1 to J6: Aura.CLI. The licence check from the program's start; slicing behind it, with
+// Aura.CLI. The licence check from the program's start; slicing behind it, with
 // SlicingManager wired as SlicingProcessor wires it.
 [Collection("licence edition")]
 public class CliTests

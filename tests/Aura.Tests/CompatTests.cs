@@ -19,7 +19,7 @@ using SlotType = Cyrinia.Aura.Models.Enums.SlotType;
 
 namespace Aura.Tests;
 
-// J11: the engine's DTO mapping (003 Compat). A project as DTOs maps to settings that the engine
+// The engine's DTO mapping (003 Compat). A project as DTOs maps to settings that the engine
 // slices; ResultBuilder hands the result back as a GenerationResultDTO.
 [Collection("licence edition")]
 public class CompatTests

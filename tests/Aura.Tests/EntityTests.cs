@@ -6,7 +6,7 @@ using M = Cyrinia.Aura.Models.Entities;
 
 namespace Aura.Tests;
 
-// J14: model files as Eyeshot entities (017) over the Eyeshot stand-in.
+// Model files as Eyeshot entities (017) over the Eyeshot stand-in.
 public class EntityTests
 {
     private static (double, double, double, double, double, double) Box(Entity e) =>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Aura.Tests;
 
-// J13: the firmware update over a serial port, against the printer stand-in on a pseudo-terminal
+// The firmware update over a serial port, against the printer stand-in on a pseudo-terminal
 // and the babeldue.exe stand-in beside the program. A pseudo-terminal has no DTR/RTS lines, so
 // FirmIt runs in a child process (this assembly's Main) with stubs/Devices/serial_lines.so preloaded.
 public class FirmwareTests

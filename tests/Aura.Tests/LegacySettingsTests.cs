@@ -17,7 +17,7 @@ using ModelType = Cyrinia.Aura.Models.Enums.ModelType;
 
 namespace Aura.Tests;
 
-// J10: legacy settings (007 mementos) and legacy projects converted into SettingsDB settings (002).
+// Legacy settings (007 mementos) and legacy projects converted into SettingsDB settings (002).
 [Collection("licence edition")]
 public class LegacySettingsTests
 {

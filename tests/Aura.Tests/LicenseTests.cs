@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Aura.Tests;
 
-// J7: the licence manager over the licence server stand-in, which refuses everything.
+// The licence manager over the licence server stand-in, which refuses everything.
 [Collection("licence edition")]
 public class LicenseTests : IDisposable
 {

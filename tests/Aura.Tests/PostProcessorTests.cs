@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Aura.Tests;
 
-// J6 at its own level (012): blocks to each dialect's G-code, the print time, arc fitting.
+// The G-code dialects at their own level (012): blocks to each dialect's G-code, the print time, arc fitting.
 public class PostProcessorTests
 {
     private static IntPoint P(double x, double y, double z) => new((long)(x * 1000), (long)(y * 1000), (long)(z * 1000));

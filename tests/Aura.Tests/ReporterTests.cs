@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Aura.Tests;
 
-// J12: crash reports filed as Zendesk tickets, against a local stand-in of the Zendesk API
+// Crash reports filed as Zendesk tickets, against a local stand-in of the Zendesk API
 // (the AURA_REPORT_SERVER setting points the Reporter at it).
 [Collection("licence edition")]
 public class ReporterTests

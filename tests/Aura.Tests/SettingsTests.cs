@@ -22,7 +22,7 @@ using Settings = Cyrinia.SettingsDB.Settings;
 
 namespace Aura.Tests;
 
-// J8 (settings database and project files) and J9 (session JSON), 009 and 014.
+// The settings database and project files (009), and session JSON (014).
 [Collection("licence edition")]
 public class SettingsTests
 {
