@@ -41,17 +41,17 @@ namespace Cyrinia.SettingsDB.Migration
                 return false;
             if (versionSql < 13 && versionProgram >= 13 && !Migration12_13.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 14 && versionProgram >= 14 && !SpareClassOne.Up(ref versionSql, command))
+            if (versionSql < 14 && versionProgram >= 14 && !Migration13_14.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 15 && versionProgram >= 15 && !SpareClassTwo.Up(ref versionSql, command))
+            if (versionSql < 15 && versionProgram >= 15 && !Migration14_15.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 16 && versionProgram >= 16 && !SpareClassThree.Up(ref versionSql, command))
+            if (versionSql < 16 && versionProgram >= 16 && !Migration15_16.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 17 && versionProgram >= 17 && !SpareClassFour.Up(ref versionSql, command))
+            if (versionSql < 17 && versionProgram >= 17 && !Migration16_17.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 18 && versionProgram >= 18 && !SpareClassFive.Up(ref versionSql, command))
+            if (versionSql < 18 && versionProgram >= 18 && !Migration17_18.Up(ref versionSql, command))
                 return false;
-            if (versionSql < 19 && versionProgram >= 19 && !SpareClassSix.Up(ref versionSql, command))
+            if (versionSql < 19 && versionProgram >= 19 && !Migration18_19.Up(ref versionSql, command))
                 return false;
             if (versionSql < 20 && versionProgram >= 20 && !Migration19_20.Up(ref versionSql, command))
                 return false;

@@ -4,7 +4,7 @@ using System.Data.SQLite;
 namespace Cyrinia.SettingsDB.Migration
 {
     // Steps of the migration chain that change no table: each one only moves the version row
-    // (DataBaseStructureVersion) on by one. SpareClassOne is the 13 -> 14 step.
+    // (DataBaseStructureVersion) on by one.
 
     public class Migration4_5
     {
@@ -46,7 +46,7 @@ namespace Cyrinia.SettingsDB.Migration
         }
     }
 
-    public class SpareClassOne
+    public class Migration13_14
     {
         public static bool Up(ref int version, SQLiteCommand command)
         {
@@ -54,7 +54,7 @@ namespace Cyrinia.SettingsDB.Migration
         }
     }
 
-    public class SpareClassTwo
+    public class Migration14_15
     {
         public static bool Up(ref int version, SQLiteCommand command)
         {
@@ -62,7 +62,7 @@ namespace Cyrinia.SettingsDB.Migration
         }
     }
 
-    public class SpareClassThree
+    public class Migration15_16
     {
         public static bool Up(ref int version, SQLiteCommand command)
         {
@@ -70,7 +70,7 @@ namespace Cyrinia.SettingsDB.Migration
         }
     }
 
-    public class SpareClassFour
+    public class Migration16_17
     {
         public static bool Up(ref int version, SQLiteCommand command)
         {
@@ -78,7 +78,7 @@ namespace Cyrinia.SettingsDB.Migration
         }
     }
 
-    public class SpareClassFive
+    public class Migration17_18
     {
         public static bool Up(ref int version, SQLiteCommand command)
         {
@@ -86,7 +86,7 @@ namespace Cyrinia.SettingsDB.Migration
         }
     }
 
-    public class SpareClassSix
+    public class Migration18_19
     {
         public static bool Up(ref int version, SQLiteCommand command)
         {
