@@ -10,7 +10,6 @@ using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
-using ValueTuple = System.ValueTuple<bool, System.Collections.Generic.List<int>>;
 
 namespace Cyrinia.SettingsDB.Settings.Profile;
 
@@ -1108,7 +1107,7 @@ public class ProfileSettings : BaseSettings, IBelmetoApproved, IBaseSettingsWith
         return success ? angles : [0];
     }
 
-    public static ValueTuple CheckAngles(string angleStr, CultureInfo cultureInfo = null!)
+    public static (bool, List<int>) CheckAngles(string angleStr, CultureInfo cultureInfo = null!)
     {
         cultureInfo ??= CultureInfo.InvariantCulture;
 
