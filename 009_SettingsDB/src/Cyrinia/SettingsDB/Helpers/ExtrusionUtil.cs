@@ -1,3 +1,5 @@
+using System;
+
 namespace Cyrinia.SettingsDB.Helpers
 {
     public static class ExtrusionUtil
@@ -24,8 +26,8 @@ EPRUM = (LayerTh*ULTIMAKERWIDTH) / ((3.1415/4) * (FILAMENTDIAM * FILAMENTDIAM))
         */
         public static double GetExtrusionPlasticPerMMPlasticExtruder(int layerThicknessUM, int filamentDiameterUM, double extrusionMultiplier, int ewUM)
         {
-            double d1 = 3.1415926535897931 * filamentDiameterUM * filamentDiameterUM/4.0;
-         double e = ewUM* layerThicknessUM * extrusionMultiplier/d1;
+            double squareFilament = Math.PI * filamentDiameterUM * filamentDiameterUM/4.0;
+         double e = ewUM* layerThicknessUM * extrusionMultiplier/squareFilament;
             return e;
         }
 
@@ -38,8 +40,8 @@ EPRUM = (LayerTh*ULTIMAKERWIDTH) / ((3.1415/4) * (FILAMENTDIAM * FILAMENTDIAM))
    */
         public static double GetExtrusionPlasticPerMMCompositeExtruder(int layerThicknessUM, int fiberDiameterUM, int filamentDiameterUM, double extrusionMultiplier, int ewUM)
         {
-            double squareFilament = 3.1415926535897932 * filamentDiameterUM * filamentDiameterUM/4.0;
-            double ewtoFiber = (layerThicknessUM*(ewUM) - 3.1415926535897932*fiberDiameterUM*fiberDiameterUM/4.0)/squareFilament;
+            double squareFilament = Math.PI * filamentDiameterUM * filamentDiameterUM/4.0;
+            double ewtoFiber = (layerThicknessUM*(ewUM) - Math.PI*fiberDiameterUM*fiberDiameterUM/4.0)/squareFilament;
             return extrusionMultiplier*ewtoFiber;
         }
     }
