@@ -11,30 +11,29 @@ namespace Cyrinia.SettingsDB.StoreManager {
 		public virtual TModel CloneItemSettingsWithoutDB<TModel>(TModel item, bool isTemp, bool lowAp = false) where TModel : class, IBaseSettings {
 			TModel t = _factory.GetSettingStore<TModel>().CloneWithoutDB(item, isTemp);
 			if (t is PrinterSettings printerSettings) {
-				Dictionary<IExtruder, IExtruder> dictionary = new Dictionary<IExtruder, IExtruder>();
-				foreach (var brs in _factory.GetSettingStore<ExtruderPSettings>().ReadByParent(item.GUID, item.IsTemp).ToList()) {
-					var clone = _factory.GetSettingStore<ExtruderPSettings>().Clone(brs, printerSettings.GUID, printerSettings.IsTemp);
-					dictionary.Add(brs, clone);
+				Dictionary<IExtruder, IExtruder> extrudersDictionary = new Dictionary<IExtruder, IExtruder>();
+				foreach (var extruderP in _factory.GetSettingStore<ExtruderPSettings>().ReadByParent(item.GUID, item.IsTemp).ToList()) {
+					var clone = _factory.GetSettingStore<ExtruderPSettings>().Clone(extruderP, printerSettings.GUID, printerSettings.IsTemp);
+					extrudersDictionary.Add(extruderP, clone);
 				}
 
-				foreach (var brs in _factory.GetSettingStore<ExtruderCSettings>().ReadByParent(item.GUID, item.IsTemp).ToList()) {
-					var clone = _factory.GetSettingStore<ExtruderCSettings>().Clone(brs, printerSettings.GUID, printerSettings.IsTemp);
-					dictionary.Add(brs, clone);
+				foreach (var extruderC in _factory.GetSettingStore<ExtruderCSettings>().ReadByParent(item.GUID, item.IsTemp).ToList()) {
+					var clone = _factory.GetSettingStore<ExtruderCSettings>().Clone(extruderC, printerSettings.GUID, printerSettings.IsTemp);
+					extrudersDictionary.Add(extruderC, clone);
 				}
 
-				Dictionary<SlotSettings, SlotSettings> dictionary2 = new Dictionary<SlotSettings, SlotSettings>();
-				foreach (var brs in _factory.GetSettingStore<SlotSettings>().ReadByParent(item.GUID, item.IsTemp).ToList()) {
-					var clone = _factory.GetSettingStore<SlotSettings>().Clone(brs, printerSettings.GUID, printerSettings.IsTemp);
-					dictionary2.Add(brs, clone);
+				Dictionary<SlotSettings, SlotSettings> oldNewSlotsDictionary = new Dictionary<SlotSettings, SlotSettings>();
+				foreach (var slotSetting in _factory.GetSettingStore<SlotSettings>().ReadByParent(item.GUID, item.IsTemp).ToList()) {
+					var clone = _factory.GetSettingStore<SlotSettings>().Clone(slotSetting, printerSettings.GUID, printerSettings.IsTemp);
+					oldNewSlotsDictionary.Add(slotSetting, clone);
 				}
 
-				foreach (KeyValuePair<SlotSettings, SlotSettings> keyValuePair in dictionary2) {
-					List<SlotExtruderMaterialSetting> list = GetSEMsForSlot(keyValuePair.Key).ToList();
-					foreach (SlotExtruderMaterialSetting item2 in list) {
-						SlotExtruderMaterialSetting slotExtruderMaterialSetting = item2;
+				foreach (KeyValuePair<SlotSettings, SlotSettings> keyValuePair in oldNewSlotsDictionary) {
+					List<SlotExtruderMaterialSetting> sems = GetSEMsForSlot(keyValuePair.Key).ToList();
+					foreach (SlotExtruderMaterialSetting slotExtruderMaterialSetting in sems) {
 						IExtruder extruderBySEM = GetExtruderBySEM(slotExtruderMaterialSetting);
 						IMaterial materialBySEM = GetMaterialBySEM(slotExtruderMaterialSetting);
-						if (extruderBySEM != null && dictionary.TryGetValue(extruderBySEM, out IExtruder extruder)) {
+						if (extruderBySEM != null && extrudersDictionary.TryGetValue(extruderBySEM, out IExtruder extruder)) {
 							extruderBySEM = extruder;
 						}
 
@@ -51,8 +50,8 @@ namespace Cyrinia.SettingsDB.StoreManager {
 				AddBaseSettingTotal<TModel>(compositeSettings.Name);
 			}
 			else if (t is ProfileSettings profileSettings) {
-				List<PMSettings> list2 = _factory.GetSettingStore<PMSettings>().ReadAll().Where((PMSettings x) => x.ProfileGuid == item.GUID).ToList();
-				foreach (PMSettings pmsettings in list2) {
+				List<PMSettings> pmSettingsList = _factory.GetSettingStore<PMSettings>().ReadAll().Where((PMSettings x) => x.ProfileGuid == item.GUID).ToList();
+				foreach (PMSettings pmsettings in pmSettingsList) {
 					_factory.GetSettingStore<PMSettings>().Clone(pmsettings, profileSettings.GUID, profileSettings.IsTemp);
 				}
 

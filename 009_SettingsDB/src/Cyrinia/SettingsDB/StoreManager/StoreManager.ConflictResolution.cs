@@ -74,10 +74,10 @@ namespace Cyrinia.SettingsDB.StoreManager
                         case ConflictMode.OVERRIDE:
                             ProfileSettings cloned = _factory.GetSettingStore<ProfileSettings>().Clone(pair.Key, true);
                             this.LowAP<ProfileSettings>(cloned);
-                            IEnumerable<PMSettings> pmSettings1 = pmSettingses.Where(s => s.ProfileGuid.Equals(pair.Key.GUID));
+                            IEnumerable<PMSettings> profilePMs = pmSettingses.Where(s => s.ProfileGuid.Equals(pair.Key.GUID));
 
 
-                            pmSettings1.ForEach(new Action<PMSettings>(this.LowAP<PMSettings>));
+                            profilePMs.ForEach(new Action<PMSettings>(this.LowAP<PMSettings>));
 
                             break;
                         default:

@@ -105,7 +105,7 @@ namespace Cyrinia.SettingsDB.StoreManager
         {
             var printerSettings = GetPrinterBySessionOrDefault(_factory.SessionStore.Session);
             var slots = GetSlotsByPrinter(printerSettings);
-            var m = slots
+            var slotSems = slots
                     .SelectMany(
                         x => ListSlotSems(x),
                         (x, y) => new
@@ -120,17 +120,17 @@ namespace Cyrinia.SettingsDB.StoreManager
                     x.SlotSetting
                 });
 
-            List<ISEMModel> rrr = new();
-            foreach (var item in m)
+            List<ISEMModel> semModels = new();
+            foreach (var item in slotSems)
             {
                 var semModel = CreateSEMModel(item.SlotExtruderMaterialSetting, item.SlotSetting);
-                rrr.Add(semModel);
+                semModels.Add(semModel);
             }
 
             SessionModel = _factory.CreateSessionModel(
                 printerSettings,
                 GetProfileBySession(_factory.SessionStore.Session),
-                rrr);
+                semModels);
             SessionModel.PropertyChanged += SessionModelOnPropertyChanged;
         }
 
