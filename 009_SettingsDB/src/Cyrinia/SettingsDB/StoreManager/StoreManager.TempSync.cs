@@ -32,43 +32,43 @@ namespace Cyrinia.SettingsDB.StoreManager
             }
         }
 
-        private void SyncProfileSettings(List<Guid> printers)
+        private void SyncProfileSettings(List<Guid> profiles)
         {
-            foreach (var printerGuid in printers)
+            foreach (var profileGuid in profiles)
             {
-                var currentPrinterMaterial = _factory
+                var currentProfilePMs = _factory
                         .GetSettingStore<PMSettings>()
                         .ReadAll()
-                        .Where(x => x.ProfileGuid == printerGuid && !x.IsTemp)
+                        .Where(x => x.ProfileGuid == profileGuid && !x.IsTemp)
                         .ToList();
-                var tempCurrentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid && x.IsTemp);
-                var currentPrinter = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == printerGuid && !x.IsTemp);
-                var tempCurrentPrinterMaterial = _factory
+                var tempProfile = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == profileGuid && x.IsTemp);
+                var currentProfile = _factory.GetSettingStore<ProfileSettings>().Settings.Single(x => x.GUID == profileGuid && !x.IsTemp);
+                var tempProfilePMs = _factory
                     .GetSettingStore<PMSettings>()
                     .ReadAll()
-                    .Where(x => x.ProfileGuid == printerGuid && x.IsTemp)
+                    .Where(x => x.ProfileGuid == profileGuid && x.IsTemp)
                     .ToList();
-                UpdateTempToNewAP(currentPrinterMaterial, tempCurrentPrinterMaterial);
-                UpdateTempToNewAP(new List<ProfileSettings>() { tempCurrentPrinter }, new List<ProfileSettings>() { currentPrinter });
+                UpdateTempToNewAP(currentProfilePMs, tempProfilePMs);
+                UpdateTempToNewAP(new List<ProfileSettings>() { tempProfile }, new List<ProfileSettings>() { currentProfile });
             }
         }
 
 
 
-        private void SyncBaseSettings<T>(List<Guid> printers) where T : class,IBaseSettings
+        private void SyncBaseSettings<T>(List<Guid> guids) where T : class,IBaseSettings
         {
-            var tempSettings = _factory.GetSettingStore<T>().Settings.Where(x => printers.Contains(x.GUID) && x.IsTemp).ToList();
-            var realSettings = _factory.GetSettingStore<T>().Settings.Where(x => printers.Contains(x.GUID) && !x.IsTemp).ToList();
+            var tempSettings = _factory.GetSettingStore<T>().Settings.Where(x => guids.Contains(x.GUID) && x.IsTemp).ToList();
+            var realSettings = _factory.GetSettingStore<T>().Settings.Where(x => guids.Contains(x.GUID) && !x.IsTemp).ToList();
             this.UpdateTempToNewAP<T>(realSettings, tempSettings); 
         }
 
         public virtual void UpdateTempToNewAP<T>(List<T> news, List<T> currents) where T : class, IBaseSettings
         {
             ISettingsStore<T> store = _factory.GetSettingStore<T>();
-            var newAPs = currents.Join(news, x => x.GUID, y => y.GUID, (x, y) => new { OldPrinter = x, NewPrinter = y }).ToList();
+            var newAPs = currents.Join(news, x => x.GUID, y => y.GUID, (x, y) => new { Current = x, New = y }).ToList();
             newAPs.ForEach(y =>
             {
-                store.Clone(y.NewPrinter, false);
+                store.Clone(y.New, false);
             });
         }
         

@@ -199,21 +199,21 @@ public partial class StoreManager
 
     private List<Guid> GetSettingIds<T>(ISettingsStore<T> store) where T : class, IBaseSettings
     {
-        var storeTemps = PartitionSettingIds(store);
+        var storeTemps = PartitionByTemp(store);
 
         var guidStoreTemps = storeTemps.Item1.Select(ss=>ss.GUID).Where(g=>storeTemps.Item2.Select(s=>s.GUID).Contains(g)).ToList();
 
         return guidStoreTemps;
     }
 
-    private (List<T>,List<T>) PartitionSettingIds<T>(ISettingsStore<T> store) where T : class, IBaseSettings
+    private (List<T>,List<T>) PartitionByTemp<T>(ISettingsStore<T> store) where T : class, IBaseSettings
     {
         return (SelectSettingsByFlag(store,false),SelectSettingsByFlag(store,true));
     }
 
-    private List<T> SelectSettingsByFlag<T>(ISettingsStore<T> store,bool isCategory) where T : class, IBaseSettings
+    private List<T> SelectSettingsByFlag<T>(ISettingsStore<T> store,bool isTemp) where T : class, IBaseSettings
     {
-        return store.Settings.Where(s => s.IsTemp == isCategory)
+        return store.Settings.Where(s => s.IsTemp == isTemp)
                                              .ToList();
     }
 
