@@ -20,10 +20,10 @@ namespace Cyrinia.SettingsDB.StoreManager
         /// </summary>
         protected virtual void SetAP<T>(T item) where T : class, IBaseSettings
         {
-            if (item is IBelmetoApproved noPrint && !noPrint.IsBelmetoApproved.Total)
+            if (item is IBelmetoApproved belmetoApproved && !belmetoApproved.IsBelmetoApproved.Total)
             {
-                ((IBelmetoApproved)item).IsBelmetoApproved.Total = true;
-                ((IBelmetoApproved)item).IsBelmetoApproved.FixChanges();
+                belmetoApproved.IsBelmetoApproved.Total = true;
+                belmetoApproved.IsBelmetoApproved.FixChanges();
             }
         }
 
