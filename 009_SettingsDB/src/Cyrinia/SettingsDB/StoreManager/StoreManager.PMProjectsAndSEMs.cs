@@ -71,7 +71,7 @@ namespace Cyrinia.SettingsDB.StoreManager
 
             recentProjectStore.Add(foundRecent);
 
-            if (recentProjectStore.Settings.Count > 50) recentProjectStore.Remove(recentProjectStore.Settings[0]);
+            if (recentProjectStore.Settings.Count > MaxItems) recentProjectStore.Remove(recentProjectStore.Settings[0]);
 
             InitRecentProjectsCollection();
         }
@@ -84,7 +84,7 @@ namespace Cyrinia.SettingsDB.StoreManager
             var orderedSettings =
                 settings.OrderByDescending(r => r.Date).ToList();
 
-            for (var i = 0; i < 10 && i < orderedSettings.Count; i++)
+            for (var i = 0; i < DefaultLimit && i < orderedSettings.Count; i++)
             {
                 RecentProjectsCollection.Add(new KeyValuePair<int, RecentProject>(i, orderedSettings[i]));
             }
