@@ -436,7 +436,7 @@ namespace Cyrinia.SettingsDB.DataBase
                 List<PropertyInfo> prop = type.GetProperties().ToList();
                 //комманда
                 string com = "CREATE TABLE IF NOT EXISTS \"" + (((TableNameAttribute)type.GetCustomAttribute(typeof(TableNameAttribute)))?.ValueName + (tempTable ? "Temp": "")) + "\"(";
-                string command2 = "";
+                string foreignKeys = "";
                 //получния аттрибута 
                 foreach (var property in prop)
                 {
@@ -456,13 +456,13 @@ namespace Cyrinia.SettingsDB.DataBase
                         //Создание строки
                         com += GetRowQuery(nameObj, overName, typeofProperty, key);
                         if (foreignKey != null)
-                            command2 += GetForeignKeyQuery(nameObj, foreignKey);
+                            foreignKeys += GetForeignKeyQuery(nameObj, foreignKey);
                     }
 
                 }
 
-                command2 = command2.Trim(' ', ',');
-                com += command2;
+                foreignKeys = foreignKeys.Trim(' ', ',');
+                com += foreignKeys;
                 //обрезка ненужных элементов
                 com = com.Trim(' ', ',');
                 com += ")";
