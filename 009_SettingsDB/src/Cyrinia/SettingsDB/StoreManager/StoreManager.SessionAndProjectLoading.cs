@@ -1,4 +1,3 @@
-// File: Cyrinia.SettingsDB.StoreManager.StoreManager.cs
 using Cyrinia.SettingsDB.Factory;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
