@@ -140,9 +140,9 @@ namespace Cyrinia.Settings
             return default;
         }
 
-        internal static Folders GetDefaultFolder(bool b)
+        internal static Folders GetDefaultFolder(bool isBelmetoApproved)
         {
-            if (b) return Folders.DEFAULT;
+            if (isBelmetoApproved) return Folders.DEFAULT;
             return Folders.USER;
         }
 

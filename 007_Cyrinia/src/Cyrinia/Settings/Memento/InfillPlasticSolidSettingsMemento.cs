@@ -49,7 +49,7 @@ namespace Cyrinia.Settings.Memento
             get { return TrueExtrusionMultiplierP; }
             set
             {
-                if (ValidateAndSetEulerPatternMultiplier(value, out var newValue))
+                if (ValidateAndSetExtrusionMultiplierP(value, out var newValue))
                 {
                     return;
                 }
@@ -58,7 +58,7 @@ namespace Cyrinia.Settings.Memento
             }
         }
 
-        private bool ValidateAndSetEulerPatternMultiplier(double? x, out double y)
+        private bool ValidateAndSetExtrusionMultiplierP(double? x, out double y)
         {
             y = x ?? SInfillPS.Default.ExtrusionMultiplierP;
             if (y > SInfillPS.Default.ExtrusionMultiplierPMax)

@@ -67,7 +67,7 @@ public class OverhangInfillSettingsMemento : IOverhangInfillSettingsMemento, INo
     get => TrueInfillFlowMultiplier;
     set
     {
-      if (TryGetMainParameter(value, out var trueInfillFlowMultiplier))
+      if (IsSameInfillFlowMultiplier(value, out var trueInfillFlowMultiplier))
         return;
       TrueInfillFlowMultiplier = trueInfillFlowMultiplier;
       RaiseChanges();
@@ -75,7 +75,7 @@ public class OverhangInfillSettingsMemento : IOverhangInfillSettingsMemento, INo
   }
   
   /// <summary> Есть ли такой параметр</summary>
-  private bool TryGetMainParameter(double? x, out double y)
+  private bool IsSameInfillFlowMultiplier(double? x, out double y)
   {
     y = x ?? SOverhangInfill.Default.InfillFlowMultiplier;
     if (y < SOverhangInfill.Default.InfillFlowMultiplierMin || y > SOverhangInfill.Default.InfillFlowMultiplierMax) { y = SOverhangInfill.Default.InfillFlowMultiplier; }
@@ -97,7 +97,7 @@ public class OverhangInfillSettingsMemento : IOverhangInfillSettingsMemento, INo
     get => TrueInfillPrintSpeed;
     set
     {
-      if (TryGetParameter2(value, out var trueInfillPrintSpeed))
+      if (IsSameInfillPrintSpeed(value, out var trueInfillPrintSpeed))
         return;
       TrueInfillPrintSpeed = trueInfillPrintSpeed;
       RaiseChanges();
@@ -105,7 +105,7 @@ public class OverhangInfillSettingsMemento : IOverhangInfillSettingsMemento, INo
   }
   
   /// <summary> Есть ли такой параметр</summary>
-  private bool TryGetParameter2(int? x, out int y)
+  private bool IsSameInfillPrintSpeed(int? x, out int y)
   {
     y = x ?? SOverhangInfill.Default.InfillPrintSpeed;
     if (y > SOverhangInfill.Default.InfillPrintSpeedMax || y < SOverhangInfill.Default.InfillPrintSpeedMin)
@@ -128,7 +128,7 @@ public class OverhangInfillSettingsMemento : IOverhangInfillSettingsMemento, INo
     get => TrueInfillFanSpeed;
     set
     {
-      if (TryGetParameter(value, out var trueInfillFanSpeed))
+      if (IsSameInfillFanSpeed(value, out var trueInfillFanSpeed))
         return;
       TrueInfillFanSpeed = trueInfillFanSpeed;
       RaiseChanges();
@@ -136,7 +136,7 @@ public class OverhangInfillSettingsMemento : IOverhangInfillSettingsMemento, INo
   }
   
   /// <summary> Есть ли такой параметр</summary>
-  private bool TryGetParameter(int? x, out int y)
+  private bool IsSameInfillFanSpeed(int? x, out int y)
   {
     y = x ?? SOverhangInfill.Default.InfillFanSpeed;
     if (y < SOverhangInfill.Default.InfillFanSpeedMin || y > SOverhangInfill.Default.InfillFanSpeedMax)

@@ -8,9 +8,9 @@ namespace Cyrinia.Settings.ValidValues;
 [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.5.0.0")]
 public sealed class SInsetP : ApplicationSettingsBase
 {
-	private static SInsetP fw = (SInsetP)Synchronized((SettingsBase)new SInsetP());
+	private static SInsetP defaultInstance = (SInsetP)Synchronized((SettingsBase)new SInsetP());
 
-	public static SInsetP Default => fw;
+	public static SInsetP Default => defaultInstance;
 
 	[ApplicationScopedSetting]
 	[DebuggerNonUserCode]
