@@ -5,14 +5,14 @@ public class GlobalSettings : IGlobalSettings
 {
   public double FLEWCoeffToNormal { get; private set; }
   public double FLThickness { get; private set; }
-  public int FLThicknessUM => (int)(FLThickness * 1000);
+  public int FLThicknessUM => (int)(FLThickness * Constants.Standards.MillimeterToMicrometerMultiplicator);
   public int FLSpeed { get; private set; }
   public double FiberFLEWCoeffToNormal { get; private set; }
   public double FiberFLThickness { get; private set; }
-  public int FiberFLThicknessUM => (int)(FiberFLThickness * 1000);
+  public int FiberFLThicknessUM => (int)(FiberFLThickness * Constants.Standards.MillimeterToMicrometerMultiplicator);
   public double FiberFLSpeedCoeff { get; private set; }
   public double MacroLayerHeight { get; private set; }
-  public int MacroLayerHeightUM => (int)(MacroLayerHeight * 1000);
+  public int MacroLayerHeightUM => (int)(MacroLayerHeight * Constants.Standards.MillimeterToMicrometerMultiplicator);
   public double TrimGapRatio { get; private set; }
 
   public bool DoZHopWhenRetract { get; set; }

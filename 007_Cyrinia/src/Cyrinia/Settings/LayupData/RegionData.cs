@@ -20,7 +20,7 @@ namespace Cyrinia.Settings.LayupData {
       }
     }
     [JsonIgnore]
-    public int StartHeightUM => (int)(StartHeightMM * 1000);
+    public int StartHeightUM => (int)(StartHeightMM * Constants.Standards.MillimeterToMicrometerMultiplicator);
 
     public override bool Equals(object obj)
     {
@@ -50,7 +50,7 @@ namespace Cyrinia.Settings.LayupData {
       }
     }
     [JsonIgnore]
-    public int EndHeightUM => (int)(EndHeightMM * 1000);
+    public int EndHeightUM => (int)(EndHeightMM * Constants.Standards.MillimeterToMicrometerMultiplicator);
 
     private ILayupRule _layupRule;
     [JsonProperty]

@@ -8,13 +8,13 @@ namespace Cyrinia.Settings.Material
         public string Name { get; private set; }
         public string FiberType { get; private set; }
         public double FiberDiameter { get; private set; }
-        public int FiberDiameterUM => (int)(FiberDiameter * 1000);
+        public int FiberDiameterUM => (int)(FiberDiameter * Constants.Standards.MillimeterToMicrometerMultiplicator);
         public int ExtraSpeedF { get; private set; }
         public double ZHopF { get; private set; }
-        public int ZHopFUM => (int)(ZHopF * 1000);
+        public int ZHopFUM => (int)(ZHopF * Constants.Standards.MillimeterToMicrometerMultiplicator);
         public double ZHopFPauseAdhesion { get; private set; }
         public double EndPolygonEmptyDistanceMM { get; private set; }
-        public int EndPolygonEmptyDistanceUM => Convert.ToInt32(EndPolygonEmptyDistanceMM * 1000);
+        public int EndPolygonEmptyDistanceUM => Convert.ToInt32(EndPolygonEmptyDistanceMM * Constants.Standards.MillimeterToMicrometerMultiplicator);
         public bool DoPlasticRetract { get; }
         public int FanSpeed { get; }
         public double LinearDensity { get; private set; }

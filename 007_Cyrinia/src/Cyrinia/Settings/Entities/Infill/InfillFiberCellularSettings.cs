@@ -37,11 +37,11 @@ public class InfillFiberCellularSettings : IInfillFiberSettingsBase
 
     public double MinSegmentLength { get; private set; }
 
-    public int MinSegmentLengthUM => (int)(MinSegmentLength * 1000);
+    public int MinSegmentLengthUM => (int)(MinSegmentLength * Constants.Standards.MillimeterToMicrometerMultiplicator);
 
     public double ExtendIntoPerimeters => _extendIntoPerimeters;
 
-    public int ExtendIntoPerimetersUM => (int)(ExtendIntoPerimeters * 1000);
+    public int ExtendIntoPerimetersUM => (int)(ExtendIntoPerimeters * Constants.Standards.MillimeterToMicrometerMultiplicator);
 
     private readonly double _extendIntoPerimeters;
 
@@ -84,7 +84,7 @@ public class InfillFiberCellularSettings : IInfillFiberSettingsBase
 
         ExtrusionFiberRegularPercent = session.Profile.InfillXFiberCellularSettingsMemento.TrueExtrusionFiberRegularPercent;
 
-        EWUM = (int)(session.Profile.InfillXFiberCellularSettingsMemento.TrueEW * 1000);
+        EWUM = (int)(session.Profile.InfillXFiberCellularSettingsMemento.TrueEW * Constants.Standards.MillimeterToMicrometerMultiplicator);
     }
 
     private void ComputeExtrusions()

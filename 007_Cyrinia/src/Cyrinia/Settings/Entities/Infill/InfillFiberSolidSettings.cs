@@ -51,11 +51,11 @@ public class InfillFiberSolidSettings : IInfillFiberSettingsBase
             private set => _minSegmentLength = value;
         }
 
-        public int MinSegmentLengthUM => (int)(MinSegmentLength * 1000);
+        public int MinSegmentLengthUM => (int)(MinSegmentLength * Constants.Standards.MillimeterToMicrometerMultiplicator);
 
         public double ExtendIntoPerimeters => _extendIntoPerimeters;
 
-        public int ExtendIntoPerimetersUM => (int)(ExtendIntoPerimeters * 1000);
+        public int ExtendIntoPerimetersUM => (int)(ExtendIntoPerimeters * Constants.Standards.MillimeterToMicrometerMultiplicator);
 
     #endregion
     #region Dependncies
@@ -99,7 +99,7 @@ public class InfillFiberSolidSettings : IInfillFiberSettingsBase
         SpeedCoefficient = session.Profile.InfillXFiberSolidSettingsMemento.TrueSpeedCoefficient;
         MinSegmentLength = session.Profile.InfillXFiberSolidSettingsMemento.TrueMinSegmentLength;
         ExtrusionFiberRegularPercent = session.Profile.InfillXFiberSolidSettingsMemento.TrueExtrusionFiberRegularPercent;
-        EWUM = (int)(session.Profile.InfillXFiberSolidSettingsMemento.TrueEW * 1000);
+        EWUM = (int)(session.Profile.InfillXFiberSolidSettingsMemento.TrueEW * Constants.Standards.MillimeterToMicrometerMultiplicator);
         _extendIntoPerimeters = session.Profile.InfillXFiberSolidSettingsMemento.TrueExtendIntoPerimeters;
         _session = session;
     }

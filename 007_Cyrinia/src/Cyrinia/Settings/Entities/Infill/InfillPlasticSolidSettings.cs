@@ -70,7 +70,7 @@ namespace Cyrinia.Settings.Entities.Infill;
             private set => _extendIntoPerimeter = value;
         }
 
-        public int ExtendIntoPerimeterUM => (int)(ExtendIntoPerimeter * 1000);
+        public int ExtendIntoPerimeterUM => (int)(ExtendIntoPerimeter * Constants.Standards.MillimeterToMicrometerMultiplicator);
 
         public int SolidTopLayerCount
         {

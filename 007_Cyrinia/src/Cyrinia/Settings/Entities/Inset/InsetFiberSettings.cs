@@ -106,7 +106,7 @@ public class InsetFiberSettings : IInsetFiberSettings
         GenerateFiberPerimeters = session.Profile.LayupRule.TrueGenerateFiberPerimeters;
 
         ExtrusionFiberRegularPercent = session.Profile.InsetXFiberSettingsMemento.TrueExtrusionFiberRegularPercent;
-        EWUM = (int)(session.Profile.InsetXFiberSettingsMemento.TrueEW * 1000);
+        EWUM = (int)(session.Profile.InsetXFiberSettingsMemento.TrueEW * Constants.Standards.MillimeterToMicrometerMultiplicator);
         
         SpeedCoefficient = session.Profile.InsetXFiberSettingsMemento.TrueSpeedCoefficient;
         OuterCount = session.Profile.LayupRule.TrueInsetFOuterCount;

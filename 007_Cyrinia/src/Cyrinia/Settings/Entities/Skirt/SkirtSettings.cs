@@ -23,7 +23,7 @@ public class SkirtSettings : ISkirtSettings
   }
   public int Speed { get; private set; }
   public double Distance { get; private set; }
-  public int DistanceUM => (int)(Distance * 1000);
+  public int DistanceUM => (int)(Distance * Constants.Standards.MillimeterToMicrometerMultiplicator);
   [ExcludeFromCodeCoverage]
   public int Loops { get; set; }
   public IExtruderP Extruder { get; private set; }

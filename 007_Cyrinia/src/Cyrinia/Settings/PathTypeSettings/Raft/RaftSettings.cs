@@ -45,7 +45,7 @@ namespace Cyrinia.Settings.PathTypeSettings.Raft
     {
       get
       {
-        return (int) (this.ExtraDistanceAroundPart * 1000.0);
+        return (int) (this.ExtraDistanceAroundPart * Constants.Standards.MillimeterToMicrometerMultiplicator);
       }
     }
 
@@ -61,7 +61,7 @@ namespace Cyrinia.Settings.PathTypeSettings.Raft
     {
       get
       {
-        return (int) (this.infillSolidSettings.ExtendIntoPerimeter * 1000.0);
+        return (int) (this.infillSolidSettings.ExtendIntoPerimeter * Constants.Standards.MillimeterToMicrometerMultiplicator);
       }
     }
 
@@ -81,7 +81,7 @@ namespace Cyrinia.Settings.PathTypeSettings.Raft
     {
       get
       {
-        return (int) (this.RaftAirGap * 1000.0);
+        return (int) (this.RaftAirGap * Constants.Standards.MillimeterToMicrometerMultiplicator);
       }
     }
 
