@@ -128,19 +128,19 @@ namespace Cyrinia.Aura.Util
                         if (extruderType == FeederType.Pneumatic.ToString())
                         {
                             CodeBlocks.Add(new ChangeExtruder(
-                                targetExtruderId: 0,
-                                extruderType: FeederType.Pneumatic,
-                                toolIndex: 1,
-                                changeOnNexPrintCut: false)
+                                newSlotIndex: 0,
+                                currentFeederType: FeederType.Pneumatic,
+                                oldSlotIndex: 1,
+                                forceSwitch: false)
                                 .SetCodeLinesIndexes(lineNum, lineNum));
                         }
                         else
                         {
                             CodeBlocks.Add(new ChangeExtruder(
-                                targetExtruderId: 0,
-                                extruderType: FeederType.Volumetric,
-                                toolIndex: 1,
-                                changeOnNexPrintCut: false)
+                                newSlotIndex: 0,
+                                currentFeederType: FeederType.Volumetric,
+                                oldSlotIndex: 1,
+                                forceSwitch: false)
                                 .SetCodeLinesIndexes(lineNum, lineNum));
                         }
                     }

@@ -7,7 +7,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
 {
     public static class ArcFitter
     {
-        private const double gf = 1e-9;
+        private const double EPSILON = 1e-9;
 
         public static void DoArcFitting(List<MSClipperLib.IntPoint> points, List<PathFittingData> result, double tolerance)
         {
@@ -26,7 +26,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
             var lastArcStartIndex = 0;
             var subList = new List<MSClipperLib.IntPoint>();
             subList.Capacity = points.Count;
-            var turtle = new ArcSegment();
+            var fittedArc = new ArcSegment();
             int j;
             for (j = 0; j < points.Count; j++)
             {
@@ -37,13 +37,13 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
                 var subListLength = GetPolylineLength(subList);
                 if (ArcSegment.TryCreateArc(subList, out var arcSegment, subListLength, 2e6, tolerance, 0.05))
                 {
-                    turtle = arcSegment;
+                    fittedArc = arcSegment;
                     if (j == points.Count - 1)
                     {
-                        if (turtle.Direction == ArcDirection.Arc_Dir_CCW)
-                            result.Add(new PathFittingData(lastArcStartIndex, j, EMovePathType.Arc_move_ccw, turtle)); // eof: no need to continue searching
+                        if (fittedArc.Direction == ArcDirection.Arc_Dir_CCW)
+                            result.Add(new PathFittingData(lastArcStartIndex, j, EMovePathType.Arc_move_ccw, fittedArc)); // eof: no need to continue searching
                         else
-                            result.Add(new PathFittingData(lastArcStartIndex, j, EMovePathType.Arc_move_cw, turtle)); // eof: no need to continue searching
+                            result.Add(new PathFittingData(lastArcStartIndex, j, EMovePathType.Arc_move_cw, fittedArc)); // eof: no need to continue searching
                         lastArcStartIndex = j;
                     }
                 }
@@ -51,10 +51,10 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
                 {
                     if (j - lastArcStartIndex > 2)
                     {
-                        if (turtle.Direction == ArcDirection.Arc_Dir_CCW)
-                            result.Add(new PathFittingData(lastArcStartIndex, j - 1, EMovePathType.Arc_move_ccw, turtle));
+                        if (fittedArc.Direction == ArcDirection.Arc_Dir_CCW)
+                            result.Add(new PathFittingData(lastArcStartIndex, j - 1, EMovePathType.Arc_move_ccw, fittedArc));
                         else
-                            result.Add(new PathFittingData(lastArcStartIndex, j - 1, EMovePathType.Arc_move_cw, turtle));
+                            result.Add(new PathFittingData(lastArcStartIndex, j - 1, EMovePathType.Arc_move_cw, fittedArc));
                     }
                     else if (result.Count == 0 || result[result.Count - 1].PathType != EMovePathType.Linear_move)
                         result.Add(new PathFittingData(lastArcStartIndex, lastArcStartIndex + 1, EMovePathType.Linear_move, new ArcSegment()));
@@ -82,7 +82,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
         public static void DoArcFittingAndSimplify(ref List<MSClipperLib.IntPoint> points, List<PathFittingData> result, double tolerance)
         {
             // simplify each linear section (Ramer-Douglas-Peucker algorithm-ish)
-            if (Math.Abs(tolerance) > gf)
+            if (Math.Abs(tolerance) > EPSILON)
                 DoArcFitting(points, result, tolerance);
             else
                 result.Add(new PathFittingData(0, points.Count - 1, EMovePathType.Linear_move, new ArcSegment()));

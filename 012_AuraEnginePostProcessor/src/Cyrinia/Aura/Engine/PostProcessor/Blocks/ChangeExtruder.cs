@@ -21,12 +21,12 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Blocks
         /// <summary>Switch even when the firmware would keep the current extruder</summary>
         public bool ForceSwitch => _forceSwitch;
 
-        public ChangeExtruder(int targetExtruderId, FeederType extruderType, int toolIndex, bool changeOnNexPrintCut)
+        public ChangeExtruder(int newSlotIndex, FeederType currentFeederType, int oldSlotIndex, bool forceSwitch)
         {
-            _newSlotIndex = targetExtruderId;
-            _currentFeederType = extruderType;
-            _oldSlotIndex = toolIndex;
-            _forceSwitch = changeOnNexPrintCut;
+            _newSlotIndex = newSlotIndex;
+            _currentFeederType = currentFeederType;
+            _oldSlotIndex = oldSlotIndex;
+            _forceSwitch = forceSwitch;
         }
     }
 }

@@ -49,7 +49,7 @@ public abstract class PostProcessor
             { typeof(ResetExtrusion), GetBlockCodeResetExtrusion },
             { typeof(Retract), GetBlockCodeRetract },
             { typeof(SetExtruderMode), GetBlockCodeSetExtruderMode },
-            { typeof(SetAbsolutePositioning), GetBlockCodeSetRelativePositioning },
+            { typeof(SetAbsolutePositioning), GetBlockCodeSetAbsolutePositioning },
             { typeof(SetUnitsToMM), GetBlockCodeSetUnitsToMM },
             { typeof(SynchronizeMotions), GetBlockCodeSynchronizeMotions },
             { typeof(Travel), GetBlockCodeTravel },
@@ -248,7 +248,7 @@ public abstract class PostProcessor
 
     private string GetBlockCodeSetExtruderMode(PPBlock block) => GetBlockCode(block as SetExtruderMode);
 
-    private string GetBlockCodeSetRelativePositioning(PPBlock block) => GetBlockCode(block as SetAbsolutePositioning);
+    private string GetBlockCodeSetAbsolutePositioning(PPBlock block) => GetBlockCode(block as SetAbsolutePositioning);
 
     private string GetBlockCodeSetUnitsToMM(PPBlock block) => GetBlockCode(block as SetUnitsToMM);
 

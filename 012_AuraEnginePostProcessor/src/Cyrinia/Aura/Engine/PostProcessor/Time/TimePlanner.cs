@@ -31,7 +31,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         private double _prevNominalSpeed;
         private double _prevSafeSpeed;
         private double[] _prevSpeed;
-        private double[] _ue;
+        private double[] _axisDeltas;
         private TimeConsumption totalTimeConsumptionPerEntityType;
         private EntityType _currentEntityType;
 
@@ -149,7 +149,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
             totalTimeConsumptionPerEntityType = new TimeConsumption();
             _prevSpeed = new double[5];
             _headBlockBuffer = new BufferQueue<PlannerBlock>(_blocksBufferSize);
-            _ue = new double[5];
+            _axisDeltas = new double[5];
             _blocks = blocks;
             _nominalMmPerSec = 0;
             _currentEntityType = EntityType.Empty;
@@ -252,11 +252,11 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
             (double, double) e;
             t = currentBlock.GetMoveDelta();
             e = currentBlock.GetExtrusionDelta();
-            _ue[(int)MarlinAxis.X] = t.Item1;
-            _ue[(int)MarlinAxis.Y] = t.Item2;
-            _ue[(int)MarlinAxis.Z] = t.Item3;
-            _ue[(int)MarlinAxis.E] = e.Item1;
-            _ue[(int)MarlinAxis.T] = e.Item2;
+            _axisDeltas[(int)MarlinAxis.X] = t.Item1;
+            _axisDeltas[(int)MarlinAxis.Y] = t.Item2;
+            _axisDeltas[(int)MarlinAxis.Z] = t.Item3;
+            _axisDeltas[(int)MarlinAxis.E] = e.Item1;
+            _axisDeltas[(int)MarlinAxis.T] = e.Item2;
             _nominalMmPerSec = currentBlock.GetSpeed();
         }
 
@@ -290,10 +290,10 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
             double[] return_val;
             int i1;
 
-            plannerBlock.Millimeters = Math.Sqrt(Math.Pow(_ue[0], 2) + Math.Pow(_ue[1], 2) + Math.Pow(_ue[2], 2));
+            plannerBlock.Millimeters = Math.Sqrt(Math.Pow(_axisDeltas[0], 2) + Math.Pow(_axisDeltas[1], 2) + Math.Pow(_axisDeltas[2], 2));
             if (plannerBlock.Millimeters < 0.001)
             {
-                plannerBlock.Millimeters = Math.Sqrt(Math.Pow(_ue[3], 2) + Math.Pow(_ue[4], 2));
+                plannerBlock.Millimeters = Math.Sqrt(Math.Pow(_axisDeltas[3], 2) + Math.Pow(_axisDeltas[4], 2));
             }
 
             if (plannerBlock.Millimeters < 0.03) return;
@@ -314,7 +314,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
                 }
             }
 
-            return_val = PP_XYZE_TO_LOGICAL(_ue);
+            return_val = PP_XYZE_TO_LOGICAL(_axisDeltas);
             //Implement speed and time
             var speedFactor = _nominalMmPerSec / plannerBlock.Millimeters;
             var steps = new double[5];
