@@ -60,7 +60,7 @@ public class PrinterState
     {
         if (id < 0)
         {
-            return null as SlotData;
+            return null;
         }
         try
         {

@@ -97,7 +97,7 @@ public abstract class PostProcessor
                     if (isCurrentLayer)
                     {
                         tempStartLayer = block as CurrentLayer;
-                        tempEndLayer = new CurrentLayer(tempStartLayer.LayerNumber, (double?)null);
+                        tempEndLayer = new CurrentLayer(tempStartLayer.LayerNumber, null);
                         tempTotalTimeLeft = Math.Round(totalTime - tempStartLayer.AccumulatedTimeBeforeLayerStart, 3);
                         tempEndLayer.TotalTimeLeft = tempTotalTimeLeft.ToString();
                         tempEndLayer.SetCodeLinesIndexes(codeLinesIndex, codeLinesIndex);

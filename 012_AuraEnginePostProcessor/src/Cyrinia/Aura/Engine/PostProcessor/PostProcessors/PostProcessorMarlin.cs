@@ -77,8 +77,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
 
         protected override string GetBlockCode(CustomText block)
         {
-            var smart = $"{block.Text.TrimEnd(Environment.NewLine.ToCharArray())}{Environment.NewLine}";
-            return smart;
+            return $"{block.Text.TrimEnd(Environment.NewLine.ToCharArray())}{Environment.NewLine}";
         }
 
         protected override string GetBlockCode(Cut block)

@@ -168,7 +168,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 sb.Append(string.Format("E{0}", ExtruderCoordinate(slotData, FeederType.Plastic)));
                 if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
                 {
-                    sb.AddDigit(((Consumption)slotData.Consumption).ExtrusionAmountPlastic, 5);
+                    sb.AddDigit(slotData.Consumption.ExtrusionAmountPlastic, 5);
                 }
                 else if (_printerState.ExtruderCoordinateMode == CoordinateMode.Relative)
                 {
@@ -180,7 +180,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 sb.Append(string.Format("E{0}", ExtruderCoordinate(slotData, FeederType.Fiber)));
                 if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
                 {
-                    sb.AddDigit(((Consumption)slotData.Consumption).ExtrusionAmountFiber, 5);
+                    sb.AddDigit(slotData.Consumption.ExtrusionAmountFiber, 5);
                 }
                 else if (_printerState.ExtruderCoordinateMode == CoordinateMode.Relative)
                 {
@@ -307,7 +307,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 sb.Append($"E{ExtruderCoordinate(slotData, FeederType.Plastic)}");
                 if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
                 {
-                    sb.AddDigit(((Consumption)slotData.Consumption).ExtrusionAmountPlastic, 5);
+                    sb.AddDigit(slotData.Consumption.ExtrusionAmountPlastic, 5);
                 }
                 else if (_printerState.ExtruderCoordinateMode == CoordinateMode.Relative)
                 {
@@ -320,7 +320,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 sb.Append($"E{ExtruderCoordinate(slotData, FeederType.Fiber)}");
                 if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
                 {
-                    sb.AddDigit(((Consumption)slotData.Consumption).ExtrusionAmountFiber, 5);
+                    sb.AddDigit(slotData.Consumption.ExtrusionAmountFiber, 5);
                 }
                 else if (_printerState.ExtruderCoordinateMode == CoordinateMode.Relative)
                 {
@@ -414,7 +414,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                     sb.Append($"E{ExtruderCoordinate(slotData, FeederType.Plastic)}");
                     if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
                     {
-                        sb.AddDigit(((Consumption)slotData.Consumption).ExtrusionAmountPlastic, 5);
+                        sb.AddDigit(slotData.Consumption.ExtrusionAmountPlastic, 5);
                     }
                     else if (_printerState.ExtruderCoordinateMode == CoordinateMode.Relative)
                     {
@@ -486,7 +486,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 sb.Append($"E{ExtruderCoordinate(slot, FeederType.Plastic)}");
                 if (_printerState.ExtruderCoordinateMode == CoordinateMode.Absolute)
                 {
-                    sb.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountPlastic, 5);
+                    sb.AddDigit(slot.Consumption.ExtrusionAmountPlastic, 5);
                 }
                 else if (_printerState.ExtruderCoordinateMode == CoordinateMode.Relative)
                 {
@@ -626,13 +626,13 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
         private string ExtrudeWithConstraint(SlotData slot, double extrusionDeltaPlastic, double extrusionDeltaFiber)
         {
             string constrainedPlasticValue = "";
-            if (BoundaryReached(((Consumption)slot.Consumption).ExtrusionAmountPlastic, extrusionDeltaPlastic))
+            if (BoundaryReached(slot.Consumption.ExtrusionAmountPlastic, extrusionDeltaPlastic))
             {
                 constrainedPlasticValue = Retract(slot, FeederType.Plastic);
                 slot.ResetPlasticExtrusion();
             }
 
-            if (BoundaryReached(((Consumption)slot.Consumption).ExtrusionAmountFiber, extrusionDeltaFiber))
+            if (BoundaryReached(slot.Consumption.ExtrusionAmountFiber, extrusionDeltaFiber))
             {
                 constrainedPlasticValue += Retract(slot, FeederType.Fiber);
                 slot.ResetFiberExtrusion();

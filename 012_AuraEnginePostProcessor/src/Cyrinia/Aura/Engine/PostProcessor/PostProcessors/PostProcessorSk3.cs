@@ -83,8 +83,8 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                     switch (_printerState.ExtruderCoordinateMode)
                     {
                         case CoordinateMode.Absolute:
-                            output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountPlastic, 5);
-                            extrudedPlastic = ((Consumption)slot.Consumption).ExtrusionAmountPlastic;
+                            output.AddDigit(slot.Consumption.ExtrusionAmountPlastic, 5);
+                            extrudedPlastic = slot.Consumption.ExtrusionAmountPlastic;
                             break;
                         case CoordinateMode.Relative:
                             output.AddDigit(block.ExtrusionDeltaPlastic, 5);
@@ -99,8 +99,8 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                     switch (_printerState.ExtruderCoordinateMode)
                     {
                         case CoordinateMode.Absolute:
-                            output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountFiber, 5);
-                            extrudedFiber = ((Consumption)slot.Consumption).ExtrusionAmountFiber;
+                            output.AddDigit(slot.Consumption.ExtrusionAmountFiber, 5);
+                            extrudedFiber = slot.Consumption.ExtrusionAmountFiber;
                             break;
                         case CoordinateMode.Relative:
                             output.AddDigit(block.ExtrusionDeltaFiber, 5);
@@ -123,7 +123,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                 switch (_printerState.ExtruderCoordinateMode)
                 {
                     case CoordinateMode.Absolute:
-                        output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountPlastic, 5);
+                        output.AddDigit(slot.Consumption.ExtrusionAmountPlastic, 5);
                         break;
                     case CoordinateMode.Relative:
                         output.AddDigit(block.ExtrusionDeltaPlastic, 5);
@@ -210,7 +210,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                     switch (_printerState.ExtruderCoordinateMode)
                     {
                         case CoordinateMode.Absolute:
-                            output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountPlastic, 5);
+                            output.AddDigit(slot.Consumption.ExtrusionAmountPlastic, 5);
                             break;
                         case CoordinateMode.Relative:
                             output.AddDigit(block.ExtrusionDeltaPlastic, 5);
@@ -227,7 +227,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                     switch (_printerState.ExtruderCoordinateMode)
                     {
                         case CoordinateMode.Absolute:
-                            output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountPlastic, 5);
+                            output.AddDigit(slot.Consumption.ExtrusionAmountPlastic, 5);
                             break;
                         case CoordinateMode.Relative:
                             output.AddDigit(block.ExtrusionDeltaPlastic, 5);
@@ -241,7 +241,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.PostProcessors
                     switch (_printerState.ExtruderCoordinateMode)
                     {
                         case CoordinateMode.Absolute:
-                            output.AddDigit(((Consumption)slot.Consumption).ExtrusionAmountFiber, 5);
+                            output.AddDigit(slot.Consumption.ExtrusionAmountFiber, 5);
                             break;
                         case CoordinateMode.Relative:
                             output.AddDigit(block.ExtrusionDeltaFiber, 5);

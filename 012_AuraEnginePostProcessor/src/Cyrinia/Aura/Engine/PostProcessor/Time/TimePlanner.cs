@@ -147,9 +147,9 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         private void CalculateBlocksTime(List<PPBlock> blocks)
         {
             totalTimeConsumptionPerEntityType = new TimeConsumption();
-            _prevSpeed = new double[5];
+            _prevSpeed = new double[AxisCount];
             _headBlockBuffer = new BufferQueue<PlannerBlock>(_blocksBufferSize);
-            _axisDeltas = new double[5];
+            _axisDeltas = new double[AxisCount];
             _blocks = blocks;
             _nominalMmPerSec = 0;
             _currentEntityType = EntityType.Empty;
@@ -277,7 +277,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
             }
             _prevNominalSpeed = 0;
             _prevSafeSpeed = 0;
-            _prevSpeed = new double[5];
+            _prevSpeed = new double[AxisCount];
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
             return_val = PP_XYZE_TO_LOGICAL(_axisDeltas);
             //Implement speed and time
             var speedFactor = _nominalMmPerSec / plannerBlock.Millimeters;
-            var steps = new double[5];
+            var steps = new double[AxisCount];
             for (var index = 0; index < steps.Length; index++)
             {
                 steps[index] = return_val[index] * speedFactor;
@@ -474,7 +474,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         /// </summary>
         private double[] PP_XYZE_TO_LOGICAL(double[] position)
         {
-            double[] planningDelta = new double[5];
+            double[] planningDelta = new double[AxisCount];
             if (_kinematicsType == KinematicsType.CoreXY)
             {
                 /*
