@@ -29,7 +29,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
 
         List<Segment> GetAvoidTravelSegments(IntPoint startPoint, IntPoint endPoint, MicroLayerContours mlcCurrent);
 
-        List<IntPoint> GetWipePonts(List<PPBlock> blocks, ISEMPPPlastic slotP);
+        List<IntPoint> GetWipePoints(List<PPBlock> blocks, ISEMPPPlastic slotP);
 
         List<IntPoint> GetWipeReturnPoints(IntPoint returnPoint, List<IntPoint> wipePolygon);
 

@@ -816,11 +816,11 @@ public static class PPBlocksBuilderHelper
         EntityType currEntityType)
     {
         var idLastInset0 = blocks.FindLastIndex(x => x is Move);
-        var idLastMove = blocks.FindLastIndex(x => x is CurrentEntityType);
+        var idLastEntityType = blocks.FindLastIndex(x => x is CurrentEntityType);
 
         if (prevEntityType is EntityType.Inset0Plastic)
         {
-            if (currEntityType is not EntityType.Inset0Plastic && idLastInset0 > idLastMove)
+            if (currEntityType is not EntityType.Inset0Plastic && idLastInset0 > idLastEntityType)
                 return (false, null);
         }
         else
@@ -828,7 +828,7 @@ public static class PPBlocksBuilderHelper
             if (currEntityType is not EntityType.Inset0Plastic)
                 return (false, null);
 
-            if (idLastInset0 < idLastMove)
+            if (idLastInset0 < idLastEntityType)
                 return (false, null);
         }
 
@@ -1303,7 +1303,7 @@ public static class PPBlocksBuilderHelper
         double minBlockLength,
         List<PPBlock> blocks)
     {
-        int outginIndex = -1;
+        int maxLengthIndex = -1;
         double pastBlockLength = 0;
         for (; startIndex < blocks.Count; startIndex++)
         {
@@ -1319,11 +1319,11 @@ public static class PPBlocksBuilderHelper
             if (!(length >= minBlockLength))
                 continue;
 
-            outginIndex = startIndex;
+            maxLengthIndex = startIndex;
             pastBlockLength = length;
         }
 
-        return outginIndex;
+        return maxLengthIndex;
     }
 
     public static void SplitToFillBufferIfNeed(

@@ -73,7 +73,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection
             return PPBlocksBuilderHelper.GetAvoidTravelSegments(startPoint, endPoint, mlcCurrent);
         }
 
-        public List<IntPoint> GetWipePonts(List<PPBlock> blocks, ISEMPPPlastic slotP)
+        public List<IntPoint> GetWipePoints(List<PPBlock> blocks, ISEMPPPlastic slotP)
         {
             return PPBlocksBuilderHelper.GetWipePoints(blocks, slotP);
         }

@@ -183,7 +183,7 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
 
         if (doWipeNozzle)
         {
-            var wipePoints = helperWrapper!.GetWipePonts(blocks, slotP);
+            var wipePoints = helperWrapper!.GetWipePoints(blocks, slotP);
 
             if (wipePoints != null)
             {

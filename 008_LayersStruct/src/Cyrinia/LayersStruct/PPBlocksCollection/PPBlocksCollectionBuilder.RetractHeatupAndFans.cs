@@ -97,7 +97,7 @@ namespace Cyrinia.LayersStruct.PPBlocksCollection {
       AddBlock(block);
     }
     
-    public void AddSetAbsoluteModeExtruder() {
+    public void AddSetExtruderMode() {
       Blocks.SetExtruderMode block;
       CoordinateMode mode = session.Printer.UseRelativeExtrusionDistances.Total ? CoordinateMode.relative : CoordinateMode.absolute;
       block = blockFactory.CreateExtruderCoordinateMode(mode);

@@ -17,40 +17,40 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
         WriteStartGCode(profileStartGcode);
         if (!HasReinforcedInfills && !HasReinforcedInsets)
         {
-            var num = session.Inset0Slot;
-            var flag = session.Profile.FLThickness < num.Plastic.FirstLayersHeight.Total;
-            AddExtruderHeatupFast(num, flag ? num.Plastic.TemperatureOnFLs.Total : num.Plastic.TemperaturePrint.Total);
-            AddHeatupBedFast(flag ? num.Plastic.BedTemperatureOnFLs.Total : num.Plastic.BedTemperature.Total);
-            AddHeatupChamberFast(num.Plastic.ChamberTemperature.Total);
+            var inset0Slot = session.Inset0Slot;
+            var useFirstLayersTemperatures = session.Profile.FLThickness < inset0Slot.Plastic.FirstLayersHeight.Total;
+            AddExtruderHeatupFast(inset0Slot, useFirstLayersTemperatures ? inset0Slot.Plastic.TemperatureOnFLs.Total : inset0Slot.Plastic.TemperaturePrint.Total);
+            AddHeatupBedFast(useFirstLayersTemperatures ? inset0Slot.Plastic.BedTemperatureOnFLs.Total : inset0Slot.Plastic.BedTemperature.Total);
+            AddHeatupChamberFast(inset0Slot.Plastic.ChamberTemperature.Total);
             AddSetToMillimeters();
             AddSetAbsolutePositioning();
-            AddSetAbsoluteModeExtruder();
+            AddSetExtruderMode();
             if (session.PPType != PostprocessorType.Simplify3D)
             {
                 AddHome();
             }
             AddCustomText(session.Printer.StartGCode.Total);
-            AddHeatupBedSlow(flag ? num.Plastic.BedTemperatureOnFLs.Total : num.Plastic.BedTemperature.Total, session.Printer.TableHeatupSpeed.Total);
-            AddHeatupChamberSlow(num.Plastic.ChamberTemperature.Total, session.Printer.ChamberHeatupSpeed.Total);
-            ApplyExtruderSlot(num);
+            AddHeatupBedSlow(useFirstLayersTemperatures ? inset0Slot.Plastic.BedTemperatureOnFLs.Total : inset0Slot.Plastic.BedTemperature.Total, session.Printer.TableHeatupSpeed.Total);
+            AddHeatupChamberSlow(inset0Slot.Plastic.ChamberTemperature.Total, session.Printer.ChamberHeatupSpeed.Total);
+            ApplyExtruderSlot(inset0Slot);
             ResetAllExtrusion();
         }
         else
         {
             var sempp = session.InsetFiberSlot;
-            var flag = session.Profile.FLThickness < sempp.Composite.FirstLayersHeight.Total;
-            AddExtruderHeatupFast(sempp, flag ? sempp.Composite.TemperatureOnFLs.Total : sempp.Composite.TemperaturePrint.Total);
-            AddHeatupBedFast(flag ? sempp.Composite.BedTemperatureOnFLs.Total : sempp.Composite.BedTemperature.Total);
+            var useFirstLayersTemperatures = session.Profile.FLThickness < sempp.Composite.FirstLayersHeight.Total;
+            AddExtruderHeatupFast(sempp, useFirstLayersTemperatures ? sempp.Composite.TemperatureOnFLs.Total : sempp.Composite.TemperaturePrint.Total);
+            AddHeatupBedFast(useFirstLayersTemperatures ? sempp.Composite.BedTemperatureOnFLs.Total : sempp.Composite.BedTemperature.Total);
             AddHeatupChamberFast(sempp.Composite.ChamberTemperature.Total);
             AddSetToMillimeters();
             AddSetAbsolutePositioning();
-            AddSetAbsoluteModeExtruder();
+            AddSetExtruderMode();
             if (session.PPType != PostprocessorType.Simplify3D)
             {
                 AddHome();
             }
             AddCustomText(session.Printer.StartGCode.Total);
-            AddHeatupBedSlow(flag ? sempp.Composite.BedTemperatureOnFLs.Total : sempp.Composite.BedTemperature.Total, session.Printer.TableHeatupSpeed.Total);
+            AddHeatupBedSlow(useFirstLayersTemperatures ? sempp.Composite.BedTemperatureOnFLs.Total : sempp.Composite.BedTemperature.Total, session.Printer.TableHeatupSpeed.Total);
             AddHeatupChamberSlow(sempp.Composite.ChamberTemperature.Total, session.Printer.ChamberHeatupSpeed.Total);
             ApplyExtruderSlot(sempp);
             ResetAllExtrusion();
