@@ -359,6 +359,6 @@ public sealed partial class PPBlocksCollectionBuilder : IPPBlocksCollectionBuild
     private long InterpolateZ(long totalZ, long startZ, double height)
     {
         long heightDiff = startZ - totalZ;
-        return (long)startZ + (long)Math.Round(height * heightDiff);
+        return startZ + (long)Math.Round(height * heightDiff);
     }
 }

@@ -151,7 +151,7 @@ namespace Cyrinia.LayersStruct.PrintLayer
                     collectionBuilder.AddCurrentEntityType(EntityType.Brim);
                     blocksBuilderHelper.ChangeExtruderIfNeed(sessionSet.BrimSlot, collectionBuilder: collectionBuilder);
                     blocksBuilderHelper.ChangeFanSpeedIfNeed(sessionSet.BrimSlot, collectionBuilder, ModelBrim, AbsoluteZUM, PrintTime);
-                    (ModelBrim as IGenerateBlocks)?.GenerateBlocksToCollection(ref collectionBuilder, slowCoeficient, generationData);
+                    ModelBrim.GenerateBlocksToCollection(ref collectionBuilder, slowCoeficient, generationData);
                 }
 
                 collectionBuilder.ExtruderUp(collectionBuilder.GetLastSlot());
