@@ -4,19 +4,19 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
 
     public class InsetXPlasticDTO
     {
-        private readonly IEnumerable<IEnumerable<IEnumerable<SegmentDTO>>> exterior;
+        private readonly IEnumerable<IEnumerable<IEnumerable<SegmentDTO>>> outers;
 
-        private readonly IEnumerable<IEnumerable<IEnumerable<SegmentDTO>>> contorno;
+        private readonly IEnumerable<IEnumerable<IEnumerable<SegmentDTO>>> inners;
 
-        private readonly long globalAbsoluteZUM;
+        private readonly long absoluteZUM;
 
         private readonly int layerIndex;
 
         public InsetXPlasticDTO(IEnumerable<IEnumerable<IEnumerable<SegmentDTO>>> outers, IEnumerable<IEnumerable<IEnumerable<SegmentDTO>>> inners, long absoluteZUM, int layerIndex)
         {
-            this.exterior = outers;
-            this.contorno = inners;
-            this.globalAbsoluteZUM = absoluteZUM;
+            this.outers = outers;
+            this.inners = inners;
+            this.absoluteZUM = absoluteZUM;
             this.layerIndex = layerIndex;
         }
 
@@ -24,7 +24,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.exterior;
+                return this.outers;
             }
         }
 
@@ -32,7 +32,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.contorno;
+                return this.inners;
             }
         }
 
@@ -40,7 +40,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.globalAbsoluteZUM;
+                return this.absoluteZUM;
             }
         }
 

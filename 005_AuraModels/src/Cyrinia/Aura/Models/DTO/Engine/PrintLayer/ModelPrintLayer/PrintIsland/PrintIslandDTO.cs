@@ -4,45 +4,45 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
 {
     public class PrintIslandDTO
     {
-        private readonly IEnumerable<Inset0PlasticDTO> insetsPlástico;
+        private readonly IEnumerable<Inset0PlasticDTO> insets0Plastic;
 
-        private readonly IEnumerable<MicroInfillDTO> microPreenchimento;
+        private readonly IEnumerable<MicroInfillDTO> microInfill;
 
-        private readonly IEnumerable<OverhangMicroInfillDTO> balanço;
+        private readonly IEnumerable<OverhangMicroInfillDTO> overhangMicroInfill;
 
-        private readonly IEnumerable<OverhangSolidInfillDTO> galeria;
+        private readonly IEnumerable<OverhangSolidInfillDTO> overhangSolidInfill;
 
-        private readonly IEnumerable<InsetXPlasticDTO> insetsXPlástico;
+        private readonly IEnumerable<InsetXPlasticDTO> insetsXPlastic;
 
-        private readonly IEnumerable<InsetsXFiberDTO> insetsXFibra;
+        private readonly IEnumerable<InsetsXFiberDTO> insetsXFiber;
 
-        private readonly IEnumerable<SolidInfillDTO> preenchimento;
+        private readonly IEnumerable<SolidInfillDTO> solidInfills;
 
-        private readonly IEnumerable<MicroInfillDTO> sólidoMicroPreenchimentos;
+        private readonly IEnumerable<MicroInfillDTO> solidMicroInfills;
 
-        private readonly IEnumerable<CellularInfillDTO> preenchimentos;
+        private readonly IEnumerable<CellularInfillDTO> cellularInfills;
 
-        private readonly IEnumerable<FiberInfillDTO> preenchimentoFibra;
+        private readonly IEnumerable<FiberInfillDTO> fiberInfill;
 
         public PrintIslandDTO(IEnumerable<Inset0PlasticDTO> insets0Plastic, IEnumerable<MicroInfillDTO> microInfill, IEnumerable<OverhangMicroInfillDTO> overhangMicroInfill, IEnumerable<OverhangSolidInfillDTO> overhangSolidInfill, IEnumerable<InsetXPlasticDTO> insetsXPlastic, IEnumerable<InsetsXFiberDTO> insetsXFiber, IEnumerable<SolidInfillDTO> solidInfills, IEnumerable<MicroInfillDTO> solidMicroInfills, IEnumerable<CellularInfillDTO> cellularInfills, IEnumerable<FiberInfillDTO> fiberInfill)
         {
-            this.insetsPlástico = insets0Plastic;
-            this.microPreenchimento = microInfill;
-            this.balanço = overhangMicroInfill;
-            this.galeria = overhangSolidInfill;
-            this.insetsXPlástico = insetsXPlastic;
-            this.insetsXFibra = insetsXFiber;
-            this.preenchimento = solidInfills;
-            this.sólidoMicroPreenchimentos = solidMicroInfills;
-            this.preenchimentos = cellularInfills;
-            this.preenchimentoFibra = fiberInfill;
+            this.insets0Plastic = insets0Plastic;
+            this.microInfill = microInfill;
+            this.overhangMicroInfill = overhangMicroInfill;
+            this.overhangSolidInfill = overhangSolidInfill;
+            this.insetsXPlastic = insetsXPlastic;
+            this.insetsXFiber = insetsXFiber;
+            this.solidInfills = solidInfills;
+            this.solidMicroInfills = solidMicroInfills;
+            this.cellularInfills = cellularInfills;
+            this.fiberInfill = fiberInfill;
         }
 
         public IEnumerable<Inset0PlasticDTO> Insets0Plastic
         {
             get
             {
-                return this.insetsPlástico;
+                return this.insets0Plastic;
             }
         }
 
@@ -50,7 +50,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.microPreenchimento;
+                return this.microInfill;
             }
         }
 
@@ -58,7 +58,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.balanço;
+                return this.overhangMicroInfill;
             }
         }
 
@@ -66,7 +66,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.galeria;
+                return this.overhangSolidInfill;
             }
         }
 
@@ -74,7 +74,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.insetsXPlástico;
+                return this.insetsXPlastic;
             }
         }
 
@@ -82,7 +82,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.insetsXFibra;
+                return this.insetsXFiber;
             }
         }
 
@@ -90,7 +90,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.preenchimento;
+                return this.solidInfills;
             }
         }
 
@@ -98,7 +98,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.sólidoMicroPreenchimentos;
+                return this.solidMicroInfills;
             }
         }
 
@@ -106,7 +106,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.preenchimentos;
+                return this.cellularInfills;
             }
         }
 
@@ -114,7 +114,7 @@ namespace Cyrinia.Aura.Models.DTO.Engine.PrintLayer.ModelPrintLayer.PrintIsland
         {
             get
             {
-                return this.preenchimentoFibra;
+                return this.fiberInfill;
             }
         }
     }
