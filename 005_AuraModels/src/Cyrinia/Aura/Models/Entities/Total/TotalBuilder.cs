@@ -48,108 +48,108 @@ namespace Cyrinia.Aura.Models.Entities.Total
             IEnumerable<ExtruderP> extruderPs,
             IEnumerable<ExtruderC> extruderCs)
         {
-            SlotExtruderMaterial sem0 = TrySingle(sems, s => s.Id == settingsSet.Inset0SemId);
-            Slot slot0 = TrySingle(slots, s => s.Id == sem0.SlotId);
-            SlotExtruderMaterial sem1 = TrySingle(sems, s => s.Id == settingsSet.InsetXpSemId);
-            Slot slot1 = TrySingle(slots, s => s.Id == sem1.SlotId);
-            SlotExtruderMaterial sem2 = TrySingle(sems, s => s.Id == settingsSet.InfillPSemId);
-            Slot slot2 = TrySingle(slots, s => s.Id == sem2.SlotId);
-            SlotExtruderMaterial sem3 = TrySingle(sems, s => s.Id == settingsSet.InfillPCellularSemId);
-            Slot slot3 = TrySingle(slots, s => s.Id == sem3.SlotId);
-            SlotExtruderMaterial sem4 = TrySingle(sems, s => s.Id == settingsSet.SupportSemId);
-            Slot slot4 = TrySingle(slots, s => s.Id == sem4.SlotId);
-            SlotExtruderMaterial sem5 = TrySingle(sems, s => s.Id == settingsSet.SupportInterfaceSemId);
-            Slot slot5 = TrySingle(slots, s => s.Id == sem5.SlotId);
-            SlotExtruderMaterial sem6 = TrySingle(sems, s => s.Id == settingsSet.BrimSemId);
-            Slot slot6 = TrySingle(slots, s => s.Id == sem6.SlotId);
-            SlotExtruderMaterial sem7 = TrySingle(sems, s => s.Id == settingsSet.SkirtSemId);
-            Slot slot7 = TrySingle(slots, s => s.Id == sem7.SlotId);
-            SlotExtruderMaterial compositeSemW = TrySingle(sems, s => s.Id == settingsSet.InsetXfSemId);
-            Slot? slotW = compositeSemW is not null ? TrySingle(slots, s => s.Id == compositeSemW.SlotId) : null;
-            SlotExtruderMaterial compositeSemP = TrySingle(sems, s => s.Id == settingsSet.InfillFSemId);
-            Slot? slotP = compositeSemW is not null ? TrySingle(slots, s => s.Id == compositeSemP.SlotId) : null;
+            SlotExtruderMaterial inset0Sem = TrySingle(sems, s => s.Id == settingsSet.Inset0SemId);
+            Slot inset0Slot = TrySingle(slots, s => s.Id == inset0Sem.SlotId);
+            SlotExtruderMaterial insetXPSem = TrySingle(sems, s => s.Id == settingsSet.InsetXpSemId);
+            Slot insetXPSlot = TrySingle(slots, s => s.Id == insetXPSem.SlotId);
+            SlotExtruderMaterial infillPSem = TrySingle(sems, s => s.Id == settingsSet.InfillPSemId);
+            Slot infillPSlot = TrySingle(slots, s => s.Id == infillPSem.SlotId);
+            SlotExtruderMaterial infillPCellularSem = TrySingle(sems, s => s.Id == settingsSet.InfillPCellularSemId);
+            Slot infillPCellularSlot = TrySingle(slots, s => s.Id == infillPCellularSem.SlotId);
+            SlotExtruderMaterial supportSem = TrySingle(sems, s => s.Id == settingsSet.SupportSemId);
+            Slot supportSlot = TrySingle(slots, s => s.Id == supportSem.SlotId);
+            SlotExtruderMaterial supportInterfaceSem = TrySingle(sems, s => s.Id == settingsSet.SupportInterfaceSemId);
+            Slot supportInterfaceSlot = TrySingle(slots, s => s.Id == supportInterfaceSem.SlotId);
+            SlotExtruderMaterial brimSem = TrySingle(sems, s => s.Id == settingsSet.BrimSemId);
+            Slot brimSlot = TrySingle(slots, s => s.Id == brimSem.SlotId);
+            SlotExtruderMaterial skirtSem = TrySingle(sems, s => s.Id == settingsSet.SkirtSemId);
+            Slot skirtSlot = TrySingle(slots, s => s.Id == skirtSem.SlotId);
+            SlotExtruderMaterial insetXFSem = TrySingle(sems, s => s.Id == settingsSet.InsetXfSemId);
+            Slot? insetXFSlot = insetXFSem is not null ? TrySingle(slots, s => s.Id == insetXFSem.SlotId) : null;
+            SlotExtruderMaterial infillFSem = TrySingle(sems, s => s.Id == settingsSet.InfillFSemId);
+            Slot? infillFSlot = insetXFSem is not null ? TrySingle(slots, s => s.Id == infillFSem.SlotId) : null;
             SEMPlasticTotal
-                plasticSEM0 = new SEMPlasticTotal(
-                    slot0,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem0.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem0.PlasticId)!)
+                inset0SemTotal = new SEMPlasticTotal(
+                    inset0Slot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == inset0Sem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == inset0Sem.PlasticId)!)
                 ),
-                plasticSEM1 = new SEMPlasticTotal(
-                    slot1,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem1.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem1.PlasticId)!)
+                insetXPSemTotal = new SEMPlasticTotal(
+                    insetXPSlot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == insetXPSem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == insetXPSem.PlasticId)!)
                 ),
-                plasticSEM2 = new SEMPlasticTotal(
-                    slot2,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem2.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem2.PlasticId)!)
+                infillPSemTotal = new SEMPlasticTotal(
+                    infillPSlot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == infillPSem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == infillPSem.PlasticId)!)
                 ),
-                plasticSEM3 = new SEMPlasticTotal(
-                    slot3,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem3.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem3.PlasticId)!)
+                infillPCellularSemTotal = new SEMPlasticTotal(
+                    infillPCellularSlot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == infillPCellularSem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == infillPCellularSem.PlasticId)!)
                 ),
-                plasticSEM4 = new SEMPlasticTotal(
-                    slot4,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem4.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem4.PlasticId)!)
+                supportSemTotal = new SEMPlasticTotal(
+                    supportSlot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == supportSem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == supportSem.PlasticId)!)
                 ),
-                plasticSEM5 = new SEMPlasticTotal(
-                    slot5,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem5.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem5.PlasticId)!)
+                supportInterfaceSemTotal = new SEMPlasticTotal(
+                    supportInterfaceSlot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == supportInterfaceSem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == supportInterfaceSem.PlasticId)!)
                 ),
-                plasticSEM6 = new SEMPlasticTotal(
-                    slot6,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem6.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem6.PlasticId)!)
+                brimSemTotal = new SEMPlasticTotal(
+                    brimSlot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == brimSem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == brimSem.PlasticId)!)
                 ),
-                plasticSEM7 = new SEMPlasticTotal(
-                    slot7,
-                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == sem7.ExtruderPId)!),
-                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == sem7.PlasticId)!)
+                skirtSemTotal = new SEMPlasticTotal(
+                    skirtSlot,
+                    new ExtruderPTotal(extruderPs.SingleOrDefault(ep => ep.Id == skirtSem.ExtruderPId)!),
+                    new PlasticTotal(plastics.SingleOrDefault(p => p.Id == skirtSem.PlasticId)!)
                 );
-            SEMCompositeTotal? compositeSEMW = slotW is not null && compositeSemW is not null
+            SEMCompositeTotal? insetXFSemTotal = insetXFSlot is not null && insetXFSem is not null
                 ? new SEMCompositeTotal(
-                    slotW,
-                    new ExtruderCTotal(extruderCs.SingleOrDefault(ep => ep.Id == compositeSemW.ExtruderCId)!),
-                    new CompositeTotal(composites.SingleOrDefault(p => p.Id == compositeSemW.CompositeId)!)
+                    insetXFSlot,
+                    new ExtruderCTotal(extruderCs.SingleOrDefault(ep => ep.Id == insetXFSem.ExtruderCId)!),
+                    new CompositeTotal(composites.SingleOrDefault(p => p.Id == insetXFSem.CompositeId)!)
                 ) : null;
-            SEMCompositeTotal? compositeSEMP = slotP is not null && compositeSemP is not null
+            SEMCompositeTotal? infillFSemTotal = infillFSlot is not null && infillFSem is not null
                 ? new SEMCompositeTotal(
-                    slotP,
-                    new ExtruderCTotal(extruderCs.SingleOrDefault(ep => ep.Id == compositeSemP.ExtruderCId)!),
-                    new CompositeTotal(composites.SingleOrDefault(p => p.Id == compositeSemP.CompositeId)!)
+                    infillFSlot,
+                    new ExtruderCTotal(extruderCs.SingleOrDefault(ep => ep.Id == infillFSem.ExtruderCId)!),
+                    new CompositeTotal(composites.SingleOrDefault(p => p.Id == infillFSem.CompositeId)!)
                 ) : null;
             PrinterTotal printerTotal = new PrinterTotal(printer);
             ProfileTotal profileTotal = new
             (
                 profile,
-                plasticSEM0,
-                plasticSEM1,
-                plasticSEM2,
-                plasticSEM3,
-                plasticSEM4,
-                plasticSEM5,
-                plasticSEM6,
-                plasticSEM7,
-                compositeSEMW,
-                compositeSEMP
+                inset0SemTotal,
+                insetXPSemTotal,
+                infillPSemTotal,
+                infillPCellularSemTotal,
+                supportSemTotal,
+                supportInterfaceSemTotal,
+                brimSemTotal,
+                skirtSemTotal,
+                insetXFSemTotal,
+                infillFSemTotal
             );
             SettingsSetTotal settingsSetTotal = new
             (
                 printerTotal,
                 profileTotal,
-                plasticSEM0,
-                plasticSEM1,
-                plasticSEM2,
-                plasticSEM3,
-                plasticSEM4,
-                plasticSEM5,
-                plasticSEM6,
-                plasticSEM7,
-                compositeSEMW,
-                compositeSEMP
+                inset0SemTotal,
+                insetXPSemTotal,
+                infillPSemTotal,
+                infillPCellularSemTotal,
+                supportSemTotal,
+                supportInterfaceSemTotal,
+                brimSemTotal,
+                skirtSemTotal,
+                insetXFSemTotal,
+                infillFSemTotal
             );
             return settingsSetTotal;
         }
