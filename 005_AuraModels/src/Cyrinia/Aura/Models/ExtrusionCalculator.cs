@@ -9,18 +9,17 @@ public static class ExtrusionCalculator
 
     public static double GetExtrusionPlasticPerMMPlasticExtruder(int layerThicknessUM, int filamentDiameterUM, double extrusionMultiplier, int ewUM)
     {
-        double cs = Math.PI * filamentDiameterUM * filamentDiameterUM / 4;
+        double filamentSection = Math.PI * filamentDiameterUM * filamentDiameterUM / 4;
         double extrusionRateMM3 = ewUM * layerThicknessUM * extrusionMultiplier;
-        return extrusionRateMM3 / cs;
+        return extrusionRateMM3 / filamentSection;
     }
 
     public static double GetExtrusionPlasticPerMMCompositeExtruder(int layerThicknessUM, int fiberDiameterUM, int filamentDiameterUM, double extrusionMultiplier, int ewUM)
     {
-        double cs = Math.PI * filamentDiameterUM * filamentDiameterUM / 4;
-        double cs2 = Math.PI * fiberDiameterUM * fiberDiameterUM / 4;
-        double extrusionRateMM3 = (layerThicknessUM * ewUM - cs2);
-        double res = extrusionRateMM3 / cs;
-        return extrusionMultiplier * res;
+        double filamentSection = Math.PI * filamentDiameterUM * filamentDiameterUM / 4;
+        double fiberSection = Math.PI * fiberDiameterUM * fiberDiameterUM / 4;
+        double extrusionRateMM3 = (layerThicknessUM * ewUM - fiberSection);
+        return extrusionMultiplier * (extrusionRateMM3 / filamentSection);
     }
 
     public static int GetEWUMFL(double coeffToNormal, int ewUM)

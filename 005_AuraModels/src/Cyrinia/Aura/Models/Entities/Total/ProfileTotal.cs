@@ -213,11 +213,11 @@ public class ProfileTotal : ProfileTotalBase
     {
         if (!GenerateBrim) return;
         var extruder = brimSEM.Extruder;
-        var dia = brimSEM.Material.FilamentDiameter.ToUM();
+        var filamentDiameterUM = brimSEM.Material.FilamentDiameter.ToUM();
         BrimEWUM = ExtrusionCalculator.GetEWPlasticUM(BrimEWCoeff, extruder.NozzleDiameter.ToUM());
         BrimExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
-            dia,
+            filamentDiameterUM,
             brimSEM.Material.ExtrusionMultiplier * BrimExtrusionMultP,
             BrimEWUM
         );
@@ -228,18 +228,18 @@ public class ProfileTotal : ProfileTotalBase
         var extruder = infillPCellularSEM.Extruder;
         InfillPCellularEWUM = ExtrusionCalculator.GetEWPlasticUM(InfillPCellularEWCoeff,
             extruder.NozzleDiameter.ToUM());
-        var dia = infillPCellularSEM.Material.FilamentDiameter.ToUM();
+        var filamentDiameterUM = infillPCellularSEM.Material.FilamentDiameter.ToUM();
 
         InfillPCellularExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             MacroLayerHeightUM / InfillRatioToMacro,
-            dia,
+            filamentDiameterUM,
             infillPCellularSEM.Material.ExtrusionMultiplier * InfillPCellularExtrusionMultP,
             InfillPCellularEWUM
         );
 
         InfillPCellularExtrusionFilamentPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
-            dia,
+            filamentDiameterUM,
             infillPCellularSEM.Material.ExtrusionMultiplier * FLExtrusionMultP,
             InfillPCellularEWUM
         );
@@ -251,17 +251,17 @@ public class ProfileTotal : ProfileTotalBase
         InfillPSolidEWUM = ExtrusionCalculator.GetEWPlasticUM(InfillPSolidEWCoeff, extruder.NozzleDiameter.ToUM());
         InfillPSolidEWUMFL = ExtrusionCalculator.GetEWUMFL(FLEWCoeff, InfillPSolidEWUM);
 
-        var dia = infillPSEM.Material.FilamentDiameter.ToUM();
+        var filamentDiameterUM = infillPSEM.Material.FilamentDiameter.ToUM();
         InfillPSolidExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             MacroLayerHeight.ToUM() / InfillRatioToMacro,
-            dia,
+            filamentDiameterUM,
             infillPSEM.Material.ExtrusionMultiplier * InfillPSolidExtrusionMultP,
             InfillPSolidEWUM
         );
 
         InfillPSolidExtrusionFilamentPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
-            dia,
+            filamentDiameterUM,
             infillPSEM.Material.ExtrusionMultiplier * FLExtrusionMultP,
             InfillPSolidEWUMFL
         );
@@ -270,31 +270,31 @@ public class ProfileTotal : ProfileTotalBase
 
     protected virtual void InfillFiberCellularCalculate(SEMCompositeTotal infillFSEM)
     {
-        var comp = infillFSEM?.Material;
+        var composite = infillFSEM?.Material;
         var extruder = infillFSEM?.Extruder;
-        if (comp is null || extruder is null) return;
-        InfillFCellularEWUM = (int)(InfillFCellularEW * 1000);
+        if (composite is null || extruder is null) return;
+        InfillFCellularEWUM = InfillFCellularEW.ToUM();
         InfillFCellularExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMCompositeExtruder(
-            MacroLayerHeightUM, comp.FiberDiameter.ToUM(), comp.PlasticDiameter.ToUM(),
-            comp.ExtrusionMultiplierP, InfillFCellularEWUM);
+            MacroLayerHeightUM, composite.FiberDiameter.ToUM(), composite.PlasticDiameter.ToUM(),
+            composite.ExtrusionMultiplierP, InfillFCellularEWUM);
         InfillFCellularExtrusionFilamentPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMCompositeExtruder(
-                                                      FLThicknessUM, comp.FiberDiameter.ToUM(), comp.PlasticDiameter.ToUM(),
-                                                      comp.ExtrusionMultiplierP, InfillFCellularEWUM) * 1.35;
+                                                      FLThicknessUM, composite.FiberDiameter.ToUM(), composite.PlasticDiameter.ToUM(),
+                                                      composite.ExtrusionMultiplierP, InfillFCellularEWUM) * 1.35;
         InfillFCellularExtrusionFiberPerMM = InfillFCellularExtrusionFPercent / 100d;
     }
 
     protected virtual void InfillFiberSolidCalculate(SEMCompositeTotal infillFSEM)
     {
-        var comp = infillFSEM?.Material;
+        var composite = infillFSEM?.Material;
         var extruder = infillFSEM?.Extruder;
-        if (comp is null || extruder is null) return;
-        InfillFSolidEWUM = (int)(InfillFSolidEW * 1000);
+        if (composite is null || extruder is null) return;
+        InfillFSolidEWUM = InfillFSolidEW.ToUM();
         InfillFSolidExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMCompositeExtruder(
-            MacroLayerHeightUM, comp.FiberDiameter.ToUM(), comp.PlasticDiameter.ToUM(),
-            comp.ExtrusionMultiplierP, InfillFSolidEWUM);
+            MacroLayerHeightUM, composite.FiberDiameter.ToUM(), composite.PlasticDiameter.ToUM(),
+            composite.ExtrusionMultiplierP, InfillFSolidEWUM);
         InfillFSolidExtrusionFilamentPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMCompositeExtruder(
-            FLThicknessUM, comp.FiberDiameter.ToUM(), comp.PlasticDiameter.ToUM(),
-            comp.ExtrusionMultiplierP, InfillFSolidEWUM) * 1.35;
+            FLThicknessUM, composite.FiberDiameter.ToUM(), composite.PlasticDiameter.ToUM(),
+            composite.ExtrusionMultiplierP, InfillFSolidEWUM) * 1.35;
         InfillFSolidExtrusionFiberPerMM = InfillFSolidExtrusionFPercent / 100d;
     }
 
@@ -303,23 +303,23 @@ public class ProfileTotal : ProfileTotalBase
         var extruder = inset0SEM.Extruder;
         Inset0EWUM = ExtrusionCalculator.GetEWPlasticUM(Inset0EWCoeff, extruder.NozzleDiameter.ToUM());
         var material = inset0SEM.Material;
-        var dia = material.FilamentDiameter.ToUM();
+        var filamentDiameterUM = material.FilamentDiameter.ToUM();
         Inset0ExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             MacroLayerHeight.ToUM() / Inset0RatioToMacro,
-            dia,
+            filamentDiameterUM,
             material.ExtrusionMultiplier * Inset0ExtrusionMultP,
             Inset0EWUM
         );
         Inset0EWUMFL = ExtrusionCalculator.GetEWUMFL(FLEWCoeff, Inset0EWUM);
         Inset0ExtrusionFilamentPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
-            dia,
+            filamentDiameterUM,
             material.ExtrusionMultiplier * FLExtrusionMultP,
             Inset0EWUMFL
         );
         Inset0ExtrusionFilamentNoSolidPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
-            dia,
+            filamentDiameterUM,
             material.ExtrusionMultiplier * FLExtrusionMultP,
             Inset0EWUM
         );
@@ -327,16 +327,16 @@ public class ProfileTotal : ProfileTotalBase
 
     protected virtual void InsetFiberCalculate(SEMCompositeTotal insetXFSEM)
     {
-        var comp = insetXFSEM?.Material;
+        var composite = insetXFSEM?.Material;
         var extruder = insetXFSEM?.Extruder;
-        if (comp is null || extruder is null) return;
-        InsetXFEWUM = (int)(InsetXFEW * 1000);
+        if (composite is null || extruder is null) return;
+        InsetXFEWUM = InsetXFEW.ToUM();
         InsetXFExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMCompositeExtruder(
-            MacroLayerHeightUM, comp.FiberDiameter.ToUM(), comp.PlasticDiameter.ToUM(),
-            comp.ExtrusionMultiplierP, InsetXFEWUM);
+            MacroLayerHeightUM, composite.FiberDiameter.ToUM(), composite.PlasticDiameter.ToUM(),
+            composite.ExtrusionMultiplierP, InsetXFEWUM);
         InsetXFExtrusionFilamentPerMMFL = Math.Round(ExtrusionCalculator.GetExtrusionPlasticPerMMCompositeExtruder(
-                                                      FLThicknessUM, comp.FiberDiameter.ToUM(), comp.PlasticDiameter.ToUM(),
-                                                      comp.ExtrusionMultiplierP, InsetXFEWUM) * 1.35, 3);
+                                                      FLThicknessUM, composite.FiberDiameter.ToUM(), composite.PlasticDiameter.ToUM(),
+                                                      composite.ExtrusionMultiplierP, InsetXFEWUM) * 1.35, 3);
         InsetXFExtrusionFiberPerMM = InsetXFExtrusionFPercent / 100d;
     }
 
@@ -346,22 +346,22 @@ public class ProfileTotal : ProfileTotalBase
         InsetXPEWUM = ExtrusionCalculator.GetEWPlasticUM(InsetXPEWCoeff, extruder.NozzleDiameter.ToUM());
         InsetXPEWUMFL = ExtrusionCalculator.GetEWUMFL(FLEWCoeff, InsetXPEWUM);
         var material = insetXPSEM.Material;
-        var dia = material.FilamentDiameter.ToUM();
+        var filamentDiameterUM = material.FilamentDiameter.ToUM();
         InsetXPExtrusionFilamentPerMM = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             MacroLayerHeight.ToUM() / InsetXPRatioToMacro,
-            dia,
+            filamentDiameterUM,
             material.ExtrusionMultiplier * InsetXPExtrusionMultP,
             InsetXPEWUM
         );
         InsetXPExtrusionFilamentPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
-            dia,
+            filamentDiameterUM,
             material.ExtrusionMultiplier * FLExtrusionMultP,
             InsetXPEWUMFL
         );
         InsetXPExtrusionFilamentNoSolidPerMMFL = ExtrusionCalculator.GetExtrusionPlasticPerMMPlasticExtruder(
             FLThicknessUM,
-            dia,
+            filamentDiameterUM,
             material.ExtrusionMultiplier * FLExtrusionMultP,
             InsetXPEWUM
         );
