@@ -51,7 +51,7 @@ public class MeshProcessingLayer
     /// <summary>
     /// Chains the segments into closed polygons, looking the next segment up in a grid of the start points
     /// </summary>
-    public void MakePolygons2()
+    public void MakePolygonsWithGrid()
     {
         SortSegments();
         var grid = new Dictionary<(long, long), List<int>>();
@@ -75,7 +75,7 @@ public class MeshProcessingLayer
                         continue;
 
                     foreach (var i in list)
-                        Closer(i, point, ref best, ref bestDistance);
+                        KeepIfCloser(i, point, ref best, ref bestDistance);
                 }
             }
             return best;
@@ -97,12 +97,12 @@ public class MeshProcessingLayer
         var best = -1;
         var bestDistance = long.MaxValue;
         for (var i = 0; i < Segments.Count; i++)
-            Closer(i, point, ref best, ref bestDistance);
+            KeepIfCloser(i, point, ref best, ref bestDistance);
 
         return best;
     }
 
-    private void Closer(int index, IntPoint point, ref int best, ref long bestDistance)
+    private void KeepIfCloser(int index, IntPoint point, ref int best, ref long bestDistance)
     {
         var segment = Segments[index];
         if (segment.HasBeenAddedToPolygon)

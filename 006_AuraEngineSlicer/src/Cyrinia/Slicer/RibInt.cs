@@ -8,7 +8,7 @@ namespace Cyrinia.Slicer
 	{
 		private IntPoint pStart;
 		private IntPoint pFinish;
-		private double lengthSquared_m;
+		private double lengthSquared;
 		private readonly string pStartName;
 		private readonly string pFinishName;
 
@@ -45,12 +45,12 @@ namespace Cyrinia.Slicer
 		{
 			get
 			{
-				return lengthSquared_m;
+				return lengthSquared;
 			}
 
 			private set
 			{
-				lengthSquared_m = value;
+				lengthSquared = value;
 			}
 
 		}
@@ -62,12 +62,12 @@ namespace Cyrinia.Slicer
 				 + (Math.Pow(a.PFinish.Z - a.PStart.Z, 2));
 		}
 
-		public RibInt(IntPoint pStart, IntPoint pFinish, string psName = null, string pfName = null)
+		public RibInt(IntPoint pStart, IntPoint pFinish, string startName = null, string finishName = null)
 		{
 			this.PStart = pStart;
 			this.PFinish = pFinish;
-			pStartName = psName;
-			pFinishName = pfName;
+			pStartName = startName;
+			pFinishName = finishName;
 			LengthSquared = CalcLengthSquared(this);
 		}
 

@@ -286,7 +286,7 @@ public static class SlicerHelper
 
         Parallel.ForEach(layers, parallelOptions, layer =>
         {
-            layer.MakePolygons2();
+            layer.MakePolygonsWithGrid();
         });
     }
     
@@ -307,7 +307,7 @@ public static class SlicerHelper
         var partitioner = Partitioner.Create(layers, true);
         Parallel.ForEach(partitioner, parallelOptions, layer =>
         {
-            layer.MakePolygons2();
+            layer.MakePolygonsWithGrid();
         });
     }
     #endregion 
@@ -487,13 +487,13 @@ public static class SlicerHelper
                         {
                             var resultLoopValue = currentZStep + layerMap.Key;
                             var fiberAndMacroLayerLoopValue = (int)(resultLoopValue * 1000.0);
-                            var fileSet = supplySessionSet(fiberAndMacroLayerLoopValue);
+                            var sliceSessionSet = supplySessionSet(fiberAndMacroLayerLoopValue);
 
                             var lastLayerData = new LayerData
                             {
                                 AbsoluteZMM = resultLoopValue,
                                 LayerEntity = layerMap.Value,
-                                SessionSet = fileSet
+                                SessionSet = sliceSessionSet
                             };
 
                             layerList.Add(lastLayerData);
@@ -512,23 +512,23 @@ public static class SlicerHelper
                             layerDataGenerateSupport
                         ).OrderBy(x => x.Key).ToList();
                         
-                        var tmp = false;
+                        var lastIsMacro = false;
                         foreach (var layerMap in layers)
                         {
                             var resultLoopValue = currentZStep + layerMap.Key;
                             var fiberAndMacroLayerLoopValue = (int)(resultLoopValue * 1000.0);
-                            var fileSet = supplySessionSet(fiberAndMacroLayerLoopValue);
+                            var sliceSessionSet = supplySessionSet(fiberAndMacroLayerLoopValue);
 
-                            tmp = (layerMap.Value & LayerEntity.MACRO) != 0;
+                            lastIsMacro = (layerMap.Value & LayerEntity.MACRO) != 0;
 
                             var lastLayerData = new LayerData
                             {
                                 AbsoluteZMM = resultLoopValue,
                                 LayerEntity = layerMap.Value,
-                                SessionSet = fileSet
+                                SessionSet = sliceSessionSet
                             };
 
-                            if (tmp)
+                            if (lastIsMacro)
                             {
                                 lastLayerData.LayerEntity |= LayerEntity.FIBER;
                             }
@@ -536,7 +536,7 @@ public static class SlicerHelper
                             layerList.Add(lastLayerData);
                         }
 
-                        if (!tmp)
+                        if (!lastIsMacro)
                         {
                             // Add the missing 0 layers case fiber is not included
                             var lastLayerData = new LayerData
@@ -579,13 +579,13 @@ public static class SlicerHelper
                         {
                             var resultLoopValue = currentZStep + layerMap.Key;
                             var fiberAndMacroLayerLoopValue = (int)(resultLoopValue * 1000.0);
-                            var fileSet = supplySessionSet(fiberAndMacroLayerLoopValue);
+                            var sliceSessionSet = supplySessionSet(fiberAndMacroLayerLoopValue);
 
                             var lastLayerData = new LayerData
                             {
                                 AbsoluteZMM = resultLoopValue,
                                 LayerEntity = layerMap.Value,
-                                SessionSet = fileSet
+                                SessionSet = sliceSessionSet
                             };
 
                             layerList.Add(lastLayerData);
@@ -639,17 +639,17 @@ public static class SlicerHelper
                         {
                             if (isInset0 || isInfill)
                             {
-                                var layerdResultLoopValue2 = (int)(resultLoopValue * 1000.0);
-                                var sessionSet3 = supplySessionSet(layerdResultLoopValue2);
+                                var sliceZUM = (int)(resultLoopValue * 1000.0);
+                                var sliceSessionSet = supplySessionSet(sliceZUM);
 
-                                var layerData3 = new LayerData
+                                var sliceLayerData = new LayerData
                                 {
                                     AbsoluteZMM = resultLoopValue,
                                     LayerEntity = layerMap.Value,
-                                    SessionSet = sessionSet3
+                                    SessionSet = sliceSessionSet
                                 };
 
-                                layerList.Add(layerData3);
+                                layerList.Add(sliceLayerData);
                             }
 
                             continue;
@@ -657,38 +657,38 @@ public static class SlicerHelper
                         
                         if (isInset0)
                         {
-                            var layerdResultLoopValue2 = (int)(resultLoopValue * 1000.0);
-                            var sessionSet3 = supplySessionSet(layerdResultLoopValue2);
+                            var sliceZUM = (int)(resultLoopValue * 1000.0);
+                            var sliceSessionSet = supplySessionSet(sliceZUM);
 
-                            var layerData3 = new LayerData
+                            var sliceLayerData = new LayerData
                             {
                                 AbsoluteZMM = resultLoopValue,
                                 LayerEntity = LayerEntity.INSET0,
-                                SessionSet = sessionSet3
+                                SessionSet = sliceSessionSet
                             };
 
                             // add macro and leave INSET0
                             if (isMacro)
                             {
-                                layerData3.LayerEntity |= LayerEntity.MACRO;
+                                sliceLayerData.LayerEntity |= LayerEntity.MACRO;
                             }
 
-                            layerList.Add(layerData3);
+                            layerList.Add(sliceLayerData);
                         }
                     }
                     else
                     {
-                        var resultLoopValue2 = (int)(resultLoopValue * 1000.0);
-                        var sessionSet4 = supplySessionSet(resultLoopValue2);
+                        var sliceZUM = (int)(resultLoopValue * 1000.0);
+                        var sliceSessionSet = supplySessionSet(sliceZUM);
 
-                        var layerData4 = new LayerData
+                        var sliceLayerData = new LayerData
                         {
                             AbsoluteZMM = resultLoopValue,
                             LayerEntity = layerMap.Value,
-                            SessionSet = sessionSet4
+                            SessionSet = sliceSessionSet
                         };
 
-                        layerList.Add(layerData4);
+                        layerList.Add(sliceLayerData);
                     }
                 }
             }
