@@ -14,25 +14,25 @@ namespace Cyrinia.SlicingEngine
             if (masks.TrueAny() == false)
                 return;
 
-            var firstIndex = microLayers.Where(x => x.LayerEntity.HasFlag(LayerEntity.Slice) || x.LayerIndex == 0).Select(x => x.AbsoluteZUM).ToList();
+            var sliceZs = microLayers.Where(x => x.LayerEntity.HasFlag(LayerEntity.Slice) || x.LayerIndex == 0).Select(x => x.AbsoluteZUM).ToList();
 
             foreach (var mask in masks)
             {
                 var dilateUm = (int)(((ProfileTotal)mask.Value.SessionSet.Profile).OuterContourExpansion * 1000d);
                 var holeUm = (int)(((ProfileTotal)mask.Value.SessionSet.Profile).HolesExpansion * 1000d);
 
-                var modelResult = SlicerHelper.SliceModel(mask.Key, firstIndex, generationData);
+                var modelResult = SlicerHelper.SliceModel(mask.Key, sliceZs, generationData);
                 var regularLayers = new List<MicroLayerBase>();
-                Type? detected = null;
+                Type? previousLayerType = null;
 
                 foreach (var microLayer in microLayers)
                 {
                     if (mask.Key.BoxMax.Z < microLayer.AbsoluteZUM)
                     {
-                        if (detected == typeof(MicroLayerMacro))
+                        if (previousLayerType == typeof(MicroLayerMacro))
                             break;
 
-                        if (detected == typeof(MicroLayerFirst))
+                        if (previousLayerType == typeof(MicroLayerFirst))
                             break;
                     }
 
@@ -66,7 +66,7 @@ namespace Cyrinia.SlicingEngine
                         regularLayers.Add(microLayer);
                     }
 
-                    detected = microLayer.GetType();
+                    previousLayerType = microLayer.GetType();
                 }
             }
         }

@@ -7,6 +7,6 @@ namespace Cyrinia.SlicingEngine
     public interface ISlicingEngine
     {
         Task<(IGenerationResult?, Exception?)> GenerateAsync(SessionSet sessionSet, List<Part> parts, GenerationService generationData,
-            CancellationToken ct, IGenerationResultBuilder rb = null!);
+            CancellationToken ct, IGenerationResultBuilder resultBuilder = null!);
     }
 }

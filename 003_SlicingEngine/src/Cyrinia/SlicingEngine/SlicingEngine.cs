@@ -65,7 +65,7 @@ namespace Cyrinia.SlicingEngine
 
         private InfillHelperUtil _infillHelperUtil;
 
-        private InfillHelperPlastic _insetHelperPlastic;
+        private InfillHelperPlastic _infillHelperPlastic;
 
         private InfillHelperFiber _infillHelperFiber;
 
@@ -94,12 +94,12 @@ namespace Cyrinia.SlicingEngine
             _insetFiberHelper = new InsetFiberHelper(_polygonOptimizer);
             _insetPlasticHelper = new InsetPlasticHelper();
             _infillHelperUtil = new InfillHelperUtil();
-            _insetHelperPlastic = new InfillHelperPlastic(_infillHelperUtil);
+            _infillHelperPlastic = new InfillHelperPlastic(_infillHelperUtil);
             _infillHelperFiber = new InfillHelperFiber(_infillHelperUtil);
 
-            _utilHelpers = new Aura.Engine.Util.GeometryBasics.UtilHelpers(_insetPlasticHelper, _infillHelperUtil, _insetHelperPlastic, _insetFiberHelper, _infillHelperFiber, _polygonOptimizer);
+            _utilHelpers = new Aura.Engine.Util.GeometryBasics.UtilHelpers(_insetPlasticHelper, _infillHelperUtil, _infillHelperPlastic, _insetFiberHelper, _infillHelperFiber, _polygonOptimizer);
 
-            _supportHelperWrapper = new SupportHelperWrapper(_insetPlasticHelper, _insetHelperPlastic);
+            _supportHelperWrapper = new SupportHelperWrapper(_insetPlasticHelper, _infillHelperPlastic);
             _ppBlocksBuilderHelperWrapper = new PPBlocksBuilderHelperWrapper();
             _entityFillerHelperWrapper = new EntityFillerHelperWrapper(_utilHelpers, _supportHelperWrapper, _layerStructFactory);
         }
@@ -109,7 +109,7 @@ namespace Cyrinia.SlicingEngine
         #region Slicing
 
         public async Task<(IGenerationResult?, Exception?)> GenerateAsync(SessionSet sessionSet, List<Part> parts, GenerationService generationData,
-            CancellationToken ct, IGenerationResultBuilder rb = null!)
+            CancellationToken ct, IGenerationResultBuilder resultBuilder = null!)
         {
             try
             {
@@ -153,9 +153,9 @@ namespace Cyrinia.SlicingEngine
 
                 #endregion
 
-                IGenerationResultBuilder irb = rb ?? this;
+                IGenerationResultBuilder builder = resultBuilder ?? this;
 
-                IGenerationResult generationResult = BuildGenerationResult(irb, sessionSet, printLayers.PrintLayersMacros, ppBlocksCollectionBuilder, generationData);
+                IGenerationResult generationResult = BuildGenerationResult(builder, sessionSet, printLayers.PrintLayersMacros, ppBlocksCollectionBuilder, generationData);
                 
                 generationData.ToMaxPercentProgress();
                 return (generationResult, null);
@@ -371,7 +371,7 @@ namespace Cyrinia.SlicingEngine
             return result;
         }
 
-        private Dictionary<ITriangleMask, (List<LayerData>, SessionSet)> CalculateMinZCollection(SessionSet sessionSet, IReadOnlyCollection<ITriangleMask> triangleMasks, int oz,
+        private Dictionary<ITriangleMask, (List<LayerData>, SessionSet)> CalculateMinZCollection(SessionSet sessionSet, IReadOnlyCollection<ITriangleMask> triangleMasks, int maxZ,
             CancellationToken ct = default)
         {
             ct.ThrowIfCancellationRequested();
@@ -380,16 +380,16 @@ namespace Cyrinia.SlicingEngine
 
             foreach (var mask in triangleMasks)
             {
-                var layer = SlicerHelper.GetLayerDataForMask(mask, sessionSet, oz);
+                var layer = SlicerHelper.GetLayerDataForMask(mask, sessionSet, maxZ);
                 resultMasks.Add(mask, layer);
             }
 
             return resultMasks;
         }
 
-        private void SetInfillAngles<T0>(IEnumerable<IGrouping<SessionSet, T0>> arg) where T0 : class, IInfillAngles
+        private void SetInfillAngles<T0>(IEnumerable<IGrouping<SessionSet, T0>> groupsBySession) where T0 : class, IInfillAngles
         {
-            foreach (var allMicroLayersBySession in arg)
+            foreach (var allMicroLayersBySession in groupsBySession)
             {
                 var solidAngle = allMicroLayersBySession.Key.Profile.InfillPSolidFillAngle;
 
@@ -485,11 +485,11 @@ namespace Cyrinia.SlicingEngine
                     }
                     else throw new Exception($"Не найден тип слоя {type.Name}");
 
-                    var polygones = mask is not null ? Aura.Engine.Util.GeometryBasics.PolygonHelper.Clone(mask.AllArea) : null;
+                    var polygons = mask is not null ? Aura.Engine.Util.GeometryBasics.PolygonHelper.Clone(mask.AllArea) : null;
 
-                    polygones ??= new();
+                    polygons ??= new();
 
-                    microLayer.CreateAllAreas(polygones, mLayer.LayerIndex, mLayer.MacroLayerIndex, mLayer.AbsoluteZUM);
+                    microLayer.CreateAllAreas(polygons, mLayer.LayerIndex, mLayer.MacroLayerIndex, mLayer.AbsoluteZUM);
 
                     absoluteMicroLayers.Add(microLayer);
                 }
@@ -550,7 +550,7 @@ namespace Cyrinia.SlicingEngine
         #endregion
 
         #region PPBlocksBuilder
-        private IGenerationResult BuildGenerationResult(IGenerationResultBuilder rb, SessionSet sessionSet, List<PrintLayerMacro> printLayers, IPPBlocksCollectionBuilder ppBlocksCollectionBuilder, GenerationService generationData)
+        private IGenerationResult BuildGenerationResult(IGenerationResultBuilder resultBuilder, SessionSet sessionSet, List<PrintLayerMacro> printLayers, IPPBlocksCollectionBuilder ppBlocksCollectionBuilder, GenerationService generationData)
         {
             List<PPBlock> blocks = ppBlocksCollectionBuilder.GetBlocks();
 
@@ -597,8 +597,8 @@ namespace Cyrinia.SlicingEngine
 
             var generationResult = BuildGenerationResult(sessionSet, gCode, printLayers, generatedBlocks, slotsData, consumptionInfo, totalLayers);
             // another builder (Compat's ResultBuilder) takes the G-code as the engine's own builder filled it (session, job info)
-            if (rb != this)
-                generationResult = rb.BuildGenerationResult(sessionSet, generationResult.GCode, printLayers, generatedBlocks, slotsData, consumptionInfo, totalLayers);
+            if (resultBuilder != this)
+                generationResult = resultBuilder.BuildGenerationResult(sessionSet, generationResult.GCode, printLayers, generatedBlocks, slotsData, consumptionInfo, totalLayers);
 
             generationResult.PartMass = CalculateTotalPartMass(slotsData, sessionSet.CurrentSessionPSEMs, sessionSet.CurrentSessionCSEMs);
             generationResult.Time = consumptionInfo.TotalAmountTime;
@@ -695,7 +695,7 @@ namespace Cyrinia.SlicingEngine
 
         private string GetAllMaterial(List<SlotData> slotsData)
         {
-            var isPlaastic = false;
+            var isPlastic = false;
             var isComposite = false;
 
             foreach (var slot in slotsData)
@@ -704,7 +704,7 @@ namespace Cyrinia.SlicingEngine
                 {
                     if (slot.Consumption.TotalAmountPlastic <= 0) continue;
 
-                    isPlaastic = true;
+                    isPlastic = true;
                 }
 
                 if (slot.SlicingType == SlotSlicingType.Composite)
@@ -714,17 +714,17 @@ namespace Cyrinia.SlicingEngine
                 }
             }
 
-            if (isPlaastic && !isComposite)
+            if (isPlastic && !isComposite)
             {
                 return "• Пластик";
             }
 
-            if (!isPlaastic && isComposite)
+            if (!isPlastic && isComposite)
             {
                 return "• Композит";
             }
 
-            if (isPlaastic && isComposite)
+            if (isPlastic && isComposite)
             {
                 return "• Пластик\n • Композит";
             }
@@ -962,13 +962,13 @@ namespace Cyrinia.SlicingEngine
 
                 if (slotData.SlicingType == SlotSlicingType.Plastic)
                 {
-                    var psps = psems.First(x => x.SlotIndex == slotData.Index);
+                    var sem = psems.First(x => x.SlotIndex == slotData.Index);
 
-                    ExtruderPrintData extruderPrintData = new(psps.SlotIndex, psps.ExtruderP.Name.Total);
+                    ExtruderPrintData extruderPrintData = new(sem.SlotIndex, sem.ExtruderP.Name.Total);
 
-                    var materialPlastic = new MaterialPrintData(psps.Plastic.Name.Total, MaterialType.Plastic,
-                        slotData.Consumption.TotalAmountPlastic, psps.Plastic.FilamentDiameter.Total, psps.Plastic.Density.Total,
-                        psps.Plastic.SpoolWeight.Total, psps.Plastic.CostPerSpool.Total);
+                    var materialPlastic = new MaterialPrintData(sem.Plastic.Name.Total, MaterialType.Plastic,
+                        slotData.Consumption.TotalAmountPlastic, sem.Plastic.FilamentDiameter.Total, sem.Plastic.Density.Total,
+                        sem.Plastic.SpoolWeight.Total, sem.Plastic.CostPerSpool.Total);
 
                     materials.Add(materialPlastic);
 
@@ -976,17 +976,17 @@ namespace Cyrinia.SlicingEngine
                 }
                 else if (slotData.SlicingType == SlotSlicingType.Composite)
                 {
-                    var psps = csems.First(x => x.SlotIndex == slotData.Index);
+                    var sem = csems.First(x => x.SlotIndex == slotData.Index);
 
-                    ExtruderPrintData extruderPrintData = new(psps.SlotIndex, psps.ExtruderC.Name.Total);
+                    ExtruderPrintData extruderPrintData = new(sem.SlotIndex, sem.ExtruderC.Name.Total);
 
-                    var materialPlastic = new MaterialPrintData(psps.Composite.PlasticName.Total, MaterialType.Plastic,
-                        slotData.Consumption.TotalAmountPlastic, psps.Composite.PlasticDiameter.Total, psps.Composite.PlasticDensity.Total,
-                        psps.Composite.PlasticSpoolWeight.Total, psps.Composite.PlasticCostPerSpool.Total);
+                    var materialPlastic = new MaterialPrintData(sem.Composite.PlasticName.Total, MaterialType.Plastic,
+                        slotData.Consumption.TotalAmountPlastic, sem.Composite.PlasticDiameter.Total, sem.Composite.PlasticDensity.Total,
+                        sem.Composite.PlasticSpoolWeight.Total, sem.Composite.PlasticCostPerSpool.Total);
 
-                    var materialFiber = new MaterialPrintData(psps.Composite.FiberName.Total, MaterialType.Fiber,
-                        slotData.Consumption.TotalAmountFiber, psps.Composite.FiberDiameter.Total, psps.Composite.LinearDensity.Total,
-                        psps.Composite.FiberSpoolLength.Total, psps.Composite.CostPerSpool.Total);
+                    var materialFiber = new MaterialPrintData(sem.Composite.FiberName.Total, MaterialType.Fiber,
+                        slotData.Consumption.TotalAmountFiber, sem.Composite.FiberDiameter.Total, sem.Composite.LinearDensity.Total,
+                        sem.Composite.FiberSpoolLength.Total, sem.Composite.CostPerSpool.Total);
 
                     slotsPrintData.Add(new(slotData.SlicingType, extruderPrintData, new() { materialPlastic, materialFiber }));
                 }
@@ -1002,18 +1002,18 @@ namespace Cyrinia.SlicingEngine
             {
                 if (slotData.SlicingType == SlotSlicingType.Plastic)
                 {
-                    var psps = psems.First(x => x.SlotIndex == slotData.Index);
+                    var sem = psems.First(x => x.SlotIndex == slotData.Index);
 
-                    var section = Math.Pow(psps.Plastic.FilamentDiameter.Total / 2, 2) * Math.PI;
-                    resultMass += psps.Plastic.Density.Total * section * slotData.Consumption.GetComsumptionPlasticWithoutHelpers() / 1000;
+                    var section = Math.Pow(sem.Plastic.FilamentDiameter.Total / 2, 2) * Math.PI;
+                    resultMass += sem.Plastic.Density.Total * section * slotData.Consumption.GetComsumptionPlasticWithoutHelpers() / 1000;
                 }
                 else if (slotData.SlicingType == SlotSlicingType.Composite)
                 {
-                    var psps = csems.First(x => x.SlotIndex == slotData.Index);
+                    var sem = csems.First(x => x.SlotIndex == slotData.Index);
 
-                    var section = Math.Pow(psps.Composite.PlasticDiameter.Total / 2, 2) * Math.PI;
-                    resultMass += psps.Composite.PlasticDensity.Total * section * slotData.Consumption.GetComsumptionPlasticWithoutHelpers() / 1000 +
-                        slotData.Consumption.GetComsumptionFiberWithoutHelpers() / 1000 / 1000 * psps.Composite.LinearDensity.Total;
+                    var section = Math.Pow(sem.Composite.PlasticDiameter.Total / 2, 2) * Math.PI;
+                    resultMass += sem.Composite.PlasticDensity.Total * section * slotData.Consumption.GetComsumptionPlasticWithoutHelpers() / 1000 +
+                        slotData.Consumption.GetComsumptionFiberWithoutHelpers() / 1000 / 1000 * sem.Composite.LinearDensity.Total;
                 }
             }
 
