@@ -45,8 +45,6 @@ namespace SettingsConverter
             {
                 foreach (var layupData in entityLayupData.LayupDatas)
                 {
-                    Guid guid = Guid.NewGuid();
-
                     var item = CreateLayupRule(layupData.LayerIndex, layupData.RegionData.TruePriority, layupData.RegionData.StartHeightMM, layupData.RegionData.EndHeightMM, layupData.RegionData.LayupRule, parentGuid);
                     newLayupDatas.Add(item);
                 }
@@ -55,7 +53,7 @@ namespace SettingsConverter
                 if (maxPriorityIndex >= 0)
                     newLayupDatas.RemoveAt(maxPriorityIndex);
             }
-            var e = new Cyrinia.SettingsDB.Settings.ProjectSettings.EntityWithLayupData(parentGuid,
+            return new Cyrinia.SettingsDB.Settings.ProjectSettings.EntityWithLayupData(parentGuid,
                                                                                       newLayupDatas,
                                                                                       new List<Cyrinia.SettingsDB.Settings.MaskRule>(),
                                                                                       entityLayupData.ModelName,
@@ -65,7 +63,6 @@ namespace SettingsConverter
                                                                                       entityLayupData.TrueEnableData,
                                                                                       false,
                                                                                       true);
-            return e;
         }
 
         private static string ConvertEntityToString(Entity entity, LayerKeyedCollection layersCollection)
@@ -74,9 +71,9 @@ namespace SettingsConverter
             {
                 using (MemoryStream memStream = new MemoryStream())
                 {
-                    var lList = new List<Entity>() { entity };
-                    WriteSTL x = new WriteSTL(new WriteParams(lList, layersCollection, null, false), memStream, false);
-                    x.DoWork();
+                    var entities = new List<Entity>() { entity };
+                    WriteSTL writeStl = new WriteSTL(new WriteParams(entities, layersCollection, null, false), memStream, false);
+                    writeStl.DoWork();
 
                     using (System.IO.Compression.GZipStream compressionStream = new System.IO.Compression.GZipStream(stream, System.IO.Compression.CompressionMode.Compress, true))
                     {                    
@@ -92,7 +89,7 @@ namespace SettingsConverter
 
         private static Cyrinia.SettingsDB.Settings.LayupRule CreateLayupRule(int layerIndex, int priority, double startHeightMM, double endHeightMM, Cyrinia.Settings.Memento.ILayupRule layupRule, Guid parentGuid)
         {
-            var nn = new Cyrinia.SettingsDB.Settings.LayupRule(parentGuid, true)
+            var newLayupRule = new Cyrinia.SettingsDB.Settings.LayupRule(parentGuid, true)
             {
                 LayerIndex = layerIndex,
                 Priority = priority,                                    
@@ -100,34 +97,34 @@ namespace SettingsConverter
                 EndHeightMM = endHeightMM,
             };
 
-            nn.Inset0Count.Total = layupRule.TrueInset0Count;
-            nn.InsetXPCount.Total = layupRule.TrueInsetXPOnlyCount;
+            newLayupRule.Inset0Count.Total = layupRule.TrueInset0Count;
+            newLayupRule.InsetXPCount.Total = layupRule.TrueInsetXPOnlyCount;
 
-            nn.GenerateFiberPerimeters.Total = layupRule.TrueGenerateFiberPerimeters;
-            nn.InsetFOuterCount.Total = layupRule.TrueInsetFOuterCount;
-            nn.InsetFInnerCount.Total = layupRule.TrueInsetFInnerCount;
-            nn.InsetXPOuterWithFiberCount.Total = layupRule.TrueOuterPlasticWhenFiberCount;
-            nn.InsetXPInnerWithFiberCount.Total = layupRule.TrueInnerPlasticWhenFiberCount;
+            newLayupRule.GenerateFiberPerimeters.Total = layupRule.TrueGenerateFiberPerimeters;
+            newLayupRule.InsetFOuterCount.Total = layupRule.TrueInsetFOuterCount;
+            newLayupRule.InsetFInnerCount.Total = layupRule.TrueInsetFInnerCount;
+            newLayupRule.InsetXPOuterWithFiberCount.Total = layupRule.TrueOuterPlasticWhenFiberCount;
+            newLayupRule.InsetXPInnerWithFiberCount.Total = layupRule.TrueInnerPlasticWhenFiberCount;
 
-            nn.GenerateFiberInfill.Total = layupRule.TrueGenerateFiberInfill;
-            nn.InfillFType.Total = (Cyrinia.SettingsDB.Enums.FiberInfillType)((Enum.Parse(typeof(Cyrinia.SettingsDB.Enums.FiberInfillType), layupRule.TrueFiberInfillType.ToString())));
+            newLayupRule.GenerateFiberInfill.Total = layupRule.TrueGenerateFiberInfill;
+            newLayupRule.InfillFType.Total = (Cyrinia.SettingsDB.Enums.FiberInfillType)((Enum.Parse(typeof(Cyrinia.SettingsDB.Enums.FiberInfillType), layupRule.TrueFiberInfillType.ToString())));
 
-            nn.InfillFRhombicFillDensity.Total = layupRule.TrueRombicGridDensity;
-            nn.InfillFRhombicFirstRibAngle.Total = layupRule.TrueRombicGridFirstRibAngle;
-            nn.InfillFRhombicSecondRibAngle.Total = layupRule.TrueRombicGridSecondRibAngle;
+            newLayupRule.InfillFRhombicFillDensity.Total = layupRule.TrueRombicGridDensity;
+            newLayupRule.InfillFRhombicFirstRibAngle.Total = layupRule.TrueRombicGridFirstRibAngle;
+            newLayupRule.InfillFRhombicSecondRibAngle.Total = layupRule.TrueRombicGridSecondRibAngle;
 
-            nn.InfillFAnisogridFillDensity.Total = layupRule.TrueAnisogridDensity;
-            nn.InfillFAnisogridFillAngle.Total = layupRule.TrueAnisogridOrientation;
-            nn.InfillFAnisogridRibsAngle.Total = layupRule.TrueAnisogridAngleBetweenMainRibs;
+            newLayupRule.InfillFAnisogridFillDensity.Total = layupRule.TrueAnisogridDensity;
+            newLayupRule.InfillFAnisogridFillAngle.Total = layupRule.TrueAnisogridOrientation;
+            newLayupRule.InfillFAnisogridRibsAngle.Total = layupRule.TrueAnisogridAngleBetweenMainRibs;
 
-            nn.InfillFIsogridFillDensity.Total = layupRule.TrueIsogridDensity;
-            nn.InfillFIsogridFillAngle.Total = layupRule.TrueIsogridOrientation;
-            nn.InfillFSolidAngleList.Total = layupRule.AngleList;
+            newLayupRule.InfillFIsogridFillDensity.Total = layupRule.TrueIsogridDensity;
+            newLayupRule.InfillFIsogridFillAngle.Total = layupRule.TrueIsogridOrientation;
+            newLayupRule.InfillFSolidAngleList.Total = layupRule.AngleList;
 
-            nn.InfillPCellularFillDensity.Total = layupRule.TrueInfillCPercent;
-            nn.FixChanges();
+            newLayupRule.InfillPCellularFillDensity.Total = layupRule.TrueInfillCPercent;
+            newLayupRule.FixChanges();
 
-            return nn;
+            return newLayupRule;
         }
     }
 }
