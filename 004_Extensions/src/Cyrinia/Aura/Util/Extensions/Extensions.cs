@@ -93,14 +93,14 @@ public static class Extensions
             return [];
         }
 
-        var lst = new List<T>();
+        var reversed = new List<T>();
 
         for (var i = enumerable.Count - 1; i >= 0; i--)
         {
-            lst.Add(enumerable[i]);
+            reversed.Add(enumerable[i]);
         }
 
-        return lst;
+        return reversed;
     }
 
     public static IEnumerable<T> Except<T>(this IEnumerable<T> source, IEnumerable<T> other, Func<T, object> selectorForSource, Func<T, object> selectorForOther)
@@ -132,16 +132,16 @@ public static class ListExtension
     {
         var returnValue = new List<T>();
 
-        foreach (var point in firstPortion)
+        foreach (var portion in firstPortion)
         {
-            returnValue.AddRange(point);
+            returnValue.AddRange(portion);
         }
 
         return returnValue;
     }
 
-    public static bool TrueAny<T>(this IEnumerable<T>? lst)
+    public static bool TrueAny<T>(this IEnumerable<T>? source)
     {
-        return lst?.Any() == true;
+        return source?.Any() == true;
     }
 }
