@@ -250,7 +250,7 @@ namespace Cyrinia.SlicingEngine
             }
 
             var layers = modelLayers.Select(x => x.Value.Select(l => l.AbsoluteZUM).ToList()).ToList();
-            List<int> layersFrom2Arrays = Aura.Engine.Util.GeometryBasics.PolygonHelper.MakeAHugeMess(layers).Distinct().OrderBy(x => x).ToList();
+            List<int> layersFrom2Arrays = Aura.Engine.Util.GeometryBasics.PolygonHelper.Flatten(layers).Distinct().OrderBy(x => x).ToList();
 
             var tasks = new List<Task<List<ISlicedModel>>>();
             foreach (var model in triangleModels)

@@ -890,7 +890,7 @@ public static class SlicerHelper
             if (holesExpansion != 0)
             {
                 var holes = PolygonHelper.Offset(island.Skip(1).ToList(), (long)holesExpansion, 10, false);
-                islandPolygons = PolygonHelper.MakeAHugeMess<List<IntPoint>>(
+                islandPolygons = PolygonHelper.Flatten<List<IntPoint>>(
                     PolygonHelper.Difference(islandPolygons, holes, 10, false, false));
             }
             else

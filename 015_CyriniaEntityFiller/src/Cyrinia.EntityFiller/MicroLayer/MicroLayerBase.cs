@@ -115,8 +115,8 @@ public abstract partial class MicroLayerBase : IInfillAngles, ILayerEntity, IExt
 
         if (AreaAfterInsetP0.TrueAny())
         {
-            var massDefinition = PolygonHelper.MakeAHugeMess(AreaAfterInsetP0);
-            var massForFill = PolygonHelper.MakeAHugeMess(_areaMacroLayer);
+            var massDefinition = PolygonHelper.Flatten(AreaAfterInsetP0);
+            var massForFill = PolygonHelper.Flatten(_areaMacroLayer);
 
             area = PolygonHelper.Difference(massDefinition, massForFill, SPLIT_ISLAND_MIN_DISTANCE);
         }

@@ -194,7 +194,7 @@ public static partial class SupportHelper
             );
 
             layerData[i].Item2.WholeSupportArea = PolygonHelper.Difference(layerData[i].Item2.WholeSupportArea,
-                PolygonHelper.MakeAHugeMess(layerData[i].Item1.BorderInset0)
+                PolygonHelper.Flatten(layerData[i].Item1.BorderInset0)
             );
 
             layerData[i].Item2.WholeSupportArea = layerData[i].Item2.WholeSupportArea == null

@@ -292,7 +292,7 @@ namespace Cyrinia.LayersStruct.PrintLayer
 
             double time = 0;
 
-            List<IPrintIsland> islands = PolygonHelper.MakeAHugeMess<IPrintIsland>(Models.Where(x => x.Islands is not null && x.Islands.Any()).Select(x => x.Islands).ToList());
+            List<IPrintIsland> islands = PolygonHelper.Flatten<IPrintIsland>(Models.Where(x => x.Islands is not null && x.Islands.Any()).Select(x => x.Islands).ToList());
 
             if (fiberPreparation is not null)
                 time += fiberPreparation.Prepare(collectionBuilder, ref lastPointRef, default);

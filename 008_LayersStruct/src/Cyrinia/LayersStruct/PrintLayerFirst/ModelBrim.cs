@@ -45,7 +45,7 @@ namespace Cyrinia.LayersStruct.PrintLayerFirst
 
         public double Prepare(IPPBlocksCollectionBuilder collectionBuilder, ref IntPoint lastPointRef, CancellationToken cancellationToken = default(CancellationToken))
         {
-			List<List<Segment>> all = PolygonHelper.MakeAHugeMess(BrimLoops);
+			List<List<Segment>> all = PolygonHelper.Flatten(BrimLoops);
 			underlayingSegments = collectionBuilder.PolygonOptimizer.Optimize(all, PolygonOptimizer.GetPointByClosestPoint, ref lastPointRef, (int)(sessionSet.Profile.BrimEWUM * 1.5));
 
 	        for (int i = 0; i < underlayingSegments.Count; i++)

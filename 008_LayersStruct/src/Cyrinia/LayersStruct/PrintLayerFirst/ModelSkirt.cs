@@ -48,7 +48,7 @@ namespace Cyrinia.LayersStruct.PrintLayerFirst
         {
 	        IntPoint lastPoint = new IntPoint(collectionBuilder.LastPoint);
 	        
-            List<List<Segment>> all = PolygonHelper.MakeAHugeMess(SkirtLoops);
+            List<List<Segment>> all = PolygonHelper.Flatten(SkirtLoops);
 
             underlayingSegments = collectionBuilder.PolygonOptimizer.Optimize(all, PolygonOptimizer.GetPointByClosestPoint, ref lastPoint, (int)(sessionSet.Profile.SkirtEWUM * 1.5));
 

@@ -466,7 +466,7 @@ namespace Cyrinia.EntityFiller.MicroLayer
 
             var insetLoopsCount = sessionSet.Profile.LoopsCountForInsetXP;
 
-            return PolygonHelper.Clone(PolygonHelper.MakeAHugeMess(
+            return PolygonHelper.Clone(PolygonHelper.Flatten(
                 areaRes!.Select(polygons =>
                     this.GenerateInsetXP(sessionSet, insetLoopsCount, polygons))));
         }
@@ -478,7 +478,7 @@ namespace Cyrinia.EntityFiller.MicroLayer
             if ((!sessionSet.Profile.GenerateFiberPerimeters || sessionSet.Profile.InsetXPInnerWithFiberCount == 0))
                 return areaRes;
 
-            return PolygonHelper.Clone(PolygonHelper.MakeAHugeMess(
+            return PolygonHelper.Clone(PolygonHelper.Flatten(
                 areaRes!.Select(polygons =>
                     this.GenerateInsetXP(sessionSet, sessionSet.Profile.InsetXPInnerWithFiberCount, polygons))));
         }

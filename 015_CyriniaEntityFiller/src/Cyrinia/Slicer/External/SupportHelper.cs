@@ -162,8 +162,8 @@ namespace Cyrinia.EntityFiller
                 );
 
                 boundaryPolygons.AddRange(perimeters); // Offsetting generates new polygons, so we need to add them to take effect
-                Shells.AddRange(partialOutlines.MakeAHugeMess());
-                Shells.AddRange(extrusionOutlines.MakeAHugeMess());
+                Shells.AddRange(partialOutlines.Flatten());
+                Shells.AddRange(extrusionOutlines.Flatten());
             }
             else
             {
@@ -283,8 +283,8 @@ namespace Cyrinia.EntityFiller
 
                 boundaryPolygons = perimeters;
 
-                objectPerimeters.AddRange(partialOutlines.MakeAHugeMess());
-                objectPerimeters.AddRange(extrusionOutlines.MakeAHugeMess());
+                objectPerimeters.AddRange(partialOutlines.Flatten());
+                objectPerimeters.AddRange(extrusionOutlines.Flatten());
             }
             else
             {

@@ -115,7 +115,7 @@ public abstract class SupportIsland : ISupportIsland, IGenerateBlocks
         {
             return null;
         }
-        return Contour.MakeAHugeMess().GetConvexHull();
+        return Contour.Flatten().GetConvexHull();
     }
 
     public bool IsEmpty()

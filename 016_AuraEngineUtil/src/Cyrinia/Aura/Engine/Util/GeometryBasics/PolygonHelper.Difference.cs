@@ -14,8 +14,8 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (!subject.Any() || (clip == null || (!((IEnumerable<List<List<IntPoint>>>)clip).Any())))
                 return alwaysCloneSubject ? subject.Clone() : subject;
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
-            List<List<IntPoint>> subject1 = subject.MakeAHugeMess<List<IntPoint>>();
-            List<List<IntPoint>> clip1 = clip.MakeAHugeMess<List<IntPoint>>();
+            List<List<IntPoint>> subject1 = subject.Flatten<List<IntPoint>>();
+            List<List<IntPoint>> clip1 = clip.Flatten<List<IntPoint>>();
             List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, doNotDeleteSmallArea, alwaysCloneSubject);
             if (polygonListList.Any())
                 polygonList.AddRange(polygonListList);
@@ -34,7 +34,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
         };
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject;
-            List<List<IntPoint>> clip1 = clip.MakeAHugeMess<List<IntPoint>>();
+            List<List<IntPoint>> clip1 = clip.Flatten<List<IntPoint>>();
             List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, false, alwaysCloneSubject);
             if (polygonListList.Any())
                 polygonList.AddRange(polygonListList);
@@ -53,7 +53,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
         };
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject;
-            List<List<IntPoint>> clip1 = clip.MakeAHugeMess<List<IntPoint>>();
+            List<List<IntPoint>> clip1 = clip.Flatten<List<IntPoint>>();
             List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, false, alwaysCloneSubject);
             if (polygonListList.Any())
                 polygonList.AddRange(polygonListList);
@@ -116,7 +116,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             var polyTree = new List<List<IntPoint>>();
 
             Clipper clipper = new Clipper(0);
-            clipper.AddPaths(subject.MakeAHugeMess<List<IntPoint>>(), PolyType.ptSubject, true);
+            clipper.AddPaths(subject.Flatten<List<IntPoint>>(), PolyType.ptSubject, true);
             clipper.AddPath(clip, PolyType.ptClip, true);
 
 
@@ -137,7 +137,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                 return alwaysCloneSubject?subject.Clone():subject;
             List<List<IntPoint>> polyTree = new List<List<IntPoint>>();
             Clipper clipper = new Clipper(0);
-            clipper.AddPaths(((IEnumerable<List<List<IntPoint>>>)subject).MakeAHugeMess<List<IntPoint>>(), PolyType.ptSubject, true);
+            clipper.AddPaths(((IEnumerable<List<List<IntPoint>>>)subject).Flatten<List<IntPoint>>(), PolyType.ptSubject, true);
             clipper.AddPaths(clip, PolyType.ptClip, true);
             clipper.Execute(ClipType.ctDifference, polyTree);
             return polyTree.CleanPolygons(10,false, 8000, 150000).ProcessIntoSeparateIsland();
@@ -153,8 +153,8 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                 return alwaysCloneSubject ? subject.Clone() : subject;
             List<List<IntPoint>> solution = new List<List<IntPoint>>();
             Clipper clipper = new Clipper();
-            clipper.AddPaths(subject.MakeAHugeMess<List<IntPoint>>(), PolyType.ptSubject, true);
-            clipper.AddPaths(clip.MakeAHugeMess<List<IntPoint>>(), PolyType.ptClip, true);
+            clipper.AddPaths(subject.Flatten<List<IntPoint>>(), PolyType.ptSubject, true);
+            clipper.AddPaths(clip.Flatten<List<IntPoint>>(), PolyType.ptClip, true);
             clipper.Execute(ClipType.ctDifference, solution, PolyFillType.pftEvenOdd);
             return solution.CleanPolygons(10,false, 8000, 150000).ProcessIntoSeparateIsland();
         }
@@ -182,7 +182,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                     return new List<List<List<IntPoint>>>((IEnumerable<List<List<IntPoint>>>)(alwaysClonePolys ? one.Clone() : one));
             }
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
-            List<List<IntPoint>> polyTreeOne = one.MakeAHugeMess<List<IntPoint>>();
+            List<List<IntPoint>> polyTreeOne = one.Flatten<List<IntPoint>>();
             List<List<IntPoint>> array = other != null && other.Any<IntPoint>() ? new List<List<IntPoint>>() { other } : new List<List<IntPoint>>();
             List<List<IntPoint>> polyTreeTwo = array;
             foreach (List<List<IntPoint>> polyTree in polyTreeOne.UnionPoly(polyTreeTwo, alwaysClonePolys))

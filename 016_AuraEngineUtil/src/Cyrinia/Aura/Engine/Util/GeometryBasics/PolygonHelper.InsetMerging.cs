@@ -65,7 +65,7 @@ public static partial class PolygonHelper
             }
         }
 
-        var result = MakeAHugeMess(polygonsWithOutError
+        var result = Flatten(polygonsWithOutError
             .Select(s => XorPolyLines(s, s, true, 10)));
         polygonsWithOutError = result.Select(s => s.ToList()).ToList();
 

@@ -13,7 +13,7 @@ public static partial class PolygonHelper
 	{
 		var thatWasUsed = new Dictionary<Segment, Ownership>();
 
-		var allSegmentsTwo = polygonsTwo.MakeAHugeMess();
+		var allSegmentsTwo = polygonsTwo.Flatten();
 		var newPolygonOne = DestructWithPolygon(polygonOne.Clone(), allSegmentsTwo, maxProximityDistance);
 		var newPolygonsTwo = DestructWithPolygon(allSegmentsTwo.Clone(), polygonOne, maxProximityDistance);
 
@@ -183,16 +183,16 @@ public static partial class PolygonHelper
 		return polygon.First().StartPoint.Equals(polygon.Last().EndPoint);
 	}
 
-	public static List<T> MakeAHugeMess<T>(IEnumerable<IEnumerable<T>> firstPortion, IEnumerable<IEnumerable<T>> secondPortion)
+	public static List<T> Flatten<T>(IEnumerable<IEnumerable<T>> firstPortion, IEnumerable<IEnumerable<T>> secondPortion)
 	{
 		if (firstPortion == null)
 			return null;
 		var outList = new List<T>();
-		outList.AddRange(MakeAHugeMess(firstPortion));
-		outList.AddRange(MakeAHugeMess(secondPortion));
+		outList.AddRange(Flatten(firstPortion));
+		outList.AddRange(Flatten(secondPortion));
 		return outList;
 	}
-	public static List<T> MakeAHugeMess<T>(this IEnumerable<IEnumerable<T>> firstPortion)
+	public static List<T> Flatten<T>(this IEnumerable<IEnumerable<T>> firstPortion)
 	{
 		if (firstPortion == null)
 			return null;

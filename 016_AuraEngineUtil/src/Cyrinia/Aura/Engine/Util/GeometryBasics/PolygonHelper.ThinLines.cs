@@ -34,7 +34,7 @@ public static partial class PolygonHelper
         var result1 = islandArea.Offset(-maxProximityDistance / 2)
                                  .Offset(maxProximityDistance / 2);
         var expandedResult1 = result1.Offset(15);
-        var discrepancy1 = islandAbsence.Difference(expandedResult1, 10, false, true).Select(x => ProcessIntoSeparateIsland(x)).MakeAHugeMess();
+        var discrepancy1 = islandAbsence.Difference(expandedResult1, 10, false, true).Select(x => ProcessIntoSeparateIsland(x)).Flatten();
         List<PolylineWithWidth> potentialGapFillings = new List<PolylineWithWidth>();
         foreach (var item in discrepancy1)
         {

@@ -34,8 +34,8 @@ public static partial class PolygonHelper
 
 
         var union = new List<List<List<IntPoint>>>();
-        var onePol =MakeAHugeMess(one);
-        var otherPol = MakeAHugeMess(other);
+        var onePol =Flatten(one);
+        var otherPol = Flatten(other);
         foreach (var im in onePol.UnionPoly(otherPol, alwaysClonePolys))
         {
             union.AddRange(ProcessIntoSeparateIsland(im));
@@ -69,7 +69,7 @@ public static partial class PolygonHelper
         }
         
         var union = new List<List<List<IntPoint>>>();
-        var onePol = MakeAHugeMess(one);
+        var onePol = Flatten(one);
         var otherPol = other;
         
         foreach (var im in onePol.UnionPoly(otherPol, alwaysClonePolys))

@@ -170,7 +170,7 @@ namespace Cyrinia.Aura.Engine.Util.TreeBuilder
       foreach (var node in Nodes)
       {
         var area = node.Data.GetArea();
-        result = result.UnionPoly(area, false).MakeAHugeMess();
+        result = result.UnionPoly(area, false).Flatten();
       }
 
       return result;
