@@ -305,24 +305,24 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                 }
             }
 
-            var inOO = new List<(List<List<IntPoint>> inners, List<List<IntPoint>> outers, bool isOuterEaten)>();
+            var innersAndOuters = new List<(List<List<IntPoint>> inners, List<List<IntPoint>> outers, bool isOuterEaten)>();
             foreach (var inner in shrunk)
             {
                 var outers = new List<List<IntPoint>>() { PolygonHelper.OffsetRound(inner, outerOffset, 10, false).First() };
-                inOO.Add((inner, outers, false));
+                innersAndOuters.Add((inner, outers, false));
             }
 
-            ClearIntersectionsInnerWithOuter_ForOuters(inOO, outerOffset);
+            ClearIntersectionsInnerWithOuter_ForOuters(innersAndOuters, outerOffset);
 
-            for (int i = 0; i < inOO.Count; i++)
+            for (int i = 0; i < innersAndOuters.Count; i++)
             {
-                if (inOO[i].isOuterEaten) { continue; }
-                if (inOO[i].inners == null || !inOO[i].inners.Any()) { continue; }
+                if (innersAndOuters[i].isOuterEaten) { continue; }
+                if (innersAndOuters[i].inners == null || !innersAndOuters[i].inners.Any()) { continue; }
                 InsetFArea area = default;
-                area.Inners = inOO[i].inners;
+                area.Inners = innersAndOuters[i].inners;
                 area.Middle = PolygonHelper.PointsToSegments(
-                    PolygonHelper.OffsetRound(inOO[i].inners, middleOffset, 10, false).First(), true, 1d);
-                area.Outer = inOO[i].outers.First();
+                    PolygonHelper.OffsetRound(innersAndOuters[i].inners, middleOffset, 10, false).First(), true, 1d);
+                area.Outer = innersAndOuters[i].outers.First();
                 ins.Add(area);
             }
 
@@ -476,7 +476,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                                               ref List<List<List<IntPoint>>> outAreaIslandRest,
                                               (List<PolygonPath> List, List<ITreeNode>) paths)
         {
-            var outer = paths.Item1.Where(path => path.middleK < lengthOfCutExtended).ToList();
+            var outer = paths.Item1.Where(path => path.LaidFiberLength < lengthOfCutExtended).ToList();
             if (outer.Any())
             {
                 var outerEaten = new List<List<List<IntPoint>>>();

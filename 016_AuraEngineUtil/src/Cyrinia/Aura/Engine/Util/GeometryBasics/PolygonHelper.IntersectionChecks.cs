@@ -168,14 +168,14 @@ public static partial class PolygonHelper
     [ExcludeFromCodeCoverage]
     public static IntPoint Cross(IntPoint p1s, IntPoint p1e, IntPoint p2s, IntPoint p2e)
     {
-        var ae = p1e.X - p1s.X;
-        var bf = p1e.Y - p1s.Y;
-        var zag = p1e.Z - p1s.Z;
-        var jd = p2e.X - p2s.X;
-        var ke = p2e.Y - p2s.Y;
-        var zml = p2e.Z - p2s.Z;
+        var dx1 = p1e.X - p1s.X;
+        var dy1 = p1e.Y - p1s.Y;
+        var dz1 = p1e.Z - p1s.Z;
+        var dx2 = p2e.X - p2s.X;
+        var dy2 = p2e.Y - p2s.Y;
+        var dz2 = p2e.Z - p2s.Z;
 
-        return new IntPoint(bf * zml - zag * ke, zag * jd - ae * zml, ae * ke - bf * jd);
+        return new IntPoint(dy1 * dz2 - dz1 * dy2, dz1 * dx2 - dx1 * dz2, dx1 * dy2 - dy1 * dx2);
     }
 
     [ExcludeFromCodeCoverage]

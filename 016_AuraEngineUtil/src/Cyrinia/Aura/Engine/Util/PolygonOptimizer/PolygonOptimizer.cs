@@ -342,7 +342,7 @@ namespace Cyrinia.Aura.Engine.Util.PolygonOptimizer
         /// <summary>
         /// Prepares the tree paths of fibre insets for joining: the first loop of a path starts a quarter of
         /// its length further on each layer (the seams spread), every next loop starts at its point nearest
-        /// to where the trimmed loop before ends. Sets <see cref="PolygonPath.middleK"/> to the fibre length
+        /// to where the trimmed loop before ends. Sets <see cref="PolygonPath.LaidFiberLength"/> to the fibre length
         /// the joined path lays, and <see cref="PolygonPath.CanProcess"/> when that reaches lengthOfCutExtended.
         /// </summary>
         public void ProcessPaths(ref List<PolygonPath> paths, int layerIndex, int ewum, int lengthOfCutExtended)
@@ -359,7 +359,7 @@ namespace Cyrinia.Aura.Engine.Util.PolygonOptimizer
                 var nodes = path.Nodes.Where(node => node?.Data.Middle != null && node.Data.Middle.Count > 0).ToList();
                 if (nodes.Count == 0 || nodes.Count != path.Nodes.Count)
                 {
-                    path.middleK = 0;
+                    path.LaidFiberLength = 0;
                     path.CanProcess = false;
                     continue;
                 }
@@ -386,7 +386,7 @@ namespace Cyrinia.Aura.Engine.Util.PolygonOptimizer
                     previousEnd = trimmed[^1].EndPoint;
                 }
 
-                path.middleK = laid;
+                path.LaidFiberLength = laid;
                 path.CanProcess = laid >= lengthOfCutExtended;
             }
         }

@@ -19,7 +19,7 @@ namespace Cyrinia.Aura.Engine.Util.TreeBuilder
     public bool CanProcess { get; set; }
 
     /// <summary>Set by <see cref="PolygonOptimizer.PolygonOptimizer.ProcessPaths"/>: length (microns) of fibre the joined path lays.</summary>
-    public long middleK { get; set; }
+    public long LaidFiberLength { get; set; }
 
     public virtual long Length
     {

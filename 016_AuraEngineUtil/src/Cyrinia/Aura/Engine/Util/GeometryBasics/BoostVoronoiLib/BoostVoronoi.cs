@@ -160,7 +160,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib
                 if (!sites[i].IsSegment)
                     Add(sites[i].Point.X, sites[i].Point.Y, i);
 
-            var totalLength = sites.Where(s => s.IsSegment).Sum(s => Math.Sqrt(Length2(s.Segment)));
+            var totalLength = sites.Where(s => s.IsSegment).Sum(s => Math.Sqrt(LengthSquared(s.Segment)));
             var spacing = Math.Max(MaxSampleSpacing, totalLength / MaxSamples);
 
             for (var i = 0; i < sites.Count; i++)
@@ -171,7 +171,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib
 
                 var a = site.Segment.StartPoint;
                 var b = site.Segment.EndPoint;
-                var length = Math.Sqrt(Length2(site.Segment));
+                var length = Math.Sqrt(LengthSquared(site.Segment));
                 foreach (var d in SampleDistances(length, spacing))
                 {
                     var t = d / length;
@@ -217,7 +217,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.BoostVoronoiLib
             return result;
         }
 
-        private static double Length2(Segment segment)
+        private static double LengthSquared(Segment segment)
         {
             var dx = (double)(segment.EndPoint.X - segment.StartPoint.X);
             var dy = (double)(segment.EndPoint.Y - segment.StartPoint.Y);

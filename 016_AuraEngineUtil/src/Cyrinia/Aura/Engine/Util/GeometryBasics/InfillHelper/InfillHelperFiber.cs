@@ -540,16 +540,16 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
         {
             var lengthHead = diagonal / Math.Cos(roofingAngle);
             var roofDegree = Math.PI / 2 - roofingAngle;
-            var kek = ((lengthHead * Math.Cos(roofDegree) * Math.Tan(roofDegree / 2)) - outline) * Math.Tan(angleGrad * Math.PI / 180);
-            var cycleLengt = (int)(currentHeight / kek);
+            var cycleHeight = ((lengthHead * Math.Cos(roofDegree) * Math.Tan(roofDegree / 2)) - outline) * Math.Tan(angleGrad * Math.PI / 180);
+            var cycleLengt = (int)(currentHeight / cycleHeight);
             double residue;
             if (cycleLengt % 2 == 0)
             {
-                residue = currentHeight - (cycleLengt * kek);
+                residue = currentHeight - (cycleLengt * cycleHeight);
             }
             else
             {
-                residue = kek - (currentHeight - (cycleLengt * kek));
+                residue = cycleHeight - (currentHeight - (cycleLengt * cycleHeight));
             }
             var res = residue / Math.Tan(angleGrad * Math.PI / 180);
             return (int)res;

@@ -151,7 +151,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 new MSClipperLib.IntPoint(boundingBox.Max.X - center.X, boundingBox.Max.Y - center.Y, 0L));
             long lengthTotal = (long)Math.Ceiling((double)centeredBox.Max.X / infillPositionIncrement);
             long crossLine = (long)Math.Ceiling((double)centeredBox.Max.Y / infillPositionIncrement);
-            List<MSClipperLib.IntPoint> generatedData = GeometryUtils.RotatePolyline(this.generatedData(lengthTotal, crossLine, infillPositionIncrement), infillAngleRadians);
+            List<MSClipperLib.IntPoint> generatedData = GeometryUtils.RotatePolyline(this.GenerateOctagramSpiralPoints(lengthTotal, crossLine, infillPositionIncrement), infillAngleRadians);
 
             foreach (List<MSClipperLib.IntPoint> result in results)
             {
@@ -181,7 +181,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
             }
             return outSegmentList;
         }
-        private List<MSClipperLib.IntPoint> generatedData(
+        private List<MSClipperLib.IntPoint> GenerateOctagramSpiralPoints(
           long lengthTotal,
           long crossLine,
           double positionIncrement)

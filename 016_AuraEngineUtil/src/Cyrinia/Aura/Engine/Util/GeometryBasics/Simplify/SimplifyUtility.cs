@@ -28,7 +28,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.Simplify
         /// <param name="srcPoints">The original line</param>
         /// <param name="destPoints">Destination after shrinking the line</param>
         /// <param name="tolerance">tolerance</param>
-        private static void Simplyfyuall(
+        private static void SimplifyBetween(
             IReadOnlyList<IntPoint> srcPoints,
             ICollection<IntPoint>   destPoints,
             long                    tolerance,
@@ -52,12 +52,12 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.Simplify
 
             if (notable > tolerance)
             {
-                Simplyfyuall(srcPoints, destPoints, tolerance, startIndex, middle);
+                SimplifyBetween(srcPoints, destPoints, tolerance, startIndex, middle);
 
                 destPoints.Add(srcPoints[middle]);
 
 
-                Simplyfyuall(srcPoints, destPoints, tolerance, middle, endIndex);
+                SimplifyBetween(srcPoints, destPoints, tolerance, middle, endIndex);
             }
         }
 
@@ -80,7 +80,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.Simplify
             }
 
             List<IntPoint> destPoints = new List<IntPoint>() {srcPoints[0]};
-            Simplyfyuall(srcPoints, destPoints, tolerance, 0, srcPoints.Count - 1);
+            SimplifyBetween(srcPoints, destPoints, tolerance, 0, srcPoints.Count - 1);
 
             destPoints.Add(srcPoints[srcPoints.Count - 1]);
 
