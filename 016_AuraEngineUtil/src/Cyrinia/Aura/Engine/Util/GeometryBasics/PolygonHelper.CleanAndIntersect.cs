@@ -194,8 +194,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
       clipper.AddPaths(clip, PolyType.ptClip, true);
       PolyTree polyTree = new PolyTree();
       clipper.Execute(ClipType.ctIntersection, polyTree);
-      List<List<IntPoint>> res = CleanPolygons(Clipper.ClosedPathsFromPolyTree(polyTree));
-      return res;
+      return CleanPolygons(Clipper.ClosedPathsFromPolyTree(polyTree));
     }
     public static List<List<IntPoint>> Intersect(this List<List<IntPoint>> subject, List<List<IntPoint>> clip) {
       Clipper clipper = new Clipper();

@@ -11,7 +11,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
         {
             if (subject == null || !subject.Any())
                 return new List<List<List<IntPoint>>>();
-            if (!subject.Any() || (clip == null || (!((IEnumerable<List<List<IntPoint>>>)clip).Any())))
+            if (!subject.Any() || (clip == null || !clip.Any()))
                 return alwaysCloneSubject ? subject.Clone() : subject;
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> subject1 = subject.Flatten<List<IntPoint>>();
@@ -27,15 +27,14 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
         {
             if (subject == null || !subject.Any())
                 return new List<List<List<IntPoint>>>();
-            if (!subject.Any() || (clip == null || (!((IEnumerable<List<List<IntPoint>>>)clip).Any())))
+            if (!subject.Any() || (clip == null || !clip.Any()))
                 return new List<List<List<IntPoint>>>()
         {
           alwaysCloneSubject?subject.Clone():subject
         };
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
-            List<List<IntPoint>> subject1 = subject;
             List<List<IntPoint>> clip1 = clip.Flatten<List<IntPoint>>();
-            List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, false, alwaysCloneSubject);
+            List<List<List<IntPoint>>> polygonListList = subject.Difference(clip1, clearDistance, false, alwaysCloneSubject);
             if (polygonListList.Any())
                 polygonList.AddRange(polygonListList);
             return polygonList;
@@ -46,15 +45,14 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
         {
             if (subject == null || !subject.Any())
                 return new List<List<List<IntPoint>>>();
-            if (!subject.Any() || (clip == null || (!((IEnumerable<List<List<IntPoint>>>)clip).Any())))
+            if (!subject.Any() || (clip == null || !clip.Any()))
                 return new List<List<List<IntPoint>>>()
         {
           alwaysCloneSubject?subject.Clone():subject
         };
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
-            List<List<IntPoint>> subject1 = subject;
             List<List<IntPoint>> clip1 = clip.Flatten<List<IntPoint>>();
-            List<List<List<IntPoint>>> polygonListList = subject1.Difference(clip1, clearDistance, false, alwaysCloneSubject);
+            List<List<List<IntPoint>>> polygonListList = subject.Difference(clip1, clearDistance, false, alwaysCloneSubject);
             if (polygonListList.Any())
                 polygonList.AddRange(polygonListList);
             return polygonList;
@@ -137,7 +135,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
                 return alwaysCloneSubject?subject.Clone():subject;
             List<List<IntPoint>> polyTree = new List<List<IntPoint>>();
             Clipper clipper = new Clipper(0);
-            clipper.AddPaths(((IEnumerable<List<List<IntPoint>>>)subject).Flatten<List<IntPoint>>(), PolyType.ptSubject, true);
+            clipper.AddPaths(subject.Flatten<List<IntPoint>>(), PolyType.ptSubject, true);
             clipper.AddPaths(clip, PolyType.ptClip, true);
             clipper.Execute(ClipType.ctDifference, polyTree);
             return polyTree.CleanPolygons(10,false, 8000, 150000).ProcessIntoSeparateIsland();
@@ -164,7 +162,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
           this List<List<List<IntPoint>>> one, List<IntPoint> other, bool alwaysClonePolys = true)
         {
             if (one == null && other == null)
-                return (List<List<List<IntPoint>>>)null;
+                return null;
             if (one == null || !one.Any<List<List<IntPoint>>>())
             {
                 if (other != null && other.Any<IntPoint>())
@@ -179,14 +177,13 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics
             if (other == null || !other.Any<IntPoint>())
             {
                 if (one != null && one.Any<List<List<IntPoint>>>())
-                    return new List<List<List<IntPoint>>>((IEnumerable<List<List<IntPoint>>>)(alwaysClonePolys ? one.Clone() : one));
+                    return new List<List<List<IntPoint>>>(alwaysClonePolys ? one.Clone() : one);
             }
             List<List<List<IntPoint>>> polygonList = new List<List<List<IntPoint>>>();
             List<List<IntPoint>> polyTreeOne = one.Flatten<List<IntPoint>>();
-            List<List<IntPoint>> array = other != null && other.Any<IntPoint>() ? new List<List<IntPoint>>() { other } : new List<List<IntPoint>>();
-            List<List<IntPoint>> polyTreeTwo = array;
+            List<List<IntPoint>> polyTreeTwo = other != null && other.Any<IntPoint>() ? new List<List<IntPoint>>() { other } : new List<List<IntPoint>>();
             foreach (List<List<IntPoint>> polyTree in polyTreeOne.UnionPoly(polyTreeTwo, alwaysClonePolys))
-                polygonList.AddRange((IEnumerable<List<List<IntPoint>>>)polyTree.ProcessIntoSeparateIsland());
+                polygonList.AddRange(polyTree.ProcessIntoSeparateIsland());
             return polygonList;
         }
     }

@@ -205,9 +205,7 @@ public static partial class PolygonHelper
             return false;
         }
 
-        var check = Cross(p00, p01, p00, pointCheck).LengthSquaredDouble() < LengthSquared(p00, p01) * 4.0;
-
-        return check;
+        return Cross(p00, p01, p00, pointCheck).LengthSquaredDouble() < LengthSquared(p00, p01) * 4.0;
     }
 
     public static bool HasIntersect(IntPoint p00, IntPoint p01, IntPoint p10, IntPoint p11, out IntPoint? intersectPoint)
@@ -261,8 +259,6 @@ public static partial class PolygonHelper
 
     public static bool HasIntersect(this List<Segment> one, Segment two, out IntPoint intersectionPoint, out Segment? oneIntersectionSegment, out Segment? twoIntersectionSegment)
     {
-        var hassIntersection = false;
-
         foreach (var item in one)
         {
             if (HasIntersect(item.StartPoint, item.EndPoint, two.StartPoint, two.EndPoint, out IntPoint? res))
@@ -281,9 +277,8 @@ public static partial class PolygonHelper
 
                 oneIntersectionSegment = item;
                 twoIntersectionSegment = two;
-                hassIntersection = true;
 
-                return hassIntersection;
+                return true;
             }
         }
 

@@ -70,9 +70,8 @@ public static partial class PolygonHelper
         
         var union = new List<List<List<IntPoint>>>();
         var onePol = Flatten(one);
-        var otherPol = other;
         
-        foreach (var im in onePol.UnionPoly(otherPol, alwaysClonePolys))
+        foreach (var im in onePol.UnionPoly(other, alwaysClonePolys))
         {
             union.AddRange(ProcessIntoSeparateIsland(im));
         }

@@ -105,7 +105,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
             foreach (List<List<MSClipperLib.IntPoint>> areaIsland in areaIslands)
             {
                 foreach (List<MSClipperLib.IntPoint> areaOutline in areaIsland)
-                    areaOutlines.AddRange((IEnumerable<MSClipperLib.IntPoint>)areaOutline);
+                    areaOutlines.AddRange(areaOutline);
             }
             if (!areaOutlines.Any<MSClipperLib.IntPoint>())
                 return new List<List<Segment>>();
@@ -115,7 +115,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
             {
                 List<List<Segment>> infillSegments = this.GenerateInfillForOctagramSpiral(areaIsland, boundingBox, ewum, infillPercent, angle, infillExtendIntoPerimeters);
                 if (infillSegments.Any())
-                    outData.AddRange((IEnumerable<List<Segment>>)infillSegments);
+                    outData.AddRange(infillSegments);
             }
             return outData;
         }
@@ -135,12 +135,12 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 clipper.AddPath(outline, PolyType.ptSubject, true);
                 List<List<MSClipperLib.IntPoint>> result = new List<List<MSClipperLib.IntPoint>>();
                 clipper.Execute(ClipType.ctUnion, result, PolyFillType.pftPositive, PolyFillType.pftPositive);
-                results.AddRange((IEnumerable<List<MSClipperLib.IntPoint>>)result);
+                results.AddRange(result);
             }
             List<List<Segment>> outSegmentList = new List<List<Segment>>();
             if (!results.Any<List<MSClipperLib.IntPoint>>())
                 return outSegmentList;
-            double infillAngleRadians = angle * 3.1415926535897931 / 180.0;
+            double infillAngleRadians = angle * Math.PI / 180.0;
             double infillFraction = (double)infillPercent / 100.0;
             if (infillFraction < 0.01)
                 return new List<List<Segment>>();
@@ -230,7 +230,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
             {
                 List<List<Segment>> triHexagonInfill = this.GetTriHexagonInfill(areaOutlines, ewum, infillPercent, angle, infillExtendIntoPerimeters, layerIndex, infillLayerHeight);
                 if (triHexagonInfill.Any<List<Segment>>())
-                    outData.AddRange((IEnumerable<List<Segment>>)triHexagonInfill);
+                    outData.AddRange(triHexagonInfill);
             }
             return outData;
         }
@@ -256,7 +256,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                     {
                         List<List<MSClipperLib.IntPoint>> sourceHoles = holes.Where<List<MSClipperLib.IntPoint>>((Func<List<MSClipperLib.IntPoint>, bool>)(x => MSClipperLib.Clipper.PointInPolygon(x[0], source) != 0)).ToList<List<MSClipperLib.IntPoint>>();
                         List<List<Segment>> item = this.BuildInfillSegments(source, new Polygons(sourceHoles), ewum, infillPercent, angle, infillExtendIntoPerimeters);
-                        outData.AddRange((IEnumerable<List<Segment>>)item);
+                        outData.AddRange(item);
                     }
                 }
             }
