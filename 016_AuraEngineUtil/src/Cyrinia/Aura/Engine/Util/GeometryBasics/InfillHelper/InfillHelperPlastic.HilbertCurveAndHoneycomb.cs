@@ -230,7 +230,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
 
         List<List<Segment>> SegmentsInsideIsland(List<IntPoint> polygon, List<List<IntPoint>> holes, ConnectorPaths values, double angle, long extendDistance)
         {
-            var context = new AngleContext2 { Distance = angle };
+            var context = new AngleContext { Angle = angle };
 
             var ret = new List<List<Segment>>();
 
@@ -239,7 +239,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
                 var box = GeometryUtils.GetBoundingBox(polygon);
                 context.Probe = values.Pivot;
 
-                (long xMin, long yMin, long xMax, long yMax) = RotateBounds(box, values, context.Distance, context.Probe);
+                (long xMin, long yMin, long xMax, long yMax) = RotateBounds(box, values, context.Angle, context.Probe);
 
                 if (extendDistance > 0)
                 {

@@ -47,15 +47,15 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
         }
 
         /// <summary>Turns pattern paths by the angle (radians, counter-clockwise) about the probe point.</summary>
-        private sealed class AngleContext2
+        private sealed class AngleContext
         {
-            public double Distance { get; set; }
+            public double Angle { get; set; }
 
             public IntPoint Probe { get; set; }
 
             public List<IntPoint> RotatePath(List<IntPoint> path)
             {
-                return path.Select(point => GeometryUtils.RotatePoint(point, Distance, Probe)).ToList();
+                return path.Select(point => GeometryUtils.RotatePoint(point, Angle, Probe)).ToList();
             }
         }
 
