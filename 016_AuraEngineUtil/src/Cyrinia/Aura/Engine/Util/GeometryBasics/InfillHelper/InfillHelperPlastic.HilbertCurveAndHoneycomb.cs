@@ -118,7 +118,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
 
             for (long i = 0; i < totalTriangles; i++)
             {
-                IntPoint p = HilbertPointForIndex2(i);
+                IntPoint p = HilbertPointForIndex(i);
                 var translated_p = new IntPoint(
                     (long)((p.X + left)*period),
                     (long)((p.Y + bottom)*period),
@@ -128,7 +128,7 @@ namespace Cyrinia.Aura.Engine.Util.GeometryBasics.InfillHelper
             return allpoints;
         }
 
-        IntPoint HilbertPointForIndex2(long index)
+        IntPoint HilbertPointForIndex(long index)
         {
             int[] nextState = { 4, 0, 0, 12, 0, 4, 4, 8, 12, 8, 8, 4, 8, 12, 12, 0 };
             int[] xBits = { 0, 1, 1, 0, 0, 0, 1, 1, 1, 0, 0, 1, 1, 1, 0, 0 };
