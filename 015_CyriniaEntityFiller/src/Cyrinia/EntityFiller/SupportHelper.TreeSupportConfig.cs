@@ -81,8 +81,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double MaxMoveDistance
             {
-                get => Ͱ;
-                set => Ͱ = value;
+                get => maxMoveDistanceValue;
+                set => maxMoveDistanceValue = value;
             }
 
             /// <summary>
@@ -90,8 +90,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double RadiusSampleResolution
             {
-                get => ͱ;
-                set => ͱ = value;
+                get => radiusSampleResolutionValue;
+                set => radiusSampleResolutionValue = value;
             }
 
             #endregion
@@ -103,8 +103,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int InterfaceTopLayers
             {
-                get => Ͳ;
-                set => Ͳ = value;
+                get => interfaceTopLayersValue;
+                set => interfaceTopLayersValue = value;
             }
 
             /// <summary>
@@ -112,8 +112,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int InterfaceBottomLayers
             {
-                get => ͳ;
-                set => ͳ = value;
+                get => interfaceBottomLayersValue;
+                set => interfaceBottomLayersValue = value;
             }
 
             /// <summary>
@@ -121,8 +121,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double InterfaceTopLineSpacingMM
             {
-                get => ʹ;
-                set => ʹ = value;
+                get => interfaceTopLineSpacingMMValue;
+                set => interfaceTopLineSpacingMMValue = value;
             }
 
             /// <summary>
@@ -157,8 +157,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double InterfaceLineDensity
             {
-                get => Ͷ;
-                set => Ͷ = value;
+                get => interfaceLineDensityValue;
+                set => interfaceLineDensityValue = value;
             }
 
             #endregion
@@ -170,8 +170,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int WallCount
             {
-                get => ͷ;
-                set => ͷ = value;
+                get => wallCountValue;
+                set => wallCountValue = value;
             }
 
             /// <summary>
@@ -207,8 +207,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double SupportZDistance
             {
-                get => ͺ;
-                set => ͺ = value;
+                get => supportZDistanceValue;
+                set => supportZDistanceValue = value;
             }
 
             /// <summary>
@@ -226,8 +226,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double SupportTopDistance
             {
-                get => ͻ;
-                set => ͻ = value;
+                get => supportTopDistanceValue;
+                set => supportTopDistanceValue = value;
             }
 
             /// <summary>
@@ -236,8 +236,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double SupportBottomDistance
             {
-                get => ͼ;
-                set => ͼ = value;
+                get => supportBottomDistanceValue;
+                set => supportBottomDistanceValue = value;
             }
 
             #endregion
@@ -251,8 +251,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public bool UseIndependentSupportLayerHeight
             {
-                get => ͽ;
-                set => ͽ = value;
+                get => useIndependentSupportLayerHeightValue;
+                set => useIndependentSupportLayerHeightValue = value;
             }
 
             /// <summary>
@@ -269,8 +269,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public bool IsBuildOnBuildplateOnly
             {
-                get => Ϳ;
-                set => Ϳ = value;
+                get => isBuildOnBuildplateOnlyValue;
+                set => isBuildOnBuildplateOnlyValue = value;
             }
 
 
@@ -335,8 +335,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public bool EnableOptimization
             {
-                get => Ά;
-                set => Ά = value;
+                get => enableOptimizationValue;
+                set => enableOptimizationValue = value;
             }
 
             /// <summary>
@@ -353,8 +353,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public bool EnablePruning
             {
-                get => Έ;
-                set => Έ = value;
+                get => enablePruningValue;
+                set => enablePruningValue = value;
             }
 
             /// <summary>
@@ -362,8 +362,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public bool EnableSmoothing
             {
-                get => Ή;
-                set => Ή = value;
+                get => enableSmoothingValue;
+                set => enableSmoothingValue = value;
             }
 
             /// <summary>
@@ -371,8 +371,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int SmoothingIterations
             {
-                get => Ί;
-                set => Ί = value;
+                get => smoothingIterationsValue;
+                set => smoothingIterationsValue = value;
             }
 
             /// <summary>
@@ -389,8 +389,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double SupportDensity
             {
-                get => Ό;
-                set => Ό = value;
+                get => supportDensityValue;
+                set => supportDensityValue = value;
             }
 
             /// <summary>
@@ -409,8 +409,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double DiameterAngleScaleFactor
             {
-                get => Ύ;
-                set => Ύ = value;
+                get => diameterAngleScaleFactorValue;
+                set => diameterAngleScaleFactorValue = value;
             }
 
             /// <summary>
@@ -418,8 +418,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double MinSupportArea
             {
-                get => Ώ;
-                set => Ώ = value;
+                get => minSupportAreaValue;
+                set => minSupportAreaValue = value;
             }
 
             /// <summary>
@@ -436,8 +436,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double MaxSupportArea
             {
-                get => ΐ;
-                set => ΐ = value;
+                get => maxSupportAreaValue;
+                set => maxSupportAreaValue = value;
             }
 
             /// <summary>
@@ -445,8 +445,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int MaxNodesPerLayerForCircle
             {
-                get => Α;
-                set => Α = value;
+                get => maxNodesPerLayerForCircleValue;
+                set => maxNodesPerLayerForCircleValue = value;
             }
 
             /// <summary>
@@ -454,8 +454,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double MaxBranchAngleDegree
             {
-                get => Β;
-                set => Β = value;
+                get => maxBranchAngleDegreeValue;
+                set => maxBranchAngleDegreeValue = value;
             }
 
             /// <summary>
@@ -463,8 +463,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double MinBranchDistanceMM
             {
-                get => Γ;
-                set => Γ = value;
+                get => minBranchDistanceMMValue;
+                set => minBranchDistanceMMValue = value;
             }
 
             /// <summary>
@@ -472,8 +472,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double BranchMergeDistanceMM
             {
-                get => Δ;
-                set => Δ = value;
+                get => branchMergeDistanceMMValue;
+                set => branchMergeDistanceMMValue = value;
             }
 
             #endregion
@@ -485,8 +485,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int ParallelThreadCount
             {
-                get => Ε;
-                set => Ε = value;
+                get => parallelThreadCountValue;
+                set => parallelThreadCountValue = value;
             }
 
             /// <summary>
@@ -503,8 +503,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public bool EnableParallel
             {
-                get => Ζ;
-                set => Ζ = value;
+                get => enableParallelValue;
+                set => enableParallelValue = value;
             }
 
             /// <summary>
@@ -512,8 +512,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int CacheSizeLimit
             {
-                get => Η;
-                set => Η = value;
+                get => cacheSizeLimitValue;
+                set => cacheSizeLimitValue = value;
             }
 
             /// <summary>
@@ -521,8 +521,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public bool EnablePreComputation
             {
-                get => Θ;
-                set => Θ = value;
+                get => enablePreComputationValue;
+                set => enablePreComputationValue = value;
             }
 
             /// <summary>
@@ -530,8 +530,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public int ChunkSize
             {
-                get => Ι;
-                set => Ι = value;
+                get => chunkSizeValue;
+                set => chunkSizeValue = value;
             }
 
             #endregion
@@ -817,11 +817,11 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double GetTanAngle()
             {
-                if (!Κ.HasValue)
+                if (!cachedTanSupportAngle.HasValue)
                 {
-                    Κ = Math.Tan(SupportAngleDegree * Math.PI / 180.0);
+                    cachedTanSupportAngle = Math.Tan(SupportAngleDegree * Math.PI / 180.0);
                 }
-                return Κ.Value;
+                return cachedTanSupportAngle.Value;
             }
 
             /// <summary>
@@ -829,7 +829,7 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public void ClearCache()
             {
-                Κ = null;
+                cachedTanSupportAngle = null;
             }
 
             /// <summary>
