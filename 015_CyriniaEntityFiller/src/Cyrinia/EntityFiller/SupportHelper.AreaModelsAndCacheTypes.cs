@@ -211,7 +211,7 @@ public static partial class SupportHelper
 
         public LayerCollisionMap(List<List<IntPoint>> polygons, int level)
         {
-            wr(polygons, level);
+            RecordPolygons(polygons, level);
         }
     }
 

@@ -132,9 +132,9 @@ namespace Cyrinia.EntityFiller
                 get
                 {
                     var totalArea = 0.0;
-                    totalArea += acn(OuterContours);
-                    totalArea += acn(HoleContours);
-                    totalArea += acn(BridgeContours);
+                    totalArea += SumOfAbsoluteAreas(OuterContours);
+                    totalArea += SumOfAbsoluteAreas(HoleContours);
+                    totalArea += SumOfAbsoluteAreas(BridgeContours);
                     return totalArea / 1000000.0; // Convert to mm²
                 }
             }

@@ -65,7 +65,7 @@ public static partial class SupportHelper
         return polygon.holes == null || polygon.holes.All(hole => Clipper.PointInPolygon(point, hole) != 1);
     }
 
-    private static double acn(List<List<IntPoint>> contours) => contours?.Sum(c => Math.Abs(Clipper.Area(c))) ?? 0.0;
+    private static double SumOfAbsoluteAreas(List<List<IntPoint>> contours) => contours?.Sum(c => Math.Abs(Clipper.Area(c))) ?? 0.0;
 
     internal static double Area(List<IntPoint> polygon) => polygon == null ? 0.0 : Clipper.Area(polygon);
 

@@ -157,7 +157,7 @@ public static partial class SupportHelper
     private partial class LayerCollisionMap
     {
         /// <summary>Records the polygons of the given level.</summary>
-        private void wr(List<List<IntPoint>> polygons, int level)
+        private void RecordPolygons(List<List<IntPoint>> polygons, int level)
         {
             AddRegion(polygons, level);
         }
