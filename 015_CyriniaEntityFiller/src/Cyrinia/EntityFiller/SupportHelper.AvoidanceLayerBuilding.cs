@@ -261,7 +261,7 @@ namespace Cyrinia.EntityFiller
         {
             var result = new AvoidanceData()
             {
-                Radius2 = radiusMm,
+                Radius = radiusMm,
                 Ticks = (long)(radiusMm * 1000.0),
                 IsSolid = isConcentric,
                 Depth = path.Count,
@@ -288,7 +288,7 @@ namespace Cyrinia.EntityFiller
             state.Config = config;
             state.Layer = layer;
             state.Layers = allLayers;
-            state.LayerIndex3 = layerIndex;
+            state.LayerIndex = layerIndex;
             state.AreaBag = new ConcurrentBag<List<List<IntPoint>>>();
             state.InsetBag = new ConcurrentBag<List<List<IntPoint>>>();
             state.BorderBag = new ConcurrentBag<List<List<IntPoint>>>();
@@ -301,7 +301,7 @@ namespace Cyrinia.EntityFiller
             var areaGroups = state.AreaBag.ToList();
             var insetGroups = state.InsetBag.ToList();
             var borderGroups = state.BorderBag.ToList();
-            var bagContours = GetBagChildLayers(state.LayerIndex3);
+            var bagContours = GetBagChildLayers(state.LayerIndex);
             var outerGroups = UnionPolygonGroups(areaGroups);
             var holeGroups = UnionPolygonGroups(insetGroups);
             var islandGroups = UnionPolygonGroups(borderGroups);
@@ -321,7 +321,7 @@ namespace Cyrinia.EntityFiller
                 OuterGroups = outerGroups,
                 HoleGroups = holeGroups,
                 IslandGroups = islandGroups,
-                LayerCount = state.LayerIndex3
+                LayerCount = state.LayerIndex
             };
         }
 

@@ -230,59 +230,59 @@ namespace Cyrinia.EntityFiller
 
         private class GraphContext
         {
-            float positionX;
-            float positionY;
-            float positionZ;
-            int layerIndex;
-            public float PositionX
+            float maxMovement;
+            float elevationThreshold;
+            float distanceToTopThresholdMM;
+            int iterationCount;
+            public float MaxMovement
             {
                 get
                 {
-                    return positionX;
+                    return maxMovement;
                 }
 
                 set
                 {
-                    positionX = value;
+                    maxMovement = value;
                 }
             }
 
-            public float PositionY
+            public float ElevationThreshold
             {
                 get
                 {
-                    return positionY;
+                    return elevationThreshold;
                 }
 
                 set
                 {
-                    positionY = value;
+                    elevationThreshold = value;
                 }
             }
 
-            public float PositionZ
+            public float DistanceToTopThresholdMM
             {
                 get
                 {
-                    return positionZ;
+                    return distanceToTopThresholdMM;
                 }
 
                 set
                 {
-                    positionZ = value;
+                    distanceToTopThresholdMM = value;
                 }
             }
 
-            public int LayerIndex2
+            public int IterationCount
             {
                 get
                 {
-                    return layerIndex;
+                    return iterationCount;
                 }
 
                 set
                 {
-                    layerIndex = value;
+                    iterationCount = value;
                 }
             }
         }
@@ -398,7 +398,7 @@ namespace Cyrinia.EntityFiller
             long ticks;
             bool isSolid;
             int depth;
-            public double Radius2
+            public double Radius
             {
                 get
                 {

@@ -84,7 +84,7 @@ namespace Cyrinia.EntityFiller
                     MarkPointRolesForLayer(layer, layers, sessionSet);
                 }
 
-                return new ContactPointsBuilder { Session = sessionSet, Layers = layers, CancelToken = token, OverhangRegions2 = overhangRegions }.BuildContactPoints();
+                return new ContactPointsBuilder { Session = sessionSet, Layers = layers, CancelToken = token, OverhangRegions = overhangRegions }.BuildContactPoints();
             }, token);
         }
 

@@ -26,17 +26,17 @@ public static partial class SupportHelper
                 return;
             }
 
-            List<OverhangRegion> layerRegions = Context.OverhangRegions2.Where(filter.MatchesLayer).ToList();
+            List<OverhangRegion> layerRegions = Context.OverhangRegions.Where(filter.MatchesLayer).ToList();
             if (!layerRegions.Any())
             {
                 return;
             }
 
-            List<SupportNode>? nodes = SupportHelper.GenerateTipNodes(Context.Layers, Context.Layers[filter.TargetLayer], LayerZ, layerRegions, CollisionPoints, SupportConfig2, filter.TargetLayer);
+            List<SupportNode>? nodes = SupportHelper.GenerateTipNodes(Context.Layers, Context.Layers[filter.TargetLayer], LayerZ, layerRegions, CollisionPoints, TreeConfig, filter.TargetLayer);
             if (nodes != null && nodes.Any())
             {
-                int targetIndex = SupportConfig2.SupportDoAirgaps ? (filter.TargetLayer - SupportConfig2.SupportAirGapTop - 1) : (filter.TargetLayer - 1);
-                NodesByLayer5[targetIndex] = nodes;
+                int targetIndex = TreeConfig.SupportDoAirgaps ? (filter.TargetLayer - TreeConfig.SupportAirGapTop - 1) : (filter.TargetLayer - 1);
+                NodesByLayer[targetIndex] = nodes;
                 PendingLayers.Add(filter.TargetLayer);
             }
         }
@@ -72,7 +72,7 @@ public static partial class SupportHelper
 
         public int TopDistance;
 
-        public bool SharpTail2;
+        public bool IsSharpTail;
 
         public TreeSupportConfig InterfaceConfig;
 
@@ -130,7 +130,7 @@ public static partial class SupportHelper
                 Valid = true,
                 ToBuildplate = true,
                 Overhang = overhang,
-                IsSharpTail = SharpTail2,
+                IsSharpTail = IsSharpTail,
                 SupportRoofLayersBelow = (InterfaceConfig.GenerateSupportTopInterface ? InterfaceConfig.InterfaceTopLayers : 0),
                 Type = TreeNodeType.eCircle,
                 IsCorner = false
@@ -231,7 +231,7 @@ public static partial class SupportHelper
 
     private sealed class AvoidanceWorker
     {
-        public AvoidanceCache AvoidanceCache2;
+        public AvoidanceCache Cache;
 
         public List<SupportLayerData> Layers;
 
@@ -248,7 +248,7 @@ public static partial class SupportHelper
             int key = entry.Key;
             foreach (double item in entry.Value)
             {
-                AvoidanceCache2.GetAvoidance(key, item);
+                Cache.GetAvoidance(key, item);
                 GetCollision(Layers, 0.0, key, Config);
                 GetCollision(Layers, item, key, Config);
                 lock (Lock)

@@ -281,7 +281,7 @@ public static partial class SupportHelper
             TreeSupportConfig config)
     {
         var worker = new AvoidanceWorker();
-        worker.AvoidanceCache2 = cache;
+        worker.Cache = cache;
         worker.Layers = layers;
         worker.Config = config;
 

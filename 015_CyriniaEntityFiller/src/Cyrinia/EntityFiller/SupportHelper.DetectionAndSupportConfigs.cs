@@ -766,7 +766,7 @@ public static partial class SupportHelper
 		/// <summary>
 		///     最大移动距离的平方，用于快速比较
 		/// </summary>
-		public double MaxMoveDistance2 => MaxMoveDistance * MaxMoveDistance;
+		public double MaxMoveDistanceSquared => MaxMoveDistance * MaxMoveDistance;
 
 		/// <summary>
 		///     角度的正切值

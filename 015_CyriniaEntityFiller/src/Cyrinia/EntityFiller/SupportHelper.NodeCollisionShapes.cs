@@ -207,7 +207,7 @@ namespace Cyrinia.EntityFiller {
 
             try
             {
-                double radiusCorrection = node.Radius / avoidance.Radius2;
+                double radiusCorrection = node.Radius / avoidance.Radius;
                 if (double.IsNaN(radiusCorrection) || double.IsInfinity(radiusCorrection) || radiusCorrection <= 0)
                 {
                     radiusCorrection = 1.0;

@@ -71,10 +71,10 @@ public static partial class SupportHelper
     {
         return new GraphContext
         {
-            PositionX = cfg.SupportExtrusionWidth / 2f * 1000,// Max allowed Movement change
-            PositionY = 100,
-            PositionZ = 30,
-            LayerIndex2 = 100
+            MaxMovement = cfg.SupportExtrusionWidth / 2f * 1000,// Max allowed Movement change
+            ElevationThreshold = 100,
+            DistanceToTopThresholdMM = 30,
+            IterationCount = 100
         };
     }
 
@@ -292,7 +292,7 @@ public static partial class SupportHelper
         var newR = new List<double>(oldR);
 
         // Smooth loop
-        for (int iteration = 0; iteration < cfg.LayerIndex2; iteration++)
+        for (int iteration = 0; iteration < cfg.IterationCount; iteration++)
         {
             // Smooth
             for (int zz = 1; zz < oldXyz.Count - 1; zz++)
@@ -305,7 +305,7 @@ public static partial class SupportHelper
             }
 
             // Swap lists for next iteration
-            if (iteration < cfg.LayerIndex2 - 1)
+            if (iteration < cfg.IterationCount - 1)
             {
                 (newXyz, oldXyz) = (oldXyz, newXyz);
                 (newR, oldR) = (oldR, newR);
@@ -365,8 +365,8 @@ public static partial class SupportHelper
     private static bool IsNodeNeedExtraWall(SupportNode node, NodeRegionData input, GraphContext cfg)
     {
         var a = node.Parents.Count > 1;
-        var b = Math.Abs(node.Movement.X) > cfg.PositionX || Math.Abs(node.Movement.Y) > cfg.PositionX;
-        var c = input.Elevation > cfg.PositionY && node.DistanceToTopMM < cfg.PositionZ;
+        var b = Math.Abs(node.Movement.X) > cfg.MaxMovement || Math.Abs(node.Movement.Y) > cfg.MaxMovement;
+        var c = input.Elevation > cfg.ElevationThreshold && node.DistanceToTopMM < cfg.DistanceToTopThresholdMM;
         return a || b || c;
     }
 

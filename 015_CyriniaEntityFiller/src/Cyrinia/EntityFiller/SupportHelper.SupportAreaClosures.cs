@@ -32,20 +32,20 @@ public static partial class SupportHelper
 
     private sealed class FallbackContactAreaBuilder
     {
-      public int LayerIndex4;
+      public int LayerIndex;
       public int ContactIndex;
       public MicroLayerState Context;
 
       internal (int, List<List<List<IntPoint>>>) BuildFallbackContactArea()
       {
-        List<List<List<IntPoint>>> list1 = Context.MicroLayers[LayerIndex4].Item1.SupportBlocker;
+        List<List<List<IntPoint>>> list1 = Context.MicroLayers[LayerIndex].Item1.SupportBlocker;
         if (list1.TrueAny())
-          list1 = Aura.Engine.Util.GeometryBasics.PolygonHelper.UnionPoly(list1, Context.MicroLayers[LayerIndex4].Item2.AbovePartArea, true);
+          list1 = Aura.Engine.Util.GeometryBasics.PolygonHelper.UnionPoly(list1, Context.MicroLayers[LayerIndex].Item2.AbovePartArea, true);
         else
-          list1 = Context.MicroLayers[LayerIndex4].Item2.AbovePartArea;
-        List<List<List<IntPoint>>> supportEnforcer = Context.MicroLayers[LayerIndex4].Item1.SupportEnforcer;
-        List<List<IntPoint>> sameRegionContactArea = SupportHelper.LayerAreaSelector(Context.MicroLayers[LayerIndex4 + 1].Item1);
-        return SupportHelper.GenerateContactArea(ContactIndex, Context.MicroLayers[LayerIndex4].Item2.SelfSupportedArea, sameRegionContactArea, list1, supportEnforcer, Context.StartIndex, Context.EndIndex, false, null);
+          list1 = Context.MicroLayers[LayerIndex].Item2.AbovePartArea;
+        List<List<List<IntPoint>>> supportEnforcer = Context.MicroLayers[LayerIndex].Item1.SupportEnforcer;
+        List<List<IntPoint>> sameRegionContactArea = SupportHelper.LayerAreaSelector(Context.MicroLayers[LayerIndex + 1].Item1);
+        return SupportHelper.GenerateContactArea(ContactIndex, Context.MicroLayers[LayerIndex].Item2.SelfSupportedArea, sameRegionContactArea, list1, supportEnforcer, Context.StartIndex, Context.EndIndex, false, null);
       }
     }
 
@@ -159,31 +159,31 @@ public static partial class SupportHelper
 
     private sealed class BottomContactStep
     {
-      public int LayerIndex5;
+      public int LayerIndex;
       public int MicroIndex;
       public BottomContactContext Input;
 
       internal (int, List<List<List<IntPoint>>>) BuildMicroContactArea()
       {
-        return SupportHelper.GenerateContactArea(LayerIndex5, Input.MicroLayers[MicroIndex].Item2.SelfSupportedArea, SupportHelper.LayerAreaSelector(Input.MicroLayers[MicroIndex - 1].Item1), null, null, Input.LayerCount, 0, true, Input.MicroLayers[MicroIndex].Item2.WholeSupportArea);
+        return SupportHelper.GenerateContactArea(LayerIndex, Input.MicroLayers[MicroIndex].Item2.SelfSupportedArea, SupportHelper.LayerAreaSelector(Input.MicroLayers[MicroIndex - 1].Item1), null, null, Input.LayerCount, 0, true, Input.MicroLayers[MicroIndex].Item2.WholeSupportArea);
       }
     }
 
     private sealed class AreaWorkContext
     {
       public List<(SupportLayerData, SupportMicroLayerAreas)> MicroLayers;
-      public int Margin;
-      public int Radius3;
+      public int AirGapTop;
+      public int AirGapBottom;
     }
 
     private sealed class IslandWorkItem
     {
-      public int LayerIndex6;
+      public int LayerIndex;
       public AreaWorkContext Input;
 
       internal (int, List<List<List<IntPoint>>>) TrimSupportArea()
       {
-        return SupportHelper.TrimSupports(LayerIndex6, Input.MicroLayers, Input.Margin, Input.Radius3);
+        return SupportHelper.TrimSupports(LayerIndex, Input.MicroLayers, Input.AirGapTop, Input.AirGapBottom);
       }
     }
 
@@ -215,12 +215,12 @@ public static partial class SupportHelper
 
     private sealed class InterfaceAreaBuilder
     {
-      public int LayerIndex7;
+      public int LayerIndex;
       public IslandBuildContext Input;
 
       internal (int, List<List<List<IntPoint>>>, List<List<List<IntPoint>>>) BuildInterfaceArea()
       {
-        return SupportHelper.GenerateInterfaceArea(LayerIndex7, Input.MacroLayers, Input.LayerCount, Input.Margin);
+        return SupportHelper.GenerateInterfaceArea(LayerIndex, Input.MacroLayers, Input.LayerCount, Input.Margin);
       }
     }
 
@@ -328,7 +328,7 @@ public static partial class SupportHelper
       public Cyrinia.SettingsDB.Models.SessionSet Session;
       public List<SupportLayerData> Layers;
       public CancellationToken CancelToken;
-      public List<OverhangRegion> OverhangRegions2;
+      public List<OverhangRegion> OverhangRegions;
 
       internal ContactPointsResult BuildContactPoints()
       {
@@ -336,11 +336,11 @@ public static partial class SupportHelper
         state.Context = this;
         SupportHelper.ClearCollisionCache();
         ContactPointsResult result = new ContactPointsResult();
-        state.SupportConfig2 = SupportHelper.CreateTreeSupportConfig(Session);
-        state.CollisionPoints = SupportHelper.SampleInteriorPoints(Layers, state.SupportConfig2);
-        state.NodesByLayer5 = new ConcurrentDictionary<int, List<SupportNode>>();
+        state.TreeConfig = SupportHelper.CreateTreeSupportConfig(Session);
+        state.CollisionPoints = SupportHelper.SampleInteriorPoints(Layers, state.TreeConfig);
+        state.NodesByLayer = new ConcurrentDictionary<int, List<SupportNode>>();
         state.LayerZ = Layers.Count > 0 ? SupportHelper.GeometryUtils.MicronsToMM(Layers[0].AbsoluteZUM) : 0d;
-        int topLayerCount = (int)Math.Ceiling(state.SupportConfig2.SupportTopDistance / state.SupportConfig2.SupportLayerHeightMM) + 1;
+        int topLayerCount = (int)Math.Ceiling(state.TreeConfig.SupportTopDistance / state.TreeConfig.SupportLayerHeightMM) + 1;
         if (Layers.Count <= topLayerCount + 1)
         {
           result.NodesByLayer = new Dictionary<int, List<SupportNode>>();
@@ -353,7 +353,7 @@ public static partial class SupportHelper
           MaxDegreeOfParallelism = Environment.ProcessorCount
         };
         Parallel.For(topLayerCount + 1, Layers.Count, parallelOptions, new Action<int>(state.ProcessLayer));
-        result.NodesByLayer = new Dictionary<int, List<SupportNode>>(state.NodesByLayer5);
+        result.NodesByLayer = new Dictionary<int, List<SupportNode>>(state.NodesByLayer);
         SupportHelper.ComputeContactStatistics(result);
         return result;
       }
@@ -363,8 +363,8 @@ public static partial class SupportHelper
     {
       public double LayerZ;
       public List<IntPoint> CollisionPoints;
-      public TreeSupportConfig SupportConfig2;
-      public ConcurrentDictionary<int, List<SupportNode>> NodesByLayer5;
+      public TreeSupportConfig TreeConfig;
+      public ConcurrentDictionary<int, List<SupportNode>> NodesByLayer;
       public ConcurrentBag<int> PendingLayers;
       public ContactPointsBuilder Context;
     }

@@ -109,14 +109,14 @@ namespace Cyrinia.EntityFiller
             if (areaWorkContext.MicroLayers.TrueAny())
             {
                 ProfileTotal profile = (ProfileTotal)session.Profile;
-                areaWorkContext.Margin = profile.SupportDoAirgaps ? profile.SupportAirGapTop : 0;
-                areaWorkContext.Radius3 = profile.SupportDoAirgaps ? profile.SupportAirGapBottom : 0;
+                areaWorkContext.AirGapTop = profile.SupportDoAirgaps ? profile.SupportAirGapTop : 0;
+                areaWorkContext.AirGapBottom = profile.SupportDoAirgaps ? profile.SupportAirGapBottom : 0;
                 List<Task<(int, List<List<List<IntPoint>>>)>> list = new List<Task<(int, List<List<List<IntPoint>>>)>>();
                 for (int i = 0; i < areaWorkContext.MicroLayers.Count; i++)
                 {
                     IslandWorkItem islandWorkItem = new IslandWorkItem();
                     islandWorkItem.Input = areaWorkContext;
-                    islandWorkItem.LayerIndex6 = i;
+                    islandWorkItem.LayerIndex = i;
                     list.Add(Task.Run(islandWorkItem.TrimSupportArea, cancellationToken));
                 }
                 (int, List<List<List<IntPoint>>>)[] array = await Task.WhenAll(list);

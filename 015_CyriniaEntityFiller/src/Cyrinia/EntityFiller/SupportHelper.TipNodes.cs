@@ -22,7 +22,7 @@ namespace Cyrinia.EntityFiller
             if (context.AirGapLayers > 0)
                 ++context.AirGapLayers;
             context.CurrentPrintZ = GeometryUtils.MicronsToMM(layerData.AbsoluteZUM);
-            context.SharpTail2 = false;
+            context.IsSharpTail = false;
             if (context.InterfaceConfig.SupportDoAirgaps)
                 context.NodeLayerIndex = layerIndex - context.InterfaceConfig.SupportAirGapTop - 1;
             else
@@ -51,12 +51,12 @@ namespace Cyrinia.EntityFiller
                 }
                 if (shape1.Any<List<IntPoint>>())
                 {
-                    context.SharpTail2 = overhangRegion.IsSharpTail;
+                    context.IsSharpTail = overhangRegion.IsSharpTail;
                     double islandAreaMM = GeometryUtils.SquareMicronsToSquareMM(GeometryUtils.CalculateIslandArea1(shape1));
                     double minRoofAreaMM = GeometryUtils.SQ(1.0);
                     bool isRoof = context.InterfaceConfig.ForceTipToRoof || islandAreaMM > minRoofAreaMM;
                     List<List<IntPoint>> paths = shape1;
-                    if (!context.SharpTail2)
+                    if (!context.IsSharpTail)
                     {
                         long sqClipOffsetMicrons = GeometryUtils.MMToMicrons(context.InterfaceConfig.SupportExpansionMM);
                         long sqBaseRadiusMicrons = GeometryUtils.MMToMicrons(context.InterfaceConfig.MinBranchRadiusMM * 1.75);
@@ -105,13 +105,13 @@ namespace Cyrinia.EntityFiller
                     double Area1 = GeometryUtils.CalculateIslandArea1(shape5);
                     if (!(Area1 < GeometryUtils.SQ(GeometryUtils.MMToMicrons(0.5))))
                     {
-                        if (context.SharpTail2 && !context.InterfaceConfig.SolubleSupportInterface && Area1 < GeometryUtils.SQ(GeometryUtils.MMToMicrons(2.0)))
+                        if (context.IsSharpTail && !context.InterfaceConfig.SolubleSupportInterface && Area1 < GeometryUtils.SQ(GeometryUtils.MMToMicrons(2.0)))
                             isRoof = false;
                         BoundingBox boundingBox = GeometryUtils.GetBoundingBox3(shape5);
                         double radius = System.Math.Clamp(GeometryUtils.MicronsToMM((long)System.Math.Sqrt(System.Math.Pow(boundingBox.Width / 2.0, 2.0) + System.Math.Pow(boundingBox.Height / 2.0, 2.0))), context.InterfaceConfig.MinBranchRadiusMM, context.InterfaceConfig.BaseRadiusMM);
                         SupportHelper.AddCornerNodes(overhangRegion1, shape5, createNode, radius, isRoof, 135.0);
                         SupportHelper.AddGridContactNodes(overhangRegion1, shape5, createNode, radius, context.InterfaceConfig, isRoof);
-                        if (context.SharpTail2)
+                        if (context.IsSharpTail)
                         {
                             SupportHelper.Point2D centroid = GeometryUtils.CalculateCentroid(shape5);
                             IntPoint point = new IntPoint(centroid.X, centroid.Y, 0L);

@@ -120,7 +120,7 @@ public static partial class SupportHelper
         public TreeSupportConfig Config;
         public SupportLayerData Layer;
         public List<SupportLayerData> Layers;
-        public int LayerIndex3;
+        public int LayerIndex;
         public ConcurrentBag<List<List<IntPoint>>> AreaBag;
         public ConcurrentBag<List<List<IntPoint>>> InsetBag;
         public ConcurrentBag<List<List<IntPoint>>> BorderBag;
@@ -262,7 +262,7 @@ public static partial class SupportHelper
         return Task.Run(() =>
         {
             var result = new Dictionary<int, List<SupportNode>>();
-            var maxMove = Math.Max(0.0, context.PositionX);
+            var maxMove = Math.Max(0.0, context.MaxMovement);
             var done = 0;
             foreach (var pair in nodesByLayer.OrderBy(p => p.Key))
             {
@@ -328,7 +328,7 @@ public static partial class SupportHelper
             Session = session,
             Layers = layers,
             CancelToken = token,
-            OverhangRegions2 = overhangRegions
+            OverhangRegions = overhangRegions
         };
         return builder.BuildContactPoints();
     }
