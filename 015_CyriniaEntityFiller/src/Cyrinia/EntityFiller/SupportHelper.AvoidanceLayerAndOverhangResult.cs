@@ -344,7 +344,7 @@ namespace Cyrinia.EntityFiller
         {
             private int totalNodes;
             private double averageNodesPerLayer;
-            private double maxNodeDensity;
+            private double nodesAngle;
             private string errorMessage;
 
             /// <summary>

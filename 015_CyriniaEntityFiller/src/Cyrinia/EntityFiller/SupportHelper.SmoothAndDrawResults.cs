@@ -17,8 +17,8 @@ namespace Cyrinia.EntityFiller
         public partial class SmoothNodesResult
         {
             public Dictionary<int, List<SupportNode>> SmoothedNodesByLayer { get => nodesByLayer; set => nodesByLayer = value; }
-            public int OriginalNodeCount { get => layerCount; set => layerCount = value; }
-            public int SmoothedNodeCount { get => nodeCount; set => nodeCount = value; }
+            public int OriginalNodeCount { get => originalNodeCount; set => originalNodeCount = value; }
+            public int SmoothedNodeCount { get => smoothedNodeCount; set => smoothedNodeCount = value; }
             public int NodesWithExtraWall { get => nodesWithExtraWall; set => nodesWithExtraWall = value; }
             public int TotalBranchesProcessed { get => totalBranchesProcessed; set => totalBranchesProcessed = value; }
             public double AverageMovementDistance { get => averageMovementDistance; set => averageMovementDistance = value; }

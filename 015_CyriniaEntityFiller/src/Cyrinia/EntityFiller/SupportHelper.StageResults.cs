@@ -24,8 +24,8 @@ namespace Cyrinia.EntityFiller
             /// </summary>
             public double NodesAngle
             {
-                get => maxNodeDensity;
-                set => maxNodeDensity = value;
+                get => nodesAngle;
+                set => nodesAngle = value;
             }
 
             /// <summary>
@@ -306,8 +306,8 @@ namespace Cyrinia.EntityFiller
             private bool success;
             private string? errorMessage;
             private Dictionary<int, List<SupportNode>> nodesByLayer;
-            private int layerCount;
-            private int nodeCount;
+            private int originalNodeCount;
+            private int smoothedNodeCount;
             private int nodesWithExtraWall;
             private int totalBranchesProcessed;
             private double averageMovementDistance;
