@@ -24,7 +24,7 @@ namespace Cyrinia.EntityFiller
         {
             try
             {
-                var prop = CachedPropertyInfoV.Value;
+                var prop = AbsoluteZProperty.Value;
                 if (prop != null)
                 {
                     var value = prop.GetValue(data);
@@ -46,7 +46,7 @@ namespace Cyrinia.EntityFiller
         {
             try
             {
-                var prop = CachedPropertyInfoW.Value;
+                var prop = LayerHeightProperty.Value;
                 if (prop != null)
                 {
                     var value = prop.GetValue(data);
@@ -57,7 +57,7 @@ namespace Cyrinia.EntityFiller
                 }
 
                 // 备选
-                prop = AreaPropertyLookup.Value;
+                prop = FallbackHeightProperty.Value;
                 if (prop != null)
                 {
                     var value = prop.GetValue(data);
@@ -68,7 +68,7 @@ namespace Cyrinia.EntityFiller
                 }
 
                 // 再备选
-                prop = CachedPropertyInfoY.Value;
+                prop = PrintZProperty.Value;
                 if (prop != null)
                 {
                     var value = prop.GetValue(data);

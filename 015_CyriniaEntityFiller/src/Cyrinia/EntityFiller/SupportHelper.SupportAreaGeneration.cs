@@ -27,19 +27,19 @@ namespace Cyrinia.EntityFiller
         private static ConcurrentDictionary<int, List<List<List<IntPoint>>>> ContourCacheByIndex =
             new ConcurrentDictionary<int, List<List<List<IntPoint>>>>();
 
-        private static readonly Lazy<System.Reflection.PropertyInfo> CachedPropertyInfoV =
+        private static readonly Lazy<System.Reflection.PropertyInfo> AbsoluteZProperty =
             new Lazy<System.Reflection.PropertyInfo>(
-                DelegateCache.Instance.ResolvePropertyV);
+                DelegateCache.Instance.ResolveAbsoluteZProperty);
 
-        private static readonly Lazy<System.Reflection.PropertyInfo> CachedPropertyInfoW =
+        private static readonly Lazy<System.Reflection.PropertyInfo> LayerHeightProperty =
             new Lazy<System.Reflection.PropertyInfo>(
-                DelegateCache.Instance.ResolvePropertyW);
+                DelegateCache.Instance.ResolveLayerHeightProperty);
 
-        private static readonly Lazy<System.Reflection.PropertyInfo> AreaPropertyLookup =
-            new Lazy<System.Reflection.PropertyInfo>(DelegateCache.Instance.ResolveAreaProperty);
+        private static readonly Lazy<System.Reflection.PropertyInfo> FallbackHeightProperty =
+            new Lazy<System.Reflection.PropertyInfo>(DelegateCache.Instance.ResolveFallbackHeightProperty);
 
-        private static readonly Lazy<System.Reflection.PropertyInfo> CachedPropertyInfoY =
-            new Lazy<System.Reflection.PropertyInfo>(DelegateCache.Instance.ResolvePropertyY);
+        private static readonly Lazy<System.Reflection.PropertyInfo> PrintZProperty =
+            new Lazy<System.Reflection.PropertyInfo>(DelegateCache.Instance.ResolvePrintZProperty);
 
         private const double Tolerance = 0.001;
         private const double DefaultSupportHeight = 600d;

@@ -125,13 +125,13 @@ public static partial class SupportHelper
 
         internal List<List<IntPoint>> SelectLayerAreas(SupportLayerData layer) => layer.Outline;
 
-        internal PropertyInfo ResolvePropertyV() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.AbsoluteZUM));
+        internal PropertyInfo ResolveAbsoluteZProperty() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.AbsoluteZUM));
 
-        internal PropertyInfo ResolvePropertyW() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.LayerHeight));
+        internal PropertyInfo ResolveLayerHeightProperty() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.LayerHeight));
 
-        internal PropertyInfo ResolveAreaProperty() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.LayerHeight));
+        internal PropertyInfo ResolveFallbackHeightProperty() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.LayerHeight));
 
-        internal PropertyInfo ResolvePropertyY() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.PrintZ));
+        internal PropertyInfo ResolvePrintZProperty() => typeof(SupportLayerData).GetProperty(nameof(SupportLayerData.PrintZ));
 
         internal double ComputeIslandArea(List<List<IntPoint>> island) => IslandArea(island);
 
@@ -149,13 +149,13 @@ public static partial class SupportHelper
         /// <summary>Islands smaller than a quarter square millimetre don't count.</summary>
         internal bool FilterIslandPath(List<IntPoint> path) => path != null && path.Count >= 3 && Math.Abs(Clipper.Area(path)) >= 250_000.0;
 
-        internal bool PassesPathLengthFilterF(List<IntPoint> path) => path != null && path.Count >= 3;
+        internal bool HasAtLeastThreePoints(List<IntPoint> path) => path != null && path.Count >= 3;
 
-        internal bool PassesPathLengthFilterG(List<IntPoint> path) => Math.Abs(Clipper.Area(path)) > 0.0;
+        internal bool HasNonZeroArea(List<IntPoint> path) => Math.Abs(Clipper.Area(path)) > 0.0;
 
         internal long GetLastAbsoluteZ((List<SupportLayerData>, SupportMacroLayerAreas) group) => group.Item1.Count == 0 ? 0 : group.Item1[^1].AbsoluteZUM;
 
-        internal bool HasEntityFlagOneForSupport(SupportLayerData layer) => layer.LayerEntity.HasFlag(LayerEntity.Model);
+        internal bool HasModelEntity(SupportLayerData layer) => layer.LayerEntity.HasFlag(LayerEntity.Model);
 
         internal bool IsCountedNode(SupportNode node) => node.Valid;
 

@@ -85,7 +85,7 @@ namespace Cyrinia.EntityFiller
                 LayerWorkItem workItem = new LayerWorkItem();
                 workItem.Input = layerContext;
                 workItem.Areas = neighbourArea;
-                foreach (SupportLayerData item in workItem.Areas.Item1.Where(DelegateCache.Instance.HasEntityFlagOneForSupport).ToList())
+                foreach (SupportLayerData item in workItem.Areas.Item1.Where(DelegateCache.Instance.HasModelEntity).ToList())
                 {
                     LayerChunkItem chunkItem = new LayerChunkItem();
                     chunkItem.State = workItem;
