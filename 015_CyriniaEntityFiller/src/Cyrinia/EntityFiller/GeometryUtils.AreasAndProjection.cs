@@ -306,7 +306,7 @@ public static partial class SupportHelper
             return Clipper.Area(polygon) * 1e-6;
         }
 
-        public static double CalculateIslandArea1(List<List<IntPoint>> island)
+        public static double CalculateIslandNetArea(List<List<IntPoint>> island)
         {
             if (island == null || island.Count == 0)
                 return 0;
@@ -355,7 +355,7 @@ public static partial class SupportHelper
         /// <summary>
         /// Сумма абсолютных площадей всех контуров острова
         /// </summary>
-        public static double CalculateIslandArea2(List<List<IntPoint>> island)
+        public static double CalculateIslandContourAreaSum(List<List<IntPoint>> island)
         {
             if (island == null || !island.Any())
                 return 0;

@@ -241,10 +241,10 @@ namespace Cyrinia.EntityFiller
             private static bool SegmentsIntersect(IntPoint a, IntPoint b, IntPoint c, IntPoint d)
             {
                 // Calculate cross products
-                long cross1 = CrossProduct2(c, d, a);
-                long cross2 = CrossProduct2(c, d, b);
-                long cross3 = CrossProduct2(a, b, c);
-                long cross4 = CrossProduct2(a, b, d);
+                long cross1 = CrossProduct(c, d, a);
+                long cross2 = CrossProduct(c, d, b);
+                long cross3 = CrossProduct(a, b, c);
+                long cross4 = CrossProduct(a, b, d);
 
                 // Check if segments intersect
                 if (((cross1 > 0 && cross2 < 0) || (cross1 < 0 && cross2 > 0)) &&
@@ -263,7 +263,7 @@ namespace Cyrinia.EntityFiller
             /// <summary>
             /// Calculate cross product of three points
             /// </summary>
-            private static long CrossProduct2(IntPoint a, IntPoint b, IntPoint c)
+            private static long CrossProduct(IntPoint a, IntPoint b, IntPoint c)
             {
                 return (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
             }

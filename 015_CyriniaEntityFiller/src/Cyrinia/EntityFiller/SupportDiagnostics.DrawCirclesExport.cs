@@ -17,7 +17,7 @@ namespace Cyrinia.EntityFiller
             double totalArea = 0;
             foreach (var island in supportAreas)
             {
-                totalArea += SupportHelper.GeometryUtils.CalculateIslandArea1(island);
+                totalArea += SupportHelper.GeometryUtils.CalculateIslandNetArea(island);
             }
 
             // Convert from square microns to square millimeters

@@ -32,7 +32,7 @@ namespace Cyrinia.EntityFiller
         {
           foreach (List<List<IntPoint>> island in value.ESI)
           {
-            supportIslandArea += GeometryUtils.CalculateIslandArea1(island);
+            supportIslandArea += GeometryUtils.CalculateIslandNetArea(island);
             supportIslandCount += island.Count;
           }
         }
@@ -42,7 +42,7 @@ namespace Cyrinia.EntityFiller
         }
         foreach (List<List<IntPoint>> interfaceIsland in value.SII)
         {
-          interfaceArea += GeometryUtils.CalculateIslandArea1(interfaceIsland);
+          interfaceArea += GeometryUtils.CalculateIslandNetArea(interfaceIsland);
           interfaceRegionCount += interfaceIsland.Count;
         }
       }

@@ -340,7 +340,7 @@ namespace Cyrinia.EntityFiller
 
                 foreach (var island in result)
                 {
-                    totalArea += GeometryUtils.CalculateIslandArea1(island);
+                    totalArea += GeometryUtils.CalculateIslandNetArea(island);
                     totalPoints += island.Count;
                 }
             }

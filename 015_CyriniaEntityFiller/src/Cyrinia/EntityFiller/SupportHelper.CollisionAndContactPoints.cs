@@ -158,8 +158,8 @@ namespace Cyrinia.EntityFiller
             if (differenceResult == null || !differenceResult.Any())
                 return shape; // Fallback if difference fails
 
-            double differenceArea = GeometryUtils.CalculateIslandArea1(differenceResult);
-            double originalArea = GeometryUtils.CalculateIslandArea1(shape);
+            double differenceArea = GeometryUtils.CalculateIslandNetArea(differenceResult);
+            double originalArea = GeometryUtils.CalculateIslandNetArea(shape);
             if (differenceArea < originalArea * 0.5)
             {
                 return shape;

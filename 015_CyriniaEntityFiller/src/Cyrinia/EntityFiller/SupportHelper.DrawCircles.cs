@@ -92,11 +92,11 @@ namespace Cyrinia.EntityFiller
 
                     if (regular != null)
                         foreach (var island in regular)
-                            totalArea += GeometryUtils.CalculateIslandArea1(island);
+                            totalArea += GeometryUtils.CalculateIslandNetArea(island);
 
                     if (interfaceRegion != null)
                         foreach (var island in interfaceRegion)
-                            interfaceArea += GeometryUtils.CalculateIslandArea1(island);
+                            interfaceArea += GeometryUtils.CalculateIslandNetArea(island);
                 }
 
                 drawCirclesResult.Success = true;

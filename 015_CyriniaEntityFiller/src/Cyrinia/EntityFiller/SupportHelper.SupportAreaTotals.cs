@@ -100,7 +100,7 @@ namespace Cyrinia.EntityFiller
                 {
                     if (island != null)
                     {
-                        totalArea += GeometryUtils.CalculateIslandArea1(island);
+                        totalArea += GeometryUtils.CalculateIslandNetArea(island);
                     }
                 }
             }
@@ -131,7 +131,7 @@ namespace Cyrinia.EntityFiller
                 {
                     if (island != null)
                     {
-                        double islandArea = GeometryUtils.CalculateIslandArea1(island);
+                        double islandArea = GeometryUtils.CalculateIslandNetArea(island);
                         totalArea += islandArea;
                     }
                 }
@@ -175,7 +175,7 @@ namespace Cyrinia.EntityFiller
                 {
                     if (island != null)
                     {
-                        double islandArea = GeometryUtils.CalculateIslandArea1(island);
+                        double islandArea = GeometryUtils.CalculateIslandNetArea(island);
                         totalArea += islandArea;
                     }
                 }

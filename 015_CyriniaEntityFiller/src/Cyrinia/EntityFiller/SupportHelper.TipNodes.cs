@@ -52,7 +52,7 @@ namespace Cyrinia.EntityFiller
                 if (shape1.Any<List<IntPoint>>())
                 {
                     context.IsSharpTail = overhangRegion.IsSharpTail;
-                    double islandAreaMM = GeometryUtils.SquareMicronsToSquareMM(GeometryUtils.CalculateIslandArea1(shape1));
+                    double islandAreaMM = GeometryUtils.SquareMicronsToSquareMM(GeometryUtils.CalculateIslandNetArea(shape1));
                     double minRoofAreaMM = GeometryUtils.SQ(1.0);
                     bool isRoof = context.InterfaceConfig.ForceTipToRoof || islandAreaMM > minRoofAreaMM;
                     List<List<IntPoint>> paths = shape1;
@@ -102,7 +102,7 @@ namespace Cyrinia.EntityFiller
                                 shape5.AddRange((IEnumerable<List<IntPoint>>)lists);
                         }
                     }
-                    double Area1 = GeometryUtils.CalculateIslandArea1(shape5);
+                    double Area1 = GeometryUtils.CalculateIslandNetArea(shape5);
                     if (!(Area1 < GeometryUtils.SQ(GeometryUtils.MMToMicrons(0.5))))
                     {
                         if (context.IsSharpTail && !context.InterfaceConfig.SolubleSupportInterface && Area1 < GeometryUtils.SQ(GeometryUtils.MMToMicrons(2.0)))
