@@ -77,8 +77,8 @@ namespace Cyrinia.EntityFiller {
    public static Point2D UnitY=>new Point2D(0L,1000L);
    public static Point2D Invalid=>new Point2D(long.MaxValue,long.MaxValue);
    public Point2D(double x,double y) {
-    X=(long)Math.Round(x*1000.0);
-    Y=(long)Math.Round(y*1000.0);
+    X=(long)Math.Round(x*MicronsPerMM);
+    Y=(long)Math.Round(y*MicronsPerMM);
    }
    public Point2D(long xMicrons,long yMicrons) {
     X=xMicrons;
@@ -88,10 +88,10 @@ namespace Cyrinia.EntityFiller {
     X=point.X;
     Y=point.Y;
    }
-   public double XMM=>X/1000.0;
-   public double YMM=>Y/1000.0;
-   public static long MMToMicrons(double mm)=>(long)Math.Round(mm*1000.0);
-   public static double MicronsToMM(long microns)=>microns/1000.0;
+   public double XMM=>X/MicronsPerMM;
+   public double YMM=>Y/MicronsPerMM;
+   public static long MMToMicrons(double mm)=>(long)Math.Round(mm*MicronsPerMM);
+   public static double MicronsToMM(long microns)=>microns/MicronsPerMM;
    public Point2D Add(Point2D other) {
     return new Point2D(X+other.X,Y+other.Y);
    }
