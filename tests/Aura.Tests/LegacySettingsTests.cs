@@ -3,6 +3,7 @@ using Cyrinia.Aura.Engine.Util.Services;
 using Cyrinia.LM.Enums;
 using Cyrinia.Settings.LayupData;
 using Cyrinia.Settings.Memento;
+using Cyrinia.Settings.ValidValues;
 using Cyrinia.SettingsDB.Enums;
 using Cyrinia.SettingsDB.Models;
 using Cyrinia.SettingsDB.Settings;
@@ -72,6 +73,11 @@ public class LegacySettingsTests
         var fibre = session.ExtrudersPFMaterials[0].MaterialF;
         fibre.FanSpeed = 80;
         Assert.Equal(80, ((CompositeSettings)SettingsFactory.CreateSettings(fibre, null, null, false)).RegularFanSpeed.Total);
+        // the legacy global settings carry the fibre's first layer
+        session.Profile.GlobalSettingsMemento.FiberFLThickness = 0.5;
+        var global = new Cyrinia.Settings.SettingsFactory().CreateGlobalSettings(session);
+        Assert.Equal((0.5, 500, SGlobal.Default.FiberFLEWCoeffToNormal, SGlobal.Default.FiberFLSpeedCoeff),
+            (global.FiberFLThickness, global.FiberFLThicknessUM, global.FiberFLEWCoeffToNormal, global.FiberFLSpeedCoeff));
     }
 
     [Fact]

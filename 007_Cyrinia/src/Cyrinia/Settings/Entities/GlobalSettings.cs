@@ -29,6 +29,9 @@ public class GlobalSettings : IGlobalSettings
     FLEWCoeffToNormal = session.Profile.GlobalSettingsMemento.TrueFLEWCoeffToNormal;
     FLThickness = session.Profile.GlobalSettingsMemento.TrueFLThickness;
     FLSpeed = session.Profile.GlobalSettingsMemento.TrueFLSpeed;
+    FiberFLEWCoeffToNormal = session.Profile.GlobalSettingsMemento.TrueFiberFLEWCoeffToNormal;
+    FiberFLThickness = session.Profile.GlobalSettingsMemento.TrueFiberFLThickness;
+    FiberFLSpeedCoeff = session.Profile.GlobalSettingsMemento.TrueFiberFLSpeedCoeff;
     DoRetractOnLayerChange = session.Profile.GlobalSettingsMemento.TrueDoRetractOnLayerChange;
     GenerateWipeTower = session.Profile.GlobalVariableSettingsMemento.TrueGenerateWipeTower;
     MacroLayerHeight = session.Profile.GlobalSettingsMemento.TrueMacroLayerHeight;
