@@ -87,8 +87,9 @@ namespace Cyrinia.Settings.PathTypeSettings.Raft
 
     public event PropertyChangedEventHandler PropertyChanged;
 
-    public RaftSettings()
+    public RaftSettings(IInfillPlasticSolidSettings infillSolidSettings)
     {
+      this.infillSolidSettings = infillSolidSettings;
       this.ExtraDistanceAroundPart = 5.0;
       this.RaftAirGap = 0.2;
       this.fanSpeedPercent = 100;
