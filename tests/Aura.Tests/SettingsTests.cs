@@ -306,6 +306,9 @@ public class SettingsTests
         // the first layer's inner perimeters take the first-layer multiplier, as its outer ones do
         var profile = new SessionSet(back.Session, Edition.OPEN).Profile;
         Assert.Equal(profile.Inset0ExtrusionFilamentPerMMFL, profile.InsetXPExtrusionFilamentPerMMFL);
+        // the imported session's slots can be set as the session's own
+        back.Session.InfillFiberSlot = null;
+        Assert.Null(new SessionSet(back.Session, Edition.OPEN).InfillFiberSlot);
     }
 
     [Fact]

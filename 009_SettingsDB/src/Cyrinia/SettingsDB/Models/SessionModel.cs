@@ -486,6 +486,11 @@ namespace Cyrinia.SettingsDB.Models
             this.skirtSlot = skirtSlot;
             this.insetFiberSlot = insetFiberSlot;
             this.infillFiberSlot = infillFiberSlot;
+            CurrentSessionSEMs = new ObservableCollection<ISEMModel>();
+            SessionSettings = new SessionSettings(false);
+            GoodPlasticSEMs.CollectionChanged += GoodSEMsOnCollectionChanged;
+            GoodCompositeSEMs.CollectionChanged += GoodSEMsOnCollectionChanged;
+            CurrentSessionSEMs.CollectionChanged += CurrentSessionSEMsCollectionChanged;
         }
 
         protected SessionModel()
