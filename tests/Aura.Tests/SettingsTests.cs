@@ -242,6 +242,25 @@ public class SettingsTests
         new AdapterFactory(Failed).GetAdapter<PrinterSettings>().AddToDb(printer);
         var read = new AdapterFactory(Failed).GetAdapter<PrinterSettings>().GetAll().Single();
         Assert.Equal((printer.GUID, "My printer"), (read.GUID, read.Name.Total));
+        // a copy stored under the GUID of the item it copies
+        var printers = new StoreFactory(new AdapterFactory(Failed)).GetSettingStore<PrinterSettings>();
+        var temp = new PrinterSettings(true);
+        printers.CloneWithSameGuidAndAdd(temp, false);
+        Assert.Contains(printers.GetAllFromDb(), p => p.GUID == temp.GUID);
+        // printers exported with their extruders import again without conflicts (NEAT printers, as the refused licence keeps)
+        using (var connection = new SQLiteConnection($"Data Source = {userDb}; Version=3;"))
+        {
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = $"UPDATE Printer SET EditionPackage = {(int)EditionPackage.NEAT}";
+            command.ExecuteNonQuery();
+        }
+        var store = new StoreManager(new StoreFactory(new AdapterFactory(Failed)), new Cyrinia.LM.LicenseManager(), NullLogger.Instance);
+        Cyrinia.LM.License.Edition = Edition.OPEN;
+        store.CreateAndAddNewExtruderP(store.GetAllPrinters().First(p => p.GUID == printer.GUID));
+        string export = Path.Combine(folder, "printers.db");
+        store.ExportAllItemSettings<PrinterSettings>(export);
+        Assert.Empty(store.ImportSettingsFromDb<PrinterSettings>(export).conflicts);
         Directory.Delete(folder, true);
     }
 

@@ -138,7 +138,7 @@ namespace Cyrinia.SettingsDB.StoreManager
         /// </summary>
         protected virtual bool CheckChildItemsForConflict<T>(IEnumerable<T> items, Guid parentGuid) where T : class, IBaseSettingsWithParent
         {
-            var checkingList = items.ToList();
+            var checkingList = items.Where(item => item.ParentGUID == parentGuid).ToList();
             var databaseList = _factory.GetSettingStore<T>().ReadByParent(parentGuid, false).ToList();
             if (checkingList.Count != databaseList.Count)
                 return true;
@@ -156,7 +156,7 @@ namespace Cyrinia.SettingsDB.StoreManager
         /// </summary>
         protected virtual bool CheckChildItemsForConflict(IEnumerable<PMSettings>? items, ProfileSettings profile)
         {
-            var checkingList = items.ToList();
+            var checkingList = items.Where(pm => pm.ProfileGuid == profile.GUID).ToList();
             var databaseList = _factory.GetSettingStore<PMSettings>().Settings.Where(pm => pm.ProfileGuid == profile.GUID).ToList();
             if (checkingList.Count != databaseList.Count)
                 return true;

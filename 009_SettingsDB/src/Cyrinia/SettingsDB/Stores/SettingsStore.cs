@@ -85,8 +85,8 @@ namespace Cyrinia.SettingsDB.Stores
         {
             var settings = _settingsFactory.CreateSettings(item);
             settings.IsTemp = isTemp;
-            Add(settings);
             settings.SetGuid(item.GUID);
+            Add(settings);
         }
 
         public IList<T> GetAllFromDb()
