@@ -1706,9 +1706,9 @@ public class ModelManager : INotifyPropertyChanged
                     {
                         return (true, previousHeight, keyValuePair.Key);
                     }
-
-                    previousHeight = keyValuePair.Key;
                 }
+
+                previousHeight = keyValuePair.Key;
             }
         }
 
