@@ -86,6 +86,23 @@ public class PostProcessorTests
     }
 
     [Fact]
+    public void ThePreheatStartsOnTheMoveWhereTheHeatUpTimeRemains()
+    {
+        // the same moves alone, and with blocks that take no time and a move too short to plan among them
+        var moves = Enumerable.Range(0, 6).Select(i => (PPBlock)new Move(P(10 + 20 * (i % 2), 10 + i, 0.2), P(10 + 20 * ((i + 1) % 2), 11 + i, 0.2), 40, 0.8, 0)).ToList();
+        var plain = new List<PPBlock> { new SynchronizeMotions() }.Concat(moves).ToList();
+        var mixed = new List<PPBlock> { new SynchronizeMotions(), new Move(P(10, 10, 0.2), P(10.01, 10, 0.2), 40, 0.8, 0) };
+        moves.ForEach(move => mixed.AddRange(new[] { move, new CurrentEntityType(EntityType.INSET0) }));
+
+        var (index, ratio) = Planner().GetPreheatIndexAndSplitRatio(plain, 1.2);
+        var (mixedIndex, mixedRatio) = Planner().GetPreheatIndexAndSplitRatio(mixed, 1.2);
+
+        Assert.InRange(index, 2, plain.Count - 2);
+        Assert.Same(plain[index], mixed[mixedIndex]);
+        Assert.Equal(ratio, mixedRatio, 6);
+    }
+
+    [Fact]
     public void PointsOnACircleBecomeOneArc()
     {
         var points = Enumerable.Range(0, 25).Select(i => Math.PI * 1.5 * i / 24)

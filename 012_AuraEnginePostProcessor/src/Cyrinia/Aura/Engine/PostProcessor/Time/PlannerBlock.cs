@@ -12,5 +12,6 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         public bool IsBlockEnoughLegthToNominal { get; set; }
         public bool IsStartFromHalt { get; set; }
         public bool IsBusy { get; set; }
+        public int BlockIndex { get; set; }
     }
 }

@@ -23,7 +23,8 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         private const int AxisCount = 5;
         private double _nominalMmPerSec;
         private BufferQueue<PlannerBlock> _headBlockBuffer;
-        private Queue<double> blocksTimes;
+        private double[] blocksTimes;
+        private int _currentBlockIndex;
         private readonly double[] _arrayAccelerationValues;
         private readonly double[] _arrayJerkValues;
         private readonly KinematicsType _kinematicsType;
@@ -153,7 +154,8 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
             _blocks = blocks;
             _nominalMmPerSec = 0;
             _currentEntityType = EntityType.Empty;
-            blocksTimes = new Queue<double>();
+            blocksTimes = new double[blocks.Count];
+            _currentBlockIndex = -1;
         }
 
         /// <summary>
@@ -215,6 +217,7 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
 
             foreach (var block in _blocks)
             {
+                _currentBlockIndex++;
                 if (block is IPlannerBlock plannerBlock)
                 {
                     CurrentSetPlannerBlock(plannerBlock);
@@ -235,10 +238,10 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
                 }
                 var time = block.GetSeconds();
                 totalTimeConsumptionPerEntityType.AddTimeConsumption(time, _currentEntityType);
-                blocksTimes.Enqueue(time);
+                blocksTimes[_currentBlockIndex] = time;
             }
             ProcessHeadBlockBuffer(true);
-            return (totalTimeConsumptionPerEntityType.TotalAmountTime, blocksTimes);
+            return (totalTimeConsumptionPerEntityType.TotalAmountTime, new Queue<double>(blocksTimes));
         }
 
 
@@ -263,16 +266,17 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         /// <summary>
         /// Выгрузка всех блоков из буфера с учетом их времени и сброс состояния стыков
         /// </summary>
-        ///<param name="withTimeCalulcation">Сохранять время каждого выгруженного блока в очередь</param>
+        ///<param name="withTimeCalulcation">Сохранять время каждого выгруженного блока на место его блока в очереди</param>
         private void ProcessHeadBlockBuffer(bool withTimeCalulcation = false)
         {
             while (!_headBlockBuffer.IsEmpty)
             {
-                var blockTime = _headBlockBuffer.Dequeue().BlockTime;
+                var headBlock = _headBlockBuffer.Dequeue();
+                var blockTime = headBlock.BlockTime;
                 totalTimeConsumptionPerEntityType.AddTimeConsumption(blockTime, _currentEntityType);
                 if (withTimeCalulcation)
                 {
-                    blocksTimes.Enqueue(blockTime);
+                    blocksTimes[headBlock.BlockIndex] = blockTime;
                 }
             }
             _prevNominalSpeed = 0;
@@ -283,10 +287,10 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
         /// <summary>
         /// Propbuf the head of the planner queue with the next block
         /// </summary>
-        ///<param name="withTimeCalulcation">Сохранять время блока, вытесненного из буфера, в очередь</param>
+        ///<param name="withTimeCalulcation">Сохранять время блока, вытесненного из буфера, на место его блока в очереди</param>
         private void BufferPlanBlock(bool withTimeCalulcation = false)
         {
-            PlannerBlock plannerBlock = new PlannerBlock();
+            PlannerBlock plannerBlock = new PlannerBlock { BlockIndex = _currentBlockIndex };
             double[] return_val;
             int i1;
 
@@ -306,11 +310,12 @@ namespace Cyrinia.Aura.Engine.PostProcessor.Time
             _headBlockBuffer.Enqueue(plannerBlock);
             if (_headBlockBuffer.IsFull)
             {
-                var blockTimetoPreheatCheck = _headBlockBuffer.Dequeue().BlockTime;
+                var blockToPreheatCheck = _headBlockBuffer.Dequeue();
+                var blockTimetoPreheatCheck = blockToPreheatCheck.BlockTime;
                 totalTimeConsumptionPerEntityType.AddTimeConsumption(blockTimetoPreheatCheck, _currentEntityType);
                 if (withTimeCalulcation)
                 {
-                    blocksTimes.Enqueue(blockTimetoPreheatCheck);
+                    blocksTimes[blockToPreheatCheck.BlockIndex] = blockTimetoPreheatCheck;
                 }
             }
 
