@@ -203,12 +203,14 @@ public class SettingsTests
         Assert.Equal(0, set.Inset0Slot.SlotNumber);
     }
 
-    private static void SetVersion(string path, int version)
+    private static void SetVersion(string path, int version) => Execute(path, $"UPDATE DataBaseStructureVersion SET Version = {version}");
+
+    private static void Execute(string path, string sql)
     {
         using var connection = new SQLiteConnection($"Data Source = {path}; Version=3;");
         connection.Open();
         using var command = connection.CreateCommand();
-        command.CommandText = $"UPDATE DataBaseStructureVersion SET Version = {version}";
+        command.CommandText = sql;
         command.ExecuteNonQuery();
     }
 
@@ -248,13 +250,7 @@ public class SettingsTests
         printers.CloneWithSameGuidAndAdd(temp, false);
         Assert.Contains(printers.GetAllFromDb(), p => p.GUID == temp.GUID);
         // printers exported with their extruders import again without conflicts (NEAT printers, as the refused licence keeps)
-        using (var connection = new SQLiteConnection($"Data Source = {userDb}; Version=3;"))
-        {
-            connection.Open();
-            using var command = connection.CreateCommand();
-            command.CommandText = $"UPDATE Printer SET EditionPackage = {(int)EditionPackage.NEAT}";
-            command.ExecuteNonQuery();
-        }
+        Execute(userDb, $"UPDATE Printer SET EditionPackage = {(int)EditionPackage.NEAT}");
         var store = new StoreManager(new StoreFactory(new AdapterFactory(Failed)), new Cyrinia.LM.LicenseManager(), NullLogger.Instance);
         Cyrinia.LM.License.Edition = Edition.OPEN;
         store.CreateAndAddNewExtruderP(store.GetAllPrinters().First(p => p.GUID == printer.GUID));
